@@ -1,0 +1,7 @@
+namespace RENVATRA.Controls
+{
+	/// <summary>
+	/// Delegate type for the StopPlay event
+	/// </summary>
+	public delegate void StopPlayHandler();
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Windows;
+using System.Windows.Media;
+using System.Drawing;
+using System.Windows.Controls;
+using System.Windows.Forms;
+using RENVATRA.Documents;
+using Binding = System.Windows.Data.Binding;
+using Option = RENVATRA.Util.OptionF<RENVATRA.FormattingToken>;
+using Padding = System.Windows.Thickness;
+using Size = System.Windows.Size;
+using Graphics = System.Drawing.Graphics;
+using SystemBrushes = System.Drawing.SystemBrushes;
+using MessageBoxIcon = System.Windows.MessageBoxImage;
+using Brush = System.Windows.Media.Brush;
+using Pen = System.Windows.Media.Pen;
+
+namespace RENVATRA.Controls
+{
+    /// <summary>
+    /// A document node that can give its content as an XdmlPackage for a given FormattingToken.
+    /// XamlChanged tells listeners that an earlier package may be out of date.
+    /// </summary>
+    public interface ILiveDocumentNode : IXamlProvider
+    {
+        XdmlPackage ToXamlPackage(FormattingToken token);
+        event EventHandler XamlChanged;
+    }
+
+    /// <summary>
+    /// Lets callers ask whether an object holds changes that are not yet saved, without knowing its
+    /// concrete type.
+    /// </summary>
+    public interface ICanHasChanges
+    {
+        bool HasChanges { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RENVATRA.Data
+{
+    /// <summary>
+    /// General record event.
+    /// </summary>
+    public delegate void RecordEventHandler(object sender, RecordEventArgs e);
+}

@@ -1,0 +1,33 @@
+namespace RENVATRA.Data
+    {
+    public static class _IDataConnectionStringExtensions
+        {
+        /// <summary>
+        /// Builds the string from the six connection properties of the given instance.
+        /// </summary>
+        public static string GetConnectionString(this IDataConnectionProperties idcs)
+            {
+            return DataUtilities.GetConnectionString(
+                idcs.ServerName,
+                idcs.Authentication,
+                idcs.Username,
+                idcs.Password,
+                idcs.InitialDatabase,
+                idcs.Timeout);
+            }
+
+        /// <summary>
+        /// Copies every connection property, including the password, onto the target, overwriting
+        /// its values.
+        /// </summary>
+        public static void CopyTo(this IDataConnectionProperties my, IDataConnectionProperties your)
+            {
+            your.Authentication = my.Authentication;
+            your.InitialDatabase = my.InitialDatabase;
+            your.Password = my.Password;
+            your.ServerName = my.ServerName;
+            your.Timeout = my.Timeout;
+            your.Username = my.Username;
+            }
+        }
+    }

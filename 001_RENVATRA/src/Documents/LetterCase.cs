@@ -1,0 +1,12 @@
+namespace RENVATRA.Documents
+{
+    /// <summary>
+    /// Normal leaves the case unchanged.
+    /// </summary>
+    public enum LetterCase
+    {
+        Normal,
+        Upper,
+        Lower,
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Documents;
+
+namespace RENVATRA.Documents
+{
+	public abstract class StyledSpanBase : Span
+	{
+		protected StyledSpanBase()
+		{
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace RENVATRA.Documents
+{
+    /// <summary>
+    /// Indicates what generic separator character should appear between the Number
+    /// and Title components of a subcaption to seperate them
+    /// </summary>
+    public enum SubcaptionSeparator
+    {
+        /// <summary>
+        /// Separator placed between a subcaption's number and title.
+        /// </summary>
+        Colon,
+        EmDash,
+        Tab,
+        LineBreak,
+    }
+}

@@ -1,0 +1,13 @@
+#region
+
+
+#endregion
+
+namespace LANROTOR.Controls
+{
+	/// <summary>
+	/// Handler signature for clicks in the service list.
+	/// </summary>
+	public delegate void ServiceListClickEventHandler(
+		object sender, ServiceListClickEventArgs e);
+}

@@ -1,0 +1,30 @@
+namespace LANROTOR.Dialogs{
+    using System.Windows;
+    using RENVATRA.Controls;
+    using LANROTOR.Dialogs.PropertySheets;
+    using RENVATRA.Dialogs;
+
+	/// <summary>
+	/// Preferences editor: Accept saves the shared preferences and Reject reverts them. The base
+	/// class is called first in both.
+	/// </summary>
+	public class PreferencesDialog : PropertySheetsDialogBase {
+        public PreferencesDialog()
+            : base(new GeneralPropertySheet(), new LocationsPropertySheet(), new ServiceFormatPropertySheet(LANROTOR.Globals.Preferences), new ServiceSchedulePropertySheet()) {
+            // Fixed size that fits the four property sheets.
+            this.Width = 772;
+            this.Height = 560;
+            this.Title = "Preferences";
+        }
+
+        protected override void OnAccept() {
+            base.OnAccept();
+            LANROTOR.App.Preferences.Save();
+        }
+
+        protected override void OnReject() {
+            base.OnReject();
+            LANROTOR.App.Preferences.Revert();
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using RENVATRA;
+using RENVATRA.Controls;
+using System.Windows.Controls;
+
+namespace LANROTOR.Dialogs.PropertySheets {
+    public partial class GeneralPropertySheet : FlashControlBase, IPropertySheet {
+        public GeneralPropertySheet() {
+            InitializeComponent();
+        }
+
+        public string Header {
+            get {
+                return "General";
+            }
+        }
+        public void DisplayProperties() {
+            Preferences preferences = App.Preferences;
+            this.checkAutoDial.IsChecked = preferences.AutoDialModem;
+            this.checkAutoUpdate.IsChecked = preferences.AutoUpdates;
+            // The statistics combo's item order must match the StatisticsRange numeric values,
+            // since the index is cast both ways.
+            this.comboStatistics.SelectedIndex = (int)preferences.StatisticsRange;
+            switch (preferences.StartupPage) {
+                case "Calendar":
+                    this.comboStartup.SelectedIndex = 1;
+                    break;
+
+                case "Search":
+                    this.comboStartup.SelectedIndex = 2;
+                    break;
+
+                // Any unknown or missing startup page falls back to the first entry.
+                default:
+                    this.comboStartup.SelectedIndex = 0;
+                    break;
+            }
+            this.checkBetaUpdates.IsChecked = preferences.GimmeBetas;
+            if (preferences.AutoRemoveElements) {
+                this.radioAutoRemoveElements.IsChecked = true;
+            } else {
+                this.radioPromptToRemoveElements.IsChecked = true;
+            }
+        }
+        public void SaveProperties() {
+            Preferences preferences = App.Preferences;
+            preferences.AutoDialModem   = this.checkAutoDial.IsChecked == true;
+            preferences.AutoUpdates     = this.checkAutoUpdate.IsChecked == true;
+            preferences.StatisticsRange = (StatisticsRange)this.comboStatistics.SelectedIndex;
+            // Saves the displayed string, so the case labels in DisplayProperties must match the
+            // combo's strings exactly.
+            preferences.StartupPage     = (string)this.comboStartup.SelectionBoxItem;
+            preferences.GimmeBetas      = this.checkBetaUpdates.IsChecked == true;
+            // Only the auto-remove radio is read; otherwise prompting is stored.
+            preferences.AutoRemoveElements = this.radioAutoRemoveElements.IsChecked == true;
+        }
+
+        protected override void OnValidateControl(System.ComponentModel.CancelEventArgs e) {
+            base.OnValidateControl(e);
+        }
+
+        #region IPropertySheet Members
+
+        bool IPropertySheet.ValidateControl() {
+            return base.ValidateControl();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,23 @@
+#region
+
+using RENVATRA.Documents;
+using RENVATRA.Extensions;
+using LANROTOR.Controls;
+using LANROTOR.Data;
+using LANROTOR.Data.ContentElements;
+
+#endregion
+
+namespace LANROTOR.Presentations.Serialization
+{
+	/// <summary>
+	/// Writes a whole presentation from its slide trays, slide settings and document info.
+	/// </summary>
+	public interface IPresentationSerializer
+	{
+		void WritePresentation(
+			ServiceElementSlideTray[] trays,
+			SlideSettings slideSettings,
+			DocumentInfo documentInfo);
+	}
+}

@@ -1,0 +1,33 @@
+using LANROTOR.Tasks;
+using System.Windows;
+using LANROTOR.Data;
+using System.Web.Services;
+using LANROTOR.Web;
+using LANROTOR.Data.Services;
+using LANROTOR.Media;
+using RENVATRA.Controls;
+using System.Web.Services.Protocols;
+using RENVATRA;
+using RENVATRA.ApplicationServices;
+using LANROTOR.Data.Mvc.Monitoring;
+
+namespace LANROTOR.ApplicationServices
+{
+    /// <summary>
+    /// Completely describes a Lutheran Service Builder application.
+    /// </summary>
+    public class LanrotorApplication : RenvatraApplication
+    {
+        #region RenvatraApplication
+
+        /// <summary>
+        /// Supplies the description that identifies this application to the application framework.
+        /// </summary>
+        public override ApplicationDescription GetApplicationDescription()
+        {
+            return new LanrotorApplicationDescription();
+        }
+
+        #endregion
+    }
+}
