@@ -19,15 +19,4 @@ namespace LANROTOR
 	/// Receives the content to export.
 	/// </summary>
 	public delegate void ExportDelegate(IContent content);
-
-	/// <summary>
-	/// A view that shows one task at a time and raises TaskChanged when the task switches.
-	/// </summary>
-	public interface IActionViewer
-	{
-		event EventHandler TaskChanged;
-		TaskBase SelectedTask { get; }
-
-		void ChangeToTask(TaskBase taskSet);
-	}
 }

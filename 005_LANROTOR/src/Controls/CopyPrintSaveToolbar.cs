@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using RENVATRA.Collections;
 
 namespace LANROTOR.Controls {
 	public partial class CopyPrintSaveToolbar : ToolbarBase {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using LANROTOR.Services;
 using LANROTOR.Data;
 using LANROTOR.Tasks;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using LANROTOR.Services;
 using System.Windows.Media.Effects;
 using RENVATRA.Controls;
 using LANROTOR.Tasks;
