@@ -3,7 +3,7 @@ using System.Net;
 using System.Windows;
 using System.Windows.Threading;
 
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Dialogs;
 
 namespace RENVATRA

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Web.Services;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using RENVATRA.Xml;
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using RENVATRA.Windows;
 using LANROTOR.Data;

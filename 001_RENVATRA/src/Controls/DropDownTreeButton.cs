@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 
 
 namespace RENVATRA.Controls

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 
 
 namespace RENVATRA.Controls

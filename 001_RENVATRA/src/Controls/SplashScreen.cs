@@ -9,7 +9,7 @@ using System.Windows.Media.Imaging;
 using System.IO.Packaging;
 using System.Web;
 using System.Web.Services;
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace RENVATRA.Controls
 {

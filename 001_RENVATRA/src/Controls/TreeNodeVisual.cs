@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Controls;
 
 

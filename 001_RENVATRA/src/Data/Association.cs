@@ -1,8 +1,7 @@
 namespace RENVATRA.Data
 {
     /// <summary>
-    /// Designates whether a database was installed locally or attached
-    /// remotely
+    /// How an associated record stands to the record it goes along with.
     /// </summary>
     public enum Association
     {
@@ -10,6 +9,13 @@ namespace RENVATRA.Data
         /// BuiltIn is installed locally; Linked is attached from elsewhere.
         /// </summary>
         BuiltIn,
-        Linked
+        Linked,
+        Link,
+        Parent,
+        Owns,
+        Exclusive,
+        Navigatable,
+        NonNavigatable,
+        Special
     }
 }

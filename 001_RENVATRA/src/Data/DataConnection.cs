@@ -537,7 +537,7 @@ namespace RENVATRA.Data
             // even when other errors had no handler.
             foreach (DataError error in DataError.FromSqlException(ex))
             {
-                if (error.ExceptionCategory == DataExceptionCategory.None)
+                if (error.ExceptionCategory == DataException.Unrecognized)
                 {
                     AppUtilities.AppLog.WriteLine("DataConnection.HandleSqlNativeError: no handler for error " + error.SqlErrorNumber + ": \"" + error.Message + "\".");
                     isExHandled = false;

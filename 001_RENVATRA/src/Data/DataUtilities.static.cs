@@ -24,6 +24,14 @@ namespace RENVATRA.Data
         #region AreValuesEqual
 
         /// <summary>
+        /// AreValuesEqual with the default flags.
+        /// </summary>
+        public static bool AreValuesEqual(object value1, object value2)
+        {
+            return AreValuesEqual(value1, value2, EqualityFlags.Default);
+        }
+
+        /// <summary>
         /// Equality used across the app: same reference or both null is true, exactly one null is
         /// false, arrays compare element-wise, and UseIComparable2 routes to IsEqualTo.
         /// </summary>
@@ -887,7 +895,7 @@ namespace RENVATRA.Data
                 {
                     destConnection.AddColumn(sTempTable, schemaColumns[i]);
                     if (callback != null)
-                        callback(new DataSchemaChangedEventArgs(DataSchemaChangeType.Add, schemaColumns[i].ColumnName));
+                        callback(new DataSchemaChangedEventArgs(DataSchemaChangeType.ColumnAdded, schemaColumns[i].ColumnName));
                 }
                 else
                 {
@@ -922,7 +930,7 @@ namespace RENVATRA.Data
 
                         destConnection.DropColumn(sTempTable, dstCols[i].ColumnName);
                         if (callback != null)
-                            callback(new DataSchemaChangedEventArgs(DataSchemaChangeType.Drop, dstCols[i].ColumnName));
+                            callback(new DataSchemaChangedEventArgs(DataSchemaChangeType.ColumnDropped, dstCols[i].ColumnName));
                     }
                 }
             }

@@ -1,4 +1,3 @@
-using RENVATRA.Collections;
 using System.Runtime.CompilerServices;
 
 namespace RENVATRA.Data

@@ -5,7 +5,7 @@ using System.IO;
 using System.IO.Packaging;
 using System.Linq;
 
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace RENVATRA.Data {
 	public abstract partial class RecordBase<RecordT, RecordsetT> : IXmlObject, INotifyPropertyChanged, IRecord, IExportable
@@ -368,6 +368,16 @@ namespace RENVATRA.Data {
 				}
 			}
 			return field.originalValue;
+		}
+		/// <summary>
+		/// Reads a field that was not loaded with the record straight from its table. Null when the
+		/// record is in no recordset or its row is not stored; a stored null comes back as DBNull.
+		/// </summary>
+		private object GetFieldRawValueDirect(RecordFieldSchema fieldSchema) {
+			if (recordset == null || fieldSchema.name == "id")
+				return null;
+			string commandText = "SELECT [" + fieldSchema.name + "] FROM [" + recordset.TableName + "] WHERE ([id]=@id)";
+			return recordset.ExecuteScalar(commandText, new Dictionary<string, object> { { "@id", id } });
 		}
 		protected internal void InitializeField(int index, object rawValue) {
 			RecordField @field = fields[index];

@@ -11,13 +11,6 @@ namespace RENVATRA.Data
     using System.Text;
 
     using RENVATRA.Controls;
-    using RENVATRA.Interfaces.Exportable;
-    using RENVATRA.Interfaces.Sql;
-    using RENVATRA.Tools;
-    using RENVATRA.Tools.Renvatra;
-    using RENVATRA.Tools.Data;
-    using RENVATRA.Interfaces.Mssql;
-    using RENVATRA.Interfaces.Bg;
 
     /// <summary> Common behaviors of database tables.
     /// </summary>
@@ -335,6 +328,34 @@ namespace RENVATRA.Data
             }
             finally
             {
+                _connection.ExceptionHandlers -= this.handler;
+            }
+        }
+        /// <summary>
+        /// Executes the given command; each value is passed as the parameter of its name.
+        /// </summary>
+        public object ExecuteScalar(string commandText, IDictionary<string, object> parameters)
+        {
+            IDbCommand command = null;
+            try
+            {
+                _connection.ExceptionHandlers += this.handler;
+                this.Connection.AssertOpen();
+                command = this.Connection.CreateCommand();
+                command.CommandText = commandText;
+                command.CommandTimeout = this.defaultTimeout;
+                foreach (KeyValuePair<string, object> parameter in parameters)
+                {
+                    IDbDataParameter dataParameter = command.CreateParameter();
+                    dataParameter.ParameterName = parameter.Key;
+                    dataParameter.Value = parameter.Value ?? DBNull.Value;
+                    command.Parameters.Add(dataParameter);
+                }
+                return command.ExecuteScalar();
+            }
+            finally
+            {
+                if (command != null) command.Dispose();
                 _connection.ExceptionHandlers -= this.handler;
             }
         }

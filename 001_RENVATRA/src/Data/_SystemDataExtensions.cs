@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Text;
 
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace RENVATRA.Data
 {

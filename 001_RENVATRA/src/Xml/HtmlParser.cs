@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace RENVATRA.Xml
 {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using LANROTOR.Controls;
 using LANROTOR.Data;
 using LANROTOR.Data.Search;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using System.Windows.Threading;
 using LANROTOR.Drawing;
 using LANROTOR.Util;

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using LANROTOR.Tasks;
 using System.Windows.Media.Animation;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA;
 
 namespace LANROTOR.Controls

@@ -10,7 +10,7 @@ using LANROTOR.Data.Packages;
 
 using RENVATRA;
 using RENVATRA.Controls;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace LANROTOR.Controls
 {

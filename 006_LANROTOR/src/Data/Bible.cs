@@ -4,7 +4,7 @@ using System.Data;
 using System.Windows;
 using System.Text;
 using RENVATRA.Controls;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Dialogs;
 using RENVATRA.IO;
 using RENVATRA.Data;

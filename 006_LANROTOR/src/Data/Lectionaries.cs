@@ -1,4 +1,4 @@
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace LANROTOR.Data
 {

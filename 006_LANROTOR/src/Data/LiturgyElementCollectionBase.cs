@@ -5,7 +5,7 @@ using System.Windows.Controls;
 
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Controls;
 
 

@@ -1,6 +1,6 @@
 using System.Windows.Media.Imaging;
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using Guid=System.Guid;
 using RENVATRA.Imaging;
 using LANROTOR.Data.Formats;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Documents;
 using RENVATRA.Imaging;
 using System.Windows.Media.Imaging;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace LANROTOR.Data
 {

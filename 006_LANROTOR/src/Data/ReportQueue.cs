@@ -1,5 +1,5 @@
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Collections;
 using RENVATRA.Data;
 using LANROTOR.Data.Packages;

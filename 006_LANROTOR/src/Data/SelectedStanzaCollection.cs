@@ -2,7 +2,7 @@ using System;
 
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 
 using LANROTOR.Xml;
 

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using LANROTOR;
 using LANROTOR.Data;

@@ -1,4 +1,4 @@
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using RENVATRA.Documents;
 using RENVATRA.Imaging;

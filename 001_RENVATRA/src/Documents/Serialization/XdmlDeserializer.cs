@@ -14,7 +14,7 @@ using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using System.Windows.Markup;
 using RENVATRA.Imaging;
-using AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Xml;
 
 namespace RENVATRA.Documents.Serialization

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Controls;
 using RENVATRA.Data;
 using LANROTOR.Data;

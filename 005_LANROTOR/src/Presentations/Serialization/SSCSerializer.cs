@@ -11,7 +11,7 @@ using System.Xml.Serialization;
 using _X2 = RENVATRA.Documents.Extensions2;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Documents;
 using RENVATRA.Xml;
 

@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 
 using LANROTOR.Xml;

@@ -1,7 +1,7 @@
 using System;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using RENVATRA.Xml;
 

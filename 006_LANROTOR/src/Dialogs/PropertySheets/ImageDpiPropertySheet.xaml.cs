@@ -2,7 +2,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 
 namespace LANROTOR.Dialogs.PropertySheets
 {
