@@ -1,10 +1,10 @@
 using System;
 using System.ComponentModel;
-using RENVATRA.Controls;
+using RENVATRA.Dialogs;
 using System.Windows.Threading;
 using System.Windows;
 
-namespace RENVATRA.Dialogs {
+namespace RENVATRA.Controls {
 	/// <summary>
 	/// Wraps a BackgroundWorker, and each setter that changes what the dialog shows sends a
 	/// ProgressReport through ReportProgress. The percent argument is always 0, because the real
