@@ -11,7 +11,6 @@ using System.Windows.Media;
 
 using RENVATRA.Imaging;
 using RENVATRA.Xml;
-using RENVATRA.Xml.Markup;
 
 namespace RENVATRA.Documents
 {

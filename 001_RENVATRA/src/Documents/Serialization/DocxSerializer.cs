@@ -9,7 +9,8 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using RENVATRA.Imaging;
-using RENVATRA.IO.Packaging.OpenXml;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
 using RENVATRA.Xml;
 
 namespace RENVATRA.Documents.Serialization {

@@ -1,5 +1,6 @@
 using System;
 using RENVATRA.IO.Packaging;
+using DocumentFormat.OpenXml.Packaging;
 
 
 namespace RENVATRA.IO.Packaging.OpenXml

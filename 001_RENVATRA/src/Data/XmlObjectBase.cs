@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using RENVATRA.Xml;
+
+namespace RENVATRA.Data
+{
+	/// <summary>
+	/// Base class for objects read from and written to XML: scalar values as attributes,
+	/// child collections and property objects as elements. Properties that no derived class
+	/// reads are kept as raw text so they are written back unchanged. The object passes its
+	/// record on to its collections and property objects, and raises one change notice for
+	/// its own property changes and those of its parts.
+	/// </summary>
+	public abstract class XmlObjectBase : IXmlObject, IAttachableObject, INotifyRecordFieldChanged
+	{
+		/// <summary>
+		/// Unparsed properties by name, as raw text.
+		/// </summary>
+		protected Dictionary<string, string> properties = new Dictionary<string, string>();
+
+		#region PropertyChanged Members
+
+		public event PropertyChangedEventHandler PropertyChanged;
+		public event EventHandler Changed;
+
+		protected void OnPropertyChanged(string propertyName)
+		{
+			OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+		}
+		protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
+		{
+			if (PropertyChanged != null) PropertyChanged(this, e);
+			OnObjectChanged();
+		}
+		protected virtual void OnObjectChanged()
+		{
+			if (Changed != null) Changed(this, EventArgs.Empty);
+			if (_recordFieldChanged != null) _recordFieldChanged(this, new RecordFieldChangedEventArgs(fieldName));
+		}
+		private void part_Changed(object sender, EventArgs e)
+		{
+			OnObjectChanged();
+		}
+
+		#endregion
+
+		#region INotifyRecordFieldChanged Members
+
+		private event RecordFieldChangedEventHandler _recordFieldChanged;
+		private string fieldName;
+		void INotifyRecordFieldChanged.SetFieldName(string field) { fieldName = field; }
+		event RecordFieldChangedEventHandler INotifyRecordFieldChanged.RecordFieldChanged
+		{
+			add { _recordFieldChanged += value; }
+			remove { _recordFieldChanged -= value; }
+		}
+
+		#endregion
+
+		#region IAttachableObject Members
+
+		private IRecord _record;
+
+		public event RecordEventHandler Attached;
+		public event RecordEventHandler Detached;
+		public bool IsAttached { get { return _record != null; } }
+		public IRecord Record { get { return _record; } }
+
+		protected virtual void OnAttached(RecordEventArgs e)
+		{
+			if (Attached != null) Attached(this, e);
+		}
+		protected virtual void OnDetached(RecordEventArgs e)
+		{
+			if (Detached != null) Detached(this, e);
+		}
+
+		/// <summary>
+		/// Attaching null detaches. The record is passed on to every attachable collection and
+		/// property object, whose changes then count as changes of this object.
+		/// </summary>
+		public void Attach(IRecord record)
+		{
+			if (record == null)
+			{
+				Detach();
+				return;
+			}
+			else if (_record == record) return;
+
+			_record = record;
+			foreach (IXmlObject part in GetParts())
+			{
+				IAttachableObject attachable = part as IAttachableObject;
+				if (attachable != null)
+					attachable.Attach(record);
+				part.Changed -= part_Changed;
+				part.Changed += part_Changed;
+			}
+			OnAttached(new RecordEventArgs(record));
+		}
+		public void Detach()
+		{
+			if (_record == null) return;
+
+			var args = new RecordEventArgs(_record);
+			_record = null;
+			foreach (IXmlObject part in GetParts())
+			{
+				IAttachableObject attachable = part as IAttachableObject;
+				if (attachable != null)
+					attachable.Detach();
+				part.Changed -= part_Changed;
+			}
+			OnDetached(args);
+		}
+
+		private List<IXmlObject> GetParts()
+		{
+			List<IXmlObject> parts = new List<IXmlObject>();
+			foreach (IXmlCollection collection in Collections.Values)
+				if (collection != null && !ReferenceEquals(collection, this))
+					parts.Add(collection);
+			foreach (string name in Properties)
+			{
+				IXmlObject o = GetProperty(name);
+				if (o != null && !ReferenceEquals(o, this))
+					parts.Add(o);
+			}
+			return parts;
+		}
+
+		#endregion
+
+		#region IXmlObject Members
+
+		XmlAttributeCollection IXmlObject.ToAttributes() { return ToAttributes(); }
+		bool IXmlObject.TryReadingAttribute(XmlAttribute attribute)
+		{
+			// A failed attribute read is logged and treated as unread rather than stopping the
+			// load.
+			try { return TryReadingAttribute(attribute); }
+			catch (Exception ex)
+			{
+				AppUtilities.AppLog.WriteLine("XmlObjectBase.TryReadingAttribute: " + ex.Message);
+				return false;
+			}
+		}
+		Dictionary<string, IXmlCollection> IXmlObject.Collections { get { return Collections; } }
+		List<string> IXmlObject.Properties { get { return Properties; } }
+		IXmlObject IXmlObject.GetProperty(string name) { return GetProperty(name); }
+		bool IXmlObject.TrySettingProperty(string name, string typeName, object context, out IXmlObject o) { return TrySettingProperty(name, typeName, context, out o); }
+		List<string> IXmlObject.UnparsedProperties { get { return UnparsedProperties; } }
+		string IXmlObject.GetUnparsedProperty(string name) { return GetUnparsedProperty(name); }
+		bool IXmlObject.TrySettingUnparsedProperty(string name, string text) { return TrySettingUnparsedProperty(name, text); }
+		string IXmlObject.DefaultProperty { get { return DefaultProperty; } }
+
+		protected virtual XmlAttributeCollection ToAttributes() { return new XmlAttributeCollection(); }
+		protected virtual bool TryReadingAttribute(XmlAttribute attribute) { return false; }
+		/// <summary>
+		/// Builds a new dictionary on every access; derived classes add their collections by name.
+		/// </summary>
+		protected virtual Dictionary<string, IXmlCollection> Collections { get { return new Dictionary<string, IXmlCollection>(); } }
+		protected virtual List<string> Properties { get { return new List<string>(); } }
+		protected virtual IXmlObject GetProperty(string name) { return null; }
+		protected virtual bool TrySettingProperty(string name, string typeName, object context, out IXmlObject o) { o = null; return false; }
+		protected virtual List<string> UnparsedProperties { get { return new List<string>(properties.Keys); } }
+		protected virtual string GetUnparsedProperty(string name)
+		{
+			string text;
+			return properties.TryGetValue(name, out text) ? text : null;
+		}
+		/// <summary>
+		/// Keeps the raw text of a property no derived class reads, replacing any earlier text.
+		/// </summary>
+		protected virtual bool TrySettingUnparsedProperty(string name, string text)
+		{
+			properties[name] = text;
+			return true;
+		}
+		protected virtual string DefaultProperty { get { return null; } }
+
+		#endregion
+	}
+}
