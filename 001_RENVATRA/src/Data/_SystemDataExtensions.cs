@@ -626,7 +626,7 @@ from {1}.dbo.{2}
 			return builder.ToString();
 		}
 
-		private static string EscapeSqlLiteral(string value)
+		internal static string EscapeSqlLiteral(string value)
 		{
 			// This only doubles single quotes so the value can sit inside a '...' literal. It does
 			// not make identifiers safe.
