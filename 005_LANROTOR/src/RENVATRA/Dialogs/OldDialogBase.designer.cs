@@ -6,18 +6,13 @@ namespace RENVATRA.Dialogs
     /// This class draws its buttons anchored to the bottom right.
     /// If you do not have Cancel buttons, the OK button takes the Cancel button's place.
     /// </summary>
-    public class OldDialogBase : System.Windows.Forms.Form
+    public partial class OldDialogBase : System.Windows.Forms.Form
     {
 
 
 
         public System.Windows.Forms.Button btnOK;
         public System.Windows.Forms.Button btnCancel;
-
-        public OldDialogBase()
-        {
-            InitializeComponent();
-        }
 
         private void InitializeComponent()
         {
@@ -59,36 +54,6 @@ namespace RENVATRA.Dialogs
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Lutheran Service Builder";
             this.ResumeLayout(false);
-        }
-
-        protected override void OnLoad(EventArgs e)
-        {
-            AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            RepositionButtons();
-            base.OnLoad(e);
-        }
-
-        protected override void OnSizeChanged(EventArgs e)
-        {
-            base.OnSizeChanged(e);
-            RepositionButtons();
-        }
-
-        private void RepositionButtons()
-        {
-            int y, x1, x2;
-
-            y = ClientSize.Height - (btnCancel.Height + 12);
-            x1 = ClientSize.Width - (btnCancel.Width + 10);
-            x2 = x1 - (btnCancel.Width + 6);
-
-            if (true == this.Visible && !btnCancel.Visible)
-            {
-                x2 = x1;
-            }
-            btnCancel.Location = new System.Drawing.Point(x1, y);
-            btnOK.Location = new System.Drawing.Point(x2, y);
         }
     }
 }
