@@ -1,0 +1,59 @@
+using System;
+using RENVATRA;
+using Xunit;
+
+namespace LANROTOR.Tests {
+    // renvatra.globals: the church year (Year) that the calendar task is built on.
+    public class RenvatraGlobalsTests {
+        // Anonymous Gregorian computus, used only to check Year's own computation.
+        static DateTime GregorianEaster(int y) {
+            int a = y % 19, b = y / 100, c = y % 100, d = b / 4, e = b % 4;
+            int f = (b + 8) / 25, g = (b - f + 1) / 3, h = (19 * a + b - d - g + 15) % 30;
+            int i = c / 4, k = c % 4, l = (32 + 2 * e + 2 * i - h - k) % 7;
+            int m = (a + 11 * h + 22 * l) / 451;
+            int month = (h + l - 7 * m + 114) / 31, day = (h + l - 7 * m + 114) % 31 + 1;
+            return new DateTime(y, month, day);
+        }
+
+        [Fact]
+        public void Year_FindsEasterLentAndAdvent() {
+            var year = new Year(2024);
+            Assert.Equal(new DateTime(2024, 3, 31), year.Easter);
+            Assert.Equal(new DateTime(2024, 2, 14), year.AshWednesday);
+            Assert.Equal(new DateTime(2024, 2, 18), year.LentOne);
+            Assert.Equal(new DateTime(2024, 12, 1), year.AdventOne);
+            Assert.True(year.IsDateInLent(3, 31));
+            Assert.False(year.IsDateInLent(4, 1));
+            Assert.True(year.IsDateInAdvent(12, 24));
+            Assert.False(year.IsDateInAdvent(11, 30));
+        }
+
+        [Fact]
+        public void Year_EasterMatchesTheGregorianComputusOverFourCenturies() {
+            for (int y = 1800; y <= 2200; y++)
+                Assert.Equal(GregorianEaster(y), new Year(y).Easter);
+        }
+
+        [Fact]
+        public void Year_AdventOneWhenChristmasIsASunday() {
+            // 25 December 2022 was a Sunday: Advent begins four Sundays before, on 27 November.
+            Assert.Equal(new DateTime(2022, 11, 27), new Year(2022).AdventOne);
+        }
+
+        [Fact]
+        public void Year_CenturyLeapRule() {
+            Assert.False(new Year(1900).IsLeapYear);
+            Assert.True(new Year(2000).IsLeapYear);
+            Assert.Equal(61, Year.DayOfYear(3, 1, 2000));
+            Assert.Equal(60, Year.DayOfYear(3, 1, 1900));
+        }
+
+        [Fact]
+        public void Year_FindDateCrossesIntoTheNeighbouringYears() {
+            var year = new Year(2023);
+            Assert.Equal(new DateTime(2022, 12, 31), year.FindDate(0));
+            Assert.Equal(new DateTime(2024, 1, 1), year.FindDate(366));
+            Assert.Equal(new DateTime(2023, 3, 1), year.FindDate(year.FindDayOfYear(3, 1)));
+        }
+    }
+}
