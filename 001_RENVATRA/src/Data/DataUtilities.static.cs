@@ -478,7 +478,7 @@ namespace RENVATRA.Data
         }
 
         /// <summary>
-        /// Values are appended raw: a ';' in server, database, user or password changes the meaning
+        /// A value holding ';', a quote or outer spaces is quoted, so it cannot change the meaning
         /// of the string. A null database or credentials omits that key.
         /// </summary>
         public static string GetConnectionString(string server, Authentication authentication, string username, string password, string initialDatabase, int timeout)
@@ -489,12 +489,12 @@ namespace RENVATRA.Data
             StringBuilder sb = new StringBuilder();
 
             sb.Append("Server=");
-            sb.Append(server);
+            sb.Append(QuoteConnectionValue(server));
 
             if (initialDatabase != null)
             {
                 sb.Append(";Database=");
-                sb.Append(initialDatabase);
+                sb.Append(QuoteConnectionValue(initialDatabase));
             }
 
             sb.Append(";Connection Timeout=");
@@ -512,12 +512,12 @@ namespace RENVATRA.Data
                     if (username != null)
                     {
                         sb.Append(";Uid=");
-                        sb.Append(username);
+                        sb.Append(QuoteConnectionValue(username));
                     }
                     if (password != null)
                     {
                         sb.Append(";Pwd=");
-                        sb.Append(password);
+                        sb.Append(QuoteConnectionValue(password));
                     }
                     break;
             }
@@ -525,6 +525,17 @@ namespace RENVATRA.Data
             sb.Append(";");
 
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Quotes a connection string value the way the connection string syntax reads it back:
+        /// inside double quotes, with each double quote doubled.
+        /// </summary>
+        private static string QuoteConnectionValue(string value)
+        {
+            if (value.IndexOfAny(new[] { ';', '\'', '"' }) < 0 && value.Trim().Length == value.Length)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         public static SqlConnection GetUserInstanceConnectionToSqlServer(string server, string initialDatabase)
