@@ -354,6 +354,18 @@ namespace RENVATRA
     }
 
     /// <summary>
+    /// A rectangle in pixels, as GetWindowRect and WM.NCCALCSIZE give it; Right and Bottom lie
+    /// just outside it.
+    /// </summary>
+    public struct RECT
+    {
+        public int Left;
+        public int Top;
+        public int Right;
+        public int Bottom;
+    }
+
+    /// <summary>
     /// Scroll bar codes and bar selectors. The two groups share values, so the call decides which
     /// meaning applies.
     /// </summary>

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using RENVATRA.Documents;
 using Binding = System.Windows.Data.Binding;
-using Option = RENVATRA.Util.OptionF<RENVATRA.FormattingToken>;
 using Padding = System.Windows.Thickness;
 using Size = System.Windows.Size;
 using Graphics = System.Drawing.Graphics;

@@ -292,7 +292,7 @@ namespace RENVATRA.Dialogs
 						for (int i = 0; i < fe.Extentions.Length; ++i)
 						{
 							fileExtention = fe.Extentions[i];
-							if (extention.Equals(fileExtention))
+							if (extention.Equals("." + fileExtention, StringComparison.OrdinalIgnoreCase))
 							{
 								extantionValid = true;
 								break;
