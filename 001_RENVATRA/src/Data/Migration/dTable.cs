@@ -101,7 +101,10 @@ namespace RENVATRA.Data.Migration
                     start = i + 1;
                     }
                 }
-            // Replaces earlier commands; any text after the last separator is dropped.
+            // Replaces earlier commands; text after the last separator is the last command
+            // unless it is blank.
+            if (start < commandText.Length && commandText.Substring(start).Trim().Length > 0)
+                commands.Add(commandText.Substring(start));
             Commands = commands;
             }
         }
