@@ -168,7 +168,7 @@ namespace LANROTOR {
     }
 
     public static void InitDatabases() {
-      Globals.OpenModules();
+      Globals.OpenModules(ModuleOpenMode.Editor);
     }
 
     public static void OpenDatabases(IList<IModule> modules, IProgress e) {
@@ -461,7 +461,7 @@ namespace LANROTOR {
       get {
         // Activation is needed either when no edition is recorded or when the customer number
         // fails the format check.
-        return Preferences.Edition == LANROTOREdition2.None || !StringUtilities.IsCustomerNumberValid(Preferences.CustomerNumber);
+        return Preferences.Edition == LANROTOREdition2.Unknown || !StringUtilities.IsCustomerNumberValid(Preferences.CustomerNumber);
       }
     }
     /// <summary>
@@ -840,12 +840,12 @@ namespace LANROTOR {
 			AuthorizeExport((ICopyrightProvider)content, new AsyncResultCallback(acceptDelegate, content));
 		}
     public void AuthorizeExport(ICopyrightProvider cp, AsyncResultCallback callback) {
-      // The None and Unlocked editions must get past the buy-the-Builder popup first. Its accept
+      // The Unknown and Demo editions must get past the buy-the-Builder popup first. Its accept
       // path runs the same authorization as licensed editions, and its cancel path cancels the
       // caller's callback.
       switch (Preferences.Edition) {
-        case LANROTOREdition2.None:
-        case LANROTOREdition2.Unlocked:
+        case LANROTOREdition2.Unknown:
+        case LANROTOREdition2.Demo:
           window.ShowPopupBuyBuilder(new AsyncResultCallback(
             new AuthorizeExportDelegate(AuthorizeExportInternal)
             , new AuthorizeExportDelegate(CallbackCancelInternal)
@@ -1002,7 +1002,7 @@ namespace LANROTOR {
       var dlg = new ActivationWizard(renewOnly);
       dlg.ShowDialog();
       LANROTOREdition2 edition = Preferences.Edition;
-      return edition != LANROTOREdition2.None && edition != LANROTOREdition2.Unlocked;
+      return edition != LANROTOREdition2.Unknown && edition != LANROTOREdition2.Demo;
     }
 
     public void ShowPopupServiceName(ServiceNameEditorMode mode) {
@@ -1094,7 +1094,7 @@ namespace LANROTOR {
           Globals.Preferences.LiturgyLicenseNumber = liturgyLicenseNumber;
           Globals.Preferences.HymnLicenseNumber = hymnLicenseNumber;
         }
-        if (Globals.Preferences.Edition == LANROTOREdition2.Subscriber) {
+        if (Globals.Preferences.Edition == LANROTOREdition2.Congregation) {
           // The keys are cleared before they are fetched, so a failed fetch cannot leave stale
           // keys behind.
           Globals.Preferences.LiturgyLicenseKey = ""; 

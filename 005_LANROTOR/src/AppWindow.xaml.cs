@@ -305,7 +305,7 @@ namespace LANROTOR
             
             // check for expired license
             Preferences prefs = App.Preferences;
-            if (prefs.Edition == LANROTOREdition2.Licensee && !justActivated)
+            if (prefs.Edition == LANROTOREdition2.Congregation && !justActivated)
             {
                 if (prefs.OwnsLiturgyLicense)
                 {

@@ -165,7 +165,7 @@ namespace LANROTOR.Dialogs {
 						"You have chosen not to activate Lutheran Service Builder - Congregational Edition. Some features will be disabled until you do. Select \"Activate Lutheran Service Builder...\" in the \"Tools\" menu to activate Lutheran Service Builder later.";
 					break;
 				case ActivationOption.Unneccessary:
-					App.Preferences.Edition = LANROTOREdition2.LANROTORCongregational;
+					App.Preferences.Edition = LANROTOREdition2.Home;
 					activationResponseHeading = "Activation Complete";
 					activationResponse = "You have finished setting up Lutheran Service Builder!";
 					break;

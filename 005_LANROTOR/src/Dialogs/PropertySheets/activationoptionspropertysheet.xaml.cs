@@ -37,7 +37,7 @@ namespace LANROTOR.Dialogs.PropertySheets
             this.textInstructions.Text = ACTIVATION_INSTRUCTIONS;
             // Only the Congregational Edition starts with nothing chosen; every other edition
             // starts on the "not necessary" option.
-            this.ActivationOption = (App.Preferences.Edition == UnlockWebServices.LANROTOREdition2.CONGREGATIONAL)
+            this.ActivationOption = (App.Preferences.Edition == UnlockWebServices.LANROTOREdition2.Congregation)
                 ? ActivationOption.Unknown : ActivationOption.Unneccessary;
         }
 

@@ -61,9 +61,9 @@ namespace LANROTOR.Dialogs.PropertySheets
             try
             {
                 p.CustomerNumber = this.textCustomerNumber.Text;
-                // The edition is always set to LiturgyAndHymn, whether or not the hymn license box
+                // The edition is always set to Congregation, whether or not the hymn license box
                 // is checked.
-                p.Edition = LANROTOREdition2.LiturgyAndHymn;
+                p.Edition = LANROTOREdition2.Congregation;
                 p.LiturgyLicenseNumber = this.textLiturgyLicenseNumber.Text;
                 p.LiturgyLicenseKey = this.textLiturgyLicenseUnlockCode.Text;
                 if (this.checkHaveHymnLicense.IsChecked == true)
