@@ -4,7 +4,6 @@ using System.Windows;
 using RENVATRA;
 using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
-using RENVATRA.Windows;
 using LANROTOR.Data;
 using LANROTOR.Data.Packages;
 

@@ -437,7 +437,12 @@ namespace LANROTOR.Data
 		/// <summary>
 		/// Editing a user's module.
 		/// </summary>
-		Editor
+		Editor,
+
+		/// <summary>
+		/// Opened only to list what it holds; recordsets load only the fields lists show.
+		/// </summary>
+		Empty
 	}
 	public enum ObjectReferenceType
 	{

@@ -2,14 +2,11 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using RENVATRA;
-using RENVATRA.Collections;
 using RENVATRA.Controls;
 using RENVATRA.Data;
 using RENVATRA.Documents;
 using LANROTOR;
 using LANROTOR.Data;
-using RENVATRA.Drawing;
-using LANROTOR.Data.Settings;
 /// <summary>
 /// Nineteen string-to-integer tables held as static fields; they are null until assigned elsewhere,
 /// so any read before then fails.

@@ -9,7 +9,6 @@ using RENVATRA.Data;
 using RENVATRA.Xml;
 
 using LANROTOR.Data;
-using LANROTOR.Reporting;
 using RENVATRA.Controls;
 
 using RENVATRA.Dialogs;
@@ -19,7 +18,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using RENVATRA.Imaging;
-using RENVATRA.Utilities;
 using System.Diagnostics;
 
 namespace LANROTOR

@@ -1,9 +1,6 @@
 using System;
 using RENVATRA;
-using RENVATRA.Collections;
 using RENVATRA.Data;
-using RENVATRA.Commands;
-using RENVATRA.Tasks;
 namespace LANROTOR
 {
 	public interface IActionViewer

@@ -2,14 +2,11 @@ using LANROTOR.Tasks;
 using System.Windows;
 using LANROTOR.Data;
 using System.Web.Services;
-using LANROTOR.Web;
 using LANROTOR.Data.Services;
-using LANROTOR.Media;
 using RENVATRA.Controls;
 using System.Web.Services.Protocols;
 using RENVATRA;
 using RENVATRA.ApplicationServices;
-using LANROTOR.Data.Mvc.Monitoring;
 
 namespace LANROTOR.ApplicationServices
 {

@@ -81,5 +81,26 @@ namespace LANROTOR.Data
         public static Category HolidayFestival;
         public static Category HolidayOccasion;
         public static Category HolidaySecular;
+
+        /// <summary>
+        /// The shared categories are fixed defaults of every module's Categories table; the
+        /// holiday categories group the holidays by HolidayType.
+        /// </summary>
+        static Category()
+        {
+            Empty = CreateBuiltIn(Guid.Empty, "");
+            HolidaySeasonal = CreateBuiltIn(new Guid("0c8e2b6a3f4d4e0f9b1a7d5c2e6f0a01"), "Seasonal");
+            HolidayFestival = CreateBuiltIn(new Guid("0c8e2b6a3f4d4e0f9b1a7d5c2e6f0a02"), "Festivals and Commemorations");
+            HolidayOccasion = CreateBuiltIn(new Guid("0c8e2b6a3f4d4e0f9b1a7d5c2e6f0a03"), "Occasions");
+            HolidaySecular = CreateBuiltIn(new Guid("0c8e2b6a3f4d4e0f9b1a7d5c2e6f0a04"), "Secular");
+        }
+
+        private static Category CreateBuiltIn(Guid id, string name)
+        {
+            Category category = CreateDefault();
+            category.id = id;
+            category.Name = name;
+            return category;
+        }
     }
 }

@@ -299,7 +299,7 @@ namespace LANROTOR.Data
 			return list;
 		}
 
-		public RENVATRA.Season GetSeasonOfDate(DateTime date)
+		public Season GetSeasonOfDate(DateTime date)
 		{
 			if (this.year != date.Year)
 				throw new ArgumentException("This date does not occur during this year");

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 
 using RENVATRA.Data;
-using Module = LANROTOR.ModuleBase;
+using Module = LANROTOR.Data.ModuleBase;
 
 namespace LANROTOR.Data
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using RENVATRA.Data;
-using RENVATRA.Interfaces.Data;
 
 namespace LANROTOR.Data
 {

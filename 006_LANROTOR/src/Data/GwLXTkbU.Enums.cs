@@ -42,28 +42,28 @@ namespace LANROTOR.Data.Packages
 	/// </summary>
 	public interface IContentPackage : LANROTOR.Data.Packages.IPackage, RENVATRA.Data.IXmlObject, System.ComponentModel.INotifyPropertyChanged, RENVATRA.Data.IAttachableObject
 	{
-		LANROTOR.Data.Packages.AuthorCollection Authors { get; }
-		LANROTOR.Data.Packages.CopyrightCollection Copyrights { get; }
-		LANROTOR.Data.Packages.StanzaCollection Stanzas { get; set; }
+		LANROTOR.Data.AuthorCollection Authors { get; }
+		LANROTOR.Data.CopyrightCollection Copyrights { get; }
+		LANROTOR.Data.StanzaCollection Stanzas { get; set; }
 		event System.EventHandler StanzasChanged;
 		bool AllowsChangingContentNames { get; }
 		bool AllowsEditingAuthors { get; }
 		bool AllowsEditingCopyrights { get; }
 		bool AllowsEditingStanzas { get; }
 		System.Nullable<int> PageNumber { get; set; }
-		bool AddContent(RENVATRA.Data.ContentName name);
+		bool AddContent(LANROTOR.Data.ContentName name);
 		void DeleteValues();
-		LANROTOR.Data.Packages.AuthorCollection GetAuthors(RENVATRA.Data.ContentName name);
-		LANROTOR.Data.Packages.CopyrightCollection GetCopyrights(RENVATRA.Data.ContentName name);
-		bool IsCopyrighted(RENVATRA.Data.ContentName name);
+		LANROTOR.Data.AuthorCollection GetAuthors(LANROTOR.Data.ContentName name);
+		LANROTOR.Data.CopyrightCollection GetCopyrights(LANROTOR.Data.ContentName name);
+		bool IsCopyrighted(LANROTOR.Data.ContentName name);
 		/// <summary>
 		/// Indices are positions in the content-name list; moving one shifts the names between
 		/// them.
 		/// </summary>
 		void MoveName(int iOld, int iNew);
-		void RemoveContent(RENVATRA.Data.ContentName name);
-		void SetContent(RENVATRA.Data.ContentName name, byte[] value);
-		int GetContentSize(RENVATRA.Data.ContentName name);
+		void RemoveContent(LANROTOR.Data.ContentName name);
+		void SetContent(LANROTOR.Data.ContentName name, byte[] value);
+		int GetContentSize(LANROTOR.Data.ContentName name);
 	}
 	public interface IPackage : RENVATRA.Data.IXmlObject,  System.ComponentModel.INotifyPropertyChanged, RENVATRA.Data.IAttachableObject, RENVATRA.Data.INotifyRecordFieldChanged, LANROTOR.Data.IIndexableObject
 	{

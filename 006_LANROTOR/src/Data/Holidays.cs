@@ -15,7 +15,7 @@ namespace LANROTOR.Data
         /// </summary>
         public Holidays(Lectionary lectionary) :
             base(lectionary,
-                lectionary.OpenMode == default(TableOpenMode)
+                lectionary.OpenMode == ModuleOpenMode.Empty
                     ? new string[] { "type", "name", "fullName", "dynamicName", "alternateName", "formula", "season", "color", "dontAutoPlan" }
                     : new string[] { "position", "type", "name", "fullName", "dynamicName", "alternateName", "formula", "season", "color", "liturgyID", "constantPropers", "dontAutoPlan" })
         {

@@ -2,12 +2,8 @@ using System;
 using System.Text;
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.Data.Xhtml;
 using RENVATRA.Documents;
-using RENVATRA.DomainSchema;
-using RENVATRA.Windows;
 using LANROTOR.Data;
-using LANROTOR.Data.Transformations;
 using LANROTOR.Dialogs;
 using LANROTOR.Properties;
 

@@ -14,7 +14,7 @@ namespace LANROTOR.Data
 
         public Hymns(ModuleBase hymnal)
             : base(hymnal,
-                (hymnal.OpenMode == ResourceOpenMode.Bibliography)
+                (hymnal.OpenMode == ModuleOpenMode.Empty)
                     ? new string[]
                         {
                             "name",

@@ -6,7 +6,6 @@ namespace LANROTOR.Data
 	using LANROTOR.Data.Indexing;
 	using LANROTOR.Dialogs;
 	using RENVATRA.Data;
-	using RENVATRA.Module;
 	using System.Windows;
 
 	/// <summary>

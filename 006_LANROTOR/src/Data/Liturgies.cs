@@ -22,7 +22,7 @@ namespace LANROTOR.Data
 
 		public Liturgies(ModuleBase hymnal) : 
             base(hymnal, 
-            hymnal.OpenMode == RENVATRA.Search.SearchOpenMode.CreateDownload ?
+            hymnal.OpenMode == ModuleOpenMode.Empty ?
             new string[]
             { 
                 "name"

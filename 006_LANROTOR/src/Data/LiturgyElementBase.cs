@@ -7,7 +7,6 @@ using RENVATRA.Controls;
 using RENVATRA.Data;
 using RENVATRA.Documents;
 using RENVATRA.Xml;
-using RENVATRA.Data.Collections;
 
 using LANROTOR.Data.Indexing;
 using LANROTOR.Data.Packages;
@@ -657,7 +656,7 @@ namespace LANROTOR.Data
 			set
 			{
 				this.sharedRole = value;
-				this.SharedRoleID = (value == null ? Guid.Empty : value.ID);
+				this.SharedRoleID = (value == null ? Guid.Empty : value.id);
 			}
 		}
 
@@ -689,7 +688,7 @@ namespace LANROTOR.Data
 			{
 				// The old record is unsubscribed before the field is replaced, so no handlers are
 				// left on it. A null value clears the ID to Empty.
-				this.commonElementID = (value == null ? Guid.Empty : value.ID);
+				this.commonElementID = (value == null ? Guid.Empty : value.id);
 				if (this.commonElement != null)
 				{
 					this.commonElement.AfterFieldChanged -= this.commonElement_AfterFieldChanged;
@@ -714,7 +713,7 @@ namespace LANROTOR.Data
 				CommonElement commonElement = this.CommonElement;
 				if (commonElement != null)
 				{
-					return commonElement.Data;
+					return commonElement.data;
 				}
 				return null;
 			}
@@ -1171,10 +1170,10 @@ namespace LANROTOR.Data
 			{
 				// A null value throws here. The cached template is replaced only when the ID
 				// differs.
-				if (this.slideTemplateID != value.ID)
+				if (this.slideTemplateID != value.id)
 				{
 					this.slideTemplate = value;
-					this.slideTemplateID = value.ID;
+					this.slideTemplateID = value.id;
 					this.OnSlideTemplateChanged(EventArgs.Empty);
 					this.OnPropertyChanged("SlideTemplate");
 				}
@@ -1197,7 +1196,7 @@ namespace LANROTOR.Data
 				{
 					value = LANROTOR.Data.PsalmTone.Empty;
 				}
-				Guid ID = value.ID;
+				Guid ID = value.id;
 				// The cached tone is always replaced, but a change is raised only when the ID
 				// differs.
 				this.psalmTone = value;

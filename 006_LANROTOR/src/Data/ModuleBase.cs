@@ -4,7 +4,6 @@ namespace LANROTOR.Data
 	using RENVATRA.Controls;
 	using RENVATRA.Data;
 	using RENVATRA.Dialogs;
-	using RENVATRA.QueryLanguage;
 	using LANROTOR.Data.Indexing;
 	using System;
 	using System.ComponentModel;

@@ -7,7 +7,6 @@ using RENVATRA;
 using RENVATRA.Controls;
 using RENVATRA.Data;
 using RENVATRA.Xml;
-using RENVATRA.Xml.Xsl;
 
 namespace LANROTOR.Data
 {

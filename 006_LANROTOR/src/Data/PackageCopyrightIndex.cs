@@ -1,6 +1,5 @@
 using RENVATRA.Data;
 using System;
-using RENVATRA.Conversion;
 using LANROTOR.Data.Packages;
 
 namespace LANROTOR.Data

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 using RENVATRA;
 using RENVATRA.Data;
-using LANROTOR.Xml;
 
 
 namespace LANROTOR.Data

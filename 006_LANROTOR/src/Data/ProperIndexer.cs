@@ -5,11 +5,7 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.Data.Security;
-using RENVATRA.Data.Serialization;
 using LANROTOR.Data.Packages;
-using LANROTOR.Data.Serialization;
-using RENVATRA.Searching;
 using LANROTOR.Data.Indexing;
 
 namespace LANROTOR.Data

@@ -6,7 +6,7 @@ namespace LANROTOR.Data {
 		/// Window mode sorts by name only; every other open mode sorts by position first, then by
 		/// name.
 		/// </summary>
-		public PsalmTones(ModuleBase module) : base(module, module.OpenMode == OpenMode.Window ? new string[] { "name" } : new string[] { "position", "name" }) {
+		public PsalmTones(ModuleBase module) : base(module, module.OpenMode == ModuleOpenMode.Empty ? new string[] { "name" } : new string[] { "position", "name" }) {
 			Name = "Psalm Tones";
 		}
 		protected override PsalmTone[] GetDefaults() {

@@ -1,6 +1,5 @@
 using RENVATRA;
 using static RENVATRA.AppUtilities;
-using RENVATRA.Collections;
 using RENVATRA.Data;
 using LANROTOR.Data.Packages;
 using System;

@@ -5,7 +5,6 @@ using RENVATRA.IO;
 using RENVATRA.Data;
 using RENVATRA.Controls;
 using RENVATRA.Documents;
-using RENVATRA.Documents.Xaml;
 using LANROTOR.Data.Indexing;
 using LANROTOR.Data.Packages;
 using System.Security.AccessControl;

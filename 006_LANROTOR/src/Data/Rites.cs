@@ -27,7 +27,7 @@ namespace LANROTOR.Data
         /// </summary>
         public Rites(ModuleBase hymnal)
             : base(hymnal, 
-                (hymnal.OpenMode == ResourceOpenMode.Bibliography) 
+                (hymnal.OpenMode == ModuleOpenMode.Empty) 
                     ? new string[]
                         {
                             "name"

@@ -3,7 +3,6 @@ using RENVATRA;
 using RENVATRA.IO;
 using RENVATRA.Data;
 using RENVATRA.Controls;
-using RENVATRA.Documents.Xaml;
 
 namespace LANROTOR.Data
 {

@@ -4,7 +4,6 @@ using RENVATRA;
 using RENVATRA.Data;
 using static RENVATRA.AppUtilities;
 
-using LANROTOR.Xml;
 
 
 namespace LANROTOR.Data

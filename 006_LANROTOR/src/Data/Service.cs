@@ -542,7 +542,7 @@ namespace LANROTOR.Data
             HolidayInstance hi = this.HolidayInstance;
             if (hi.Equals(HolidayInstance.Empty)) { return list; }
             
-            Date date = hi.Date;
+            DateTime date = hi.Date;
             Holiday holiday = hi.Holiday;
             
             foreach (IProperPackage proper in holiday.PropersForYear[date])
@@ -637,7 +637,7 @@ namespace LANROTOR.Data
         {
             if (hi.Equals(HolidayInstance.Empty) || string.IsNullOrEmpty(properName) || packages == null) { return; }
 
-            Date date = hi.Date;
+            DateTime date = hi.Date;
             Holiday holiday = hi.Holiday;
 
             foreach (IProperPackage proper in holiday.PropersForYear[date])

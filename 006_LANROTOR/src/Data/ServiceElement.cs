@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using RENVATRA;
 using RENVATRA.Data;
 using RENVATRA.Documents;
-using RENVATRA.Documents.Blocks;
-using RENVATRA.Net;
 using RENVATRA.Xml;
 using LANROTOR.Controls;
 using LANROTOR.Data;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RENVATRA;
 using RENVATRA.Controls;
 using RENVATRA.Data;
-using RENVATRA.Settings;
 using RENVATRA.Xml;
 using LANROTOR.Data.Packages;
 

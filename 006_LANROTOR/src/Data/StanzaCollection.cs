@@ -6,11 +6,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.Data.Xml;
 using RENVATRA.Documents;
-using RENVATRA.Exceptions;
 using LANROTOR.Data.Packages;
-using LANROTOR.Data.Resources;
 
 namespace LANROTOR.Data
 {

@@ -12,7 +12,7 @@ namespace LANROTOR.Data
 		/// read-only.
 		/// </summary>
 		internal Suggestions(Lectionary lectionary) : base(lectionary, 
-            lectionary.OpenMode == Presentations.RecordsetAccessMode.ReadOnly ? new string[] { "holidayID", "year", "hymnID", "type" } : new string[] { "holidayID", "year", "hymnID", "type", "position" })
+            lectionary.OpenMode == ModuleOpenMode.Builder ? new string[] { "holidayID", "year", "hymnID", "type" } : new string[] { "holidayID", "year", "hymnID", "type", "position" })
 		{
 		}
 		#endregion

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using RENVATRA.Data;
-using RENVATRA.Interfaces.Data;
 
 namespace LANROTOR.Data
 {
@@ -123,7 +122,7 @@ namespace LANROTOR.Data
     {
         public Tunes(ModuleBase module)
             : base(module,
-                module.OpenMode == OpenMode.View ? // indexed values
+                module.OpenMode == ModuleOpenMode.Empty ? // indexed values
                 new string[] { "name", "alternate", "meter" } :
                 new string[] { "name", "position", "alternate", "meter" }
             ) { }

@@ -1,4 +1,3 @@
-using RENVATRA.Services.Client.Unlocking;
 
 namespace LANROTOR.Data
 {

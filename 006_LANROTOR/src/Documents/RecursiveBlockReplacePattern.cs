@@ -1,11 +1,6 @@
 using RENVATRA;
-using RENVATRA.Controls.Xhtml;
 using RENVATRA.Documents;
-using RENVATRA.Windows;
 using LANROTOR.Documents;
-using LANROTOR.Documents.Rites;
-using LANROTOR.Documents.Rites.Appointments;
-using LANROTOR.Windows;
 
 namespace LANROTOR.Documents
 {

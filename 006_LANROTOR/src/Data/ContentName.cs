@@ -1,0 +1,121 @@
+using System;
+using RENVATRA.Data;
+using RENVATRA.Xml;
+using LANROTOR.Data.Formats;
+
+namespace LANROTOR.Data
+{
+	/// <summary>
+	/// Names one piece of a package's content: its type, its storage format and the name shown
+	/// for it. Default, Empty, Stanzas, Authors and Copyrights are shared markers compared by
+	/// reference.
+	/// </summary>
+	public sealed class ContentName : XmlObjectBase
+	{
+		/// <summary>
+		/// Defers the choice to the service format.
+		/// </summary>
+		public static readonly ContentName Default = new ContentName(ContentType.Empty, null, "Default");
+
+		/// <summary>
+		/// No content (only the caption).
+		/// </summary>
+		public static readonly ContentName Empty = new ContentName(ContentType.Empty, null, "None");
+
+		public static readonly ContentName Stanzas = new ContentName(ContentType.Empty, null, "Stanzas");
+		public static readonly ContentName Authors = new ContentName(ContentType.Empty, null, "Authors");
+		public static readonly ContentName Copyrights = new ContentName(ContentType.Empty, null, "Copyrights");
+
+		private string name = "";
+		private Guid typeId = Guid.Empty;
+		private ContentType type;
+		private IContentFormat format;
+
+		public ContentName()
+		{
+		}
+
+		public ContentName(ContentType type)
+			: this(type, null)
+		{
+		}
+
+		public ContentName(ContentType type, IContentFormat format)
+			: this(type, format, type == null ? "" : type.Name)
+		{
+		}
+
+		public ContentName(ContentType type, IContentFormat format, string name)
+		{
+			this.type = type;
+			this.typeId = type == null ? Guid.Empty : type.id;
+			this.format = format;
+			this.name = name ?? "";
+		}
+
+		public string Name
+		{
+			get { return name; }
+			set
+			{
+				if (value == null)
+					value = "";
+				if (name != value)
+				{
+					name = value;
+					OnPropertyChanged("Name");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Only the id is stored; the type is looked up among the open modules on first use.
+		/// </summary>
+		public ContentType Type
+		{
+			get
+			{
+				if (type == null)
+					type = Globals.FindContentType(typeId);
+				return type;
+			}
+		}
+
+		public IContentFormat Format
+		{
+			get { return format; }
+		}
+
+		public override string ToString()
+		{
+			return name;
+		}
+
+		protected override XmlAttributeCollection ToAttributes()
+		{
+			XmlAttributeCollection attributes = base.ToAttributes();
+			attributes.AddAttribute("Name", name);
+			attributes.AddAttribute("Type", typeId);
+			if (format != null)
+				attributes.AddAttribute("Format", format.InternalName);
+			return attributes;
+		}
+
+		protected override bool TryReadingAttribute(XmlAttribute attribute)
+		{
+			switch (attribute.Name)
+			{
+				case "Name":
+					name = attribute.Value;
+					return true;
+				case "Type":
+					type = null;
+					return attribute.TryParseGuid(ref typeId);
+				case "Format":
+					format = (ContentFormatBase)attribute.Value;
+					return true;
+			}
+			return base.TryReadingAttribute(attribute);
+		}
+	}
+}
