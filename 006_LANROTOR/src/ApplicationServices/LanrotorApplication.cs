@@ -2,7 +2,6 @@ using LANROTOR.Tasks;
 using System.Windows;
 using LANROTOR.Data;
 using System.Web.Services;
-using LANROTOR.Data.Services;
 using RENVATRA.Controls;
 using System.Web.Services.Protocols;
 using RENVATRA;

@@ -68,12 +68,12 @@ namespace LANROTOR.Data
 			int i;
 			bool add = true;
 
-			if (instance.Type == HolidayType.Feria)
+			if (instance.Type == HolidayType.Seasonal)
 			{
 				for (i = 0; i < holidayList.Count; i++)
 				{
 					HolidayInstance inst = holidayList[i];
-					if (inst.Type == HolidayType.Feria && inst.dayOfYear == instance.dayOfYear)
+					if (inst.Type == HolidayType.Seasonal && inst.dayOfYear == instance.dayOfYear)
 					{
 						if (inst.IsOverridable)
 						{

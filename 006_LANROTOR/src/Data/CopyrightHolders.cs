@@ -48,7 +48,7 @@ namespace LANROTOR.Data
 		
 		public override ImportPriority ImportPriority
 		{
-			get { return ImportPriority.CopyrightHolders; }
+			get { return ImportPriority.Early; }
 		}
 		
 		/// <summary>

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.ComponentModel;
 using System.Collections.Generic;
 using RENVATRA;

@@ -43,7 +43,7 @@ namespace LANROTOR.Data
             
             foreach (RENVATRA.CollectionChange change in e.Changes) {
                 switch (change.Type) {
-                    case RENVATRA.CollectionChangeType.Add:
+                    case RENVATRA.CollectionChangeType.Added:
                         /* 
                          * An element has added. To determine its index, find the index of the adjacent element
                          * in the original collection. If it's already at the end of our own collection, add it there:
@@ -61,10 +61,10 @@ namespace LANROTOR.Data
                             break;
                         }
                         break;
-                    case RENVATRA.CollectionChangeType.Remove:
+                    case RENVATRA.CollectionChangeType.Removed:
                         Remove((ILiveDocumentNode) change.Item);
                         break;
-                    case RENVATRA.CollectionChangeType.Replace:
+                    case RENVATRA.CollectionChangeType.Replaced:
                         // The sender is read as an IList. The element it holds at change.Index is
                         // looked up in this view, and that slot gets the new item.
                         item = ((System.Collections.IList) sender)[change.Index];

@@ -323,21 +323,21 @@ namespace LANROTOR.Data
 		{
 			switch (e.DataExceptionSpecific)
 			{
-				case DataExceptionSpecific.AssemblyDoesNotPermitExternalAccess:
+				case DataExceptionSpecific.AggregatorNotFound:
 					if (InstallSqlExtensionAssembly(e.Connection as SqlConnectionEx))
 					{
 						e.Resolved = true;
 					}
 					break;
 
-				case DataExceptionSpecific.ClrIsDisabled:
+				case DataExceptionSpecific.ClrExecutionDisabled:
 					if (_SystemExtensions.Try(((SqlConnectionEx)e.Connection).EnableClrExecution))
 					{
 						e.Resolved = true;
 					}
 					break;
 				
-				case DataExceptionSpecific.DatabaseIsCorrupted:
+				case DataExceptionSpecific.DatabaseFilesInaccessible:
 					// Repair runs only if the user agrees; answering No leaves the exception
 					// unresolved.
 					if (MessageBox.Show("The database \"" + DatabaseName + "\" appears to be missing or corrupted. Would you like Lutheran Service Builder to repair it?",
@@ -392,7 +392,64 @@ namespace LANROTOR.Data
 			}
 			return result;
 		}
+		/// <summary>
+		/// Installs the SQL Server extension assembly (RENVATRA.Extensions, the ConcatA and
+		/// ConcatCSV aggregates the index queries call as master.dbo.*) into master: the assembly
+		/// from the file beside the application, then each aggregate that is missing. Returns
+		/// false, after logging, when a check or a step fails; the connection is switched back to
+		/// its own database either way.
+		/// </summary>
+		private static bool InstallSqlExtensionAssembly(SqlConnectionEx connection)
+		{
+			if (connection == null)
+			{
+				return false;
+			}
+			try
+			{
+				connection.UseDatabase("master");
+				bool? assemblyExists = DoesAssemblyExist(connection);
+				if (assemblyExists == null)
+				{
+					return false;
+				}
+				if (assemblyExists == false)
+				{
+					connection.CreateAssembly(ASSEMBLY_NAME, RENVATRA.AppUtilities.ExecutableDirectory + ASSEMBLY_FILENAME);
+				}
+				foreach (string aggregatorName in new string[] { "ConcatA", "ConcatCSV" })
+				{
+					bool? aggregatorExists = DoesAggregatorExist(connection, aggregatorName);
+					if (aggregatorExists == null)
+					{
+						return false;
+					}
+					if (aggregatorExists == false)
+					{
+						connection.CreateAggregator(aggregatorName, ASSEMBLY_NAME, "nvarchar(4000)", "nvarchar(4000)");
+					}
+				}
+				return true;
+			}
+			catch (Exception x)
+			{
+				AppUtilities.AppLog.WriteLine("ModuleBase.InstallSqlExtensionAssembly: " + x.Message);
+				return false;
+			}
+			finally
+			{
+				try
+				{
+					connection.UseDatabase(connection.InitialDatabase);
+				}
+				catch (Exception x)
+				{
+					AppUtilities.AppLog.WriteLine("ModuleBase.InstallSqlExtensionAssembly: " + x.Message);
+				}
+			}
+		}
 		#endregion
+
 
 		#region IModule Members
 		bool IModule.IsReadOnly

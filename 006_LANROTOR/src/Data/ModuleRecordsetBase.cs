@@ -182,7 +182,7 @@ namespace LANROTOR.Data
 			// A missing table in an empty-mode module outside the User Module is not created
 			// automatically: the user is asked to repair instead. Every other exception goes to
 			// the base handler.
-			if (e.DataException == DataException.Data_Fetch_Error
+			if (e.DataException == DataException.ObjectMissing
 				&& module.OpenMode == ModuleOpenMode.Empty
 				&& !(this.module is UserModule))
 			{

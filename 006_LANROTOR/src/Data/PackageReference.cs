@@ -126,7 +126,7 @@ namespace LANROTOR.Data
 			switch (attribute.Name)
 			{
 				case "pid":
-					return attribute.TryParseGuid(out this.packageID);
+					return attribute.TryParseGuid(ref this.packageID);
 			}
 
 			return base.TryReadingAttribute(attribute);

@@ -120,10 +120,10 @@ namespace LANROTOR.Data
             switch (attribute.Name)
             {
                 case "CopyrightID":
-                    return attribute.TryParseGuid(out this.copyrightID);
+                    return attribute.TryParseGuid(ref this.copyrightID);
 
                 case "Type":
-                    return attribute.TryParseEnum<PermissionType>(out this.permissionType);
+                    return attribute.TryParseEnum<PermissionType>(ref this.permissionType);
 
                 case "LicenseName":
                     this.licenseName = attribute.Value;

@@ -130,7 +130,7 @@ namespace LANROTOR.Data
 					return true;
 				case "rid":
 					// An unparsable rid returns false and leaves recordID as the parser set it.
-					return attribute.TryParseGuid(out this.recordID);
+					return attribute.TryParseGuid(ref this.recordID);
 			}
 
 			return base.TryReadingAttribute(attribute);

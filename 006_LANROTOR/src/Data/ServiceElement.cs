@@ -13,7 +13,6 @@ using LANROTOR.Documents;
 using LANROTOR.Presentations;
 using LANROTOR.Data.Packages;
 using RENVATRA.Controls;
-using LANROTOR.Script;
 
 namespace LANROTOR.Data
 {

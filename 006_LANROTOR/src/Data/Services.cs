@@ -49,7 +49,7 @@ namespace LANROTOR.Data
 		{
 			get
 			{
-				return ImportPriority.Services;
+				return ImportPriority.Late;
 			}
 		}
 		

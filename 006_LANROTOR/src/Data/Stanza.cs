@@ -179,7 +179,7 @@ namespace LANROTOR.Data
 				case ("StanzaID"):
 					// A Guid that fails to parse makes the attribute report as unread instead of
 					// setting a default.
-					return attribute.TryParseGuid(out id);
+					return attribute.TryParseGuid(ref id);
 				case ("Name"):
 					name = attribute.Value;
 					return true;
@@ -190,13 +190,13 @@ namespace LANROTOR.Data
 					language = attribute.Value;
 					return true;
 				case ("Scripture"):
-					return attribute.TryParseStrings(out scripture);
+					return attribute.TryParseStrings(ref scripture);
 				case ("IsRefrain"):
-					return attribute.TryParseBoolean(out isRefrain);
+					return attribute.TryParseBoolean(ref isRefrain);
 				case ("IsDoxological"):
-					return attribute.TryParseBoolean(out isDoxological);
+					return attribute.TryParseBoolean(ref isDoxological);
                 case ("IsSelectedDefault"):
-                    return attribute.TryParseBoolean(out isSelectedDefault);
+                    return attribute.TryParseBoolean(ref isSelectedDefault);
 				default:
 					return base.TryReadingAttribute(attribute);
 			}

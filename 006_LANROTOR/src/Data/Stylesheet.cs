@@ -49,6 +49,22 @@ namespace LANROTOR.Data
 			this.Values = new PrintTextStylesheet();
 		}
 
+		/// <summary>
+		/// These events hide the base events and forward subscriptions to the current Values
+		/// stylesheet. A handler stays on the old stylesheet if Values is later replaced.
+		/// </summary>
+		public new event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
+		{
+			add { Values.PropertyChanged += value; }
+			remove { Values.PropertyChanged -= value; }
+		}
+
+		public new event ItemPropertyChangedEventHandler ItemPropertyChanged
+		{
+			add { Values.ItemPropertyChanged += value; }
+			remove { Values.ItemPropertyChanged -= value; }
+		}
+
 		public PrintTextStylesheet Values
 		{
 			get { return (PrintTextStylesheet)this["values2"]; }

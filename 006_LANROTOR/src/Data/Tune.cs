@@ -137,7 +137,7 @@ namespace LANROTOR.Data
 
         public override bool BelongsInWordIndex { get { return true; } }
 
-        public override ImportPriority ImportPriority { get { return ImportPriority.First; } }
+        public override ImportPriority ImportPriority { get { return ImportPriority.Early; } }
 
         /// <summary>
         /// The result array is sized to Count plus one when Empty is included first.

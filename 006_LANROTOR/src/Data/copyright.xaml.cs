@@ -267,13 +267,13 @@ namespace LANROTOR.Data
 			switch (attribute.Name)
 			{
 				case "IsAdministrator":
-					return attribute.TryParseBoolean(out isAdministrator);
+					return attribute.TryParseBoolean(ref isAdministrator);
 
 				case "CopyrightHolderID":
-					return attribute.TryParseGuid(out copyrightHolderID);
+					return attribute.TryParseGuid(ref copyrightHolderID);
 
 				case "ID":
-					return attribute.TryParseGuid(out id);
+					return attribute.TryParseGuid(ref id);
 
 				case "Origin":
 					// Fields are set directly while reading, so no change notifications fire
@@ -282,7 +282,7 @@ namespace LANROTOR.Data
 					return true;
 
 				case "DeniesReprintPermission":
-					return attribute.TryParseBoolean(out deniesReprintPermission);
+					return attribute.TryParseBoolean(ref deniesReprintPermission);
 
 				case "AdditionalText":
 					additionalText = attribute.Value;

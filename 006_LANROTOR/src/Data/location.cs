@@ -396,10 +396,7 @@ namespace LANROTOR.Data
                                         localServices.Remove(svc);
                                     break;
 
-                                case RecordsetChangedAction.Clear:
-                                case RecordsetChangedAction.Fill:
-                                case RecordsetChangedAction.Reload:
-                                case RecordsetChangedAction.Replace:
+                                case RecordsetChangedAction.Reset:
                                     // Bulk changes drop the list so it is rebuilt on the next
                                     // read.
                                     localServices = null;
