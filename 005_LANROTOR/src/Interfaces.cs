@@ -20,14 +20,5 @@ namespace LANROTOR
 	/// </summary>
 	public delegate void ExportDelegate(IContent content);
 
-	/// <summary>
-	/// A view that shows one task at a time and raises TaskChanged when the task switches.
-	/// </summary>
-	public interface IActionViewer
-	{
-		event EventHandler TaskChanged;
-		TaskBase SelectedTask { get; }
-
-		void ChangeToTask(TaskBase taskSet);
-	}
+	// IActionViewer is declared once, in lanrotor.system (riiNHIPx.ActionViewer.cs).
 }

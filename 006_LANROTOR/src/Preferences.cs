@@ -234,7 +234,7 @@ namespace LANROTOR
 					t = new SlideSettings();
 				return t;
 			}
-			set { Ini.SetString("Formatting", "SlideSettings", value.WriteObject()); }
+			set { Ini.SetString("Formatting", "SlideSettings", XmlObjectSerializer.WriteObject(value)); }
 		}
 
 		#endregion

@@ -19,6 +19,7 @@ using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using RENVATRA.Imaging;
 using System.Diagnostics;
+using System.Windows.Threading;
 
 namespace LANROTOR
 {

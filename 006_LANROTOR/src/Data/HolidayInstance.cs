@@ -246,9 +246,9 @@ namespace LANROTOR.Data
 
 		XdmlPackage ILiveDocumentNode.ToXamlPackage(FormattingToken token)
 		{
-			XdmlPackage package = XdmlPackage.Create(fragment: true);
+			XdmlPackage package = XdmlPackage.Create(true);
 			package.BeginChanges();
-			PrintTextStyle ps = Globals.Preferences.Stylesheet.Values[PrintStyleNames.ListingTitle];
+			PrintTextStyle ps = Globals.Preferences.Stylesheet.Values[PrintStyleNames.Heading];
 			package.AppendXaml("<Heading>");
 			package.AppendXaml("<Paragraph><Run>");
 			package.AppendXaml(ps == null ? this.Title : ps.ApplyTextTransformations(this.Title));

@@ -2020,9 +2020,9 @@ namespace LANROTOR.Data
 					{
 						newName = OldTestament;
 					}
-					// This sets the name through base.Name, so OnTextChanged still raises "Name"
+					// This sets the name through base.Text, so OnTextChanged still raises "Name"
 					// and the produced XAML is marked as changed.
-					base.Name = newName;
+					base.Text = newName;
 				}
 			}
 			if ((ProperName == Epistle) && (this.SelectedPackage != null))
@@ -2042,7 +2042,7 @@ namespace LANROTOR.Data
 					{
 						newName = Epistle;
 					}
-					base.Name = newName;
+					base.Text = newName;
 				}
 			}
 			if (this.AfterPackageChanged != null)

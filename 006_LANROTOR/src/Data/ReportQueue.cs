@@ -11,7 +11,7 @@ namespace LANROTOR.Data
 	public sealed class ReportQueue : ModuleRecordsetBase<ReportQueue.Entry,ReportQueue>
 	{
 		public ReportQueue(UserModule user)
-			: base(user,"packageID","stanzas","contentName","exportFormat","dateUsed","dateReported")
+			: base(user, new string[] {"packageID","stanzas","contentName","exportFormat","dateUsed","dateReported"})
 		{
 			this.Name = "Report Queue";
 		}

@@ -60,8 +60,8 @@ namespace LANROTOR.Data
         protected override RENVATRA.Xml.XmlAttributeCollection ToAttributes()
         {
             var result = base.ToAttributes();
-            result.AddAttribute("Margins", this.margins.PreSaveThickness());
-            result.AddAttribute("Size", this.size.PreSaveSize());
+            result.AddAttribute("Margins", DataUtilities.PreSaveThickness(this.margins));
+            result.AddAttribute("Size", DataUtilities.PreSaveSize(this.size));
             return result;
         }
 
@@ -71,12 +71,12 @@ namespace LANROTOR.Data
             switch (attribute.Name)
             {
                 case "Margins":
-                    this.margins = attribute.Value.PreLoadThickness();
+                    this.margins = DataUtilities.PreLoadThickness(attribute.Value);
                     break;
                 case "Size":
                     // Loading writes the field directly, so the zero-size check in the setter does
                     // not apply to stored values.
-                    this.size = attribute.Value.PreLoadSize();
+                    this.size = DataUtilities.PreLoadSize(attribute.Value);
                     break;
                 default:
                     return base.TryReadingAttribute(attribute);

@@ -20,7 +20,7 @@ namespace LANROTOR.Data
 		public Suggestion Append(Holiday holiday, int year, Hymn hymn, SuggestionType type)
 		{
 			// The record's fields are all set before it is added to the recordset.
-			Suggestion record = Create();
+			Suggestion record = Suggestion.Create();
 			record.Holiday = holiday;
 			record.year = year;
 			record.Hymn = hymn;

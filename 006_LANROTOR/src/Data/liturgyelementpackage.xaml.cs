@@ -17,7 +17,7 @@ namespace LANROTOR.Data
 		private string name;
 
 		public LiturgyElementPackage()
-			: this(null, null)
+			: this((IPackage)null, null)
 		{
 		}
 
