@@ -19,4 +19,6 @@ namespace LANROTOR
 	/// Receives the content to export.
 	/// </summary>
 	public delegate void ExportDelegate(IContent content);
+
+	// IActionViewer is declared once, in lanrotor.system (riiNHIPx.ActionViewer.cs).
 }

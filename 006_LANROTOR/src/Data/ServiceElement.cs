@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using RENVATRA;
 using RENVATRA.Data;
 using RENVATRA.Documents;
-using RENVATRA.Documents.Blocks;
-using RENVATRA.Net;
 using RENVATRA.Xml;
 using LANROTOR.Controls;
 using LANROTOR.Data;
@@ -15,7 +13,6 @@ using LANROTOR.Documents;
 using LANROTOR.Presentations;
 using LANROTOR.Data.Packages;
 using RENVATRA.Controls;
-using LANROTOR.Script;
 
 namespace LANROTOR.Data
 {
