@@ -8,7 +8,6 @@ using RENVATRA.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using RENVATRA.UI.Forms;
 using RENVATRA;
 using System.Collections.Generic;
 using System.Windows.Input;

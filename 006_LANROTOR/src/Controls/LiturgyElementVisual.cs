@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
-using RENVATRA.Media;
 using RENVATRA.Controls;
 using LANROTOR.Data;
 namespace LANROTOR.Controls

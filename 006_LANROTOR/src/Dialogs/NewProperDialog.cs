@@ -5,21 +5,12 @@ using RENVATRA.Data;
 using LANROTOR;
 using LANROTOR.Data;
 using LANROTOR.Data.Packages;
-using LANROTOR.Media;
 using LANROTOR.Tasks;
 using RENVATRA;
-using LANROTOR.Data.xmlns.schema.datalanguage;
-using LANROTOR.Data.Chant;
 using System.Windows.Threading;
 using LANROTOR.Dialogs;
-using OurWorldInEnglish.Printing;
-using RENVATRA.Automation;
 using RENVATRA.Dialogs;
 using RENVATRA.ApplicationServices;
-using LANROTOR.Tasks.Production;
-using LANROTOR.Data.Services;
-using LANROTOR.Plugins;
-using LANROTOR.Controls.Visualizations.Timelines;
 
 namespace LANROTOR.Dialogs
 {

@@ -16,7 +16,7 @@ namespace LANROTOR.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://203.0.113.10/services/unlock.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/services/unlock.asmx")]
         public string lanrotor_recordsets_UnlockServices_UnlockServices {
             get {
                 return ((string)(this["lanrotor_recordsets_UnlockServices_UnlockServices"]));
@@ -25,7 +25,7 @@ namespace LANROTOR.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://203.0.113.10/services/usage.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/services/usage.asmx")]
         public string lanrotor_recordsets_UsageServices_UsageServices {
             get {
                 return ((string)(this["lanrotor_recordsets_UsageServices_UsageServices"]));
@@ -34,7 +34,7 @@ namespace LANROTOR.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://203.0.113.10/services/update.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/services/update.asmx")]
         public string lanrotor_recordsets_UpdateServices_UpdateServices {
             get {
                 return ((string)(this["lanrotor_recordsets_UpdateServices_UpdateServices"]));
@@ -43,7 +43,7 @@ namespace LANROTOR.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://services.example/services/2.0/unlock.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/services/2.0/unlock.asmx")]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
         public string lanrotor_system_UnlockWebServices_UnlockServices2 {
             get {

@@ -1,6 +1,5 @@
 using RENVATRA;
 using RENVATRA.Documents;
-using RENVATRA.Documents.Styling;
 using RENVATRA.Xml;
 using LANROTOR.Data;
 using LANROTOR.Data.BibleML;

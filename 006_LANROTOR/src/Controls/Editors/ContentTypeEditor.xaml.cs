@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 using RENVATRA;
 using RENVATRA.Data;
 using RENVATRA.Imaging;
-using RENVATRA.Nuntius;
 using RENVATRA.Xml;
 using LANROTOR.Data;
 using Microsoft.Win32;

@@ -5,7 +5,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using LANROTOR.Data.TreeNodes;
 using System.Windows.Media.Effects;
 using System.ComponentModel;
 

@@ -12,7 +12,6 @@ using RENVATRA.Controls;
 using RENVATRA.Data;
 using RENVATRA.Dialogs;
 using RENVATRA.Documents;
-using RENVATRA.Mvvm;
 using RENVATRA.Xml;
 using LANROTOR.Data;
 using LANROTOR.Data.Packages;

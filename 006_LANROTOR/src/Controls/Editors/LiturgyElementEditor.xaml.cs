@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using RENVATRA.Controls.Elements;
 using LANROTOR.Dialogs;
 using System.ComponentModel;
 using RENVATRA.Controls;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using RENVATRA.Interfaces;
 using LANROTOR.Data;
 using RENVATRA.Controls.Utilities;
 
