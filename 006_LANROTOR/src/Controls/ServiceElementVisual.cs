@@ -48,7 +48,7 @@ namespace LANROTOR.Controls
 
             if (serviceOutline != null)
             {
-                ServiceOutline.Modes mode = serviceOutline.Mode;
+                ServiceOutlineMode mode = serviceOutline.Mode;
 
                 // The grid and its children are built only once; later calls restyle the same
                 // controls so that repeated Warning or Error changes do not add children again.
