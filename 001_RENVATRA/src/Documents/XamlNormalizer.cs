@@ -224,7 +224,7 @@ namespace RENVATRA.Documents
 					{
 						// The paragraph is closed after the image's closing or self-closing tag,
 						// so following content starts a new paragraph.
-						if (tag.Gate != XmlTagGate.Opening)
+						if (tag.Gate != TagGate.Open)
 							Writer.CloseParagraph();
 					}
 					break;

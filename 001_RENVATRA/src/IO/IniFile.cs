@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.ComponentModel;
 using System.IO;
+using System.Diagnostics;
 using RENVATRA.Data;
 
 namespace RENVATRA.IO

@@ -40,6 +40,19 @@ namespace RENVATRA.IO
 			Append(text);
 		}
 
+		/// <summary>
+		/// Writes the value's ToString(), e.g. a call stack.
+		/// </summary>
+		public void Write(object value)
+		{
+			Append(value == null ? "" : value.ToString());
+		}
+
+		public void WriteLine(object value)
+		{
+			WriteLine(value == null ? "" : value.ToString());
+		}
+
 		public void WriteLine(string text)
 		{
 			Append(Environment.NewLine + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + text);
