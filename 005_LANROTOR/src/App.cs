@@ -676,7 +676,7 @@ namespace LANROTOR {
 		}
 		public void EditPreferences(int selectedPropertySheet) {
 			var dialog = new PreferencesDialog() {
-        SelectedPropertySheet = selectedPropertySheet
+        SelectedPropertySheetIndex = selectedPropertySheet
       };
       dialog.ShowDialog();
 		}

@@ -10,7 +10,7 @@ namespace LANROTOR.Dialogs{
 	/// </summary>
 	public class PreferencesDialog : PropertySheetsDialogBase {
         public PreferencesDialog()
-            : base(new GeneralPropertySheet(), new LocationsPropertySheet(), new ServiceFormatPropertySheet(LANROTOR.Globals.Preferences), new ServiceSchedulePropertySheet()) {
+            : base(new IPropertySheet[] { new GeneralPropertySheet(), new LocationsPropertySheet(), new ServiceFormatPropertySheet(LANROTOR.Globals.Preferences), new ServiceSchedulePropertySheet() }) {
             // Fixed size that fits the four property sheets.
             this.Width = 772;
             this.Height = 560;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 
 using RENVATRA.Controls;
 
-using LANROTOR.App;
+using static LANROTOR.App;
 
 namespace LANROTOR.Dialogs.PropertySheets
 {
