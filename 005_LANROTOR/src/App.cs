@@ -459,9 +459,7 @@ namespace LANROTOR {
     }
     public static bool RequiresActivation {
       get {
-        // Activation is needed either when no edition is recorded or when the customer number
-        // fails the format check.
-        return Preferences.Edition == LANROTOREdition2.Unknown || !StringUtilities.IsCustomerNumberValid(Preferences.CustomerNumber);
+        return StartupChecks.RequiresActivation(Preferences.Edition, Preferences.CustomerNumber);
       }
     }
     /// <summary>
