@@ -601,7 +601,7 @@ namespace RENVATRA.Documents.Serialization
 			// Subcaption is the only character style. All other styles also get paragraph
 			// formatting.
 			StyleType type = ( style.Name.Equals( PrintStyleNames.Subcaption.ToString() ) ) ?
-				StyleType.Character : StyleType.Paragraph;
+				StyleType.Run : StyleType.Paragraph;
 
 			if ( type == StyleType.Paragraph )
 			{
