@@ -5,6 +5,7 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Timers;
+using System.Windows.Threading;
 
 namespace RENVATRA.Controls {
 	public class NodeVisual : ContentControl {

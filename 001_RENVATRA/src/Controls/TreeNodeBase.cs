@@ -205,6 +205,26 @@ namespace RENVATRA.Controls
 		}
 
 		[Xma]
+		public NodeT Previous
+		{
+			get
+			{
+				if (this.Family == null)
+					return default(NodeT);
+
+				// Pre-order walk backwards: the deepest last descendant of the previous sibling,
+				// or the parent when there is no previous sibling.
+				var node = this.PreviousSibling;
+				if (node == null)
+					return this.Parent;
+
+				while (node.Nodes != null && node.Nodes.Count > 0)
+					node = node.Nodes[node.Nodes.Count - 1];
+				return node;
+			}
+		}
+
+		[Xma]
 		public NodeT PreviousSibling
 		{
 			get
@@ -264,10 +284,38 @@ namespace RENVATRA.Controls
 		}
 
 		[Xma]
-		public bool IsChecked { get { return isChecked; } }
+		public bool IsChecked
+		{
+			get { return isChecked; }
+			// CheckedChanged fires first, then the family raises NodeChecked up to the root.
+			set
+			{
+				if (isChecked != value)
+				{
+					isChecked = value;
+					OnCheckedChanged(EventArgs.Empty);
+					if (Family != null)
+						Family.RaiseNodeChecked(new TreeView4EventArgs((NodeT)this));
+				}
+			}
+		}
 
 		[Xma]
-		public bool IsExpanded { get { return isExpanded; } }
+		public bool IsExpanded
+		{
+			get { return isExpanded; }
+			// ExpandedChanged fires first, then the family raises NodeToggled up to the root.
+			set
+			{
+				if (isExpanded != value)
+				{
+					isExpanded = value;
+					OnExpandedChanged(EventArgs.Empty);
+					if (Family != null)
+						Family.RaiseNodeToggled(new TreeView4EventArgs((NodeT)this));
+				}
+			}
+		}
 		private bool isExpanded = true;
 
 		[Xma]

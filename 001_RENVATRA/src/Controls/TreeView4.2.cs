@@ -30,7 +30,8 @@ namespace RENVATRA.Controls
     /// </summary>
     public sealed class CustomDragDrop4EventArgs : EventArgs
         {
-        private TreeView4 tree;
+        // Inserts a node at the drop target with the drop action, in whichever tree raised the drop.
+        private readonly Func<ITreeNode, ITreeNodeCollection> insert;
 
         public readonly DropAction DropAction;
         public readonly ITreeNode DragNode;
@@ -42,8 +43,22 @@ namespace RENVATRA.Controls
         public bool Handled;
 
         public CustomDragDrop4EventArgs(TreeView4 tree, DragEventArgs e, DropAction action, ITreeNode dropTarget)
+            : this(e, action, dropTarget, node => tree.InsertNode(node, dropTarget, action))
             {
-            this.tree = tree;
+            }
+
+        /// <summary>
+        /// For a CustomTreeView4, whose InsertNode returns nothing: the collection reported is the
+        /// one the node landed in.
+        /// </summary>
+        public CustomDragDrop4EventArgs(CustomTreeView4 tree, DragEventArgs e, DropAction action, ITreeNode dropTarget)
+            : this(e, action, dropTarget, node => { tree.InsertNode(node, dropTarget, action); return node.Family; })
+            {
+            }
+
+        private CustomDragDrop4EventArgs(DragEventArgs e, DropAction action, ITreeNode dropTarget, Func<ITreeNode, ITreeNodeCollection> insert)
+            {
+            this.insert = insert;
             this.DragNode = TreeView4.GetDragNode(e);
             this.DropAction = action;
             this.DropTarget = dropTarget;
@@ -55,7 +70,7 @@ namespace RENVATRA.Controls
         /// </summary>
         public ITreeNodeCollection InsertNode()
             {
-            return tree.InsertNode(DragNode, DropTarget, DropAction);
+            return insert(DragNode);
             }
 
         /// <summary>
@@ -63,7 +78,7 @@ namespace RENVATRA.Controls
         /// </summary>
         public ITreeNodeCollection InsertNode(ITreeNode newNode)
             {
-            return tree.InsertNode(newNode, DropTarget, DropAction);
+            return insert(newNode);
             }
 
         #endregion

@@ -4,21 +4,32 @@ namespace RENVATRA.Controls
 {
 	public static class _INodeExtensions
 	{
-		public static void Collapse( this INode node )
+		public static void Collapse( this ITreeNode node )
 		{
 			node.IsExpanded = false;
 		}
 
-		public static void Expand( this INode node )
+		public static void Expand( this ITreeNode node )
 		{
 			node.IsExpanded = true;
+		}
+
+		/// <summary>
+		/// Expands every ancestor, so the node has a row in the tree.
+		/// </summary>
+		public static void EnsureVisible( this ITreeNode node )
+		{
+			for( ITreeNode parent = node.Parent; parent != null; parent = parent.Parent )
+			{
+				parent.IsExpanded = true;
+			}
 		}
 
 		/// <summary>
 		/// Puts newNode directly after node in the same collection and returns its index. It
 		/// returns -1 and inserts nothing when node has no family.
 		/// </summary>
-		public static int Insert( this INode node, INode newNode )
+		public static int Insert( this ITreeNode node, ITreeNode newNode )
 		{
 			int index = node.Index + 1;
 
@@ -40,9 +51,9 @@ namespace RENVATRA.Controls
 		/// becomes that sibling's last child. Otherwise it swaps places with that sibling. It
 		/// returns false only when there is no family, or the node is first at the root.
 		/// </summary>
-		public static bool MoveUp( this INode node )
+		public static bool MoveUp( this ITreeNode node )
 		{
-			INodeCollection family = node.Family;
+			ITreeNodeCollection family = node.Family;
 			if( family == null ) { return false; }
 
 			int index = node.Index;
@@ -50,7 +61,7 @@ namespace RENVATRA.Controls
 
 			if( index < 0 )
 			{
-				INode parent = family.Parent;
+				ITreeNode parent = family.Parent;
 
 				if( parent == null )
 				{
@@ -62,7 +73,7 @@ namespace RENVATRA.Controls
 			}
 			else
 			{
-				INode upNode = family[index];
+				ITreeNode upNode = family[index];
 				if( upNode.Nodes.Count > 0 || upNode.AllowsChildren )
 				{
 					family = upNode.Nodes;
@@ -82,9 +93,9 @@ namespace RENVATRA.Controls
 		/// Removing it first shifts the next sibling to the node's index, so inserting at index+1
 		/// lands after it.
 		/// </summary>
-		public static bool MoveDown( this INode node )
+		public static bool MoveDown( this ITreeNode node )
 		{
-			INodeCollection family = node.Family;
+			ITreeNodeCollection family = node.Family;
 			if( family == null ) { return false; }
 
 			int index = node.Index;
@@ -92,7 +103,7 @@ namespace RENVATRA.Controls
 
 			if( index == family.Count )
 			{
-				INode parent = family.Parent;
+				ITreeNode parent = family.Parent;
 
 				if( parent == null )
 				{
@@ -104,7 +115,7 @@ namespace RENVATRA.Controls
 			}
 			else
 			{
-				INode downNode = family[index];
+				ITreeNode downNode = family[index];
 				if( downNode.Nodes.Count > 0 || downNode.AllowsChildren )
 				{
 					family = downNode.Nodes;
@@ -118,7 +129,7 @@ namespace RENVATRA.Controls
 			return true;
 		}
 
-		public static void Remove( this INode node )
+		public static void Remove( this ITreeNode node )
 		{
 			if( node.Family != null )
 			{
@@ -126,7 +137,7 @@ namespace RENVATRA.Controls
 			}
 		}
 
-		public static void Toggle( this INode node )
+		public static void Toggle( this ITreeNode node )
 		{
 			node.IsExpanded = !node.IsExpanded;
 		}

@@ -3,11 +3,13 @@ using System;
 namespace RENVATRA.Data
 {
 	/// <summary>
-	/// Marks a property that an IXmlObject writes as an XML attribute.
+	/// Marks a property that an IXmlObject writes as an XML attribute. With Create, reading
+	/// creates the value's object from its type name rather than setting it into the existing one.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
 	public sealed class XmaAttribute : Attribute
 	{
+		public bool Create { get; set; }
 	}
 
 	/// <summary>
