@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using RENVATRA.Data;
+using Xunit;
+
+namespace LANROTOR.Tests {
+    // renvatra.globals data layer: the rules that need no SQL Server.
+    public class RenvatraDataTests {
+        public sealed class Note : RecordBase<Note, Notes> {
+            static readonly RecordFieldSchema[] fields = {
+                new RecordFieldSchema("id", typeof(Guid), true, false),
+                new RecordFieldSchema("modified3", typeof(long)),
+                new RecordFieldSchema("name", typeof(string), 50),
+                new RecordFieldSchema("count", typeof(int)),
+            };
+            protected override RecordFieldSchema[] schema { get { return fields; } }
+        }
+        public abstract class Notes : RecordsetBase<Note, Notes> {
+            protected Notes() : base((IDataConnection)null, new string[0]) { }
+        }
+
+        [Fact]
+        public void ConnectionString_SqlLoginKeepsAPasswordWithSeparators() {
+            var properties = new DataConnectionProperties {
+                ServerName = @"HOST\SQLEXPRESS", InitialDatabase = "Hymns",
+                Authentication = Authentication.SQLServer, Username = "planner", Password = "a;b'c\"d",
+            };
+            var parsed = new SqlConnectionStringBuilder(properties.GetConnectionString());
+            Assert.Equal(@"HOST\SQLEXPRESS", parsed.DataSource);
+            Assert.Equal("Hymns", parsed.InitialCatalog);
+            Assert.Equal("planner", parsed.UserID);
+            Assert.Equal("a;b'c\"d", parsed.Password);
+            Assert.False(parsed.IntegratedSecurity);
+        }
+
+        [Fact]
+        public void ConnectionString_WindowsLoginLeavesCredentialsOut() {
+            var properties = new DataConnectionProperties { ServerName = "HOST", Username = "u", Password = "p" };
+            var parsed = new SqlConnectionStringBuilder(properties.GetConnectionString());
+            Assert.True(parsed.IntegratedSecurity);
+            Assert.Equal("", parsed.Password);
+            Assert.Equal(15, parsed.ConnectTimeout);
+        }
+
+        [Fact]
+        public void SqlHelper_EscapesNamesAndLiterals() {
+            Assert.Equal("ALTER TABLE [a]]b] ADD CONSTRAINT [PK_a]]b] PRIMARY KEY NONCLUSTERED ([id], [x]]y]);",
+                SqlHelper.GetAddPrimaryKeyCommand("a]b", new[] { "id", "x]y" }, true));
+            Assert.Equal("", SqlHelper.GetAddPrimaryKeyCommand("t", new string[0], false));
+            Assert.Contains("(TABLE_NAME='O''Neil')", SqlHelper.GetSafeTableCount("O'Neil"));
+            Assert.Contains("select count(*) from [O'Neil];", SqlHelper.GetSafeTableCount("O'Neil"));
+        }
+
+        [Fact]
+        public void Record_TracksFieldChangesAgainstTheOriginal() {
+            Note note = Note.Create();
+            Assert.False(note.HasChanges);
+
+            note["name"] = "Gloria";
+            Assert.True(note.HasChanges);
+            Assert.Equal(new[] { "name" }, note.GetChanges());
+
+            note.AcceptChanges();
+            Assert.False(note.HasChanges);
+            Assert.Equal("Gloria", note["name"]);
+
+            note["name"] = "Sanctus";
+            note["name"] = "Gloria";
+            Assert.False(note.HasChanges);
+        }
+
+        [Fact]
+        public void Record_RoundTripsThroughXml() {
+            Note note = Note.Create();
+            note["name"] = "Kyrie & <Gloria>";
+            note["count"] = 3;
+
+            string xml = XmlObjectSerializer.WriteObject(note);
+            Note copy = XmlObjectSerializer.ParseObject<Note>(xml, null);
+
+            Assert.Equal(note.id, copy.id);
+            Assert.Equal("Kyrie & <Gloria>", copy["name"]);
+            Assert.Equal(3, copy["count"]);
+            Assert.False(copy.HasChanges);
+            Assert.Null(XmlObjectSerializer.ParseObject<Note>("<Note", null));
+        }
+
+        [Fact]
+        public void UnparsedText_ReadsBackWhatItWrites() {
+            var when = new DateTime(2024, 3, 31, 10, 30, 0, DateTimeKind.Utc);
+            object value;
+            Assert.True(when.ToUnparsedText().TryParsingToType(typeof(DateTime), out value));
+            Assert.Equal(when, value);
+            Assert.True(new byte[] { 0, 255 }.ToUnparsedText().TryParsingToType(typeof(byte[]), out value));
+            Assert.Equal(new byte[] { 0, 255 }, value);
+            Assert.False("twelve".TryParsingToType(typeof(int), out value));
+            Assert.Null(value);
+        }
+    }
+}
