@@ -1,11 +1,10 @@
 using System;
 
-namespace RENVATRA.Controls
+namespace RENVATRA.Data
 {
 	/// <summary>
-	/// Marks a property that is written to and read from XML as an attribute of the object's
-	/// element. With Create, reading creates the value's object from its type name rather than
-	/// setting a value into the existing one.
+	/// Marks a property that an IXmlObject writes as an XML attribute. With Create, reading
+	/// creates the value's object from its type name rather than setting it into the existing one.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
 	public sealed class XmaAttribute : Attribute
@@ -14,8 +13,8 @@ namespace RENVATRA.Controls
 	}
 
 	/// <summary>
-	/// Marks a member that takes part in the XML form of the object (its collections, its default
-	/// property) without being an attribute itself.
+	/// Marks a member that takes part in an IXmlObject's XML form (its collections, property
+	/// objects or default property).
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
 	public sealed class XmAttribute : Attribute
@@ -23,23 +22,22 @@ namespace RENVATRA.Controls
 	}
 
 	/// <summary>
-	/// Where an HtmlAttribute puts a property's element relative to the object's own content.
+	/// Where an HtmlAttribute's element goes relative to the object's children.
 	/// </summary>
 	public enum X
 	{
 		Before,
-		After
+		After,
 	}
 
 	/// <summary>
-	/// Says how a property shows in the HTML form of the object: inside an element named Tag,
-	/// placed before or after the object's own content.
+	/// Marks a property shown in the object's HTML form, inside an element named by Tag, before
+	/// or after the object's children.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
 	public sealed class HtmlAttribute : Attribute
 	{
 		public string Tag { get; set; }
-
 		public X Position { get; set; }
 	}
 }
