@@ -7,7 +7,7 @@ namespace RENVATRA.Controls {
 
 	public delegate void CustomTreeViewEventHandler(object sender, CustomTreeViewEventArgs e);
 
-	public class CustomTreeViewEventArgs {
+	public class CustomTreeViewEventArgs : System.EventArgs {
 		private ITreeNode node;
 
 		public CustomTreeViewEventArgs(ITreeNode node) {

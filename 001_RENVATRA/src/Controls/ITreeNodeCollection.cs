@@ -16,7 +16,7 @@ namespace RENVATRA.Controls
         /// <summary>
         /// Raised when a node is taken into this collection from elsewhere.
         /// </summary>
-        event TreeView4EventHandler NodeAssimilated;
+        event CustomTreeViewEventHandler NodeAssimilated;
         event TreeView4EventHandler NodeChecked;
         event NodePropertyChangedEventHandler NodePropertyChanged;
         event TreeView4EventHandler NodeToggled;

@@ -21,7 +21,7 @@ namespace RENVATRA.Controls
         /// Occurs when a node is added to the
         /// collection or any of its sub-collections.
         /// </summary>
-        public event TreeView4EventHandler NodeAssimilated;
+        public event CustomTreeViewEventHandler NodeAssimilated;
 
         /// <summary>
         /// Occurs when a node on which the <see cref="CheckState"/> property has changed is

@@ -84,19 +84,18 @@ namespace RENVATRA.Controls
         #endregion
         }
 
-    public sealed class TreeView4EventArgs : EventArgs
+    /// <summary>
+    /// The same node event args as CustomTreeViewEventArgs, under the name the TreeView4 events
+    /// use; a handler written for CustomTreeViewEventArgs takes these too.
+    /// </summary>
+    public sealed class TreeView4EventArgs : CustomTreeViewEventArgs
         {
         #region properites
 
         public TreeView4EventArgs(ITreeNode node)
+            : base(node)
             {
-            this.Node = node;
             }
-
-        #region Node
-
-        public ITreeNode Node { get; private set; }
-        #endregion
 
         #endregion
         }
