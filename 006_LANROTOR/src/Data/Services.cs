@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RENVATRA;
 using RENVATRA.Controls;
 using RENVATRA.Data;
-using RENVATRA.Settings;
 using RENVATRA.Xml;
 using LANROTOR.Data.Packages;
 
@@ -50,7 +49,7 @@ namespace LANROTOR.Data
 		{
 			get
 			{
-				return ImportPriority.Services;
+				return ImportPriority.Late;
 			}
 		}
 		

@@ -12,7 +12,7 @@ namespace LANROTOR.Data
 		/// read-only.
 		/// </summary>
 		internal Suggestions(Lectionary lectionary) : base(lectionary, 
-            lectionary.OpenMode == Presentations.RecordsetAccessMode.ReadOnly ? new string[] { "holidayID", "year", "hymnID", "type" } : new string[] { "holidayID", "year", "hymnID", "type", "position" })
+            lectionary.OpenMode == ModuleOpenMode.Builder ? new string[] { "holidayID", "year", "hymnID", "type" } : new string[] { "holidayID", "year", "hymnID", "type", "position" })
 		{
 		}
 		#endregion
@@ -20,7 +20,7 @@ namespace LANROTOR.Data
 		public Suggestion Append(Holiday holiday, int year, Hymn hymn, SuggestionType type)
 		{
 			// The record's fields are all set before it is added to the recordset.
-			Suggestion record = Create();
+			Suggestion record = Suggestion.Create();
 			record.Holiday = holiday;
 			record.year = year;
 			record.Hymn = hymn;
