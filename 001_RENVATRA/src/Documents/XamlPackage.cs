@@ -319,7 +319,7 @@ namespace RENVATRA.Documents
 
 			var fileName = "Image" + nextImageIndex + ".png";
 			nextImageIndex++;
-			var ppImage = _X.AddImagePart(ppDocument, bitmap, fileName);
+			var ppImage = ppDocument.AddImagePart(bitmap, fileName);
 
 			documentXaml.Append(
 				new XmlTag("Image", TagGate.StandAlone, new XmlAttributeCollection

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using RENVATRA.Controls;
 using Ionic.Utils.Zip;
+using Ionic.Zip;
 
 namespace RENVATRA.IO
 {
