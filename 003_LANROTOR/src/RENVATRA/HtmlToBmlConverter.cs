@@ -41,13 +41,13 @@ namespace RENVATRA
 			// The span is closed before the line so the closing tags nest correctly.
 			if( isSpanOpen )
 			{
-				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Closing) );
+				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Close) );
 				isSpanOpen = false;
 			}
 			
 			if( isParagraphOpen && !allowOpenParagraphs )
 			{
-				HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Closing) );
+				HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Close) );
 				isParagraphOpen = false;
 			}
 
@@ -175,7 +175,7 @@ namespace RENVATRA
 			RemoveStyle( tagName );
 			if( isSpanOpen )
 			{
-				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Closing) );
+				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Close) );
 				isSpanOpen = false;
 			}
 		}
@@ -186,7 +186,7 @@ namespace RENVATRA
 			// valid markup.
 			if( !isParagraphOpen )
 			{
-				HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Opening) );
+				HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Open) );
 				isParagraphOpen = true;
 			}
 
@@ -196,7 +196,7 @@ namespace RENVATRA
 			// An asterisk is never kept as text; it always becomes an asterisk chant mark.
 			if( c.Equals('*') )
 			{
-				HtmlToBml_AppendBmlTag( new XmlTag("ChantLine", TagGate.Standalone, new XmlAttributeCollection(new XmlAttribute[] { new XmlAttribute("class", "asterisk") })) );
+				HtmlToBml_AppendBmlTag( new XmlTag("ChantLine", TagGate.StandAlone, new XmlAttributeCollection(new XmlAttribute[] { new XmlAttribute("class", "asterisk") })) );
 				return;
 			}
 
@@ -254,24 +254,24 @@ namespace RENVATRA
 					HtmlToBml_AppendBmlTag( tag );
 					break;
 				case "P":
-					if( tag.Gate == TagGate.Opening && !isParagraphOpen )
+					if( tag.Gate == TagGate.Open && !isParagraphOpen )
 					{
-						HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Opening) );
+						HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Open) );
 						isParagraphOpen = true;
 					}
-					else if( tag.Gate == TagGate.Closing && isParagraphOpen )
+					else if( tag.Gate == TagGate.Close && isParagraphOpen )
 					{
 						if( isSpanOpen )
 						{
-							HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Closing) );
+							HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Close) );
 							isSpanOpen = false;
 						}
-						HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Closing) );
+						HtmlToBml_AppendBmlTag( new XmlTag("Line", TagGate.Close) );
 						isParagraphOpen = false;
 					}
 					break;
 				case "SPAN":
-					if( tag.Gate == TagGate.Opening )
+					if( tag.Gate == TagGate.Open )
 						HtmlToBml_ApplyTagAttributes( tag.Name, tag.Attributes );
 					else
 						HtmlToBml_RemoveStyle( tag.Name );
@@ -337,7 +337,7 @@ namespace RENVATRA
 		private static void HtmlToBml_AppendCurrentSpanTag()
 		{
 			if( isSpanOpen )
-				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Closing) );
+				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Close) );
 
 			Dictionary<string, string> style = GetCurrentStyle();
 			if( style.Count > 0 )
@@ -347,7 +347,7 @@ namespace RENVATRA
 				foreach( string propertyName in style.Keys )
 					attributes.AddAttribute( propertyName, style[propertyName] );
 
-				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Opening, attributes) );
+				HtmlToBml_AppendBmlTag( new XmlTag("Span", TagGate.Open, attributes) );
 				isSpanOpen = true;
 			}
 		}
@@ -355,13 +355,13 @@ namespace RENVATRA
 		private static void HtmlToBml_AppendBmlTag( XmlTag tag )
 		{
 			// if this is a closing tag, and it would immediately close a tag of the same name, remove the last tag from the collection and skip appending this one
-			if( tag.Gate == TagGate.Closing && converted.Count > 0 )
+			if( tag.Gate == TagGate.Close && converted.Count > 0 )
 			{
 				int lastIndex = converted.Count - 1;
 				BmlDocumentNode lastNode = converted[lastIndex];
 				XmlTag lastTag = lastNode.tag;
 
-				if( lastTag.Gate == TagGate.Opening && lastTag.Name.Equals(tag.Name) && lastNode.text.Length == 0 )
+				if( lastTag.Gate == TagGate.Open && lastTag.Name.Equals(tag.Name) && lastNode.text.Length == 0 )
 				{
 					converted.RemoveAt( lastIndex );
 					return;

@@ -760,6 +760,19 @@ namespace System.Windows.Documents
 		}
 
 		/// <summary>
+		/// A new element of the same type with the element's locally set values; its content
+		/// (inlines or blocks) is not copied.
+		/// </summary>
+		public static TextElement Clone(this TextElement element)
+		{
+			var result = (TextElement)Activator.CreateInstance(element.GetType());
+			foreach (var prop in element.GetLocalProperties())
+				if (!prop.Property.ReadOnly)
+					result.SetValue(prop.Property, prop.Value);
+			return result;
+		}
+
+		/// <summary>
 		/// Copies local values and adds implicit styles that zero margin and padding on tables,
 		/// cells, paragraphs and figures and anchor figures to the page right. Content is then
 		/// copied through a XamlPackage round trip.
