@@ -8,7 +8,6 @@ using System.Windows.Input;
 using LANROTOR.Data;
 using LANROTOR.Controls;
 using LANROTOR.Data.Statistics;
-using LANROTOR.Data.Search.MatchFilters;
 using RENVATRA.Drawing;
 using RENVATRA.Controls;
 

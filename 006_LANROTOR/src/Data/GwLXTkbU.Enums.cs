@@ -42,9 +42,9 @@ namespace LANROTOR.Data.Packages
 	/// </summary>
 	public interface IContentPackage : LANROTOR.Data.Packages.IPackage, RENVATRA.Data.IXmlObject, System.ComponentModel.INotifyPropertyChanged, RENVATRA.Data.IAttachableObject
 	{
-		LANROTOR.Data.Packages.AuthorCollection Authors { get; }
-		LANROTOR.Data.Packages.CopyrightCollection Copyrights { get; }
-		LANROTOR.Data.Packages.StanzaCollection Stanzas { get; set; }
+		LANROTOR.Data.AuthorCollection Authors { get; }
+		LANROTOR.Data.CopyrightCollection Copyrights { get; }
+		LANROTOR.Data.StanzaCollection Stanzas { get; set; }
 		event System.EventHandler StanzasChanged;
 		bool AllowsChangingContentNames { get; }
 		bool AllowsEditingAuthors { get; }
@@ -53,8 +53,8 @@ namespace LANROTOR.Data.Packages
 		System.Nullable<int> PageNumber { get; set; }
 		bool AddContent(RENVATRA.Data.ContentName name);
 		void DeleteValues();
-		LANROTOR.Data.Packages.AuthorCollection GetAuthors(RENVATRA.Data.ContentName name);
-		LANROTOR.Data.Packages.CopyrightCollection GetCopyrights(RENVATRA.Data.ContentName name);
+		LANROTOR.Data.AuthorCollection GetAuthors(RENVATRA.Data.ContentName name);
+		LANROTOR.Data.CopyrightCollection GetCopyrights(RENVATRA.Data.ContentName name);
 		bool IsCopyrighted(RENVATRA.Data.ContentName name);
 		/// <summary>
 		/// Indices are positions in the content-name list; moving one shifts the names between

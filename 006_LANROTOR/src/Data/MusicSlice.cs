@@ -6,7 +6,6 @@ using RENVATRA.Imaging;
 using LANROTOR.Data.Formats;
 using RENVATRA.Documents;
 
-using LANROTOR.Data.Formats.Productions;
 
 
 namespace LANROTOR.Data

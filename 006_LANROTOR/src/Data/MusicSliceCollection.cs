@@ -12,7 +12,6 @@ using System.Windows.Threading;
 
 using Microsoft.Win32.SafeHandles;
 using System.Runtime.InteropServices;
-using LANROTOR.Data.Formats.Productions;
 namespace LANROTOR.Data
 {
     /// <summary>

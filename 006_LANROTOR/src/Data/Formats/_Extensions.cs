@@ -1,10 +1,8 @@
 using System.Security.Cryptography;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
 using RENVATRA.Data;
 
-using LANROTOR.Xml;
 using LANROTOR.Data;
 
 

@@ -104,7 +104,7 @@ namespace LANROTOR.Data.Indexing
             iHit hit;
             int start = 0;
             // start moves past each parsed word; hitStart stays at the word's starting offset.
-            while (text.ParseNextIndexableWord(ref start, ref word))
+            while (text.ParseNextIndexableWord(ref start, out word))
             {
                 if (word.IsIndexableWord())
                 {

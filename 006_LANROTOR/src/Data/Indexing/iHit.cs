@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.Data.Xml;
 using RENVATRA.Documents;
-using RENVATRA.Documents.Xhtml;
-using RENVATRA.DomainSchema;
 using RENVATRA.Xml;
 
 namespace LANROTOR.Data.Indexing

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 namespace LANROTOR.Data.Packages
 {
 	using RENVATRA.Data;
-	using LANROTOR.Data.Contents;
 	using LANROTOR.Data.Formats;
     using LANROTOR.Data.Indexing;
 

@@ -1,5 +1,4 @@
 using RENVATRA.Data;
-using RENVATRA.Data.SqlClient;
 using RENVATRA.Documents;
 namespace LANROTOR.Data.Packages
 {

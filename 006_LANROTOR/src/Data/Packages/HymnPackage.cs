@@ -7,7 +7,6 @@ using LANROTOR.Data.Indexing;
 using RENVATRA.Documents;
 using RENVATRA.Data;
 using RENVATRA.Xml;
-using LANROTOR.Data.Services;
 using System.Collections.Generic;
 
 #endregion

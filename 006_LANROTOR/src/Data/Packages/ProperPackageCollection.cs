@@ -2,7 +2,6 @@ using System;
 
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.Windows;
 using RENVATRA.Xml;
 
 namespace LANROTOR.Data.Packages

@@ -1,7 +1,6 @@
 using System;
 
 using RENVATRA;
-using RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using RENVATRA.Xml;
 

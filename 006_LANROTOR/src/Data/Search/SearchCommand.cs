@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using RENVATRA.Collections;
 
 namespace LANROTOR.Data.Search
 {

@@ -1,7 +1,6 @@
 using LANROTOR.Controls;
 using LANROTOR.Data.Indexing;
 using System;
-using LANROTOR.Data.TreeNodes;
 using LANROTOR.Data.Packages;
 using RENVATRA.Controls;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using LANROTOR.Data;
-using RENVATRA.Helpers;
 using RENVATRA.Documents;
 using RENVATRA.Controls;
 
