@@ -1,6 +1,5 @@
 using RENVATRA;
-using RENVATRA.AppUtilities;
-using RENVATRA.Collections;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using LANROTOR.Data.Packages;
 using System;

@@ -2,9 +2,8 @@ using System;
 
 using RENVATRA;
 using RENVATRA.Data;
-using RENVATRA.AppUtilities;
+using static RENVATRA.AppUtilities;
 
-using LANROTOR.Xml;
 
 
 namespace LANROTOR.Data

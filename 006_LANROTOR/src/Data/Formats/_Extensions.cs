@@ -1,6 +1,7 @@
 using System.Security.Cryptography;
 
 using RENVATRA;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 
 using LANROTOR.Data;

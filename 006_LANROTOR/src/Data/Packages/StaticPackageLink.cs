@@ -1,6 +1,7 @@
 using System;
 
 using RENVATRA;
+using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 using RENVATRA.Xml;
 
