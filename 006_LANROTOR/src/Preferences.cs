@@ -222,7 +222,7 @@ namespace LANROTOR
 				return t;
 			}
 			// A null value throws here, because WriteObject is called on it.
-			set { Ini.SetString("Formatting", "PaperSettings", value.WriteObject()); }
+			set { Ini.SetString("Formatting", "PaperSettings", XmlObjectSerializer.WriteObject(value)); }
 		}
 
 		public SlideSettings SlideSettings

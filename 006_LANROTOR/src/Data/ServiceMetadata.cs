@@ -5,7 +5,6 @@ using RENVATRA.Data;
 using RENVATRA.Xml;
 using LANROTOR.Data.Packages;
 using LANROTOR.Data.BibleML;
-using System.Runtime.Serialization;
 
 namespace LANROTOR.Data
 {

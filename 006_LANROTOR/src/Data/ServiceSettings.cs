@@ -33,6 +33,11 @@ namespace LANROTOR.Data
         private Guid bulletinFormatID = Guid.Empty;
         private Guid presentationFormatID = Guid.Empty;
         private SlideTemplate masterSlideTemplate = SlideTemplate.Iron;
+        /// <summary>
+        /// True between BeginInit and EndInit, while the defaults are applied; no change is
+        /// reported then.
+        /// </summary>
+        private bool isInitializing;
         #endregion
 
         #region Constructors
@@ -318,6 +323,21 @@ namespace LANROTOR.Data
             return base.TrySettingProperty(name, typeName, context, out o);
         }
         #endregion
+        private void BeginInit()
+        {
+            isInitializing = true;
+        }
+
+        private void EndInit()
+        {
+            isInitializing = false;
+        }
+
+        protected override void OnPropertyChanged(System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (!isInitializing)
+                base.OnPropertyChanged(e);
+        }
         #region Event Handlers
         private void paperSettings_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
