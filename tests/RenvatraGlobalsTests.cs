@@ -1,9 +1,12 @@
 using System;
+using System.IO;
 using RENVATRA;
+using RENVATRA.IO;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // renvatra.globals: the church year (Year) that the calendar task is built on.
+    // renvatra.globals: the church year (Year) that the calendar task is built on, the ini
+    // files that hold the preferences, and the text helpers of search and display.
     public class RenvatraGlobalsTests {
         // Anonymous Gregorian computus, used only to check Year's own computation.
         static DateTime GregorianEaster(int y) {
@@ -54,6 +57,42 @@ namespace LANROTOR.Tests {
             Assert.Equal(new DateTime(2022, 12, 31), year.FindDate(0));
             Assert.Equal(new DateTime(2024, 1, 1), year.FindDate(366));
             Assert.Equal(new DateTime(2023, 3, 1), year.FindDate(year.FindDayOfYear(3, 1)));
+        }
+
+        [Fact]
+        public void IniFile_CommittedChangesAreSavedAndReadBack() {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ini");
+            try {
+                var ini = new IniFile(path);
+                ini.BeginChanges();
+                ini.SetString("General", "Server", @"HOST\SQLEXPRESS");
+                ini.SetInt32("General", "Timeout", 30);
+                ini.SetMultiString("Recent", "Files", new[] { "a.lsb", "b c.lsb" });
+                ini.CommitChanges();
+
+                var reread = new IniFile(path);
+                Assert.Equal(@"HOST\SQLEXPRESS", reread.GetString("General", "Server"));
+                Assert.Equal(30, reread.GetInt32("General", "Timeout"));
+                Assert.Equal(new[] { "a.lsb", "b c.lsb" }, reread.GetMultiString("Recent", "Files"));
+                Assert.Equal(7, reread.GetInt32("General", "Missing", 7));
+
+                reread.BeginChanges();
+                reread.SetString("General", "Server", "OTHER");
+                reread.RevertChanges();
+                Assert.Equal(@"HOST\SQLEXPRESS", reread.GetString("General", "Server"));
+            } finally {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void StringUtilities_PreparesTextForMatchingAndShowsSizes() {
+            Assert.Equal("holy holy holy", "Holy, Holy, Holy!".ProcessString(true, true, true));
+            Assert.Equal("don't", "Don\u2019t".ProcessString(true, true, true));
+            Assert.Equal("1.5 KB", StringUtilities.SizeInBytesToString(1536));
+            Assert.Equal("2 gigabytes", StringUtilities.SizeInBytesToString(2L * Units.GigabyteSize, SizeInBytesUnits.Gigabytes, DisplayUnits.Word));
+            Assert.True(StringUtilities.IsCustomerNumberValid("01234567"));
+            Assert.False(StringUtilities.IsCustomerNumberValid("0123456a"));
         }
     }
 }
