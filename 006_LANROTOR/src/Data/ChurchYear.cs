@@ -68,12 +68,12 @@ namespace LANROTOR.Data
 			int i;
 			bool add = true;
 
-			if (instance.Type == HolidayType.Feria)
+			if (instance.Type == HolidayType.Seasonal)
 			{
 				for (i = 0; i < holidayList.Count; i++)
 				{
 					HolidayInstance inst = holidayList[i];
-					if (inst.Type == HolidayType.Feria && inst.dayOfYear == instance.dayOfYear)
+					if (inst.Type == HolidayType.Seasonal && inst.dayOfYear == instance.dayOfYear)
 					{
 						if (inst.IsOverridable)
 						{
@@ -299,7 +299,7 @@ namespace LANROTOR.Data
 			return list;
 		}
 
-		public RENVATRA.Season GetSeasonOfDate(DateTime date)
+		public Season GetSeasonOfDate(DateTime date)
 		{
 			if (this.year != date.Year)
 				throw new ArgumentException("This date does not occur during this year");
