@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using RENVATRA.Data;
+using RENVATRA.Data.Migration;
 using Xunit;
 
 namespace LANROTOR.Tests {
@@ -97,6 +98,27 @@ namespace LANROTOR.Tests {
             Assert.Equal(new byte[] { 0, 255 }, value);
             Assert.False("twelve".TryParsingToType(typeof(int), out value));
             Assert.Null(value);
+        }
+
+        [Fact]
+        public void Migration_DiffsRoundTripThroughAPackage() {
+            var table = new dTable { TableName = "Hymn" };
+            table.ReadCommands("UPDATE [Hymn] SET [name]='a;b';\nDELETE FROM [Hymn] WHERE [id]=1");
+            Assert.Equal(2, table.Commands.Count);
+            Assert.Equal("UPDATE [Hymn] SET [name]='a;b';", table.Commands[0]);
+            var module = new dModule { DatabaseName = "Hymns" };
+            module.TableDiffs.Add(table);
+
+            var stream = new MemoryStream();
+            MigrationUtilities.SaveDiffs(new[] { module }, stream, null);
+            stream.Position = 0;
+            List<dModule> read;
+            Assert.True(MigrationUtilities.ReadDiffs(stream, out read, null));
+
+            Assert.Equal("Hymns", read[0].DatabaseName);
+            Assert.Equal("Hymn", read[0].TableDiffs[0].TableName);
+            Assert.Equal(2, read[0].TableDiffs[0].Commands.Count);
+            Assert.EndsWith("WHERE [id]=1", read[0].TableDiffs[0].Commands[1].Trim());
         }
     }
 }
