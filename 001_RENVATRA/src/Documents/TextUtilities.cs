@@ -9,6 +9,7 @@ namespace RENVATRA.Documents
     using System.Collections.Generic;
     using System.Text;
     using RENVATRA.Documents.Serialization;
+    using RENVATRA.Dialogs;
 
     public static class TextUtilities
     {
