@@ -19,6 +19,15 @@ namespace RENVATRA.Dialogs {
 		protected Button btnCancel;
 		#endregion
 
+		/// <summary>
+		/// The dialog's own controls, which stand over the OK and Cancel buttons; the same as
+		/// Content.
+		/// </summary>
+		public object DialogContent {
+			get { return this.Content; }
+			set { this.Content = value; }
+		}
+
 		#region ShowOK Property
 		private bool showOk = true;
 		public bool ShowOK {
