@@ -4,7 +4,6 @@ using RENVATRA;
 using static RENVATRA.AppUtilities;
 using RENVATRA.Data;
 
-using LANROTOR.Xml;
 using LANROTOR.Data;
 
 
