@@ -38,7 +38,7 @@ namespace RENVATRA.Update {
                 AppUtilities.AppLog.WriteLine("RENVATRA.Update.App.OnStartup: " + ex.Message);
                 AppUtilities.AppLog.WriteLine(ex.GetCallStack().WithoutOverloads);
 
-                AppUtilities.ReportException(ReportExceptionButtons.Ok, ex);
+                AppUtilities.ReportException(ReportExceptionButtons.Quit, ex);
                 System.Environment.Exit(-1);
             }
         }

@@ -478,7 +478,7 @@ namespace RENVATRA.Update
 			sb.Append("<Paragraph>");
 			sb.Append("<Span FontSize=\"10\">");
 			sb.Append("Size: ");
-			sb.Append(StringUtilities.SizeInBytesToString(update.size, SizeInBytesUnits.Bytes, DisplayUnits.Abbreviated));
+			sb.Append(StringUtilities.SizeInBytesToString(update.size, SizeInBytesUnits.Bytes, DisplayUnits.Abbreviation));
 			sb.Append("</Span>");
 			sb.Append("</Paragraph>");
 
@@ -1093,7 +1093,7 @@ namespace RENVATRA.Update
 			{
 				ITreeNode node = nodeCollection[i];
 
-				if (node.IsChecked ?? false)
+				if (node.IsChecked)
 					list.Add((Update2)node.Tag);
 			}
 
