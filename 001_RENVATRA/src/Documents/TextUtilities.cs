@@ -9,7 +9,6 @@ namespace RENVATRA.Documents
     using System.Collections.Generic;
     using System.Text;
     using RENVATRA.Documents.Serialization;
-    using RENVATRA.Dialogs;
 
     public static class TextUtilities
     {
