@@ -3,27 +3,15 @@ using System;
 namespace RENVATRA.Data
 {
     /// <summary>
-    /// Object that belongs to a record while attached to it and reports its changes as a change
-    /// of the record field it is kept in (the counterpart of AttachableCollectionBase for a
-    /// single object).
+    /// An object that a record holds as a field value: it follows the record it is attached to
+    /// and tells the record when it changes, under the field name the record gives it.
     /// </summary>
     public abstract class AttachableObjectBase : IAttachableObject, INotifyRecordFieldChanged
     {
         #region INotifyRecordFieldChanged Members
-        private event RecordFieldChangedEventHandler _recordFieldChanged;
         private string fieldName;
-
-        /// <summary>
-        /// The field name is sent with every RecordFieldChanged raised from this object; it stays
-        /// null until the owner sets it.
-        /// </summary>
+        public event RecordFieldChangedEventHandler RecordFieldChanged;
         public void SetFieldName(string field) { fieldName = field; }
-
-        public event RecordFieldChangedEventHandler RecordFieldChanged
-        {
-            add { _recordFieldChanged += value; }
-            remove { _recordFieldChanged -= value; }
-        }
         #endregion
 
         #region IAttachableObject Members
@@ -35,8 +23,22 @@ namespace RENVATRA.Data
         public bool IsAttached { get { return _record != null; } }
         public IRecord Record { get { return _record; } }
 
+        protected virtual void OnAttached(RecordEventArgs e)
+        {
+            if (Attached != null) Attached(this, e);
+        }
+        protected virtual void OnDetached(RecordEventArgs e)
+        {
+            if (Detached != null) Detached(this, e);
+        }
+        protected virtual void OnObjectChanged()
+        {
+            if (Changed != null) Changed(this, EventArgs.Empty);
+            if (RecordFieldChanged != null) RecordFieldChanged(this, new RecordFieldChangedEventArgs(fieldName));
+        }
+
         /// <summary>
-        /// Attaching null detaches; attaching the record already held does nothing.
+        /// Attaching to null detaches; attaching again to the same record does nothing.
         /// </summary>
         public void Attach(IRecord record)
         {
@@ -45,37 +47,19 @@ namespace RENVATRA.Data
                 Detach();
                 return;
             }
-            if (_record == record) return;
+            if (this._record == record) return;
 
-            _record = record;
+            this._record = record;
             OnAttached(new RecordEventArgs(record));
         }
-
         public void Detach()
         {
-            if (_record == null) return;
+            if (this._record == null) return;
 
-            // The args are built before the record is cleared, so Detached handlers still get the
-            // record that was let go.
+            // The args carry the record being let go, so Detached handlers still see it.
             var args = new RecordEventArgs(_record);
             _record = null;
             OnDetached(args);
-        }
-
-        protected virtual void OnAttached(RecordEventArgs e)
-        {
-            if (Attached != null) Attached(this, e);
-        }
-
-        protected virtual void OnDetached(RecordEventArgs e)
-        {
-            if (Detached != null) Detached(this, e);
-        }
-
-        protected virtual void OnObjectChanged()
-        {
-            if (Changed != null) Changed(this, EventArgs.Empty);
-            if (_recordFieldChanged != null) _recordFieldChanged(this, new RecordFieldChangedEventArgs(fieldName));
         }
         #endregion
     }

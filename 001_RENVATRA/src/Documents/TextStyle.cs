@@ -7,18 +7,21 @@ using RENVATRA.Xml;
 namespace RENVATRA.Documents
 {
 	/// <summary>
-	/// A named text style: font, colour, alignment and paragraph spacing. Sizes are kept in
-	/// document units (font size and paragraph spacing in points, indents in inches, line
-	/// spacing as a multiple); the Wpf* and Margin/TextIndent/LineHeight properties give the same
-	/// values in WPF units for binding.
+	/// A named text style: font, colour, alignment, indents (in inches), paragraph spacing (in
+	/// points) and line spacing (in lines). The WPF-ready properties (WpfFontSize, Foreground,
+	/// Margin, TextIndent, LineHeight, TextDecorations) are computed from these for binding and
+	/// change with them. New styles are Times New Roman 12 pt, black, left-aligned, single-spaced.
 	/// </summary>
 	public class TextStyle : XmlObjectBase
 	{
+		private const double PixelsPerInch = 96.0;
+		private const double PixelsPerPoint = 96.0 / 72.0;
+
 		private string name = "";
 		private FontFamily fontFamily = new FontFamily("Times New Roman");
 		private double fontSize = 12.0;
-		private FontWeight fontWeight = FontWeights.Normal;
 		private FontStyle fontStyle = FontStyles.Normal;
+		private FontWeight fontWeight = FontWeights.Normal;
 		private Color color = Colors.Black;
 		private bool isUnderlined;
 		private TextAlignment textAlignment = TextAlignment.Left;
@@ -29,37 +32,53 @@ namespace RENVATRA.Documents
 		private double spaceAfterParagraph;
 		private double lineSpacing = 1.0;
 
-		public TextStyle()
-		{
-		}
-
 		public string Name
 		{
 			get { return name; }
-			set { Set(ref name, value ?? "", "Name"); }
+			set { if (name != value) { name = value; OnPropertyChanged("Name"); } }
 		}
 
 		public FontFamily FontFamily
 		{
 			get { return fontFamily; }
-			set { if (value != null && !value.Equals(fontFamily)) { fontFamily = value; OnPropertyChanged("FontFamily"); } }
+			set
+			{
+				if (!Equals(fontFamily, value))
+				{
+					fontFamily = value;
+					OnPropertyChanged("FontFamily");
+					OnPropertyChanged("LineHeight");
+				}
+			}
 		}
 
 		/// <summary>
-		/// Font size in points.
+		/// Size in points.
 		/// </summary>
 		public double FontSize
 		{
 			get { return fontSize; }
-			set { if (fontSize != value) { fontSize = value; OnPropertyChanged("FontSize"); OnPropertyChanged("WpfFontSize"); OnPropertyChanged("LineHeight"); } }
+			set
+			{
+				if (fontSize != value)
+				{
+					fontSize = value;
+					OnPropertyChanged("FontSize");
+					OnPropertyChanged("WpfFontSize");
+					OnPropertyChanged("LineHeight");
+				}
+			}
 		}
 
 		/// <summary>
-		/// Font size in WPF units (1/96 inch).
+		/// Size in device-independent pixels (1/96 inch), as WPF takes it: 12 pt gives 16.
 		/// </summary>
-		public double WpfFontSize
+		public double WpfFontSize { get { return fontSize * PixelsPerPoint; } }
+
+		public FontStyle FontStyle
 		{
-			get { return fontSize * Units.WpfPointsPerInch / Units.PointsPerInch; }
+			get { return fontStyle; }
+			set { if (fontStyle != value) { fontStyle = value; OnPropertyChanged("FontStyle"); } }
 		}
 
 		public FontWeight FontWeight
@@ -68,20 +87,22 @@ namespace RENVATRA.Documents
 			set { if (fontWeight != value) { fontWeight = value; OnPropertyChanged("FontWeight"); } }
 		}
 
-		public FontStyle FontStyle
-		{
-			get { return fontStyle; }
-			set { if (fontStyle != value) { fontStyle = value; OnPropertyChanged("FontStyle"); } }
-		}
-
 		public Color Color
 		{
 			get { return color; }
-			set { if (color != value) { color = value; OnPropertyChanged("Color"); OnPropertyChanged("Foreground"); } }
+			set
+			{
+				if (color != value)
+				{
+					color = value;
+					OnPropertyChanged("Color");
+					OnPropertyChanged("Foreground");
+				}
+			}
 		}
 
 		/// <summary>
-		/// A new frozen brush of Color on each read.
+		/// A frozen brush of Color.
 		/// </summary>
 		public Brush Foreground
 		{
@@ -96,15 +117,23 @@ namespace RENVATRA.Documents
 		public bool IsUnderlined
 		{
 			get { return isUnderlined; }
-			set { if (isUnderlined != value) { isUnderlined = value; OnPropertyChanged("IsUnderlined"); OnPropertyChanged("TextDecorations"); } }
+			set
+			{
+				if (isUnderlined != value)
+				{
+					isUnderlined = value;
+					OnPropertyChanged("IsUnderlined");
+					OnPropertyChanged("TextDecorations");
+				}
+			}
 		}
 
 		/// <summary>
-		/// Underline when IsUnderlined; otherwise none (null).
+		/// Underline when IsUnderlined, otherwise none.
 		/// </summary>
 		public TextDecorationCollection TextDecorations
 		{
-			get { return isUnderlined ? System.Windows.TextDecorations.Underline : null; }
+			get { return isUnderlined ? System.Windows.TextDecorations.Underline : new TextDecorationCollection(); }
 		}
 
 		public TextAlignment TextAlignment
@@ -114,7 +143,7 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Indent of the paragraph's left edge, in inches.
+		/// In inches.
 		/// </summary>
 		public double LeftIndent
 		{
@@ -123,7 +152,7 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Indent of the paragraph's right edge, in inches.
+		/// In inches.
 		/// </summary>
 		public double RightIndent
 		{
@@ -132,7 +161,7 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Extra indent of the first line, in inches (negative for a hanging indent).
+		/// In inches, relative to the left indent.
 		/// </summary>
 		public double FirstLineIndent
 		{
@@ -141,7 +170,7 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Space above the paragraph, in points.
+		/// In points.
 		/// </summary>
 		public double SpaceBeforeParagraph
 		{
@@ -150,7 +179,7 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Space below the paragraph, in points.
+		/// In points.
 		/// </summary>
 		public double SpaceAfterParagraph
 		{
@@ -159,44 +188,52 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Line spacing as a multiple of single spacing (1.0).
+		/// In lines: 1 is single spacing, 1.5 one and a half.
 		/// </summary>
 		public double LineSpacing
 		{
 			get { return lineSpacing; }
-			set { if (lineSpacing != value) { lineSpacing = value; OnPropertyChanged("LineSpacing"); OnPropertyChanged("LineHeight"); OnPropertyChanged("LineStackingStrategy"); } }
+			set
+			{
+				if (lineSpacing != value)
+				{
+					lineSpacing = value;
+					OnPropertyChanged("LineSpacing");
+					OnPropertyChanged("LineHeight");
+					OnPropertyChanged("LineStackingStrategy");
+				}
+			}
 		}
 
 		/// <summary>
-		/// The paragraph margin in WPF units: indents on the sides, spacing above and below.
+		/// Indents and paragraph spacing in device-independent pixels.
 		/// </summary>
 		public Thickness Margin
 		{
 			get
 			{
-				return new Thickness(
-					leftIndent * Units.WpfPointsPerInch,
-					spaceBeforeParagraph * Units.WpfPointsPerInch / Units.PointsPerInch,
-					rightIndent * Units.WpfPointsPerInch,
-					spaceAfterParagraph * Units.WpfPointsPerInch / Units.PointsPerInch);
+				return new Thickness(leftIndent * PixelsPerInch, spaceBeforeParagraph * PixelsPerPoint,
+					rightIndent * PixelsPerInch, spaceAfterParagraph * PixelsPerPoint);
 			}
 		}
 
 		/// <summary>
-		/// The first-line indent in WPF units.
+		/// First line indent in device-independent pixels.
 		/// </summary>
-		public double TextIndent
-		{
-			get { return firstLineIndent * Units.WpfPointsPerInch; }
-		}
+		public double TextIndent { get { return firstLineIndent * PixelsPerInch; } }
 
 		/// <summary>
-		/// Single spacing leaves the line height to the font (NaN); other spacings fix it to that
-		/// multiple of the font's usual line height (1.15 of its size).
+		/// NaN (automatic) for single spacing, otherwise the font's line height times LineSpacing.
 		/// </summary>
 		public double LineHeight
 		{
-			get { return lineSpacing == 1.0 ? double.NaN : WpfFontSize * 1.15 * lineSpacing; }
+			get
+			{
+				if (lineSpacing == 1.0)
+					return double.NaN;
+				double fontLineSpacing = fontFamily == null ? 1.0 : fontFamily.LineSpacing;
+				return WpfFontSize * fontLineSpacing * lineSpacing;
+			}
 		}
 
 		public LineStackingStrategy LineStackingStrategy
@@ -204,9 +241,13 @@ namespace RENVATRA.Documents
 			get { return lineSpacing == 1.0 ? LineStackingStrategy.MaxHeight : LineStackingStrategy.BlockLineHeight; }
 		}
 
-		/// <summary>
-		/// Creates an independent copy of this style.
-		/// </summary>
+		public override string ToString()
+		{
+			return name;
+		}
+
+		#region ICloneable
+
 		public virtual TextStyle Clone()
 		{
 			TextStyle clone = new TextStyle();
@@ -215,30 +256,30 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Copies every value through the target's setters, so its change notices are raised.
+		/// Copies every value through the target's setters, so the target raises its change
+		/// notices.
 		/// </summary>
-		public virtual void CopyTo(TextStyle otherStyle)
+		public virtual void CopyTo(TextStyle other)
 		{
-			otherStyle.Name = Name;
-			otherStyle.FontFamily = FontFamily;
-			otherStyle.FontSize = FontSize;
-			otherStyle.FontWeight = FontWeight;
-			otherStyle.FontStyle = FontStyle;
-			otherStyle.Color = Color;
-			otherStyle.IsUnderlined = IsUnderlined;
-			otherStyle.TextAlignment = TextAlignment;
-			otherStyle.LeftIndent = LeftIndent;
-			otherStyle.RightIndent = RightIndent;
-			otherStyle.FirstLineIndent = FirstLineIndent;
-			otherStyle.SpaceBeforeParagraph = SpaceBeforeParagraph;
-			otherStyle.SpaceAfterParagraph = SpaceAfterParagraph;
-			otherStyle.LineSpacing = LineSpacing;
+			other.Name = Name;
+			other.FontFamily = FontFamily;
+			other.FontSize = FontSize;
+			other.FontStyle = FontStyle;
+			other.FontWeight = FontWeight;
+			other.Color = Color;
+			other.IsUnderlined = IsUnderlined;
+			other.TextAlignment = TextAlignment;
+			other.LeftIndent = LeftIndent;
+			other.RightIndent = RightIndent;
+			other.FirstLineIndent = FirstLineIndent;
+			other.SpaceBeforeParagraph = SpaceBeforeParagraph;
+			other.SpaceAfterParagraph = SpaceAfterParagraph;
+			other.LineSpacing = LineSpacing;
 		}
 
-		public override string ToString()
-		{
-			return name;
-		}
+		#endregion
+
+		#region <Xml />
 
 		protected override XmlAttributeCollection ToAttributes()
 		{
@@ -246,61 +287,52 @@ namespace RENVATRA.Documents
 			attributes.AddAttribute("Name", name);
 			attributes.AddAttribute("FontFamily", fontFamily.Source);
 			attributes.AddAttribute("FontSize", fontSize.ToString(System.Globalization.CultureInfo.InvariantCulture));
-			attributes.AddAttribute("FontWeight", new FontWeightConverter().ConvertToInvariantString(fontWeight));
 			attributes.AddAttribute("FontStyle", new FontStyleConverter().ConvertToInvariantString(fontStyle));
+			attributes.AddAttribute("FontWeight", new FontWeightConverter().ConvertToInvariantString(fontWeight));
 			attributes.AddAttribute("Color", DataUtilities.PreSaveColor(color));
-			attributes.AddAttributeIf("IsUnderlined", true, isUnderlined);
+			attributes.AddAttributeIf("IsUnderlined", isUnderlined, isUnderlined);
 			attributes.AddAttribute("TextAlignment", textAlignment);
-			attributes.AddAttribute("LeftIndent", leftIndent.ToString(System.Globalization.CultureInfo.InvariantCulture));
-			attributes.AddAttribute("RightIndent", rightIndent.ToString(System.Globalization.CultureInfo.InvariantCulture));
-			attributes.AddAttribute("FirstLineIndent", firstLineIndent.ToString(System.Globalization.CultureInfo.InvariantCulture));
-			attributes.AddAttribute("SpaceBeforeParagraph", spaceBeforeParagraph.ToString(System.Globalization.CultureInfo.InvariantCulture));
-			attributes.AddAttribute("SpaceAfterParagraph", spaceAfterParagraph.ToString(System.Globalization.CultureInfo.InvariantCulture));
-			attributes.AddAttribute("LineSpacing", lineSpacing.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			attributes.AddAttribute("LeftIndent", Invariant(leftIndent));
+			attributes.AddAttribute("RightIndent", Invariant(rightIndent));
+			attributes.AddAttribute("FirstLineIndent", Invariant(firstLineIndent));
+			attributes.AddAttribute("SpaceBeforeParagraph", Invariant(spaceBeforeParagraph));
+			attributes.AddAttribute("SpaceAfterParagraph", Invariant(spaceAfterParagraph));
+			attributes.AddAttribute("LineSpacing", Invariant(lineSpacing));
 			return attributes;
 		}
 
-		/// <summary>
-		/// Attribute reads set the fields directly, so no change notices fire while loading.
-		/// </summary>
 		protected override bool TryReadingAttribute(XmlAttribute attribute)
 		{
 			switch (attribute.Name)
 			{
 				case "Name": name = attribute.Value; return true;
 				case "FontFamily": fontFamily = new FontFamily(attribute.Value); return true;
-				case "FontSize": return TryParse(attribute.Value, ref fontSize);
-				case "FontWeight":
-					try { fontWeight = (FontWeight)new FontWeightConverter().ConvertFromInvariantString(attribute.Value); return true; }
-					catch (FormatException) { return false; }
-				case "FontStyle":
-					try { fontStyle = (FontStyle)new FontStyleConverter().ConvertFromInvariantString(attribute.Value); return true; }
-					catch (FormatException) { return false; }
+				case "FontSize": return TryParseInvariant(attribute.Value, ref fontSize);
+				case "FontStyle": fontStyle = (FontStyle)new FontStyleConverter().ConvertFromInvariantString(attribute.Value); return true;
+				case "FontWeight": fontWeight = (FontWeight)new FontWeightConverter().ConvertFromInvariantString(attribute.Value); return true;
 				case "Color": color = DataUtilities.PreLoadColor(attribute.Value); return true;
 				case "IsUnderlined": return attribute.TryParseBoolean(ref isUnderlined);
 				case "TextAlignment": return attribute.TryParseEnum(ref textAlignment);
-				case "LeftIndent": return TryParse(attribute.Value, ref leftIndent);
-				case "RightIndent": return TryParse(attribute.Value, ref rightIndent);
-				case "FirstLineIndent": return TryParse(attribute.Value, ref firstLineIndent);
-				case "SpaceBeforeParagraph": return TryParse(attribute.Value, ref spaceBeforeParagraph);
-				case "SpaceAfterParagraph": return TryParse(attribute.Value, ref spaceAfterParagraph);
-				case "LineSpacing": return TryParse(attribute.Value, ref lineSpacing);
+				case "LeftIndent": return TryParseInvariant(attribute.Value, ref leftIndent);
+				case "RightIndent": return TryParseInvariant(attribute.Value, ref rightIndent);
+				case "FirstLineIndent": return TryParseInvariant(attribute.Value, ref firstLineIndent);
+				case "SpaceBeforeParagraph": return TryParseInvariant(attribute.Value, ref spaceBeforeParagraph);
+				case "SpaceAfterParagraph": return TryParseInvariant(attribute.Value, ref spaceAfterParagraph);
+				case "LineSpacing": return TryParseInvariant(attribute.Value, ref lineSpacing);
 			}
 			return base.TryReadingAttribute(attribute);
 		}
 
-		private static bool TryParse(string text, ref double value)
+		private static string Invariant(double value)
+		{
+			return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		private static bool TryParseInvariant(string text, ref double value)
 		{
 			return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
 		}
 
-		private void Set(ref string field, string value, string propertyName)
-		{
-			if (field != value)
-			{
-				field = value;
-				OnPropertyChanged(propertyName);
-			}
-		}
+		#endregion
 	}
 }

@@ -1,59 +1,41 @@
-using System;
 using RENVATRA.Data;
 
 namespace RENVATRA.Documents
 {
 	/// <summary>
-	/// A set of text styles looked up by name.
+	/// A collection of text styles looked up by name.
 	/// </summary>
 	public class TextStylesheet : XmlObjectCollectionBase<TextStyle>
 	{
-		public TextStylesheet()
-		{
-		}
-
 		/// <summary>
-		/// Gets the style of that name (null when there is none), or sets it: the value takes the
-		/// name and replaces the style of that name, or is added when there is none. Names are
-		/// compared exactly.
+		/// The first style of that name (ordinal, case-sensitive), or null. Setting replaces that
+		/// style, or adds the value when there is none.
 		/// </summary>
 		public TextStyle this[string name]
 		{
 			get
 			{
-				int index = IndexOfName(name);
+				int index = IndexOf(name);
 				return index < 0 ? null : this[index];
 			}
 			set
 			{
-				int index = IndexOfName(name);
-				if (value == null)
-				{
-					if (index >= 0)
-						RemoveAt(index);
-					return;
-				}
-				value.Name = name;
-				if (index >= 0)
-					this[index] = value;
-				else
+				int index = IndexOf(name);
+				if (index < 0)
 					Add(value);
+				else
+					this[index] = value;
 			}
 		}
 
-		public int IndexOfName(string name)
+		public int IndexOf(string name)
 		{
 			for (int i = 0; i < Count; i++)
-			{
-				if (this[i] != null && this[i].Name == name)
+				if (this[i] != null && name.Equals(this[i].Name))
 					return i;
-			}
 			return -1;
 		}
 
-		/// <summary>
-		/// Creates an independent copy of this stylesheet and its styles.
-		/// </summary>
 		public virtual TextStylesheet Clone()
 		{
 			TextStylesheet result = new TextStylesheet();
@@ -62,20 +44,13 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
-		/// Copies each style into the other sheet's style of the same name (so whatever is bound
-		/// to that style sees the change), and adds a copy where the other sheet has none.
+		/// Replaces the other sheet's styles with clones of these.
 		/// </summary>
 		public virtual void CopyTo(TextStylesheet other)
 		{
-			for (int i = 0; i < Count; i++)
-			{
-				TextStyle style = this[i];
-				TextStyle existing = other[style.Name];
-				if (existing != null)
-					style.CopyTo(existing);
-				else
-					other.Add(style.Clone());
-			}
+			other.Clear();
+			foreach (TextStyle style in this)
+				other.Add(style.Clone());
 		}
 
 		protected override bool TryAppendingType(string typeName, object context, out IXmlObject newObject)
