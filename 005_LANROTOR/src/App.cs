@@ -901,7 +901,7 @@ namespace LANROTOR {
           containsLicenseCopyright = true;
           if (!permissions.Contains(copyright)) {
             Permission p = new Permission(copyright);
-            p.PermissionType = PermissionType.LANROTOR20;
+            p.PermissionType = PermissionType.Auto;
             p.LicenseName = "LANROTOR Hymn License .NET";
             p.LicenseNumber = Preferences.HymnLicenseNumber;
             permissions.Add(p);
@@ -1143,7 +1143,7 @@ namespace LANROTOR {
       IPackage csu = lep.Package;
         if (UseHymnLicense) {
           if (csu is HymnPackage) {
-            permission.PermissionType = PermissionType.LanrotorHymnLicense;
+            permission.PermissionType = PermissionType.Auto;
             permission.LicenseName = "LANROTOR Hymn License .NET";
             permission.LicenseNumber = Globals.Preferences.HymnLicenseNumber;
             return true;

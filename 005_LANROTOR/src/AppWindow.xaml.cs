@@ -393,7 +393,7 @@ namespace LANROTOR
             if (prefs.AutoUpdates)
                 App.Instance.CheckForUpdates(true);
 
-            RENVATRA.AppUtilities.AppLog.WriteLine();
+            RENVATRA.AppUtilities.AppLog.WriteLine("");
         }
 
         /// <summary>

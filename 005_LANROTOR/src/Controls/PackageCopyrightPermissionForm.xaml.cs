@@ -52,7 +52,7 @@ namespace LANROTOR.Controls
 					return PermissionType.License;
 				}
 				else if( this.radioPermissionOther.IsChecked == true ) {
-					return PermissionType.Other;
+					return PermissionType.Individual;
 				}
 				return PermissionType.None;
 			}
@@ -62,7 +62,7 @@ namespace LANROTOR.Controls
 					case PermissionType.License:
 						this.radioPermissionLicense.IsChecked = true;
 						break;
-					case PermissionType.Other:
+					case PermissionType.Individual:
 						this.radioPermissionOther.IsChecked = true;
 						break;
 					// Any other value, including None, checks the None radio button.
