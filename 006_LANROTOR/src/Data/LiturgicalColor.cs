@@ -67,5 +67,36 @@ namespace LANROTOR.Data
 			}
 			return None;
 		}
+
+		private Brush brush;
+
+		/// <summary>
+		/// A frozen brush of the colour (usable on any thread); made on first use or by
+		/// Instantiate.
+		/// </summary>
+		public Brush Brush
+		{
+			get
+			{
+				if (brush == null)
+				{
+					SolidColorBrush b = new SolidColorBrush(color);
+					b.Freeze();
+					brush = b;
+				}
+				return brush;
+			}
+		}
+
+		/// <summary>
+		/// Makes every colour's brush; App.InitializeUI calls it on the UI thread at start.
+		/// </summary>
+		public static void Instantiate()
+		{
+			foreach (LiturgicalColor c in all)
+			{
+				Brush b = c.Brush;
+			}
+		}
 	}
 }
