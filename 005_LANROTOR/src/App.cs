@@ -132,9 +132,9 @@ namespace LANROTOR {
         Dispatcher.InvokeSafe(InitDatabases);
         // The list may hold nulls. The progress total skips null modules, but OpenDatabases reads
         // every entry, so a null module fails there.
-        IList<IModule> modules = new List<IModule> { Globals.SystemModule, Globals.DefaultBible };
-        modules.Add(Globals.Hymnals);
-        modules.Add(Globals.Lectionaries);
+        List<IModule> modules = new List<IModule> { Globals.SystemModule, Globals.DefaultBible };
+        modules.AddRange(Globals.Hymnals);
+        modules.AddRange(Globals.Lectionaries);
         modules.Add(Globals.User);
         double maximum = 0;
         foreach (IModule m in modules) {
