@@ -120,5 +120,24 @@ namespace LANROTOR.Tests {
             Assert.Equal(2, read[0].TableDiffs[0].Commands.Count);
             Assert.EndsWith("WHERE [id]=1", read[0].TableDiffs[0].Commands[1].Trim());
         }
+
+        [Fact]
+        public void SqlLiteral_TruncatesBeforeDoublingQuotes() {
+            Assert.Equal("N'ab'''", DataUtilities.FormatSQLValue("ab'cd", typeof(string), 3));
+            Assert.Equal("Null", DataUtilities.FormatSQLValue(DBNull.Value, typeof(string), 3));
+            Assert.Equal("1.5", DataUtilities.FormatSQLValue(1.5));
+        }
+
+        [Fact]
+        public void DatabaseState_ReadsBackAndRejectsOverflow() {
+            var when = new DateTime(2024, 3, 31, 10, 30, 0, DateTimeKind.Utc);
+            string state = DataUtilities.PreSaveState(when.Ticks / TimeSpan.TicksPerSecond);
+            Assert.Equal(when, DataUtilities.ReadState(state));
+
+            // 1844674407371 seconds overflow a long of ticks and would wrap to a small valid value.
+            DateTime date;
+            Assert.False(DataUtilities.TryReadingState(1844674407371L, out date));
+            Assert.Equal(DateTime.MinValue, date);
+        }
     }
 }

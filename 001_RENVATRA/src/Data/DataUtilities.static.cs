@@ -1019,12 +1019,11 @@ namespace RENVATRA.Data
 
         public static bool TryReadingState(long state, out DateTime date)
         {
-            // Seconds times ticks-per-second; large states overflow long silently in unchecked
-            // arithmetic, or exceed DateTime.MaxValue and throw, which the catch turns into
-            // MinValue.
-            long ticks = state * TimeSpan.TicksPerSecond;
+            // Seconds times ticks-per-second; a state that overflows long or exceeds
+            // DateTime.MaxValue throws, which the catch turns into MinValue.
             try
             {
+                long ticks = checked(state * TimeSpan.TicksPerSecond);
                 date = new DateTime(ticks, DateTimeKind.Utc);
                 return true;
             }
@@ -1569,11 +1568,11 @@ namespace RENVATRA.Data
                 case "Double": return Convert.ToString(value, CultureInfo.InvariantCulture);
                 case "Boolean": if (!((bool)value)) return "0"; return "1";
                 case "Char": case "String":
-                    sValue = value.ToString().Replace("'", "''");
-                    // Truncation runs after quotes are doubled, so a cut can split a "''" pair;
-                    // for example "ab'" with length 3 becomes "ab'".
+                    sValue = value.ToString();
+                    // Truncation runs before quotes are doubled, so a cut never splits a "''"
+                    // pair and the literal always closes.
                     if (length > 0 && sValue.Length > length) sValue = sValue.Substring(0, length);
-                    return "N'" + sValue + "'";
+                    return "N'" + sValue.Replace("'", "''") + "'";
                 case "DateTime": if (value is DateTime) return "'" + ((DateTime)value).ToString(CultureInfo.InvariantCulture) + "'"; return "'" + value.ToString() + "'";
                 case "Guid": return "'" + value.ToString() + "'";
                 // Unknown types are logged and written as Null, so their data is silently not
