@@ -139,5 +139,25 @@ namespace LANROTOR.Tests {
             Assert.False(DataUtilities.TryReadingState(1844674407371L, out date));
             Assert.Equal(DateTime.MinValue, date);
         }
+
+        [Fact]
+        public void TableSchema_RepairAltersAndAddsColumnsWithoutDroppingARenamedCase() {
+            var actual = new TableSchema { Name = "Hymn" };
+            actual.Fields.Add(new RecordFieldSchema("ID", typeof(Guid), true, false));
+            actual.Fields.Add(new RecordFieldSchema("title", typeof(string), 50));
+            actual.Fields.Add(new RecordFieldSchema("obsolete", typeof(int)));
+            var intended = new TableSchema { Name = "Hymn" };
+            intended.Fields.Add(new RecordFieldSchema("id", typeof(Guid), true, false));
+            intended.Fields.Add(new RecordFieldSchema("title", typeof(string), 100));
+            intended.Fields.Add(new RecordFieldSchema("tune", typeof(Guid)));
+
+            string sql = string.Join("\n", actual.GetAlterSchemaCommands(intended));
+
+            Assert.Contains("DROP COLUMN [obsolete]", sql);
+            Assert.DoesNotContain("DROP COLUMN [ID]", sql);
+            Assert.DoesNotContain("ADD [id]", sql);
+            Assert.Contains("ALTER COLUMN [title]", sql);
+            Assert.Contains("ADD [tune]", sql);
+        }
     }
 }

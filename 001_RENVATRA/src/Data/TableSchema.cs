@@ -131,7 +131,7 @@ namespace RENVATRA.Data
             for(int i = 0; i < actualFields.Count; ++i)
             {
                 RecordFieldSchema actualField = actualFields[i];
-                if(!intendedFields.Contains(actualField.name, (RecordFieldSchema field) => field.name))
+                if(!intendedFields.Exists((RecordFieldSchema field) => string.Equals(field.name, actualField.name, StringComparison.OrdinalIgnoreCase)))
                 {
                     // A key column cannot be dropped while the key exists, so the key is dropped
                     // first. The flag then stops a second drop and makes sure the key is re-added
@@ -151,9 +151,9 @@ namespace RENVATRA.Data
                 for(int i = 0; i < actualFields.Count; ++i)
                 {
                     RecordFieldSchema actualField = actualFields[i];
-                    // Names are compared case-sensitively, so "Id" against "ID" drops one column
-                    // and adds the other, and its data is lost.
-                    if(actualField.name.Equals(intendedField.name))
+                    // Names are compared the way SQL Server compares them, without case, so "Id"
+                    // against "ID" is the same column and keeps its data.
+                    if(actualField.name.Equals(intendedField.name, StringComparison.OrdinalIgnoreCase))
                     {
                         if(!actualField.Equals(intendedField))
                         {
