@@ -94,5 +94,20 @@ namespace LANROTOR.Tests {
             Assert.True(StringUtilities.IsCustomerNumberValid("01234567"));
             Assert.False(StringUtilities.IsCustomerNumberValid("0123456a"));
         }
+
+        [Fact]
+        public void AppUtilities_PacksVersionsInOrderOrRefuses() {
+            int version = -1;
+            Assert.True(AppUtilities.TryParsingVersion("2.5b13", ref version));
+            Assert.Equal(2050013, version);
+            string text = null;
+            AppUtilities.TryParsingVersion(version, ref text);
+            Assert.Equal("2.5.13", text);
+
+            // 2.5.12345 would pack above 2.6.0 and sort as the newer version.
+            version = -1;
+            Assert.False(AppUtilities.TryParsingVersion("2.5.12345", ref version));
+            Assert.Equal(-1, version);
+        }
     }
 }
