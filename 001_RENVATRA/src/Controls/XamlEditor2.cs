@@ -33,32 +33,32 @@ namespace RENVATRA.Controls
 		
 		public void LoadXaml( byte[] bytes )
 		{
-			Document.LoadXaml( bytes );
+			Document.LoadXdml( System.Text.Encoding.UTF8.GetString( bytes ) );
 		}
 		
 		public void LoadXaml( Stream stream )
 		{
-			Document.LoadXaml( stream );
+			Document.LoadXdml( new StreamReader( stream ).ReadToEnd() );
 		}
 		
 		public void LoadXaml( string xaml )
 		{
-			Document.LoadXaml( xaml );
+			Document.LoadXdml( xaml );
 		}
 		
 		public void LoadXamlPackage( byte[] bytes )
 		{
-			Document.LoadXamlPackage( bytes );
+			Document.LoadXdmlPackage( XdmlPackage.Open( bytes, true ) );
 		}
 		
 		public void LoadXamlPackage( Stream stream )
 		{
-			Document.LoadXamlPackage( stream );
+			Document.LoadXdmlPackage( XdmlPackage.Open( stream, true ) );
 		}
 		
-		public void LoadXamlPackage( XamlPackage package )
+		public void LoadXamlPackage( XdmlPackage package )
 		{
-			Document.LoadXamlPackage( package );
+			Document.LoadXdmlPackage( package );
 		}
 		
 		/// <summary>
@@ -76,9 +76,9 @@ namespace RENVATRA.Controls
 			return Document.SaveXaml();
 		}
 		
-		public XamlPackage SaveXamlPackage()
+		public XdmlPackage SaveXamlPackage()
 		{
-			return Document.SaveXamlPackage();
+			return Document.SaveXdmlPackage();
 		}
 		
 		/// <summary>
@@ -99,7 +99,7 @@ namespace RENVATRA.Controls
 			}
 			else if( e.DataObject.GetDataPresent( DataFormats.XamlPackage ) )
 			{
-                XamlPackage xp = (XamlPackage)e.DataObject.GetData( DataFormats.XamlPackage );
+                XdmlPackage xp = XdmlPackage.Open( (Stream)e.DataObject.GetData( DataFormats.XamlPackage ), true );
                 xaml = xp.GetXaml();
 			}
 			

@@ -111,32 +111,32 @@ namespace RENVATRA.Controls
 
         public void LoadXaml( byte[] bytes )
         {
-            Document.LoadXaml( bytes );
+            Document.LoadXdml( System.Text.Encoding.UTF8.GetString( bytes ) );
         }
 
         public void LoadXaml( Stream stream )
         {
-            Document.LoadXaml( stream );
+            Document.LoadXdml( new StreamReader( stream ).ReadToEnd() );
         }
 
         public void LoadXaml( string xaml )
         {
-            Document.LoadXaml( xaml );
+            Document.LoadXdml( xaml );
         }
 
         public void LoadXamlPackage( byte[] bytes )
         {
-            Document.LoadXamlPackage( bytes );
+            Document.LoadXdmlPackage( XdmlPackage.Open( bytes, true ) );
         }
 
         public void LoadXamlPackage( Stream stream )
         {
-            Document.LoadXamlPackage( stream );
+            Document.LoadXdmlPackage( XdmlPackage.Open( stream, true ) );
         }
 
-        public void LoadXamlPackage( XamlPackage package )
+        public void LoadXamlPackage( XdmlPackage package )
         {
-            Document.LoadXamlPackage( package );
+            Document.LoadXdmlPackage( package );
         }
 
         public void Clear()

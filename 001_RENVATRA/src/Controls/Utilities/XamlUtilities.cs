@@ -24,14 +24,14 @@ namespace RENVATRA.Controls.Utilities
 		/// <summary>
 		/// Puts the package, RTF, HTML and text on the clipboard together in one DataObject.
 		/// </summary>
-		public static void Copy(XamlPackage package, PrintTextStylesheet stylesheet, PaperSettings paperSettings, DocumentInfo documentInfo)
+		public static void Copy(XdmlPackage package, PrintTextStylesheet stylesheet, PaperSettings paperSettings, DocumentInfo documentInfo)
 		{
 			var dataObject = new DataObject();
 
 			// Load Package into temporary FlowDocument
 
 			FlowDocument document = new FlowDocument();
-			document.LoadXamlPackage(package);
+			document.LoadXdmlPackage(package);
 
 			// Adds the source stream itself, not a copy, so closing the package later can affect
 			// what the clipboard holds.
