@@ -1015,6 +1015,7 @@ namespace RENVATRA.Update
 			try
 			{
 				connection = (SqlConnectionEx)database.Connection;
+				connection.ExceptionHandlers += connection_ExceptionHandlers;
 				connection.BeginTransaction();
 
 				try
@@ -1079,7 +1080,7 @@ namespace RENVATRA.Update
 
 		private void connection_ExceptionHandlers(object sender, DataExceptionEventArgs e)
 		{
-			if (e.DataException == RENVATRA.Data.DataException.PrimaryKeyConstraint)
+			if (e.DataExceptionSpecific == DataExceptionSpecific.PrimaryKeyViolated)
 				e.Handled = true;
 		}
 

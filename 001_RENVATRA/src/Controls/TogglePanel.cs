@@ -32,6 +32,14 @@ namespace RENVATRA.Controls
         }
 
         /// <summary>
+        /// Shows the child at the given index, in the order the pages were added.
+        /// </summary>
+        public void ShowElement(int index)
+        {
+            ShowElement(Children[index]);
+        }
+
+        /// <summary>
         /// A page added after another is shown starts hidden.
         /// </summary>
         protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
