@@ -478,7 +478,7 @@ namespace RENVATRA.Update
 			sb.Append("<Paragraph>");
 			sb.Append("<Span FontSize=\"10\">");
 			sb.Append("Size: ");
-			sb.Append(StringUtilities.SizeInBytesToString(update.size, SizeInBytesUnits.Bytes, DisplayUnits.Abbreviated));
+			sb.Append(StringUtilities.SizeInBytesToString(update.size, SizeInBytesUnits.Bytes, DisplayUnits.Abbreviation));
 			sb.Append("</Span>");
 			sb.Append("</Paragraph>");
 
@@ -1015,6 +1015,7 @@ namespace RENVATRA.Update
 			try
 			{
 				connection = (SqlConnectionEx)database.Connection;
+				connection.ExceptionHandlers += connection_ExceptionHandlers;
 				connection.BeginTransaction();
 
 				try
@@ -1079,7 +1080,7 @@ namespace RENVATRA.Update
 
 		private void connection_ExceptionHandlers(object sender, DataExceptionEventArgs e)
 		{
-			if (e.DataException == RENVATRA.Data.DataException.PrimaryKeyConstraint)
+			if (e.DataExceptionSpecific == DataExceptionSpecific.PrimaryKeyViolated)
 				e.Handled = true;
 		}
 
@@ -1093,7 +1094,7 @@ namespace RENVATRA.Update
 			{
 				ITreeNode node = nodeCollection[i];
 
-				if (node.IsChecked ?? false)
+				if (node.IsChecked)
 					list.Add((Update2)node.Tag);
 			}
 
