@@ -30,6 +30,7 @@ namespace LANROTOR.Data
 		private Guid typeId = Guid.Empty;
 		private ContentType type;
 		private IContentFormat format;
+		private Guid valueID = Guid.NewGuid();
 
 		public ContentName()
 		{
@@ -86,6 +87,37 @@ namespace LANROTOR.Data
 			get { return format; }
 		}
 
+		/// <summary>
+		/// The key of this content's bytes in the module's ContentPackageValues.
+		/// </summary>
+		public Guid ValueID
+		{
+			get { return valueID; }
+		}
+
+		public bool HasStanzas
+		{
+			get { return format != null && format.SupportsStanzas; }
+		}
+
+		/// <summary>
+		/// Rich text content goes into the word index; music, MIDI and Bible markup do not.
+		/// </summary>
+		public bool IndexContent
+		{
+			get { return format is XdmlContentFormat || format is XdmlStanzasContentFormat || format is XdmlPackageContentFormat; }
+		}
+
+		/// <summary>
+		/// A copy with its own ValueID, so the copy's content is stored apart from this one's.
+		/// </summary>
+		public ContentName Clone()
+		{
+			ContentName clone = new ContentName(type, format, name);
+			clone.typeId = typeId;
+			return clone;
+		}
+
 		public override string ToString()
 		{
 			return name;
@@ -96,6 +128,7 @@ namespace LANROTOR.Data
 			XmlAttributeCollection attributes = base.ToAttributes();
 			attributes.AddAttribute("Name", name);
 			attributes.AddAttribute("Type", typeId);
+			attributes.AddAttribute("ValueID", valueID);
 			if (format != null)
 				attributes.AddAttribute("Format", format.InternalName);
 			return attributes;
@@ -111,6 +144,8 @@ namespace LANROTOR.Data
 				case "Type":
 					type = null;
 					return attribute.TryParseGuid(ref typeId);
+				case "ValueID":
+					return attribute.TryParseGuid(ref valueID);
 				case "Format":
 					format = (ContentFormatBase)attribute.Value;
 					return true;

@@ -110,9 +110,9 @@ namespace LANROTOR.Data.BibleML
         protected override TranslateTagAction TranslateTag(XmlTag tag)
         {
             // Each tag name maps to one abstract handler. A name with no case, and a ChantLine or
-            // Selah whose option is off, falls through to ContinueTranslate, so its children are
+            // Selah whose option is off, falls through to Continue, so its children are
             // still translated. A disabled ChapterNumber, Heading, Subheading or VerseNumber
-            // returns Skip instead, which drops its content as well.
+            // returns SkipTagAndContent instead, which drops its content as well.
             switch (tag.Name)
             {
                 case "BlockIndent":
@@ -121,7 +121,7 @@ namespace LANROTOR.Data.BibleML
                 case "Bold":
                     return TranslateBold(tag);
 
-                // With pointing off, the break lets the marker fall through to ContinueTranslate.
+                // With pointing off, the break lets the marker fall through to Continue.
                 // Nothing is written for it, but any child content still passes through.
                 case "ChantLine":
                     if (IncludeChantPointing)
@@ -136,7 +136,7 @@ namespace LANROTOR.Data.BibleML
                     if (includeChapterNumbers)
                         return TranslateChapterNumber(tag);
                     else
-                        return TranslateTagAction.Skip;
+                        return TranslateTagAction.SkipTagAndContent;
 
                 case "Context":
                     return TranslateContext(tag);
@@ -148,7 +148,7 @@ namespace LANROTOR.Data.BibleML
                     if (IncludeHeadings)
                         return TranslateHeading(tag);
                     else
-                        return TranslateTagAction.Skip;
+                        return TranslateTagAction.SkipTagAndContent;
 
                 case "Italic":
                     return TranslateItalic(tag);
@@ -162,8 +162,8 @@ namespace LANROTOR.Data.BibleML
                 case "Paragraph":
                     return TranslateParagraph(tag);
 
-                // With selahs off, the break lets the tag fall through to ContinueTranslate
-                // instead of Skip, so only the "Selah" word written by the handler is left out.
+                // With selahs off, the break lets the tag fall through to Continue
+                // instead of SkipTagAndContent, so only the "Selah" word written by the handler is left out.
                 case "Selah":
                     if (IncludeSelahs)
                         return TranslateSelah(tag);
@@ -177,15 +177,15 @@ namespace LANROTOR.Data.BibleML
                     if (IncludeHeadings)
                         return TranslateSubheading(tag);
                     else
-                        return TranslateTagAction.Skip;
+                        return TranslateTagAction.SkipTagAndContent;
 
                 case "VerseNumber":
                     if (IncludeVerseNumbers)
                         return TranslateVerseNumber(tag);
                     else
-                        return TranslateTagAction.Skip;
+                        return TranslateTagAction.SkipTagAndContent;
             }
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         #region Abstract Methods
@@ -292,27 +292,27 @@ namespace LANROTOR.Data.BibleML
                 if (breaksWord.Equals("true"))
                 {
                     Writer.AppendText("- ");
-                    Writer.AppendTag(SPAN_FOR_CHANT_LINE);
+                    Writer.AppendTag(XmlTag.Parse(SPAN_FOR_CHANT_LINE));
                     Writer.AppendText("|");
-                    Writer.AppendTag(SPAN_CLOSE);
+                    Writer.AppendTag(XmlTag.Parse(SPAN_CLOSE));
                     Writer.AppendText(" ");
                 }
                 else
                 {
                     Writer.AppendText(" ");
-                    Writer.AppendTag(SPAN_FOR_CHANT_LINE);
+                    Writer.AppendTag(XmlTag.Parse(SPAN_FOR_CHANT_LINE));
                     Writer.AppendText("|");
-                    Writer.AppendTag(SPAN_CLOSE);
+                    Writer.AppendTag(XmlTag.Parse(SPAN_CLOSE));
                 }
             }
             else
             {
                 // Any class other than "point" is written as a red bold asterisk.
-                Writer.AppendTag(SPAN_FOR_CHANT_LINE);
+                Writer.AppendTag(XmlTag.Parse(SPAN_FOR_CHANT_LINE));
                 Writer.AppendText("*");
-                Writer.AppendTag(SPAN_CLOSE);
+                Writer.AppendTag(XmlTag.Parse(SPAN_CLOSE));
             }
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateChapterNumber(XmlTag tag)
@@ -343,24 +343,24 @@ namespace LANROTOR.Data.BibleML
 
         protected override TranslateTagAction TranslateContextualization(XmlTag tag)
         {
-            // Off returns ContinueTranslate, so the inline content of the Contextualization tag is
+            // Off returns Continue, so the inline content of the Contextualization tag is
             // translated and the Text attribute is ignored.
             if (ContextualizationMode == ContextualizationMode.Off)
             {
-                return TranslateTagAction.ContinueTranslate;
+                return TranslateTagAction.Continue;
             }
             else if (ContextualizationMode == ContextualizationMode.Specific)
             {
                 // In Specific mode, a class not in ContextualizationTags is treated like Off.
                 // Matching is exact and case-sensitive on the untrimmed class value.
                 if (!ContextualizationTags.Contains(tag.Attributes["class"]))
-                    return TranslateTagAction.ContinueTranslate;
+                    return TranslateTagAction.Continue;
             }
             // This is reached in On mode, or in Specific mode with a listed class. The Text
             // attribute replaces the content, and Skip keeps the original children from also being
             // written.
             Writer.AppendText(tag.Attributes["Text"]);
-            return TranslateTagAction.Skip;
+            return TranslateTagAction.SkipTagAndContent;
         }
 
         protected override TranslateTagAction TranslateHeading(XmlTag tag)
@@ -417,13 +417,13 @@ namespace LANROTOR.Data.BibleML
 
         protected override TranslateTagAction TranslateLineBreak(XmlTag tag)
         {
-            // The line break is written as an empty Paragraph, opened and closed. A Cancel from
+            // The line break is written as an empty Paragraph, opened and closed. A Fail from
             // either append is passed on so translation stops.
-            if (Writer.AppendTag(new XmlTag("Paragraph", TagGate.Open)) == TranslateTagAction.Cancel)
-                return TranslateTagAction.Cancel;
-            if (Writer.AppendTag(new XmlTag("Paragraph", TagGate.Close)) == TranslateTagAction.Cancel)
-                return TranslateTagAction.Cancel;
-            return TranslateTagAction.ContinueTranslate;
+            if (Writer.AppendTag(new XmlTag("Paragraph", TagGate.Open)) == TranslateTagAction.Fail)
+                return TranslateTagAction.Fail;
+            if (Writer.AppendTag(new XmlTag("Paragraph", TagGate.Close)) == TranslateTagAction.Fail)
+                return TranslateTagAction.Fail;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateParagraph(XmlTag tag)
@@ -452,9 +452,9 @@ namespace LANROTOR.Data.BibleML
             // The word "Selah" is written in place of the tag. If the writer refuses the text,
             // translation is cancelled.
             if (Writer.AppendText("Selah"))
-                return TranslateTagAction.ContinueTranslate;
+                return TranslateTagAction.Continue;
             else
-                return TranslateTagAction.Cancel;
+                return TranslateTagAction.Fail;
         }
 
         protected override TranslateTagAction TranslateSpan(XmlTag tag)
@@ -576,12 +576,12 @@ namespace LANROTOR.Data.BibleML
 
         protected override TranslateTagAction TranslateBlockIndent(XmlTag tag)
         {
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateBold(XmlTag tag)
         {
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateChantLine(XmlTag tag)
@@ -607,19 +607,19 @@ namespace LANROTOR.Data.BibleML
             {
                 Writer.AppendText("*");
             }
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateChapterNumber(XmlTag tag)
         {
             // Chapter and verse numbers are always dropped from plain text, whatever the base
             // options say.
-            return TranslateTagAction.Skip;
+            return TranslateTagAction.SkipTagAndContent;
         }
 
         protected override TranslateTagAction TranslateContext(XmlTag tag)
         {
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         /// <summary>
@@ -629,60 +629,60 @@ namespace LANROTOR.Data.BibleML
         protected override TranslateTagAction TranslateContextualization(XmlTag tag)
         {
             Writer.AppendText(tag.Attributes["Text"]);
-            return TranslateTagAction.Skip;
+            return TranslateTagAction.SkipTagAndContent;
         }
 
         protected override TranslateTagAction TranslateHeading(XmlTag tag)
         {
             if (tag.Gate == TagGate.Close)
                 TranslateText("\r\n");
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateItalic(XmlTag tag)
         {
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateLine(XmlTag tag)
         {
             if (tag.Gate == TagGate.Close)
                 TranslateText("\r\n");
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateLineBreak(XmlTag tag)
         {
             // A LineBreak is a single tag, so the newline is written with no check on Gate.
             TranslateText("\r\n");
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateParagraph(XmlTag tag)
         {
             if (tag.Gate == TagGate.Close)
                 TranslateText("\r\n");
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateSelah(XmlTag tag)
         {
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateSpan(XmlTag tag)
         {
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateSubheading(XmlTag tag)
         {
-            return TranslateTagAction.ContinueTranslate;
+            return TranslateTagAction.Continue;
         }
 
         protected override TranslateTagAction TranslateVerseNumber(XmlTag tag)
         {
-            return TranslateTagAction.Skip;
+            return TranslateTagAction.SkipTagAndContent;
         }
     }
 }

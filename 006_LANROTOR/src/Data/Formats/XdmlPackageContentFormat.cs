@@ -1,3 +1,4 @@
+using System.IO;
 using RENVATRA.Documents;
 
 namespace LANROTOR.Data.Formats

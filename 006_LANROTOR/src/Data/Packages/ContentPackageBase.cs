@@ -654,7 +654,7 @@ namespace LANROTOR.Data.Packages
 						{
 							// A hit counts only when the word found at its WordIndex equals the
 							// hit's word; index gets the line number, added once per line.
-							if (translatedXml.FindWordInXaml(hit.WordIndex, ref word, ref index) &&
+							if (translatedXml.FindWordInXaml(hit.WordIndex, out word, out index) &&
 								word.Equals(hit.Word))
 							{
 								indexes.AddUnique(index);

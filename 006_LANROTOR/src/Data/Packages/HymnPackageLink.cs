@@ -71,11 +71,11 @@ namespace LANROTOR.Data.Packages
 
 					// The named hymnal is searched first. If the hymn is not there, every module
 					// is searched and the hymnal name is updated to where it was found.
-					if (!modules.TryFinding<Hymn, Hymns>(moduleMatch, hymnID, out cachedHymn))
+					if (!modules.TryFinding<Hymn, Hymns>(moduleMatch, hymnID, ref cachedHymn))
 					{
 						if (moduleMatch != null)
 						{
-							if (modules.TryFinding<Hymn, Hymns>(null, hymnID, out cachedHymn))
+							if (modules.TryFinding<Hymn, Hymns>(null, hymnID, ref cachedHymn))
 							{
 								moduleName = cachedHymn.Module.Name;
 							}
@@ -108,7 +108,7 @@ namespace LANROTOR.Data.Packages
 					moduleName = attribute.Value;
 					return true;
 				case ("HymnID"):
-					return attribute.TryParseGuid(out hymnID);
+					return attribute.TryParseGuid(ref hymnID);
 				default:
 					return base.TryReadingAttribute(attribute);
 			}

@@ -157,9 +157,9 @@ namespace LANROTOR.Data.Packages
                     break;
                 case "RecordID":
                     // A Guid that does not parse makes the read fail through the returned false.
-                    return attribute.TryParseGuid(out this.recordID);
+                    return attribute.TryParseGuid(ref this.recordID);
                 case "PackageID":
-                    return attribute.TryParseGuid(out this.packageID);
+                    return attribute.TryParseGuid(ref this.packageID);
                 default:
                     return base.TryReadingAttribute(attribute);
             }

@@ -220,7 +220,7 @@ namespace LANROTOR.Data.Packages
 			switch (attribute.Name)
 			{
 				case ("WasSuppliedByService"):
-					return attribute.TryParseBoolean(out wasSuppliedByService);
+					return attribute.TryParseBoolean(ref wasSuppliedByService);
 			}
 			return base.TryReadingAttribute(attribute);
 		}

@@ -145,9 +145,9 @@ namespace LANROTOR.Data.Packages
 					recordsetName = attribute.Value;
 					return true;
 				case "RecordID":
-					return attribute.TryParseGuid( out recordID );
+					return attribute.TryParseGuid( ref recordID );
 				case "PackageID":
-					return attribute.TryParseGuid( out packageID );
+					return attribute.TryParseGuid( ref packageID );
 				default:
 					return base.TryReadingAttribute( attribute );
 			}

@@ -155,7 +155,7 @@ namespace LANROTOR.Data.Search
 			// returned.
 			SearchResultCollection andResults = this.searchCommandAndGroup.Execute();
 			SearchResultCollection notResults = this.searchCommandNotGroup.Execute();
-			RENVATRA.CollectionUtilities.CombineCollections<ISearchResult>(andResults, notResults, RENVATRA.CollectionCombineMode.Exclude);
+			RENVATRA.CollectionUtilities.CombineCollections<ISearchResult>(andResults, notResults, RENVATRA.CollectionCombineMode.Not);
 			return andResults;
 		}
         #region AddSearchTerm

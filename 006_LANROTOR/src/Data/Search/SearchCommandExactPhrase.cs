@@ -1,5 +1,6 @@
 namespace LANROTOR.Data.Search
 {
+    using System;
     using System.Data.Common;
     using System.Text;
     using System.Collections.Generic;
