@@ -889,7 +889,7 @@ namespace LANROTOR
 				return null;
 			}
 
-			return ImageSerializationUtilities.LoadBitmap(bytes);
+			return (BitmapImage)ImageSerializationUtilities.LoadBitmap(bytes);
 		}
 
 
@@ -957,7 +957,7 @@ namespace LANROTOR
 
 					// Layout is a count, then for each image an int32 length followed by that many
 					// bytes, matching PreSaveImages.
-					images[i] = ImageSerializationUtilities.LoadBitmap(reader.ReadBytes(length));
+					images[i] = (BitmapImage)ImageSerializationUtilities.LoadBitmap(reader.ReadBytes(length));
 				}
 			}
 			catch (Exception ex)
@@ -1376,7 +1376,7 @@ namespace LANROTOR
 			{
 				ProgressDialog p = new ProgressDialog();
 				p.Label = "Removing temporary files...";
-				p.DoWork += new ProgressedMethod(DoCleanupTempFiles);
+				p.DoWork += DoCleanupTempFiles;
 				
 				p.ShowDialog(tempOnly);				
 			}

@@ -181,6 +181,25 @@ namespace RENVATRA.Data
 		}
 		protected virtual string DefaultProperty { get { return null; } }
 
+		/// <summary>
+		/// Dynamic properties are named texts kept with the unparsed properties, so they are
+		/// written and read back with the object without a field of their own. Setting or
+		/// clearing one that changes it reports a change.
+		/// </summary>
+		protected bool ContainsDynamicProperty(string name) { return properties.ContainsKey(name); }
+		protected string GetDynamicProperty(string name) { return GetUnparsedProperty(name); }
+		protected void SetDynamicProperty(string name, string value)
+		{
+			string old;
+			if (properties.TryGetValue(name, out old) && old == value) return;
+			properties[name] = value;
+			OnObjectChanged();
+		}
+		protected void ClearDynamicProperty(string name)
+		{
+			if (properties.Remove(name)) OnObjectChanged();
+		}
+
 		#endregion
 	}
 }

@@ -7,6 +7,31 @@ namespace RENVATRA.Documents
 	/// </summary>
 	public class PrintTextStylesheet : TextStylesheet
 	{
+		private bool forceText;
+
+		/// <summary>
+		/// When set, elements shown with this sheet use their text, not their music or setting.
+		/// </summary>
+		public bool ForceText
+		{
+			get { return forceText; }
+			set { if (forceText != value) { forceText = value; OnPropertyChanged("ForceText"); } }
+		}
+
+		protected override RENVATRA.Xml.XmlAttributeCollection ToAttributes()
+		{
+			RENVATRA.Xml.XmlAttributeCollection attributes = base.ToAttributes();
+			attributes.AddAttributeIf("ForceText", true, forceText);
+			return attributes;
+		}
+
+		protected override bool TryReadingAttribute(RENVATRA.Xml.XmlAttribute attribute)
+		{
+			if (attribute.Name == "ForceText")
+				return attribute.TryParseBoolean(ref forceText);
+			return base.TryReadingAttribute(attribute);
+		}
+
 		/// <summary>
 		/// The style of that name, or null when the sheet has none.
 		/// </summary>
@@ -20,6 +45,7 @@ namespace RENVATRA.Documents
 		{
 			PrintTextStylesheet result = new PrintTextStylesheet();
 			CopyTo(result);
+			result.ForceText = ForceText;
 			return result;
 		}
 

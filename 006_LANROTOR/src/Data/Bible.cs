@@ -116,7 +116,7 @@ namespace LANROTOR.Data
 			// The progress maximum is the verse count; DoRegenerateIndices adds one per verse
 			// read.
 			progress.Maximum = Text.Count;
-			progress.DoWork += new ProgressedMethod(DoRegenerateIndices);
+			progress.DoWork += DoRegenerateIndices;
 			progress.ShowDialog();
 
 			Index.CreateIndices();

@@ -153,7 +153,7 @@ namespace LANROTOR.Data
 			ProgressDialog dialog = new ProgressDialog(false, true, false);
 			dialog.Label = "Building indices...";
 			dialog.Maximum = total;
-			dialog.DoWork += new ProgressedMethod(DoRegenerateIndices);
+			dialog.DoWork += DoRegenerateIndices;
 			dialog.ShowDialog();
 
 			// Then tell the indices to actually store their information
