@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using LANROTOR.Data;
 using RENVATRA.Controls;
-using RENVATRA.Collections;
 
 namespace LANROTOR.Controls
 {

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using RENVATRA.Collections.Generic;
 using RENVATRA.Controls;
 
 namespace LANROTOR.Controls

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Xml.Linq;
 using RENVATRA;
-using RENVATRA.Collections;
 using RENVATRA.Controls;
 using RENVATRA.Data;
 using RENVATRA.Dialogs;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using RENVATRA.Collections.Generic;
 using RENVATRA.Controls;
 using RENVATRA.Dialogs;
 using RENVATRA.Documents;
