@@ -25,5 +25,27 @@ namespace LANROTOR.Tests {
             Assert.Equal(3, new IntRange(-1, 1).Size);
             Assert.Equal(-3, new IntRange(5, 3).Size);
         }
+    
+        [Fact]
+        public void Script_WritesOneTagPerLineAndReadsThemBack() {
+            var script = new Script();
+            script.BeginTag("Hymn");
+            script.AddAttribute("Number", 5);
+            script.AddAttributeIf("Skipped", "x", false);
+            script.EndTag();
+            script.BeginTag("Reading");
+            script.AddAttribute("Refs", new[] { "John 3:16", "Psalm 23" });
+            script.EndTag();
+            Assert.Equal("<Hymn Number=\"5\">\r\n<Reading Refs=\"John 3:16|Psalm 23\">", script.ToString());
+            Assert.Equal(new[] { "<Hymn Number=\"5\">", "<Reading Refs=\"John 3:16|Psalm 23\">" }, Script.GetTags(script.ToString()));
+        }
+
+        [Fact]
+        public void Script_SpecialCharactersSurviveARoundTripButLineBreaksDoNot() {
+            string saved = Script.PreSaveSpecialCharacters("a<b & \"c\" &lt;\r\nd");
+            Assert.DoesNotContain("<", saved);
+            Assert.DoesNotContain("\n", saved);
+            Assert.Equal("a<b & \"c\" &lt;d", Script.PreLoadSpecialCharacters(saved));
+        }
     }
 }
