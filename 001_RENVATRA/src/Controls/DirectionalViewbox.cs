@@ -410,7 +410,7 @@ namespace RENVATRA.Controls
             {
                 if (InternalChild == null)
                 {
-                    return EmptyEnumerator.Instance;
+                    return new SingleChildEnumerator(null);
                 }
                 return new SingleChildEnumerator(InternalChild);
             }

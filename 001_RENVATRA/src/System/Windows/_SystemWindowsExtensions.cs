@@ -50,7 +50,7 @@ namespace System.Windows
 		/// <summary>
 		/// The nearest visual ancestor of type T, or null; the object itself is not counted.
 		/// </summary>
-		public static T FindVisualParent<T>(DependencyObject o) where T : DependencyObject
+		public static T FindVisualParent<T>(this DependencyObject o) where T : DependencyObject
 		{
 			for (DependencyObject parent = o == null ? null : VisualTreeHelper.GetParent(o); parent != null; parent = VisualTreeHelper.GetParent(parent))
 			{
@@ -59,6 +59,39 @@ namespace System.Windows
 					return found;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The first visual descendant of type T, looked for depth first, or null; the object
+		/// itself is not counted.
+		/// </summary>
+		public static T FindVisualChild<T>(this DependencyObject o) where T : DependencyObject
+		{
+			int count = o == null ? 0 : VisualTreeHelper.GetChildrenCount(o);
+			for (int i = 0; i < count; i++)
+			{
+				DependencyObject child = VisualTreeHelper.GetChild(o, i);
+				T found = child as T ?? child.FindVisualChild<T>();
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// True when the visual is a T or stands inside one; false for null.
+		/// </summary>
+		public static bool IsInVisualTreeOf<T>(this Visual visual) where T : DependencyObject
+		{
+			return visual is T || (visual != null && visual.FindVisualParent<T>() != null);
+		}
+
+		/// <summary>
+		/// The straight-line distance between two points.
+		/// </summary>
+		public static double GetDistanceFrom(this Point point, Point other)
+		{
+			return (point - other).Length;
 		}
 	}
 }
