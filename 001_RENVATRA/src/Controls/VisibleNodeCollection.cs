@@ -3,8 +3,8 @@ using System.Collections.ObjectModel;
 namespace RENVATRA.Controls
 {
     /// <summary>
-    /// The rows a tree view shows: the nodes of Nodes whose ancestors are all expanded, in tree
-    /// order, as one flat list for the view's list box. It follows expanding and collapsing
+    /// The rows a tree view shows: the nodes of Nodes that are ever visible and whose ancestors
+    /// are all expanded, in tree order, as one flat list for the view's list box. It follows expanding and collapsing
     /// (NodeToggled) and changes of the tree (CollectionChanged), both of which the root collection
     /// hears for the whole tree. Swap puts another object (the label edit box) in a node's row.
     /// </summary>
@@ -61,7 +61,9 @@ namespace RENVATRA.Controls
         /// </summary>
         private int InsertVisible(ITreeNode node, int index)
         {
-            Insert(index++, node);
+            // A node that is never shown still shows its children when it is expanded.
+            if (node.IsEverVisible)
+                Insert(index++, node);
             if (node.IsExpanded && node.Nodes != null)
             {
                 foreach (ITreeNode child in node.Nodes)
@@ -72,15 +74,19 @@ namespace RENVATRA.Controls
 
         /// <summary>
         /// An expanded node gets its visible descendants inserted after it; a collapsed one has the
-        /// rows below it removed down to the next row of its level or higher. A node that is not
-        /// shown changes nothing.
+        /// rows below it removed down to the next row of its level or higher.
         /// </summary>
         private void nodes_NodeToggled(object sender, TreeView4EventArgs e)
         {
             ITreeNode node = e.Node;
             int index = IndexOf(node);
             if (index < 0)
+            {
+                // A node without a row of its own (never shown, or under a collapsed node):
+                // its rows, if any, are worked out again from the top.
+                Rebuild();
                 return;
+            }
 
             int level = node.Level;
             while (index + 1 < Count)
