@@ -102,12 +102,22 @@ namespace RENVATRA.Controls
                 foreach (ILiveDocumentNode node in nodes)
                     Document.Blocks.Add(CreateSection(node));
             }
-            SelectedNode = oldSelection;
+            // The selection stays on its node, silently; it changes only when that node is gone.
+            if (oldSelection != null && sections.ContainsKey(oldSelection))
+            {
+                selectedNode = oldSelection;
+                sections[oldSelection].Background = selectionBrush;
+            }
+            else if (oldSelection != null)
+            {
+                OnSelectedNodeChanged(EventArgs.Empty);
+            }
             OnXamlChanged(EventArgs.Empty);
         }
 
         /// <summary>
-        /// Empties the viewer and lets go of the nodes.
+        /// Empties the viewer and lets go of the nodes. The selection is dropped without
+        /// SelectedNodeChanged, since no other node was chosen.
         /// </summary>
         public new void Clear()
         {
@@ -119,11 +129,7 @@ namespace RENVATRA.Controls
             nodes = null;
             hoveredSection = null;
             Document.Blocks.Clear();
-            if (selectedNode != null)
-            {
-                selectedNode = null;
-                OnSelectedNodeChanged(EventArgs.Empty);
-            }
+            selectedNode = null;
         }
 
         protected virtual void OnXamlChanged(EventArgs e)
