@@ -88,16 +88,18 @@ namespace RENVATRA.Xml
 
 		/// <summary>
 		/// For a property element such as &lt;Section.Title&gt; returns "Title"; null for any
-		/// other tag.
+		/// other tag. A namespace prefix is not part of it: &lt;RENVATRA.Documents:Rubric&gt; is
+		/// an element, not a property.
 		/// </summary>
 		public string GetPropertyName()
 		{
 			if (Gate == TagGate.Text || Name == null)
 				return null;
-			int dot = Name.LastIndexOf('.');
-			if (dot < 0 || dot == Name.Length - 1)
+			string localName = Name.Substring(Name.LastIndexOf(':') + 1);
+			int dot = localName.LastIndexOf('.');
+			if (dot < 0 || dot == localName.Length - 1)
 				return null;
-			return Name.Substring(dot + 1);
+			return localName.Substring(dot + 1);
 		}
 
 		/// <summary>
@@ -123,6 +125,9 @@ namespace RENVATRA.Xml
 		/// </summary>
 		public override string ToString()
 		{
+			// Declarations, comments and processing instructions are written as they were read.
+			if (Original != null && Name != null && (Name.StartsWith("!") || Name.StartsWith("?")))
+				return Original;
 			switch (Gate)
 			{
 				case TagGate.Text:
