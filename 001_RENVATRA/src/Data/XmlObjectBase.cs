@@ -9,10 +9,10 @@ namespace RENVATRA.Data
 	/// Base class for objects read from and written to XML: scalar values as attributes,
 	/// child collections and property objects as elements. Properties that no derived class
 	/// reads are kept as raw text so they are written back unchanged. The object passes its
-	/// record on to its collections and property objects, and raises one change notice for
-	/// its own property changes and those of its parts.
+	/// record on to its collections and property objects, and raises one change notice
+	/// (Changed and RecordFieldChanged) for its own property changes and those of its parts.
 	/// </summary>
-	public abstract class XmlObjectBase : IXmlObject, IAttachableObject, INotifyRecordFieldChanged
+	public abstract class XmlObjectBase : AttachableObjectBase, IXmlObject
 	{
 		/// <summary>
 		/// Unparsed properties by name, as raw text.
@@ -22,7 +22,6 @@ namespace RENVATRA.Data
 		#region PropertyChanged Members
 
 		public event PropertyChangedEventHandler PropertyChanged;
-		public event EventHandler Changed;
 
 		protected void OnPropertyChanged(string propertyName)
 		{
@@ -33,11 +32,6 @@ namespace RENVATRA.Data
 			if (PropertyChanged != null) PropertyChanged(this, e);
 			OnObjectChanged();
 		}
-		protected virtual void OnObjectChanged()
-		{
-			if (Changed != null) Changed(this, EventArgs.Empty);
-			if (_recordFieldChanged != null) _recordFieldChanged(this, new RecordFieldChangedEventArgs(fieldName));
-		}
 		private void part_Changed(object sender, EventArgs e)
 		{
 			OnObjectChanged();
@@ -45,67 +39,26 @@ namespace RENVATRA.Data
 
 		#endregion
 
-		#region INotifyRecordFieldChanged Members
-
-		private event RecordFieldChangedEventHandler _recordFieldChanged;
-		private string fieldName;
-		void INotifyRecordFieldChanged.SetFieldName(string field) { fieldName = field; }
-		event RecordFieldChangedEventHandler INotifyRecordFieldChanged.RecordFieldChanged
-		{
-			add { _recordFieldChanged += value; }
-			remove { _recordFieldChanged -= value; }
-		}
-
-		#endregion
-
-		#region IAttachableObject Members
-
-		private IRecord _record;
-
-		public event RecordEventHandler Attached;
-		public event RecordEventHandler Detached;
-		public bool IsAttached { get { return _record != null; } }
-		public IRecord Record { get { return _record; } }
-
-		protected virtual void OnAttached(RecordEventArgs e)
-		{
-			if (Attached != null) Attached(this, e);
-		}
-		protected virtual void OnDetached(RecordEventArgs e)
-		{
-			if (Detached != null) Detached(this, e);
-		}
+		#region AttachableObjectBase Members
 
 		/// <summary>
-		/// Attaching null detaches. The record is passed on to every attachable collection and
-		/// property object, whose changes then count as changes of this object.
+		/// The record is passed on to every attachable collection and property object, whose
+		/// changes then count as changes of this object.
 		/// </summary>
-		public void Attach(IRecord record)
+		protected override void OnAttached(RecordEventArgs e)
 		{
-			if (record == null)
-			{
-				Detach();
-				return;
-			}
-			else if (_record == record) return;
-
-			_record = record;
 			foreach (IXmlObject part in GetParts())
 			{
 				IAttachableObject attachable = part as IAttachableObject;
 				if (attachable != null)
-					attachable.Attach(record);
+					attachable.Attach(e.Record);
 				part.Changed -= part_Changed;
 				part.Changed += part_Changed;
 			}
-			OnAttached(new RecordEventArgs(record));
+			base.OnAttached(e);
 		}
-		public void Detach()
+		protected override void OnDetached(RecordEventArgs e)
 		{
-			if (_record == null) return;
-
-			var args = new RecordEventArgs(_record);
-			_record = null;
 			foreach (IXmlObject part in GetParts())
 			{
 				IAttachableObject attachable = part as IAttachableObject;
@@ -113,7 +66,7 @@ namespace RENVATRA.Data
 					attachable.Detach();
 				part.Changed -= part_Changed;
 			}
-			OnDetached(args);
+			base.OnDetached(e);
 		}
 
 		private List<IXmlObject> GetParts()
