@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
+using System.IO.Packaging;
+using System.Linq;
 using RENVATRA.Data;
 using RENVATRA.Data.Migration;
 using Xunit;
@@ -158,6 +160,24 @@ namespace LANROTOR.Tests {
             Assert.DoesNotContain("ADD [id]", sql);
             Assert.Contains("ALTER COLUMN [title]", sql);
             Assert.Contains("ADD [tune]", sql);
+        }
+
+        [Fact]
+        public void Record_ExportsToAPackagePartAndImportsBack() {
+            Note note = Note.Create();
+            note["name"] = "Te Deum";
+            var stream = new MemoryStream();
+            using (Package package = Package.Open(stream, FileMode.Create, FileAccess.ReadWrite))
+                note.ExportAllTo(package);
+
+            stream.Position = 0;
+            using (Package package = Package.Open(stream, FileMode.Open, FileAccess.Read)) {
+                PackagePart part = package.GetParts().Single();
+                Assert.Equal("/Notes/" + note.id + ".xml", part.Uri.OriginalString);
+                Note copy = Note.Import(part);
+                Assert.Equal(note.id, copy.id);
+                Assert.Equal("Te Deum", copy["name"]);
+            }
         }
     }
 }
