@@ -179,5 +179,11 @@ namespace LANROTOR.Tests {
                 Assert.Equal("Te Deum", copy["name"]);
             }
         }
+
+        [Fact]
+        public void IndexWords_ReadTheTextOfMarkupWithoutStopWords() {
+            Assert.Equal(new[] { "Holy", "holy", "Spirit's", "well", "known" },
+                DataUtilities.GetIndexWords("<Paragraph>Holy, holy!</Paragraph><Paragraph>the Spirit\u2019s well-known, holy</Paragraph>"));
+        }
     }
 }

@@ -87,8 +87,8 @@ namespace LANROTOR.Tests {
 
         [Fact]
         public void StringUtilities_PreparesTextForMatchingAndShowsSizes() {
-            Assert.Equal("holy holy holy", "Holy, Holy, Holy!".ProcessString(true, true, true));
-            Assert.Equal("don't", "Don\u2019t".ProcessString(true, true, true));
+            Assert.Equal("don't fear, holy one", "<Paragraph>Don\u2019t <Bold>fear</Bold>,</Paragraph><Paragraph>Holy One</Paragraph>".ProcessString(true, true, true));
+            Assert.Equal("a < b, \u00e9", "a < b, \u00e9".ProcessString(true, false, false));
             Assert.Equal("1.5 KB", StringUtilities.SizeInBytesToString(1536));
             Assert.Equal("2 gigabytes", StringUtilities.SizeInBytesToString(2L * Units.GigabyteSize, SizeInBytesUnits.Gigabytes, DisplayUnits.Word));
             Assert.True(StringUtilities.IsCustomerNumberValid("01234567"));

@@ -10,31 +10,37 @@ namespace RENVATRA
 	public static class StringUtilities
 	{
 		/// <summary>
-		/// Prepares text for matching or for plain-text output. toAscii replaces each character
-		/// with its ASCII form (ToAscii), toLower lower-cases it, and removePunctuation drops every
-		/// character that is no letter, digit, white space or apostrophe. Null gives "".
+		/// Prepares text for matching, indexing or plain-text output. removeTags drops the XML or
+		/// HTML tags, a tag between two words parting them by one space; toLower lower-cases the
+		/// text; toAscii replaces each character with its ASCII form (ToAscii), so accented letters
+		/// and typographic quotes match their plain forms. Null gives "".
 		/// </summary>
-		public static string ProcessString(this string text, bool toAscii, bool toLower, bool removePunctuation)
+		public static string ProcessString(this string text, bool removeTags, bool toLower, bool toAscii)
 		{
 			if (string.IsNullOrEmpty(text))
 				return "";
 
 			var sb = new StringBuilder(text.Length);
-			foreach (char c in text)
+			bool pendingSpace = false;
+			for (int i = 0; i < text.Length; i++)
 			{
-				string s = toAscii ? (toLower ? c.ToAsciiLower() : c.ToAscii()) : (toLower ? char.ToLowerInvariant(c).ToString() : c.ToString());
-				if (removePunctuation)
+				char c = text[i];
+				// A '<' opens a tag only when a name, '/', '!' or '?' follows and a '>' closes it.
+				if (removeTags && c == '<' && i + 1 < text.Length && text.IndexOf('>', i) > i
+					&& (char.IsLetter(text[i + 1]) || text[i + 1] == '/' || text[i + 1] == '!' || text[i + 1] == '?'))
 				{
-					foreach (char d in s)
-					{
-						if (char.IsLetterOrDigit(d) || char.IsWhiteSpace(d) || d == '\'')
-							sb.Append(d);
-					}
+					text.SkipXmlTagAt(ref i);
+					i--;
+					pendingSpace = true;
+					continue;
 				}
+				if (pendingSpace && sb.Length > 0 && !char.IsWhiteSpace(sb[sb.Length - 1]) && char.IsLetterOrDigit(c))
+					sb.Append(' ');
+				pendingSpace = false;
+				if (toAscii)
+					sb.Append(toLower ? c.ToAsciiLower() : c.ToAscii());
 				else
-				{
-					sb.Append(s);
-				}
+					sb.Append(toLower ? char.ToLower(c) : c);
 			}
 			return sb.ToString();
 		}
