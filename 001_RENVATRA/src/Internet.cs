@@ -157,7 +157,9 @@ namespace RENVATRA
 
 		private static Exception TestConnection()
 		{
-			Uri URI = new Uri("http://connectiontest.example/");
+			// The address to try comes from the application's settings; without one it is this
+			// machine.
+			Uri URI = new Uri(AppUtilities.AppIni.GetString("Internet", "ConnectionTestUrl", "http://localhost/"));
 			WebRequest webReq = null;
 			WebResponse webResp = null;
 
@@ -193,13 +195,13 @@ namespace RENVATRA
 			// This message box is created and shown on the calling thread, without going through
 			// the dispatcher.
 			ForbiddableMessageBox mb = new ForbiddableMessageBox();
-			mb.Title = "Exporting to .docx";
+			mb.Title = AppUtilities.AppTitle;
 			mb.Message = AppUtilities.AppTitle + " is attempting to connect\r\nto the internet. Can " + AppUtilities.AppTitle + "\r\ndial your default internet connection?";
 			mb.ForbidMessage = "Dial without asking me again.";
 			bool? result = mb.ShowDialog();
-			// The "don't ask again" choice is stored even if the user answers no, so later calls
-			// will then dial without asking.
-			if (mb.Forbid)
+			// "Don't ask again" is kept only with a yes, so a no never turns into dialing without
+			// asking.
+			if (mb.Forbid && result == true)
 				autoDial = true;
 			return (result ?? false);
 		}
