@@ -11,10 +11,12 @@ namespace RENVATRA
 	{
 		/// <summary>
 		/// Prepares text for matching or for plain-text output. toAscii replaces each character
-		/// with its ASCII form (ToAscii), toLower lower-cases it, and removePunctuation drops every
-		/// character that is no letter, digit, white space or apostrophe. Null gives "".
+		/// with its ASCII form (ToAscii), removePunctuation drops every character that is no
+		/// letter, digit, white space or apostrophe, and toLower lower-cases it. Null gives "".
+		/// Search text (DataUtilities.GetIndexableText) keeps its punctuation, because quotes,
+		/// parentheses, hyphens, colons and wildcards are search syntax.
 		/// </summary>
-		public static string ProcessString(this string text, bool toAscii, bool toLower, bool removePunctuation)
+		public static string ProcessString(this string text, bool toAscii, bool removePunctuation, bool toLower)
 		{
 			if (string.IsNullOrEmpty(text))
 				return "";
