@@ -46,5 +46,19 @@ namespace LANROTOR.Tests {
             AppUtilities.TryParsingVersion(update, ref shown);
             Assert.Equal("2.10.0", shown);
         }
+
+        [Fact]
+        public void InstalledVersion_IsReadFromTheExecutableTheIniNames() {
+            // GetAppVersion reads the file version of InstallPath + ExecutableName + ".exe".
+            string dir = Path.GetDirectoryName(typeof(Ini).Assembly.Location) + Path.DirectorySeparatorChar;
+            string path = Path.GetTempFileName();
+            try {
+                File.WriteAllText(path, "[RENVATRA Software Updater]\r\nExecutableName=RENVATRA.Update\r\nInstallPath=" + dir + "\r\n");
+                var app = new Ini(path).UpdatableApps.Single();
+                var info = System.Diagnostics.FileVersionInfo.GetVersionInfo(dir + "RENVATRA.Update.exe");
+                Assert.Equal(info.FileMajorPart * 1000000 + info.FileMinorPart * 10000 + info.FileBuildPart, app.GetAppVersion());
+            }
+            finally { File.Delete(path); }
+        }
     }
 }
