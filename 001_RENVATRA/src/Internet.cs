@@ -157,7 +157,7 @@ namespace RENVATRA
 
 		private static Exception TestConnection()
 		{
-			Uri URI = new Uri("http://connectiontest.example/");
+			Uri URI = new Uri(RENVATRA.Properties.Settings.Default.renvatra_globals_ConnectionTestUri);
 			WebRequest webReq = null;
 			WebResponse webResp = null;
 

@@ -10,7 +10,8 @@ database's state.
 
 Run:   python3 update_server.py [port]          (default 8731, this machine only)
 Point the updater at it in RENVATRA.Update.exe.config (004_RENVATRAUpdate/App.config):
-    http://localhost:8731/services/2.0/update.asmx
+    http://localhost:8731/services/2.0/update.asmx   (the update service)
+    http://localhost:8731/                           (the internet connection test)
 """
 import json, os, sys
 import xml.etree.ElementTree as ET
@@ -60,6 +61,8 @@ class Handler(BaseHTTPRequestHandler):
         self.send(200, "text/xml; charset=utf-8", reply.encode("utf-8"))
 
     def do_GET(self):
+        if self.path == "/":  # the updater's internet connection test
+            return self.send(200, "text/plain", b"update server stand-in")
         name = os.path.basename(self.path)
         path = os.path.join(HERE, "files", name)
         if not self.path.startswith("/files/") or not os.path.isfile(path):

@@ -44,6 +44,18 @@ namespace RENVATRA.Properties {
                 return ((string)(this["renvatra_globals_UpdateWebServices_UpdateServices2"]));
             }
         }
+        
+        /// <summary>
+        /// The address Internet.AssertInternetConnection fetches to test the connection.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://connectiontest.example/")]
+        public string renvatra_globals_ConnectionTestUri {
+            get {
+                return ((string)(this["renvatra_globals_ConnectionTestUri"]));
+            }
+        }
     }
 }
 #pragma warning restore 1591
