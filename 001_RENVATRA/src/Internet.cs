@@ -157,13 +157,9 @@ namespace RENVATRA
 
 		private static Exception TestConnection()
 		{
-<<<<<<< HEAD
 			// The address to try comes from the application's settings; without one it is this
 			// machine.
 			Uri URI = new Uri(AppUtilities.AppIni.GetString("Internet", "ConnectionTestUrl", "http://localhost/"));
-=======
-			Uri URI = new Uri(RENVATRA.Properties.Settings.Default.renvatra_globals_ConnectionTestUri);
->>>>>>> issue12
 			WebRequest webReq = null;
 			WebResponse webResp = null;
 

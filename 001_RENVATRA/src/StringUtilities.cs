@@ -10,22 +10,12 @@ namespace RENVATRA
 	public static class StringUtilities
 	{
 		/// <summary>
-<<<<<<< HEAD
 		/// Prepares text for matching, indexing or plain-text output. removeTags drops the XML or
 		/// HTML tags, a tag between two words parting them by one space; toLower lower-cases the
 		/// text; toAscii replaces each character with its ASCII form (ToAscii), so accented letters
 		/// and typographic quotes match their plain forms. Null gives "".
 		/// </summary>
 		public static string ProcessString(this string text, bool removeTags, bool toLower, bool toAscii)
-=======
-		/// Prepares text for matching or for plain-text output. toAscii replaces each character
-		/// with its ASCII form (ToAscii), removePunctuation drops every character that is no
-		/// letter, digit, white space or apostrophe, and toLower lower-cases it. Null gives "".
-		/// Search text (DataUtilities.GetIndexableText) keeps its punctuation, because quotes,
-		/// parentheses, hyphens, colons and wildcards are search syntax.
-		/// </summary>
-		public static string ProcessString(this string text, bool toAscii, bool removePunctuation, bool toLower)
->>>>>>> issue7
 		{
 			if (string.IsNullOrEmpty(text))
 				return "";
