@@ -35,7 +35,7 @@ namespace RENVATRA.Xml
 		public bool AppendText(string text)
 		{
 			if (text != null)
-				this.text.Append(XmlParser.UnescapeNonXmlText(text));
+				this.text.Append(XamlParser.ConvertEscapeCodesToUnicode(text));
 			return true;
 		}
 
