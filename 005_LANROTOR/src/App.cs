@@ -132,9 +132,9 @@ namespace LANROTOR {
         Dispatcher.InvokeSafe(InitDatabases);
         // The list may hold nulls. The progress total skips null modules, but OpenDatabases reads
         // every entry, so a null module fails there.
-        IList<IModule> modules = new List<IModule> { Globals.SystemModule, Globals.DefaultBible };
-        modules.Add(Globals.Hymnals);
-        modules.Add(Globals.Lectionaries);
+        List<IModule> modules = new List<IModule> { Globals.SystemModule, Globals.DefaultBible };
+        modules.AddRange(Globals.Hymnals);
+        modules.AddRange(Globals.Lectionaries);
         modules.Add(Globals.User);
         double maximum = 0;
         foreach (IModule m in modules) {
@@ -901,7 +901,7 @@ namespace LANROTOR {
           containsLicenseCopyright = true;
           if (!permissions.Contains(copyright)) {
             Permission p = new Permission(copyright);
-            p.PermissionType = PermissionType.LANROTOR20;
+            p.PermissionType = PermissionType.Auto;
             p.LicenseName = "LANROTOR Hymn License .NET";
             p.LicenseNumber = Preferences.HymnLicenseNumber;
             permissions.Add(p);
@@ -1143,7 +1143,7 @@ namespace LANROTOR {
       IPackage csu = lep.Package;
         if (UseHymnLicense) {
           if (csu is HymnPackage) {
-            permission.PermissionType = PermissionType.LanrotorHymnLicense;
+            permission.PermissionType = PermissionType.Auto;
             permission.LicenseName = "LANROTOR Hymn License .NET";
             permission.LicenseNumber = Globals.Preferences.HymnLicenseNumber;
             return true;
