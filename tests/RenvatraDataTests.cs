@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using RENVATRA.Data;
+using RENVATRA.Data.Migration;
 using Xunit;
 
 namespace LANROTOR.Tests {
@@ -97,6 +98,66 @@ namespace LANROTOR.Tests {
             Assert.Equal(new byte[] { 0, 255 }, value);
             Assert.False("twelve".TryParsingToType(typeof(int), out value));
             Assert.Null(value);
+        }
+
+        [Fact]
+        public void Migration_DiffsRoundTripThroughAPackage() {
+            var table = new dTable { TableName = "Hymn" };
+            table.ReadCommands("UPDATE [Hymn] SET [name]='a;b';\nDELETE FROM [Hymn] WHERE [id]=1");
+            Assert.Equal(2, table.Commands.Count);
+            Assert.Equal("UPDATE [Hymn] SET [name]='a;b';", table.Commands[0]);
+            var module = new dModule { DatabaseName = "Hymns" };
+            module.TableDiffs.Add(table);
+
+            var stream = new MemoryStream();
+            MigrationUtilities.SaveDiffs(new[] { module }, stream, null);
+            stream.Position = 0;
+            List<dModule> read;
+            Assert.True(MigrationUtilities.ReadDiffs(stream, out read, null));
+
+            Assert.Equal("Hymns", read[0].DatabaseName);
+            Assert.Equal("Hymn", read[0].TableDiffs[0].TableName);
+            Assert.Equal(2, read[0].TableDiffs[0].Commands.Count);
+            Assert.EndsWith("WHERE [id]=1", read[0].TableDiffs[0].Commands[1].Trim());
+        }
+
+        [Fact]
+        public void SqlLiteral_TruncatesBeforeDoublingQuotes() {
+            Assert.Equal("N'ab'''", DataUtilities.FormatSQLValue("ab'cd", typeof(string), 3));
+            Assert.Equal("Null", DataUtilities.FormatSQLValue(DBNull.Value, typeof(string), 3));
+            Assert.Equal("1.5", DataUtilities.FormatSQLValue(1.5));
+        }
+
+        [Fact]
+        public void DatabaseState_ReadsBackAndRejectsOverflow() {
+            var when = new DateTime(2024, 3, 31, 10, 30, 0, DateTimeKind.Utc);
+            string state = DataUtilities.PreSaveState(when.Ticks / TimeSpan.TicksPerSecond);
+            Assert.Equal(when, DataUtilities.ReadState(state));
+
+            // 1844674407371 seconds overflow a long of ticks and would wrap to a small valid value.
+            DateTime date;
+            Assert.False(DataUtilities.TryReadingState(1844674407371L, out date));
+            Assert.Equal(DateTime.MinValue, date);
+        }
+
+        [Fact]
+        public void TableSchema_RepairAltersAndAddsColumnsWithoutDroppingARenamedCase() {
+            var actual = new TableSchema { Name = "Hymn" };
+            actual.Fields.Add(new RecordFieldSchema("ID", typeof(Guid), true, false));
+            actual.Fields.Add(new RecordFieldSchema("title", typeof(string), 50));
+            actual.Fields.Add(new RecordFieldSchema("obsolete", typeof(int)));
+            var intended = new TableSchema { Name = "Hymn" };
+            intended.Fields.Add(new RecordFieldSchema("id", typeof(Guid), true, false));
+            intended.Fields.Add(new RecordFieldSchema("title", typeof(string), 100));
+            intended.Fields.Add(new RecordFieldSchema("tune", typeof(Guid)));
+
+            string sql = string.Join("\n", actual.GetAlterSchemaCommands(intended));
+
+            Assert.Contains("DROP COLUMN [obsolete]", sql);
+            Assert.DoesNotContain("DROP COLUMN [ID]", sql);
+            Assert.DoesNotContain("ADD [id]", sql);
+            Assert.Contains("ALTER COLUMN [title]", sql);
+            Assert.Contains("ADD [tune]", sql);
         }
     }
 }
