@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using LANROTOR;
+using LANROTOR.Data;
+using RENVATRA;
 using Xunit;
 
 namespace LANROTOR.Tests {
@@ -46,6 +48,38 @@ namespace LANROTOR.Tests {
             Assert.DoesNotContain("<", saved);
             Assert.DoesNotContain("\n", saved);
             Assert.Equal("a<b & \"c\" &lt;d", Script.PreLoadSpecialCharacters(saved));
+        }
+    
+        [Fact]
+        public void Holiday_DateFormulasFollowTheChurchYear() {
+            var year = new Year(DateTime.Today.Year);
+            // Advent begins on the fourth Sunday before Christmas; Pentecost is seven weeks after Easter.
+            Assert.Equal(year.AdventOne, Holiday.EvaluateFormulaForDate("Fourth Sunday before Christmas"));
+            Assert.Equal(year.Easter.AddDays(49), Holiday.EvaluateFormulaForDate("Seventh Sunday after Easter"));
+            Assert.Equal(new DateTime(year.year, 1, 6), Holiday.EvaluateFormulaForDate("January 6"));
+            Assert.Null(Holiday.AssertDateFormulaIsValid("First Sunday after Epiphany"));
+            Assert.NotNull(Holiday.AssertDateFormulaIsValid("First Blursday after Easter"));
+            Assert.NotNull(Holiday.AssertDateFormulaIsValid("Second Sunday after Smarch 3"));
+        }
+
+        [Fact]
+        public void Holiday_NameFormulasCountWeeksSinceEaster() {
+            var easter = new Year(2024).Easter;
+            string formula = "{\"The \" ordinal weeks_since_easter + 1 \" Sunday of Easter\"}";
+            Assert.Equal("The Third Sunday of Easter", Holiday.EvaluateFormulaForName(formula, easter.AddDays(14)));
+            Assert.Equal("Plain name", Holiday.EvaluateFormulaForName("Plain name", easter));
+            // On Easter itself no week has passed, which the formula rejects.
+            Assert.NotNull(Holiday.AssertNameFormulaIsValid("{ordinal weeks_since_easter \" Sunday\"}", easter));
+        }
+
+        [Fact]
+        public void Globals_LicenceNumbersAndKeysAreRefusedUnlessWellFormed() {
+            Assert.True(Globals.IsLicenseNumberValid("123456789"));
+            Assert.False(Globals.IsLicenseNumberValid("12345678"));
+            Assert.False(Globals.IsLicenseNumberValid("12345678a"));
+            Assert.False(Globals.IsLicenseNumberValid(null));
+            Assert.False(Globals.IsKeyValid("9ax25bjp"));
+            Assert.False(Globals.IsKeyValid("9AX25BJ"));
         }
     }
 }

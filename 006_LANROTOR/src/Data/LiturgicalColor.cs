@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Media;
 
 namespace LANROTOR.Data
 {
@@ -9,39 +8,29 @@ namespace LANROTOR.Data
 	/// </summary>
 	public sealed class LiturgicalColor
 	{
-		public static readonly LiturgicalColor None = new LiturgicalColor("None", Colors.Transparent);
-		public static readonly LiturgicalColor White_Christmas = new LiturgicalColor("White", Colors.White);
-		public static readonly LiturgicalColor Blue = new LiturgicalColor("Blue", Colors.Blue);
-		public static readonly LiturgicalColor Green = new LiturgicalColor("Green", Colors.Green);
-		public static readonly LiturgicalColor Purple = new LiturgicalColor("Purple", Colors.Purple);
-		public static readonly LiturgicalColor Red = new LiturgicalColor("Red", Colors.Red);
-		public static readonly LiturgicalColor Scarlet = new LiturgicalColor("Scarlet", Color.FromRgb(0x8B, 0x00, 0x00));
-		public static readonly LiturgicalColor Rose = new LiturgicalColor("Rose", Color.FromRgb(0xE3, 0x84, 0x9B));
-		public static readonly LiturgicalColor Black = new LiturgicalColor("Black", Colors.Black);
-		public static readonly LiturgicalColor Gold = new LiturgicalColor("Gold", Colors.Gold);
+		public static readonly LiturgicalColor None = new LiturgicalColor("None");
+		public static readonly LiturgicalColor White_Christmas = new LiturgicalColor("White");
+		public static readonly LiturgicalColor Blue = new LiturgicalColor("Blue");
+		public static readonly LiturgicalColor Green = new LiturgicalColor("Green");
+		public static readonly LiturgicalColor Purple = new LiturgicalColor("Purple");
+		public static readonly LiturgicalColor Red = new LiturgicalColor("Red");
+		public static readonly LiturgicalColor Scarlet = new LiturgicalColor("Scarlet");
+		public static readonly LiturgicalColor Rose = new LiturgicalColor("Rose");
+		public static readonly LiturgicalColor Black = new LiturgicalColor("Black");
+		public static readonly LiturgicalColor Gold = new LiturgicalColor("Gold");
 
 		private static readonly LiturgicalColor[] all = { None, White_Christmas, Blue, Green, Purple, Red, Scarlet, Rose, Black, Gold };
 
 		private readonly string name;
-		private readonly Color color;
 
-		private LiturgicalColor(string name, Color color)
+		private LiturgicalColor(string name)
 		{
 			this.name = name;
-			this.color = color;
 		}
 
 		public string Name
 		{
 			get { return name; }
-		}
-
-		/// <summary>
-		/// The colour to paint it with; None is transparent.
-		/// </summary>
-		public Color Color
-		{
-			get { return color; }
 		}
 
 		public override string ToString()
@@ -66,37 +55,6 @@ namespace LANROTOR.Data
 					return c;
 			}
 			return None;
-		}
-
-		private Brush brush;
-
-		/// <summary>
-		/// A frozen brush of the colour (usable on any thread); made on first use or by
-		/// Instantiate.
-		/// </summary>
-		public Brush Brush
-		{
-			get
-			{
-				if (brush == null)
-				{
-					SolidColorBrush b = new SolidColorBrush(color);
-					b.Freeze();
-					brush = b;
-				}
-				return brush;
-			}
-		}
-
-		/// <summary>
-		/// Makes every colour's brush; App.InitializeUI calls it on the UI thread at start.
-		/// </summary>
-		public static void Instantiate()
-		{
-			foreach (LiturgicalColor c in all)
-			{
-				Brush b = c.Brush;
-			}
 		}
 	}
 }
