@@ -218,7 +218,7 @@ namespace LANROTOR.Data
 		private string GetSelectClause(IList<string> words, SearchCommandOperator op, bool allowWildcards)
 		{
 			StringBuilder sb = new StringBuilder();
-			if (op == SearchCommandOperator.AllWordsRequired)
+			if (op == SearchCommandOperator.And)
 			{
 				// The all-words form keeps rows whose verse appears in the INTERSECT of each
 				// word's verse set, so for words "a" and "b" only verses containing both remain.

@@ -107,7 +107,7 @@ namespace LANROTOR.Data
             // AND keeps only objects (record and package ID) that have a row for every verse. One
             // SELECT per verse is INTERSECTed and then joined back to the table. With verses 1 and
             // 2, an object with rows for only verse 1 drops out.
-            if (op == SearchCommandOperator.AND)
+            if (op == SearchCommandOperator.And)
             {
                 strSQL.Append("SELECT [id], [recordsetName], A.[recordID], A.[packageID], [title], [year] FROM [");
                 strSQL.Append(TableName);

@@ -131,30 +131,6 @@ namespace LANROTOR.Data.Packages {
             return package;
         }
 
-        #region Dynamic Properties
-        /// <summary>
-        /// Dynamic properties are the stored properties no class member declares; they are saved
-        /// with the package. A property that is not set reads as "".
-        /// </summary>
-        public string GetDynamicProperty(string name) {
-            string value;
-            return properties.TryGetValue(name, out value) ? value : "";
-        }
-
-        public void SetDynamicProperty(string name, string value) {
-            properties[name] = value ?? "";
-            OnPropertyChanged(name);
-        }
-
-        public void ClearDynamicProperty(string name) {
-            if(properties.Remove(name)) OnPropertyChanged(name);
-        }
-
-        public bool ContainsDynamicProperty(string name) {
-            return properties.ContainsKey(name);
-        }
-        #endregion
-
         public virtual void PopulateScriptureIndex(ScriptureIndex index) { }
         public virtual void PopulateWordIndex(WordIndex index) {
             index.AddText(LongName, this, "Title");

@@ -55,9 +55,9 @@ namespace LANROTOR.Data.Packages
 			get {
 				string result = this.GetDynamicProperty("TuneID");
 
-				// Values not in the 32-character "N" form written by the setter read as Guid.Empty
+				// A missing value, or one not in the 32-character "N" form written by the setter, reads as Guid.Empty
 				// instead of throwing.
-				if( result.Length != 32 ) // The GUID is 32 chars long (in its short version).
+				if( result == null || result.Length != 32 ) // The GUID is 32 chars long (in its short version).
 					return Guid.Empty;
 
 				return new Guid( result );
