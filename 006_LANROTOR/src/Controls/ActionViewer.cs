@@ -280,7 +280,7 @@ namespace LANROTOR.Controls
                 task.Visibility = Visibility.Hidden;
 
                 Children.Add(task);
-                Children.SendToBack(task);
+                this.SendToBack(task);
 
                 // The name is registered so the crossfade storyboard can target the task by name.
                 // Two tasks of the same type would share one name, so the latest one takes the
@@ -371,7 +371,7 @@ namespace LANROTOR.Controls
 
                     task.Visibility = Visibility.Visible;
 
-                    Children.BringToFront(task);
+                    this.BringToFront(task);
                 }
 
                 // Squirrel away for future revelations
@@ -444,7 +444,7 @@ namespace LANROTOR.Controls
             newTask.Opacity = 0d;
             newTask.Visibility = Visibility.Visible;
 
-            Children.BringToFront(newTask);
+            this.BringToFront(newTask);
 
             DoubleAnimation animNew = new DoubleAnimation();
 
@@ -490,7 +490,7 @@ namespace LANROTOR.Controls
             {
                 newTask.Visibility = Visibility.Visible;
 
-                Children.BringToFront(newTask);
+                this.BringToFront(newTask);
             }
 
             if (oldTask != null)

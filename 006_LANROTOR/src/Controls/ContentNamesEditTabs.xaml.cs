@@ -249,7 +249,7 @@ namespace LANROTOR.Controls
         {
             if (this.contentPackage == null) return;
             AddContentNameDialog dialog = new AddContentNameDialog(this.contentPackage.AttachedModule, this.contentPackage);
-            dialog.Owner = this.FindWindow();
+            dialog.Owner = Window.GetWindow(this);
             // we call refresh on the content names
             if (dialog.ShowDialog().Value)
             {

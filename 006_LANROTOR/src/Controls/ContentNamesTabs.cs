@@ -427,7 +427,7 @@ namespace LANROTOR.Controls {
             if(dropTarget == null) return;
             UIElementCollection children = Panel.Children;
             int index = children.IndexOf(dropTarget);
-            if(GetDropAction(dropTarget) == DropAction.Right) index++;
+            if(GetDropAction(dropTarget) == DropAction.After) index++;
             if(insertionIndex >= 0 && insertionIndex < index) {
                 --index;
             }
@@ -506,8 +506,8 @@ namespace LANROTOR.Controls {
         private DropAction GetDropAction(TabButton dropTarget) {
             Point mousePosition = MouseUtilities.GetMousePosition(dropTarget);
             double width = dropTarget.ActualWidth;
-            if(mousePosition.X < width/2) return DropAction.Left;
-            return DropAction.Right;
+            if(mousePosition.X < width/2) return DropAction.Before;
+            return DropAction.After;
         }
 
         #endregion

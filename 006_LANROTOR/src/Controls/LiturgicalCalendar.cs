@@ -124,7 +124,7 @@ namespace LANROTOR.Controls
 
 				foreach (HolidayInstance holiday in this.churchYear)
 				{
-					if (holiday.Type == HolidayType.LiturgicalHoliday)
+					if (holiday.Type == HolidayType.Seasonal)
 					{
 						if (holiday.dayOfYear == cday)
 							this.holidayOfLastSunday = holiday;
@@ -180,7 +180,7 @@ namespace LANROTOR.Controls
 						// after it. The next Sunday is the liturgical holiday exactly seven days
 						// later. These fields carry over between calls, so the values each day
 						// receives depend on the order in which cells are refreshed.
-						if (this.holidaysThisMonth[i].Type == HolidayType.LiturgicalHoliday)
+						if (this.holidaysThisMonth[i].Type == HolidayType.Seasonal)
 						{
 							this.holidayOfLastSunday = this.holidaysThisMonth[i];
 							if (this.churchYear != null)
@@ -190,7 +190,7 @@ namespace LANROTOR.Controls
 								{
 									if (this.churchYear[index].dayOfYear == day.dayOfYear + 7)
 									{
-										if (this.churchYear[index].Type == HolidayType.LiturgicalHoliday)
+										if (this.churchYear[index].Type == HolidayType.Seasonal)
 										{
 											this.holidayOfNextSunday = this.churchYear[index];
 											break;

@@ -45,7 +45,7 @@ namespace LANROTOR.Controls
 				// Clearing the package hides the shown viewer and resets the selection without
 				// raising SelectedContentNameChanged.
 				if (value == null && this.editor != null)
-					ShowViewer(selectedName = null);
+					{ selectedName = null; ShowViewer(null); }
 		   }
 		}
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using RENVATRA.Controls;
 
 namespace LANROTOR.Controls
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Resources;
+using System.Windows.Threading;
 using System.ComponentModel;
 using RENVATRA.Controls;
 using LANROTOR.Data;

@@ -38,10 +38,10 @@ namespace LANROTOR.Controls
 
             machineName = Environment.MachineName;
             Assembly assemb = Assembly.GetAssembly(typeof(SqlServersList));
-            local_computer_icon = RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.local_computer.png"));
-            local_computer_with_lanrotor_icon = RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.local_computer_with_lanrotor.png"));
-            remote_computer_icon = RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.remote_computer.png"));
-            remote_computer_with_lanrotor_icon = RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.remote_computer_with_lanrotor.png"));
+            local_computer_icon = (BitmapImage)RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.local_computer.png"));
+            local_computer_with_lanrotor_icon = (BitmapImage)RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.local_computer_with_lanrotor.png"));
+            remote_computer_icon = (BitmapImage)RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.remote_computer.png"));
+            remote_computer_with_lanrotor_icon = (BitmapImage)RENVATRA.Imaging.ImageSerializationUtilities.LoadBitmap(assemb.GetManifestResourceStream("LANROTOR.Resources.remote_computer_with_lanrotor.png"));
         }
 
         #region Events

@@ -416,7 +416,7 @@ namespace LANROTOR.Controls
                         Mouse.OverrideCursor = Cursors.Wait;
                         try
                         {
-                            bitmap = ImageSerializationUtilities.LoadBitmap(dialog.FileName);
+                            bitmap = (BitmapImage)ImageSerializationUtilities.LoadBitmap(dialog.FileName);
                         }
                         finally
                         {

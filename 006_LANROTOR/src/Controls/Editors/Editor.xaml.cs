@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using RENVATRA;
 using RENVATRA.Controls;
 using RENVATRA.Data;

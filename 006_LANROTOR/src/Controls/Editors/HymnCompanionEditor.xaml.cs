@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using RENVATRA;
 using LANROTOR.Data;
+using RENVATRA.Data;
 using System.ComponentModel;
 using RENVATRA.Dialogs;
 

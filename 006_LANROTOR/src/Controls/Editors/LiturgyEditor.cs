@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Markup;
+using System.Windows.Threading;
 using System.Xml.Linq;
 using RENVATRA;
 using RENVATRA.Controls;
@@ -320,7 +322,7 @@ namespace LANROTOR.Controls.Editors {
 
 		private bool EditLiturgyElement(ILiturgyElement element) {
 			var dialog = new LiturgyElementEditorDialog(element);
-			dialog.Owner = this.FindWindow();
+			dialog.Owner = Window.GetWindow(this);
 			dialog.AllowedElementTypes = allowedTypes;
 			dialog.ShowAdvancedOptions = showAdvancedOptions;
 			if (dialog.ShowDialog().Value) {
@@ -465,7 +467,7 @@ namespace LANROTOR.Controls.Editors {
 			if (this.textXML == null) { return; }
 			string xml = "";
 			if (this.liturgy != null) {
-				xml = XmlObjectSerializer.WriteObject(this.liturgy.elements);
+				xml = XmlObjectSerializer.WriteObject((IXmlObject)this.liturgy.elements);
 				xml = XmlParser.AddCosmeticWhiteSpace(xml);
 			}
 			this.Dispatcher.InvokeSafe(() => {
@@ -570,7 +572,7 @@ namespace LANROTOR.Controls.Editors {
 			// formats.
 			filters.Insert(0, new FilterEntry("LANROTOR Data File", new string[] { "lsbx" }, true));
 			var dialog = new CommonDialog { Filter = filters };
-			dialog.ShowSave(this.FindWindow(), (fileName) => {
+			dialog.ShowSave(Window.GetWindow(this), (fileName) => {
 				this.SaveLiturgy(fileName);
 			});
 		}
@@ -586,7 +588,7 @@ namespace LANROTOR.Controls.Editors {
 				}
 			}
 			else {
-				this.viewer.Document.Save(fileName, this.styleProvider.Stylesheet, new PaperSettings());
+				this.viewer.Document.Save(fileName, this.styleProvider.Stylesheet, new PaperSettings(), new DocumentInfo());
 			}
 		}
 

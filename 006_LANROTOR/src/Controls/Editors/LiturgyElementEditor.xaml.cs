@@ -10,6 +10,7 @@ using LANROTOR.Dialogs;
 using System.ComponentModel;
 using RENVATRA.Controls;
 using LANROTOR.Data;
+using RENVATRA.Data;
 using LANROTOR.Data.Packages;
 
 #endregion
@@ -223,7 +224,7 @@ namespace LANROTOR.Controls.Editors
 			{
 				LANROTOR.Data.LiturgyElement.CopyValues
 					(originalLiturgyElement, liturgyElement, false);
-				liturgyElement.Attach(originalLiturgyElement.Record);
+				((IAttachableObject)liturgyElement).Attach(((IAttachableObject)originalLiturgyElement).Record);
 
 				// packages is the working list of all suggested packages of any kind; ListPackages
 				// filters it per type into liturgyElement.SuggestedPackages, so switching type and
@@ -435,8 +436,8 @@ namespace LANROTOR.Controls.Editors
 					templatePackage = StaticPackage.Create();
 					templatePackage.Name = "Template";
 					templatePackage.SetContent(templatePackage.QueryContentNames()[0], EmptyTemplatePackage);
-					if (liturgyElement.IsAttached)
-						templatePackage.Attach(liturgyElement.Record);
+					if (((IAttachableObject)liturgyElement).IsAttached)
+						templatePackage.Attach(((IAttachableObject)liturgyElement).Record);
 					liturgyElement.TemplatePackage = new LiturgyElementPackage(templatePackage);
 				}
 				editor.Package = templatePackage;
@@ -781,8 +782,8 @@ namespace LANROTOR.Controls.Editors
 		private ITreeNode AddStaticPackage()
 		{
 			StaticPackage package = StaticPackage.Create();
-			if (liturgyElement.IsAttached)
-				package.Attach(liturgyElement.Record);
+			if (((IAttachableObject)liturgyElement).IsAttached)
+				package.Attach(((IAttachableObject)liturgyElement).Record);
 
 			string name = textName.Text;
 			package.Name = name;
@@ -812,7 +813,7 @@ namespace LANROTOR.Controls.Editors
 		private ITreeNode AddHymnPackage()
 		{
 			ChooseHymnDialog dialog = new ChooseHymnDialog();
-			dialog.Owner = this.FindWindow();
+			dialog.Owner = Window.GetWindow(this);
 			if (dialog.ShowDialog().Value)
 			{
 				HymnPackageLink package = new HymnPackageLink(dialog.SelectedHymn);
@@ -827,7 +828,7 @@ namespace LANROTOR.Controls.Editors
 		private ITreeNode AddCollectPackage()
 		{
 			ChooseCollectDialog dialog = new ChooseCollectDialog(owner==null?null:owner.Module);
-			dialog.Owner = this.FindWindow();
+			dialog.Owner = Window.GetWindow(this);
 			if (dialog.ShowDialog().Value)
 			{
 				CollectPackageLink package = new CollectPackageLink(dialog.SelectedCollect);
@@ -842,7 +843,7 @@ namespace LANROTOR.Controls.Editors
 		private ITreeNode AddReadingPackage()
 		{
 			ChooseReadingDialog dialog = new ChooseReadingDialog();
-			dialog.Owner = this.FindWindow();
+			dialog.Owner = Window.GetWindow(this);
 			if (dialog.ShowDialog().Value)
 			{
 				ReadingPackage package = new ReadingPackage();
@@ -895,7 +896,7 @@ namespace LANROTOR.Controls.Editors
 		{
 			if (this.selectedHymnPackage == null) return;
 			ChooseStanzasDialog dialog = new ChooseStanzasDialog(this.selectedHymnPackage.HymnPackage.Stanzas);
-			dialog.Owner = this.FindWindow();
+			dialog.Owner = Window.GetWindow(this);
 			dialog.SelectedStanzas = this.selectedLEP.SelectedStanzas;
 			if (dialog.ShowDialog().Value)
 			{
@@ -906,7 +907,7 @@ namespace LANROTOR.Controls.Editors
 
 		private void editor_SelectedContentNameChanged(object sender, EventArgs e)
 		{
-			string name = this.editor.SelectedName;
+			var name = this.editor.SelectedName;
 		}
 
 		/// <summary>

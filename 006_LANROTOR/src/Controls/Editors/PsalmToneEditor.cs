@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using LANROTOR.Data;
+using RENVATRA.Data;
 using RENVATRA;
 using LANROTOR.Dialogs;
 using RENVATRA.Dialogs;

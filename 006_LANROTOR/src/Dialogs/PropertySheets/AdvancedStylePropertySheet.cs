@@ -54,8 +54,8 @@ namespace LANROTOR.Dialogs.PropertySheets
             // Setting IsChecked and the text below raises the change handlers. The flag keeps them
             // from changing LetterCase, Prefix or Suffix while the style is being displayed.
             isPropertyInternallySet = true;
-            checkAllCaps.IsChecked = (style.LetterCase == LetterCase.UpperCase);
-            checkAllLower.IsChecked = (style.LetterCase == LetterCase.LowerCase);
+            checkAllCaps.IsChecked = (style.LetterCase == LetterCase.Upper);
+            checkAllLower.IsChecked = (style.LetterCase == LetterCase.Lower);
             textPrefix.SetText(style.Prefix);
             textSuffix.SetText(style.Suffix);
             isPropertyInternallySet = false;
@@ -113,7 +113,7 @@ namespace LANROTOR.Dialogs.PropertySheets
                 return;
 
             // Unchecking leaves LetterCase as None, not as the other case.
-            style.LetterCase = checkAllCaps.IsChecked == true ? LetterCase.UpperCase : LetterCase.None;
+            style.LetterCase = checkAllCaps.IsChecked == true ? LetterCase.Upper : LetterCase.Normal;
         }
 
         private void checkAllLower_CheckedChanged(object sender, RoutedEventArgs e)
@@ -132,7 +132,7 @@ namespace LANROTOR.Dialogs.PropertySheets
             if (style == null)
                 return;
 
-            style.LetterCase = checkAllLower.IsChecked == true ? LetterCase.LowerCase : LetterCase.None;
+            style.LetterCase = checkAllLower.IsChecked == true ? LetterCase.Lower : LetterCase.Normal;
         }
 
         private void checkKeepCaptionWithNext_CheckedChanged(object sender, RoutedEventArgs e)
