@@ -157,9 +157,7 @@ namespace RENVATRA
 
 		private static Exception TestConnection()
 		{
-			// The address to try comes from the application's settings; without one it is this
-			// machine.
-			Uri URI = new Uri(AppUtilities.AppIni.GetString("Internet", "ConnectionTestUrl", "http://localhost/"));
+			Uri URI = new Uri(RENVATRA.Properties.Settings.Default.renvatra_globals_ConnectionTestUri);
 			WebRequest webReq = null;
 			WebResponse webResp = null;
 

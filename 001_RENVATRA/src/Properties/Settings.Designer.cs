@@ -44,6 +44,19 @@ namespace RENVATRA.Properties {
                 return ((string)(this["renvatra_globals_UpdateWebServices_UpdateServices2"]));
             }
         }
+        
+        /// <summary>
+        /// The address Internet.AssertInternetConnection fetches to test the connection; by default
+        /// this machine, the real host belongs in the application's .config (applicationSettings).
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/")]
+        public string renvatra_globals_ConnectionTestUri {
+            get {
+                return ((string)(this["renvatra_globals_ConnectionTestUri"]));
+            }
+        }
     }
 }
 #pragma warning restore 1591
