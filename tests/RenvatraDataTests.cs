@@ -185,5 +185,12 @@ namespace LANROTOR.Tests {
             Assert.Equal(new[] { "Holy", "holy", "Spirit's", "well", "known" },
                 DataUtilities.GetIndexWords("<Paragraph>Holy, holy!</Paragraph><Paragraph>the Spirit\u2019s well-known, holy</Paragraph>"));
         }
+
+        [Fact]
+        public void CleanSQL_HidesLongBinaryLiteralsAtEitherEnd() {
+            string hex = "0x" + new string('A', 30);
+            Assert.Equal("[hex], 0x12)", Notes.CleanSQL(hex + ", 0x12)"));
+            Assert.Equal("SET [value]=[hex]", Notes.CleanSQL("SET [value]=" + hex));
+        }
     }
 }

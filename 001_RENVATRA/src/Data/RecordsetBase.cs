@@ -19,15 +19,14 @@ namespace RENVATRA.Data
 	{
         /// <summary>
         /// Replaces every 0x literal of more than 20 letters or digits after its start with
-        /// "[hex]", to keep long binary values out of logged SQL. Detection only starts when the 0
-        /// is not at index 0.
+        /// "[hex]", to keep long binary values out of logged SQL, wherever it stands in the text.
         /// </summary>
         public static string CleanSQL(string sql)
         {
             int start = -1;
-            for (int i = 0; i < sql.Length; i++)
+            for (int i = 0; i <= sql.Length; i++)
             {
-                if (start > 0 && !char.IsLetterOrDigit(sql[i]))
+                if (start >= 0 && (i == sql.Length || !char.IsLetterOrDigit(sql[i])))
                 {
                     int count = i - start;
                     if (count > 20)
@@ -39,7 +38,7 @@ namespace RENVATRA.Data
                     }
                     start = -1;
                 }
-                if (sql[i] == 'x' && i > 0 && sql[i - 1] == '0')
+                if (i < sql.Length && sql[i] == 'x' && i > 0 && sql[i - 1] == '0')
                 {
                     start = i - 1;
                 }
@@ -1284,9 +1283,6 @@ namespace RENVATRA.Data
 				record.RevertFields();
 				if (record._isDeleted)
 				{
-					// This takes the first entry of DeletedList, not necessarily the record passed
-					// in.
-					record = DeletedList[0];
 					Add(record);
 				}
 			}
