@@ -46,11 +46,12 @@ namespace RENVATRA.Properties {
         }
         
         /// <summary>
-        /// The address Internet.AssertInternetConnection fetches to test the connection.
+        /// The address Internet.AssertInternetConnection fetches to test the connection; by default
+        /// this machine, the real host belongs in the application's .config (applicationSettings).
         /// </summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://connectiontest.example/")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/")]
         public string renvatra_globals_ConnectionTestUri {
             get {
                 return ((string)(this["renvatra_globals_ConnectionTestUri"]));
