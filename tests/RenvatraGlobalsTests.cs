@@ -109,5 +109,27 @@ namespace LANROTOR.Tests {
             Assert.False(AppUtilities.TryParsingVersion("2.5.12345", ref version));
             Assert.Equal(-1, version);
         }
+
+        [Fact]
+        public void CompareCollections_CountsDuplicates() {
+            Assert.True(CollectionUtilities.CompareCollections(new[] { "a", "b", "a" }, new[] { "a", "a", "b" }));
+            Assert.False(CollectionUtilities.CompareCollections(new[] { "a", "a", "b" }, new[] { "a", "b", "b" }));
+        }
+
+        [Fact]
+        public void UndoHistory_DoingAfterAnUndoDropsTheRedoBranch() {
+            var history = new UndoHistory<string>();
+            history.Do("A");
+            history.Do("B");
+            history.Do("C");
+            Assert.Equal("B", history.Undo());
+            history.Do("D");
+            Assert.False(history.CanRedo);
+            Assert.Equal(new[] { "A", "B", "D" }, history);
+            Assert.Equal("B", history.Undo());
+            Assert.Equal("A", history.Undo());
+            Assert.False(history.CanUndo);
+            Assert.Throws<Exception>(() => history.Undo());
+        }
     }
 }

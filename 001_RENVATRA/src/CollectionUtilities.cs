@@ -8,8 +8,8 @@ namespace RENVATRA
 		#region Public Methods
 
 		/// <summary>
-		/// Equal counts and every item of collection1 found in collection2; duplicates are not
-		/// counted, so [a,a,b] matches [a,b,b].
+		/// Equal counts and each item of collection1 matched by an item of collection2 not matched
+		/// before, in any order; duplicates count, so [a,a,b] does not match [a,b,b].
 		/// </summary>
 		public static bool CompareCollections(IList collection1, IList collection2)
 		{
@@ -17,13 +17,15 @@ namespace RENVATRA
 				return false;
 
 			bool foundMatch = true;
+			bool[] matched = new bool[collection2.Count];
 			foreach (var item1 in collection1)
 			{
 				foundMatch = false;
 				for (int i = 0; i < collection2.Count; i++)
 				{
-					if (object.Equals(item1, collection2[i]))
+					if (!matched[i] && object.Equals(item1, collection2[i]))
 					{
+						matched[i] = true;
 						foundMatch = true;
 						break;
 					}
