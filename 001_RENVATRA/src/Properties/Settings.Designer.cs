@@ -18,7 +18,7 @@ namespace RENVATRA.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://services-host.example/services/exception.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/services/exception.asmx")]
         public string lanrotor_globals_ExceptionServices_ExceptionServices {
             get {
                 return ((string)(this["lanrotor_globals_ExceptionServices_ExceptionServices"]));
@@ -27,7 +27,7 @@ namespace RENVATRA.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.SpecialSetting(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://services-host.example/services/2.0/feedback.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/services/2.0/feedback.asmx")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public string renvatra_globals_FeedbackWebServices_FeedbackServices {
             get {
@@ -38,7 +38,7 @@ namespace RENVATRA.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSetting(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://services-host.example/services/2.0/update.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/services/2.0/update.asmx")]
         public string renvatra_globals_UpdateWebServices_UpdateServices2 {
             get {
                 return ((string)(this["renvatra_globals_UpdateWebServices_UpdateServices2"]));
