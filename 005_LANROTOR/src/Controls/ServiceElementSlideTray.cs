@@ -102,6 +102,14 @@ namespace LANROTOR.Controls
 			}
 		}
 
+		/// <summary>
+		/// Stops following the element's slides, so the tray no longer raises SlidesChanged.
+		/// </summary>
+		public void Dispose()
+		{
+			this.sesc.SlidesChanged -= sesc_SlidesChanged;
+		}
+
 		#endregion
 
 		#region Event Handlers
