@@ -60,6 +60,13 @@ namespace LANROTOR.Dialogs.PropertySheets
 			return base.ValidateControl();
 		}
 
+		/// <summary>
+		/// The wizard reverts the preferences themselves on Cancel, so the sheet has nothing to undo.
+		/// </summary>
+		public void RevertProperties()
+		{
+		}
+
 		public void SaveProperties()
 		{
 			// set the value

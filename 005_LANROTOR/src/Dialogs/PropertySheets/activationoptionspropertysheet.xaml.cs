@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using RENVATRA;
 using RENVATRA.Controls;
 using RENVATRA.IO;
-using RENVATRA.Windows;
 using LANROTOR.Dialogs.PropertySheets;
 using Microsoft.Win32;
 
@@ -116,9 +115,14 @@ namespace LANROTOR.Dialogs.PropertySheets
 
         public void DisplayProperties()
         {
-            // Casts App.Preferences to RenvatraApplicationPreferences; if it is another type, the
-            // cast yields null and reading CustomerNumber throws.
-            this.textCustomerNumber.SetText((App.Preferences as RenvatraApplicationPreferences).CustomerNumber);
+            this.textCustomerNumber.SetText(App.Preferences.CustomerNumber);
+        }
+
+        /// <summary>
+        /// The wizard reverts the preferences themselves on Cancel, so the sheet has nothing to undo.
+        /// </summary>
+        public void RevertProperties()
+        {
         }
 
         public void SaveProperties()
@@ -126,7 +130,7 @@ namespace LANROTOR.Dialogs.PropertySheets
             // The number is written back only when its box is visible, so a number typed before
             // switching to Later or Home Edition is dropped.
             if (groupCustomerNumber.Visibility == Visibility.Visible)
-                (App.Preferences as RenvatraApplicationPreferences).CustomerNumber = this.textCustomerNumber.Text;
+                App.Preferences.CustomerNumber = this.textCustomerNumber.Text;
         }
 
         protected override void OnValidateControl(System.ComponentModel.CancelEventArgs e)

@@ -50,6 +50,13 @@ namespace LANROTOR.Dialogs.PropertySheets
             wasInitialized = true;
         }
 
+        /// <summary>
+        /// The wizard reverts the preferences themselves on Cancel, so the sheet has nothing to undo.
+        /// </summary>
+        public void RevertProperties()
+        {
+        }
+
         public void SaveProperties()
         {
             // Without this guard, saving a sheet that was never displayed would overwrite
