@@ -5,7 +5,6 @@ using System.ComponentModel;
 
 using RENVATRA.Controls;
 
-using static LANROTOR.App;
 
 namespace LANROTOR.Dialogs.PropertySheets
 {
@@ -50,7 +49,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 			ClearFlash();
 
 			// The stored preference is three-state; a null value leaves both buttons unchecked.
-			var accepted = Preferences.AcceptedHymnLicenseEula;
+			var accepted = App.Preferences.AcceptedHymnLicenseEula;
 			btnAccept.IsChecked = accepted == true;
 			btnReject.IsChecked = accepted == false;
 		}
@@ -70,7 +69,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 		public void SaveProperties()
 		{
 			// set the value
-			Preferences.AcceptedHymnLicenseEula = IsEulaAccepted;
+			App.Preferences.AcceptedHymnLicenseEula = IsEulaAccepted;
 		}
 
 		protected override void OnValidateControl(CancelEventArgs e)
