@@ -5,7 +5,6 @@ using System.ComponentModel;
 
 using RENVATRA.Controls;
 
-using static LANROTOR.App;
 
 namespace LANROTOR.Dialogs.PropertySheets
 {
@@ -50,7 +49,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 			ClearFlash();
 
 			// The stored preference is three-state; a null value leaves both buttons unchecked.
-			var accepted = Preferences.AcceptedHymnLicenseEula;
+			var accepted = App.Preferences.AcceptedHymnLicenseEula;
 			btnAccept.IsChecked = accepted == true;
 			btnReject.IsChecked = accepted == false;
 		}
@@ -60,10 +59,17 @@ namespace LANROTOR.Dialogs.PropertySheets
 			return base.ValidateControl();
 		}
 
+		/// <summary>
+		/// The wizard reverts the preferences themselves on Cancel, so the sheet has nothing to undo.
+		/// </summary>
+		public void RevertProperties()
+		{
+		}
+
 		public void SaveProperties()
 		{
 			// set the value
-			Preferences.AcceptedHymnLicenseEula = IsEulaAccepted;
+			App.Preferences.AcceptedHymnLicenseEula = IsEulaAccepted;
 		}
 
 		protected override void OnValidateControl(CancelEventArgs e)
