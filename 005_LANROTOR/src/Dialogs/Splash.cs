@@ -34,6 +34,7 @@ namespace LANROTOR.Dialogs
 		private string label = "";
 		private double maximum = 1;
 		private double value;
+		private bool finished;
 
 		public Splash(SplashMethod method)
 		{
@@ -152,8 +153,21 @@ namespace LANROTOR.Dialogs
 			}
 			finally
 			{
-				this.Dispatcher.BeginInvoke(new Action(this.Close));
+				this.Dispatcher.BeginInvoke(new Action(() => {
+					this.finished = true;
+					this.Close();
+				}));
 			}
+		}
+
+		/// <summary>
+		/// The splash closes itself when the method is done; until then it cannot be closed.
+		/// </summary>
+		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+		{
+			if (!this.finished)
+				e.Cancel = true;
+			base.OnClosing(e);
 		}
 	}
 }
