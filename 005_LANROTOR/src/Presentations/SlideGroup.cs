@@ -7,7 +7,6 @@ using RENVATRA;
 using RENVATRA.Drawing;
 using LANROTOR.Data;
 using LANROTOR.Data.Bible;
-using LANROTOR.Services;
 using RENVATRA.Controls;
 using RENVATRA.Documents;
 using System.Windows.Controls;

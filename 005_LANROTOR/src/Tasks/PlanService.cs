@@ -10,7 +10,6 @@ using LANROTOR.Data;
 using LANROTOR.Dialogs;
 using LANROTOR.Rendering;
 using LANROTOR.Rendering.PresentationML;
-using LANROTOR.Services;
 using RENVATRA;
 using RENVATRA.Controls;
 

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using LANROTOR.Drawing;
 using LANROTOR.Util;
 using RENVATRA.Drawing;
-using LANROTOR.Services;
 using RENVATRA;
 using RENVATRA.Controls;
 using Serialize;

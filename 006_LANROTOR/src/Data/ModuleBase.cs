@@ -392,6 +392,7 @@ namespace LANROTOR.Data
 			}
 			return result;
 		}
+
 		/// <summary>
 		/// Installs the SQL Server extension assembly (RENVATRA.Extensions, the ConcatA and
 		/// ConcatCSV aggregates the index queries call as master.dbo.*) into master: the assembly
