@@ -1,5 +1,6 @@
 using System;
 using RENVATRA.Data;
+using LANROTOR.Data.Formats;
 
 namespace LANROTOR.Data
 {
@@ -51,6 +52,27 @@ namespace LANROTOR.Data
 		protected override RecordFieldSchema[] schema
 		{
 			get { return _schema; }
+		}
+
+		/// <summary>
+		/// The formats content of this type can be stored in, the usual one first: text as text
+		/// (plain, with images, in stanzas or as BML), melody and setting as sliced music or
+		/// images, a tune as MIDI. Empty and Title hold no content; other types allow every format.
+		/// </summary>
+		public IContentFormat[] supportedFormats
+		{
+			get
+			{
+				if (this == Empty || this == Title)
+					return new IContentFormat[0];
+				if (this == Text)
+					return new IContentFormat[] { ContentFormats.Text, ContentFormats.TextWithImages, ContentFormats.SlicedText, ContentFormats.Bml };
+				if (this == Melody || this == Setting)
+					return new IContentFormat[] { ContentFormats.SlicedMusic, ContentFormats.TextWithImages };
+				if (this == Tune)
+					return new IContentFormat[] { ContentFormats.Midi };
+				return ContentFormats.GetFormats();
+			}
 		}
 
 		public override string ToString()
