@@ -404,6 +404,16 @@ namespace LANROTOR
 			set { Ini.SetString("Activation", "Edition", value.ToString()); }
 		}
 
+		/// <summary>
+		/// The customer number the activation service and the usage reports identify the user
+		/// by; empty until the user enters one.
+		/// </summary>
+		public string CustomerNumber
+		{
+			get { return Ini.GetString("Activation", "CustomerNumber"); }
+			set { Ini.SetString("Activation", "CustomerNumber", value ?? ""); }
+		}
+
 		public string LiturgyLicenseNumber
 		{
 			get { return Ini.GetString("Activation", "LiturgyLicenseNumber"); }
