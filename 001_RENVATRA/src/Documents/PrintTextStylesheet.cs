@@ -8,6 +8,8 @@ namespace RENVATRA.Documents
 	public class PrintTextStylesheet : TextStylesheet
 	{
 		private bool forceText;
+		private int linesAfterCaption;
+		private SubcaptionSeparator subcaptionSeparator = SubcaptionSeparator.Colon;
 
 		/// <summary>
 		/// When set, elements shown with this sheet use their text, not their music or setting.
@@ -18,17 +20,41 @@ namespace RENVATRA.Documents
 			set { if (forceText != value) { forceText = value; OnPropertyChanged("ForceText"); } }
 		}
 
+		/// <summary>
+		/// Empty lines written after a heading or rubric.
+		/// </summary>
+		public int LinesAfterCaption
+		{
+			get { return linesAfterCaption; }
+			set { if (linesAfterCaption != value) { linesAfterCaption = value; OnPropertyChanged("LinesAfterCaption"); } }
+		}
+
+		/// <summary>
+		/// What stands between a subcaption's number and its title.
+		/// </summary>
+		public SubcaptionSeparator SubcaptionSeparator
+		{
+			get { return subcaptionSeparator; }
+			set { if (subcaptionSeparator != value) { subcaptionSeparator = value; OnPropertyChanged("SubcaptionSeparator"); } }
+		}
+
 		protected override RENVATRA.Xml.XmlAttributeCollection ToAttributes()
 		{
 			RENVATRA.Xml.XmlAttributeCollection attributes = base.ToAttributes();
 			attributes.AddAttributeIf("ForceText", true, forceText);
+			attributes.AddAttributeIf("LinesAfterCaption", linesAfterCaption, linesAfterCaption != 0);
+			attributes.AddAttributeIf("SubcaptionSeparator", subcaptionSeparator, subcaptionSeparator != SubcaptionSeparator.Colon);
 			return attributes;
 		}
 
 		protected override bool TryReadingAttribute(RENVATRA.Xml.XmlAttribute attribute)
 		{
-			if (attribute.Name == "ForceText")
-				return attribute.TryParseBoolean(ref forceText);
+			switch (attribute.Name)
+			{
+				case "ForceText": return attribute.TryParseBoolean(ref forceText);
+				case "LinesAfterCaption": return attribute.TryParseInt32(ref linesAfterCaption);
+				case "SubcaptionSeparator": return attribute.TryParseEnum(ref subcaptionSeparator);
+			}
 			return base.TryReadingAttribute(attribute);
 		}
 
@@ -46,6 +72,8 @@ namespace RENVATRA.Documents
 			PrintTextStylesheet result = new PrintTextStylesheet();
 			CopyTo(result);
 			result.ForceText = ForceText;
+			result.LinesAfterCaption = LinesAfterCaption;
+			result.SubcaptionSeparator = SubcaptionSeparator;
 			return result;
 		}
 
