@@ -192,5 +192,18 @@ namespace LANROTOR.Tests {
             Assert.Equal("[hex], 0x12)", Notes.CleanSQL(hex + ", 0x12)"));
             Assert.Equal("SET [value]=[hex]", Notes.CleanSQL("SET [value]=" + hex));
         }
+
+        [Fact]
+        public void XmlObject_RoundTripsAttributesAndTheDefaultCollection() {
+            var module = new dModule { DatabaseName = "Hymns", TargetState = "3.1" };
+            module.TableDiffs.Add(new dTable());
+            module.TableDiffs.Add(new dTable());
+
+            dModule copy = XmlObjectSerializer.ParseObject<dModule>(XmlObjectSerializer.WriteObject(module), null);
+
+            Assert.Equal("Hymns", copy.DatabaseName);
+            Assert.Equal("3.1", copy.TargetState);
+            Assert.Equal(2, copy.TableDiffs.Count);
+        }
     }
 }
