@@ -13,5 +13,9 @@ namespace RENVATRA.Documents
         EmDash,
         Tab,
         LineBreak,
+        /// <summary>
+        /// The subcaption stands apart, before the caption text, at the right of its line.
+        /// </summary>
+        BeforeText,
     }
 }
