@@ -43,7 +43,9 @@ namespace LANROTOR.Data.Search
 			SearchCommandGroup group;
 			ISearchCommandTerm specialTerm;
 
-			text = RENVATRA.Data.DataUtilities.GetIndexableText(text);
+			// Lower case, as the word index stores its words and as the operators and field names
+			// below are written.
+			text = RENVATRA.Data.DataUtilities.GetIndexableText(text).ToLowerInvariant();
 
 			// We use a stack to keep track of the current and active parenthesees.
 			Stack<SearchCommandGroup> stack = new Stack<SearchCommandGroup>();
