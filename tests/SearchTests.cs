@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using LANROTOR.Data;
 using LANROTOR.Data.Indexing;
@@ -65,17 +66,18 @@ namespace LANROTOR.Tests {
 
         // A result whose word hits come from a word index built over its text.
         class TextResult : ISearchResult {
-            readonly string text;
+            readonly string text, recordsetName;
             readonly Index<string, iHit> hits = new Index<string, iHit>();
-            public TextResult(string text) {
+            public TextResult(string text, string recordsetName = "Hymns") {
                 this.text = text;
+                this.recordsetName = recordsetName;
                 WordIndex.AddText(text, (word, hit) => { hit.Word = word; hits.Add(word, hit); });
             }
             public List<iHit> AllHits { get { var all = new List<iHit>(); foreach (var h in hits.Values) all.AddRange(h); return all; } }
             public string Group { get { return "Test"; } }
             public IModule Module { get { return null; } }
             public IPackage Package { get { return null; } }
-            public string RecordsetName { get { return "Hymns"; } }
+            public string RecordsetName { get { return recordsetName; } }
             public IModuleRecord Record { get { return null; } }
             public string Title { get { return text; } }
             public Index<string, iHit> WixHits { get { return hits; } }
@@ -104,6 +106,33 @@ namespace LANROTOR.Tests {
             };
             var matched = results.FilterByPhrase(new List<string> { "hail", "to", "the", "lord's" });
             Assert.Equal("Hail to the Lord's anointed", Assert.Single(matched).Title);
+        }
+    
+        [Fact]
+        public void Index_KeepsOneEntryPerObjectWithAllItsHits() {
+            var index = new WordIndex();
+            var hymn = new ObjectReference("Hymns", System.Guid.NewGuid(), System.Guid.NewGuid());
+            var collect = new ObjectReference("Collects", System.Guid.NewGuid(), System.Guid.NewGuid());
+            index.AddText("Lord, have mercy; Lord, hear", hymn, hit => hit.Field = "");
+            index.AddText("The Lord is my shepherd", collect, hit => hit.Field = "Title");
+            index.AddText("Mercy", hymn, hit => hit.Field = "Title");
+            Assert.Equal(2, index["lord"].Count);
+            Assert.Equal(new[] { 0, 3 }, index["lord"][0].Hits.Select(h => h.WordIndex));
+            var mercy = Assert.Single(index["mercy"]);
+            Assert.True(mercy.Equals(hymn));
+            Assert.Equal(new[] { "", "Title" }, mercy.Hits.Select(h => h.Field));
+            Assert.False(index.Contains("the"));
+        }
+
+        [Fact]
+        public void Filter_KeepsTheRecordsetsOfTheChosenKinds() {
+            var results = new SearchResultCollection {
+                new TextResult("a", "Hymns"), new TextResult("b", "Rites"), new TextResult("c", "Collects"),
+                new TextResult("d", "Holidays"), new TextResult("e", "BibleText"),
+            };
+            Assert.Equal(new[] { "a", "b" }, results.Filter(SearchRecordsetFilter.Hymns | SearchRecordsetFilter.Elements).Select(r => r.Title));
+            Assert.Equal(5, results.Filter(SearchRecordsetFilter.Everything).Count);
+            Assert.Empty(results.Filter(SearchRecordsetFilter.None));
         }
     }
 }
