@@ -29,7 +29,7 @@ namespace LANROTOR.Controls {
 		/// InitializeComponent builds the controls never touch the preview.
 		/// </summary>
 		private bool isLoaded;
-		private SearchRecordsetFilter filter = SearchRecordsetFilter.Any;
+		private SearchRecordsetFilter filter = SearchRecordsetFilter.Everything;
 
 		/// <summary>Create a new instance</summary>
 		public AdvancedSearchPopup() {
@@ -274,7 +274,7 @@ namespace LANROTOR.Controls {
 		}
 
 		private void radioEverything_Checked(object sender, RoutedEventArgs e) {
-			this.SearchRecordsetFilter = SearchRecordsetFilter.Any;
+			this.SearchRecordsetFilter = SearchRecordsetFilter.Everything;
 		}
 
 		private void radioHymns_Checked(object sender, RoutedEventArgs e) {
@@ -286,7 +286,7 @@ namespace LANROTOR.Controls {
 		}
 
 		private void radioCollects_Checked(object sender, RoutedEventArgs e) {
-			this.SearchRecordsetFilter = SearchRecordsetFilter.Prayers;
+			this.SearchRecordsetFilter = SearchRecordsetFilter.Collects;
 		}
 
 		private void radioPropers_Checked(object sender, RoutedEventArgs e) {

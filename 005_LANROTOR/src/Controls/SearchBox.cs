@@ -18,7 +18,7 @@ namespace LANROTOR.Controls {
 
         #region Properties
 
-        SearchRecordsetFilter filter = SearchRecordsetFilter.All;
+        SearchRecordsetFilter filter = SearchRecordsetFilter.Everything;
         /// <summary>
         /// Starts true so Checked events raised while the XAML loads are flagged; OnInitialized
         /// clears it.
@@ -37,19 +37,19 @@ namespace LANROTOR.Controls {
                     // it, so the guard above is what prevents the loop.
                     this.ignoreEvent = true;
                     switch (value) {
-					case SearchRecordsetFilter.Hymn:
+					case SearchRecordsetFilter.Hymns:
                         this.radioHymns.IsChecked = true;
                         break;
 
-					case SearchRecordsetFilter.ElementsOfDay:
+					case SearchRecordsetFilter.Elements:
                         this.radioElements.IsChecked = true;
                         break;
 
-                    case SearchRecordsetFilter.Collect:
+                    case SearchRecordsetFilter.Collects:
                         this.radioCollects.IsChecked = true;
                         break;
 
-                    case SearchRecordsetFilter.PropersOfDay:
+                    case SearchRecordsetFilter.Propers:
                         this.radioPropers.IsChecked = true;
                         break;
 
@@ -57,7 +57,7 @@ namespace LANROTOR.Controls {
 						this.radioScripture.IsChecked = true;
 						break;
                         
-                    case SearchRecordsetFilter.All:
+                    case SearchRecordsetFilter.Everything:
                         this.radioEverything.IsChecked = true;
                         break;
                     }
@@ -131,19 +131,19 @@ namespace LANROTOR.Controls {
             this.OnSearchClicked(EventArgs.Empty);
         }
         private void radioEverything_Checked(object sender, RoutedEventArgs e) {
-            this.SearchRecordsetFilter = SearchRecordsetFilter.All;
+            this.SearchRecordsetFilter = SearchRecordsetFilter.Everything;
         }
         private void radioHymns_Checked(object sender, RoutedEventArgs e) {
-            this.SearchRecordsetFilter = SearchRecordsetFilter.Hymn;
+            this.SearchRecordsetFilter = SearchRecordsetFilter.Hymns;
         }
         private void radioElements_Checked(object sender, RoutedEventArgs e) {
-            this.SearchRecordsetFilter = SearchRecordsetFilter.ElementsOfDay;
+            this.SearchRecordsetFilter = SearchRecordsetFilter.Elements;
         }
         private void radioCollects_Checked(object sender, RoutedEventArgs e) {
-            this.SearchRecordsetFilter = SearchRecordsetFilter.Collect;
+            this.SearchRecordsetFilter = SearchRecordsetFilter.Collects;
         }
         private void radioPropers_Checked(object sender, RoutedEventArgs e) {
-            this.SearchRecordsetFilter = SearchRecordsetFilter.PropersOfDay;
+            this.SearchRecordsetFilter = SearchRecordsetFilter.Propers;
         }
         private void radioScripture_Checked(object sender, RoutedEventArgs e) {
             this.SearchRecordsetFilter = SearchRecordsetFilter.Scripture;

@@ -52,7 +52,7 @@ namespace LANROTOR.Controls
 		/// </summary>
 		private void OnSearchClicked(EventArgs e)
 		{
-			var args = new SearchEventArgs(this.SearchText, SearchRecordsetFilter.All);
+			var args = new SearchEventArgs(this.SearchText, SearchRecordsetFilter.Everything);
 			if (SearchClicked != null)
 				SearchClicked(this, args);
 		}

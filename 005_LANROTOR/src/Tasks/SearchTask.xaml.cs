@@ -6,13 +6,8 @@ using LANROTOR.Data;
 using LANROTOR.Data.Search;
 using static RENVATRA.AppUtilities;
 using System.Windows.Threading;
-using LANROTOR.Drawing;
-using LANROTOR.Util;
-using RENVATRA.Drawing;
-using LANROTOR.Services;
 using RENVATRA;
 using RENVATRA.Controls;
-using Serialize;
 
 namespace LANROTOR.Tasks
 {

@@ -16,24 +16,24 @@ namespace LANROTOR.Controls.PlanServiceTask
             switch(type)
             {
                 case ServiceElementEditorType.Collect:
-                    return SearchRecordsetFilter.Prayers;
+                    return SearchRecordsetFilter.Collects;
 
                 case ServiceElementEditorType.Default:
-                    return SearchRecordsetFilter.Liturgies;
+                    return SearchRecordsetFilter.Elements;
 
                 case ServiceElementEditorType.Hymn:
                     return SearchRecordsetFilter.Hymns;
 
                 case ServiceElementEditorType.Proper:
-                    return SearchRecordsetFilter.Proper;
+                    return SearchRecordsetFilter.Propers;
 
                 case ServiceElementEditorType.Reading:
-                    return SearchRecordsetFilter.Readings;
+                    return SearchRecordsetFilter.Scripture;
                     
                 // Any editor type without its own case, including ones added later, searches all
                 // recordsets rather than failing.
                 default:
-                    return SearchRecordsetFilter.All;
+                    return SearchRecordsetFilter.Everything;
             }
         }
     }
