@@ -6,12 +6,6 @@ using LANROTOR.Data;
 using LANROTOR.Data.Search;
 using static RENVATRA.AppUtilities;
 using System.Windows.Threading;
-<<<<<<< HEAD
-=======
-using LANROTOR.Drawing;
-using LANROTOR.Util;
-using RENVATRA.Drawing;
->>>>>>> issue6
 using RENVATRA;
 using RENVATRA.Controls;
 
