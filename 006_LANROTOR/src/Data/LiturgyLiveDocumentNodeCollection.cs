@@ -65,9 +65,9 @@ namespace LANROTOR.Data
                         Remove((ILiveDocumentNode) change.Item);
                         break;
                     case RENVATRA.CollectionChangeType.Replaced:
-                        // The sender is read as an IList. The element it holds at change.Index is
-                        // looked up in this view, and that slot gets the new item.
-                        item = ((System.Collections.IList) sender)[change.Index];
+                        // The sender already holds the new item at change.Index; the item it
+                        // replaced is looked up in this view, and that slot gets the new item.
+                        item = change.OldItem;
                         index = IndexOf((ILiveDocumentNode) item);
                         this[index] = (ILiveDocumentNode) change.Item;
                         break;
