@@ -31,6 +31,7 @@ namespace LANROTOR {
   using LANROTOR.Tasks;
   using static RENVATRA.AppUtilities;
   using Forms = System.Windows.Forms;
+  using Copyright = LANROTOR.Data.Copyright;
 
   public partial class App : RenvatraApplication {
     public const string NotActivated = "Lutheran Service Builder has not yet been activated. Until you have activated the Builder, some features will not be available. Click \"Activate Lutheran Service Builder...\" in the \"Tools\" menu to activate now.\r\n\r\n";

@@ -14,7 +14,7 @@ namespace LANROTOR.Controls
 		{
 			this.Children.Add(new TextBlock() { Text = service.Name, FontWeight = FontWeights.Bold });
 			this.Children.Add(new TextBlock() { Text = service.Date.ToString("dddd, MMMM d, yyyy") });
-			AddLine("Occasion: ", service.HolidayInstance == null ? null : service.HolidayInstance.ToString());
+			AddLine("Occasion: ", service.HolidayInstance.Name);
 			AddLine("Location: ", service.Location == null ? null : service.Location.Name);
 			AddLine("Order of Service: ", service.Liturgy == null ? null : service.Liturgy.Name);
 		}

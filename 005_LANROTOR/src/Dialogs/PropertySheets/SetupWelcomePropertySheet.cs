@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using RENVATRA.Controls;
+using LANROTOR.Data;
 
 namespace LANROTOR.Dialogs.PropertySheets
 {
