@@ -568,7 +568,7 @@ namespace LANROTOR {
 					continue;
 				}
 				for (j = 0; j < list.Count; j++) {
-					if (!(serv.LastOpened.ReadTimestamp() < list[j].LastOpened.ReadTimestamp())) {
+					if (!(DataUtilities.ReadTimestamp(serv.LastOpened) < DataUtilities.ReadTimestamp(list[j].LastOpened))) {
 						break;
 					}
 				}
