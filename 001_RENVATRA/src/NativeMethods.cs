@@ -59,6 +59,12 @@ namespace RENVATRA
 
         [DllImport("comdlg32.dll")]
         public static extern int CommDlgExtendedError();
+
+        [DllImport("gdi32.dll")]
+        public static extern IntPtr CreateCompatibleDC(IntPtr hdc);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteDC(IntPtr hdc);
     }
 
     /// <summary>

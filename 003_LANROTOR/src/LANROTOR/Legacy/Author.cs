@@ -113,7 +113,7 @@ namespace LANROTOR.Legacy
     {
       switch (attribute.Name)
       {
-        case "Type": return attribute.TryParseEnum<CreditType>(out type);
+        case "Type": return attribute.TryParseEnum<CreditType>(ref type);
         case "SelectedStanzas": 
           // Without a package the stanza numbers cannot be resolved, so reading stops here with an
           // exception.
@@ -276,10 +276,10 @@ namespace LANROTOR.Legacy
     {
       switch (attribute.Name)
       {
-        case "Birth" : return attribute.TryParseInt32(out minYear);
-        case "Death" : return attribute.TryParseInt32(out maxYear);
+        case "Birth" : return attribute.TryParseInt32(ref minYear);
+        case "Death" : return attribute.TryParseInt32(ref maxYear);
         case "Line"  : line = attribute.Value; return true;
-        case "IsAltered" : return attribute.TryParseBoolean(out isAltered);
+        case "IsAltered" : return attribute.TryParseBoolean(ref isAltered);
       }
       return base.TryReadingAttribute (attribute);
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Collections;
-using LanrotorWindows = LANROTOR.Windows;
  
 namespace LANROTOR.Legacy
 {
@@ -20,7 +19,7 @@ namespace LANROTOR.Legacy
     internal FontStyle fontStyle    = FontStyle.Regular;
     internal Color color            = Color.Black;
     internal ContentAlignment align = ContentAlignment.MiddleLeft;
-    internal RENVATRA.Documents.LetterCase letterCase = RENVATRA.Documents.LetterCase.Mixed;
+    internal RENVATRA.Documents.LetterCase letterCase = RENVATRA.Documents.LetterCase.Normal;
     internal float tagWidth = 0.5F; // inches
 
     private Font font;
@@ -146,7 +145,7 @@ namespace LANROTOR.Legacy
         font = new Font(fontFamilyName, fontSize, fontStyle);
         // The font field is assigned first, so this inner GetFont call returns the cached font
         // instead of recursing. tagWidth becomes the width, in inches, of "000" in that font.
-        TextSize textSize = Utilities.MeasureText("000", GetFont(), GraphicsUnit.Inch);
+        SizeF textSize = Utilities.MeasureText("000", GetFont(), GraphicsUnit.Inch);
         tagWidth  = textSize.Width;
       }
       return font;
