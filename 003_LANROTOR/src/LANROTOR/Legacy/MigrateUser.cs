@@ -67,7 +67,7 @@ namespace LANROTOR.Legacy
 					// reused and reopened.
 					if (Globals.user == null)
 					{
-						Globals.user = new UserModule("renvatra_lanrotor_user", Globals.Preferences.UserName, ModuleOpenMode.ReadWrite);
+						Globals.user = new UserModule("renvatra_lanrotor_user", Globals.Preferences.UserName, ModuleOpenMode.Editor);
 					}
 
 					Globals.User.Open(e.GetIProgressForValue2(), 1);
