@@ -33,10 +33,6 @@ namespace LANROTOR.Legacy
 			e.Maximum = 14;
 			e.Value = 0;
 
-			e.Maximum2 = (int)Globals.User.Count;
-			e.Value2 = 0;
-			e.ShowValue2 = true;
-
 			try
 			{
 				try
@@ -69,6 +65,12 @@ namespace LANROTOR.Legacy
 					{
 						Globals.user = new UserModule("renvatra_lanrotor_user", Globals.Preferences.UserName, ModuleOpenMode.Editor);
 					}
+
+					// The second bar counts the user module's tables; it is set once the module
+					// exists, since there may be none before.
+					e.Maximum2 = (int)Globals.User.Count;
+					e.Value2 = 0;
+					e.ShowValue2 = true;
 
 					Globals.User.Open(e.GetIProgressForValue2(), 1);
 					Globals.User.SetStateString(RENVATRA.Data.DataUtilities.GetState());
