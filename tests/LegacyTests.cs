@@ -27,5 +27,17 @@ namespace LANROTOR.Tests {
             Assert.Equal("'O'''", OleDbDataUtilities.FormatSQLValueForAccess("O'Neil", typeof(string), 2));
             Assert.Equal("'O''Neil'", OleDbDataUtilities.FormatSQLValueForAccess("O'Neil"));
         }
+
+        [Fact]
+        public void DoMigration_WithoutAnOldInstallationStopsBeforeTouchingTheUserModule() {
+            // No old version is installed here, so the migration ends at the look-up of user.mdb,
+            // before any user module exists.
+            var worker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+            var e = new RENVATRA.Controls.ProgressedMethodArgs(worker, null, 100, 100, "", false);
+            MigrateUser.DoMigration(e);
+            Assert.Equal(14, e.Maximum);
+            Assert.Equal(0, e.Value);
+            Assert.Equal("Looking for user.mdb...", e.Label);
+        }
     }
 }
