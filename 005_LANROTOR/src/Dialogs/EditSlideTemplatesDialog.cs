@@ -5,7 +5,6 @@ namespace LANROTOR.Dialogs
 	using RENVATRA.Dialogs;
 	using LANROTOR.Controls;
 	using LANROTOR.Data;
-	using LANROTOR.Utilities;
 	using LANROTOR.Dialogs.PropertySheets;
 	using RENVATRA.Controls;
 

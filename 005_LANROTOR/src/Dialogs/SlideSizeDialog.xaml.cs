@@ -2,13 +2,9 @@ using System.Windows;
 using System.Windows.Media.Effects;
 
 using RENVATRA;
-using RENVATRA.Collections;
 using RENVATRA.Data;
-using RENVATRA.Data.Database;
 using RENVATRA.Dialogs;
 using RENVATRA.Documents;
-using RENVATRA.Media;
-using RENVATRA.Presentations;
 
 using LANROTOR.Data;
 

@@ -1,3 +1,4 @@
+using RENVATRA;
 using RENVATRA.Controls;
 using LANROTOR;
 using System.Collections.Generic;

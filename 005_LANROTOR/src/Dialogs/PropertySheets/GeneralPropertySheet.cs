@@ -41,6 +41,10 @@ namespace LANROTOR.Dialogs.PropertySheets {
                 this.radioPromptToRemoveElements.IsChecked = true;
             }
         }
+        public void RevertProperties() {
+            // Discards the edits by showing the stored preferences again.
+            DisplayProperties();
+        }
         public void SaveProperties() {
             Preferences preferences = App.Preferences;
             preferences.AutoDialModem   = this.checkAutoDial.IsChecked == true;

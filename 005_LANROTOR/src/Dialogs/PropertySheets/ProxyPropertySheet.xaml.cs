@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
-using RENVATRA.Helpers;
 using LANROTOR.Data;
 using RENVATRA.Controls;
 using System;

@@ -137,6 +137,12 @@ namespace LANROTOR.Dialogs.PropertySheets
             this.checkWOC.IsChecked = settings.IncludeWordsOfChristInRed;
         }
 
+        public void RevertProperties()
+        {
+            // Discards the edits by showing the stored settings again.
+            DisplayProperties();
+        }
+
         public void SaveProperties()
         {
             // Saves into the context supplied at construction.

@@ -46,6 +46,12 @@ namespace LANROTOR.Dialogs.PropertySheets
             this.comboLentLiturgy.SelectedValue = loc.LentenLiturgy;
         }
 
+        public void RevertProperties()
+        {
+            // Discards the edits by showing the stored selections again.
+            DisplayProperties();
+        }
+
         public void SaveProperties()
         {
             Location loc = App.Instance.OpenLocation;
