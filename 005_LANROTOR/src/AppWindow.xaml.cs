@@ -675,6 +675,21 @@ namespace LANROTOR
 
         private void miSave_Click(object sender, RoutedEventArgs e)
         {
+            // Saves what the selected task shows, as the toolbar's Save does.
+            App.Instance.Save(copyPrintSaveContent);
+        }
+
+        private void miPageSetup_Click(object sender, RoutedEventArgs e)
+        {
+            // The default paper settings are edited and stored back in the preferences.
+            RENVATRA.Documents.PaperSettings settings = LANROTOR.Globals.Preferences.PaperSettings;
+            if (new LANROTOR.Dialogs.BulletinSizeDialog(settings).ShowDialog() == true)
+                LANROTOR.Globals.Preferences.PaperSettings = settings;
+        }
+
+        private void miPrint_Click(object sender, RoutedEventArgs e)
+        {
+            App.Instance.Print(copyPrintSaveContent);
         }
 
         private void miExit_Click(object sender, RoutedEventArgs e)
@@ -708,6 +723,8 @@ namespace LANROTOR
 
         private void miInstallUpdate_Click(object sender, RoutedEventArgs e)
         {
+            // The updater installs the update it finds.
+            App.Instance.CheckForUpdates();
 
         }
 

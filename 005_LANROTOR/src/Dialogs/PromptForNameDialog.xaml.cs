@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using RENVATRA;
@@ -55,7 +56,7 @@ namespace LANROTOR.Dialogs
 			}
 			else
 			{
-				var existing = Globals.User.Liturgies.IndexOf(textName.Text, liturgy => liturgy.Name);
+				var existing = Globals.User.Liturgies.FirstOrDefault(liturgy => liturgy.Name == textName.Text);
 
 				if (existing != null)
 				{

@@ -37,12 +37,13 @@ namespace LANROTOR.Dialogs.PropertySheets
 
 			// Nodes are assigned inline while being added, so the fields are set only after
 			// InitializeComponent has created the tree.
-			tree.Nodes.Add(new ITreeNode[] {
+			foreach (ITreeNode node in new ITreeNode[] {
 				nodeWarnBeforeExportingTitleOfElectronicOnlyHymns = new TreeNode { Text = "Warn me before exporting the title of electronic-only hymns.", ShowCheckBox = true },
 				nodeWarnBeforeDeletingServices = new TreeNode { Text = "Warn me before deleting a service.", ShowCheckBox = true },
 				nodeWarnBeforeDeletingServiceElements = new TreeNode { Text = "Warn me before deleting service elements.", ShowCheckBox = true },
 				nodeWarnBeforeReplacingLiturgies = new TreeNode { Text = "Warn me before replacing an order of service.", ShowCheckBox = true },
-				nodeWarnBeforeExportingToDocx = new TreeNode { Text = "Warn me about Word 2007's bookfold problem.", ShowCheckBox = true } });
+				nodeWarnBeforeExportingToDocx = new TreeNode { Text = "Warn me about Word 2007's bookfold problem.", ShowCheckBox = true } })
+				tree.Nodes.Add(node);
 		}
 
 		#endregion
