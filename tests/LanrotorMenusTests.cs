@@ -10,8 +10,9 @@ using Xunit;
 
 namespace LANROTOR.Tests {
     // lanrotor (005), the Tools menu: Backup and Restore pack a module's files into a zip and
-    // unpack them where the restore looks for them; Activate against the refusing licence server
-    // stand-in (stubs/licence-server) leaves the program unactivated.
+    // unpack them where the restore looks for them; the music licences the Preferences' licence
+    // sheet saves come back as saved; Activate against the refusing licence server stand-in
+    // (stubs/licence-server) leaves the program unactivated.
     public class LanrotorMenusTests {
         static string TempFolder() {
             string path = Path.Combine(Path.GetTempPath(), "lanrotor-menus-" + Guid.NewGuid().ToString("N"));
@@ -41,6 +42,17 @@ namespace LANROTOR.Tests {
                 Directory.Delete(from, true);
                 Directory.Delete(to, true);
             }
+        }
+
+        [Fact]
+        public void Preferences_MusicLicensesSavedBySheet_ReadBackAsSaved() {
+            // The licence sheet saves Preferences.MusicLicenses, stored as "name|number" lines.
+            var saved = new[] { new MusicLicense { Name = "CCLI", Number = "1234" }, new MusicLicense { Name = "OneLicense", Number = "A-99" } };
+
+            MusicLicense[] read = Globals.PreLoadLicenses(Globals.PreSaveLicenses(saved));
+
+            Assert.Equal(new[] { "CCLI", "OneLicense" }, Array.ConvertAll(read, l => l.Name));
+            Assert.Equal(new[] { "1234", "A-99" }, Array.ConvertAll(read, l => l.Number));
         }
 
         static string RepoRoot() {
