@@ -16,7 +16,7 @@ namespace LANROTOR.Controls
 
         public event RoutedEventHandler LinkClicked;
 
-        protected override object CreateVisual()
+        protected override System.Windows.UIElement CreateVisual()
         {
             return new LinkNodeVisual(this);
         }

@@ -12,7 +12,7 @@ namespace LANROTOR.Controls {
 		public TopicLinkNode(string topic) : base(topic) {
 		}
 
-		protected override object CreateVisual() {
+		protected override System.Windows.UIElement CreateVisual() {
 			return new TopicLinkNodeVisual(this);
 		}
 

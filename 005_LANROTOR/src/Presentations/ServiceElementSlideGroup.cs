@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Windows.Documents;
 using RENVATRA;
-using RENVATRA.Collections;
 using RENVATRA.Controls;
 using RENVATRA.Data;
-using RENVATRA.Data.Database;
 using RENVATRA.Documents;
 using RENVATRA.IO;
 using LANROTOR.Data;
@@ -104,6 +102,10 @@ namespace LANROTOR.Presentations
 				this.element.WriteContentToXamlPackage(package);
 				package.CommitChanges();
 				return package;
+			}
+
+			XdmlPackage ILiveDocumentNode.ToXamlPackage(FormattingToken token) {
+				return ((IXamlProvider) this).ToXamlPackage();
 			}
 
 			public override string ToString() {

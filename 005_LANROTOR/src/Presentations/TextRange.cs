@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
-using RENVATRA.Documents.TextFormatting;
 
 namespace LANROTOR.Presentations
 {
@@ -115,6 +114,12 @@ namespace LANROTOR.Presentations
 		public bool CanScale(double targetHeight, double maxHeight)
 		{
 			return false;
+		}
+
+		public void Scale(double targetHeight, double maxHeight)
+		{
+			// CanScale is false: text is split, never scaled.
+			throw new System.NotSupportedException();
 		}
 
 		public bool CanSplit(double targetHeight, double maxHeight)

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using RENVATRA;
 using RENVATRA.Controls;
 using RENVATRA.Data;
-using RENVATRA.Data.Database;
 using RENVATRA.Dialogs;
 using LANROTOR.Controls;
 using LANROTOR.Data;

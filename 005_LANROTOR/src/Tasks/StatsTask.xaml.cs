@@ -7,8 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using LANROTOR.Data;
 using LANROTOR.Controls;
-using LANROTOR.Data.Statistics;
-using RENVATRA.Drawing;
 using RENVATRA.Controls;
 
 namespace LANROTOR.Tasks

@@ -1,7 +1,5 @@
 using System.Windows.Threading;
 using LANROTOR.Data;
-using LANROTOR.Data.Setlist;
-using LANROTOR.Tasks.Plugins;
 using RENVATRA.Controls;
 using RENVATRA.Net.Email;
 using System.Net.Mail;

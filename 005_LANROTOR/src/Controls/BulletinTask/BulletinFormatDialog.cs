@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using RENVATRA;
 using RENVATRA.Controls;
 using RENVATRA.Dialogs;
-using RENVATRA.Collections;
 using LANROTOR.Data;
 using LANROTOR.Dialogs.PropertySheets;
 

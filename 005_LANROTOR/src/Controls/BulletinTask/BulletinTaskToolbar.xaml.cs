@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using RENVATRA.Controls;
 using RENVATRA.Documents;
-using RENVATRA.Extensions;
 using FcWindows =
 	System.Windows.Forms.Control;
 using LANROTOR.Data;

@@ -7,7 +7,6 @@ using RENVATRA.IO;
 
 using LANROTOR.Data;
 using LANROTOR.Tasks;
-using LANROTOR.Tasks.Plugins;
 using LANROTOR.Tasks.Plugins.ContentDesignerPlugin;
 using LANROTOR.Tasks.Plugins.ContentDesignerPlugin.Primitives;
 

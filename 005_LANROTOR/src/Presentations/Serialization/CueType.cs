@@ -2,7 +2,6 @@
 
 using RENVATRA.Documents;
 using LANROTOR.Data;
-using LANROTOR.Data.ContentElements;
 
 #endregion
 

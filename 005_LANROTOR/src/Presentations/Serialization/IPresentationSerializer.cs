@@ -1,10 +1,8 @@
 #region
 
 using RENVATRA.Documents;
-using RENVATRA.Extensions;
 using LANROTOR.Controls;
 using LANROTOR.Data;
-using LANROTOR.Data.ContentElements;
 
 #endregion
 

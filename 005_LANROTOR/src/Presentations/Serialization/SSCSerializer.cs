@@ -19,7 +19,6 @@ using LANROTOR;
 using LANROTOR.Controls;
 using LANROTOR.Data;
 using LANROTOR.Data.Packages;
-using LANROTOR.PowerPoint;
 
 namespace LANROTOR.Presentations.Serialization
 {
