@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Media;
 using System.Windows;
-using LANROTOR.Rendering.PresentationML.Drawing;
 
 namespace LANROTOR.Presentations
 {

@@ -803,7 +803,7 @@ namespace LANROTOR.Presentations
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		void slideTextStylesheet_ItemPropertyChanged(object sender, ItemPropertyChangedEventArgs e)
+		void slideTextStylesheet_ItemPropertyChanged(object sender, RENVATRA.Data.ItemPropertyChangedEventArgs e)
 		{
 			RegenerateSlides();
 		}

@@ -8,7 +8,6 @@ using LANROTOR.Controls;
 using LANROTOR.Controls.PlanServiceTask;
 using LANROTOR.Data;
 using LANROTOR.Dialogs;
-using LANROTOR.Rendering.PresentationML;
 using RENVATRA;
 using RENVATRA.Controls;
 

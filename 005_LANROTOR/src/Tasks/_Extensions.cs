@@ -1,11 +1,9 @@
 using System.Windows.Threading;
 using LANROTOR.Data;
 using RENVATRA.Controls;
-using RENVATRA.Net.Email;
 using System.Net.Mail;
 using RENVATRA;
 using LANROTOR.Data.Search;
-using LANROTOR.Tasks.Plugins.ContentDesignerPlugin;
 using Task2 = System.Threading.Tasks.Task;
 
 namespace LANROTOR.Tasks

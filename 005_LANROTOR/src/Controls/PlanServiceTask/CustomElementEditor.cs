@@ -7,8 +7,6 @@ using RENVATRA.IO;
 
 using LANROTOR.Data;
 using LANROTOR.Tasks;
-using LANROTOR.Tasks.Plugins.ContentDesignerPlugin;
-using LANROTOR.Tasks.Plugins.ContentDesignerPlugin.Primitives;
 
 using Task2 = System.Threading.Tasks.Task;
 

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
 using System.Xml.Serialization;
 
-using _X2 = RENVATRA.Documents.Extensions2;
 
 using RENVATRA;
 using static RENVATRA.AppUtilities;
