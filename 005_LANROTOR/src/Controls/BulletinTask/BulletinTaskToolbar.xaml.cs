@@ -182,8 +182,8 @@ namespace LANROTOR.Controls.BulletinTask
 		/// </summary>
 		private void EditStylesheets()
 		{
-			LANROTOR.Controls.BulletinFormatDialog dlg =
-				new LANROTOR.Controls.BulletinFormatDialog(App.Instance.OpenService.Settings);
+			LANROTOR.Controls.BulletinTask.BulletinFormatDialog dlg =
+				new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings);
 
 			dlg.SelectedPropertySheet = 0;
 			dlg.SelectedStylesheet = this.SelectedStylesheet;
@@ -320,7 +320,7 @@ namespace LANROTOR.Controls.BulletinTask
 
 		private void btnContent_Click(object sender, RoutedEventArgs e)
 		{
-			new LANROTOR.Controls.BulletinFormatDialog(App.Instance.OpenService.Settings)
+			new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings)
 			{
 				// Opens property sheet 1, where EditStylesheets opens sheet 0.
 				SelectedPropertySheet = 1

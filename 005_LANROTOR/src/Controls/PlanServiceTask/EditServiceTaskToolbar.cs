@@ -1,0 +1,48 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LANROTOR.Controls.PlanServiceTask
+{
+	/// <summary>
+	/// The toolbar of the Plan Service task: Add Element (shown while an element is edited) opens
+	/// the package selector, Delete removes the selected element, Select Package puts the package
+	/// chosen in the selector into the service.
+	/// </summary>
+	public class EditServiceTaskToolbar : ToolbarBase
+	{
+		private readonly Button btnAddElement = new Button { Content = "Add Element" };
+		private readonly Button btnDeleteElement = new Button { Content = "Delete" };
+		private readonly Button btnSelectPackage = new Button { Content = "Select" };
+
+		public EditServiceTaskToolbar()
+		{
+			var panel = new StackPanel { Orientation = Orientation.Horizontal };
+			panel.Children.Add(btnAddElement);
+			panel.Children.Add(btnDeleteElement);
+			panel.Children.Add(btnSelectPackage);
+			this.Content = panel;
+		}
+
+		public event RoutedEventHandler AddElementClicked { add { btnAddElement.Click += value; } remove { btnAddElement.Click -= value; } }
+		public event RoutedEventHandler DeleteElementClicked { add { btnDeleteElement.Click += value; } remove { btnDeleteElement.Click -= value; } }
+		public event RoutedEventHandler SelectPackageClicked { add { btnSelectPackage.Click += value; } remove { btnSelectPackage.Click -= value; } }
+
+		public bool IsAddElementEnabled
+		{
+			get { return btnAddElement.IsEnabled; }
+			set { btnAddElement.IsEnabled = value; }
+		}
+
+		public bool IsDeleteElementEnabled
+		{
+			get { return btnDeleteElement.IsEnabled; }
+			set { btnDeleteElement.IsEnabled = value; }
+		}
+
+		public bool IsSelectPackageEnabled
+		{
+			get { return btnSelectPackage.IsEnabled; }
+			set { btnSelectPackage.IsEnabled = value; }
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using System.Windows;
+
+namespace LANROTOR.Controls
+{
+	/// <summary>
+	/// The style provider of the bulletin: besides the print text styles it carries the scale at
+	/// which music is drawn, inherited by everything inside it (the paper's music scale, or the
+	/// scale that fits the widest music into the page when the paper scales music itself).
+	/// </summary>
+	public class StyleProviderEx : StyleProvider
+	{
+		public static readonly DependencyProperty MusicScaleProperty = DependencyProperty.RegisterAttached(
+			"MusicScale", typeof(double), typeof(StyleProviderEx),
+			new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.Inherits | FrameworkPropertyMetadataOptions.AffectsMeasure));
+
+		public double MusicScale
+		{
+			get { return (double)GetValue(MusicScaleProperty); }
+			set { SetValue(MusicScaleProperty, value); }
+		}
+
+		public static double GetMusicScale(DependencyObject element)
+		{
+			return (double)element.GetValue(MusicScaleProperty);
+		}
+
+		public static void SetMusicScale(DependencyObject element, double value)
+		{
+			element.SetValue(MusicScaleProperty, value);
+		}
+	}
+}
