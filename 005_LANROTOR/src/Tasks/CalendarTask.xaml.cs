@@ -35,8 +35,8 @@ namespace LANROTOR.Tasks {
 			this.browser.ClearValue(FrameworkElement.HeightProperty);
 			this.calendar.ClearValue(FrameworkElement.WidthProperty);
 			this.calendar.ClearValue(FrameworkElement.HeightProperty);
-			Globals.User.Services.RecordAdded += new RecordEventHandler(Services_RecordsChanged);
-			Globals.User.Services.RecordDeleted += new RecordEventHandler(Services_RecordsChanged);
+			// RecordsetChanged is raised for records added and deleted.
+			Globals.User.Services.RecordsetChanged += (s, e) => Services_RecordsChanged(s, null);
 			Globals.User.Services.RecordImported += new RecordEventHandler(Services_RecordsChanged);
 			App app = App.Instance;
 			this.openService = app.OpenService;

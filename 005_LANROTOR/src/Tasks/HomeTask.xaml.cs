@@ -21,8 +21,8 @@ namespace LANROTOR.Tasks
 
 			// These handlers are never removed, so the services collection and the app keep this
 			// task alive.
-			LANROTOR.Globals.User.Services.RecordAdded += this.Services_RecordsChanged;
-			LANROTOR.Globals.User.Services.RecordDeleted += this.Services_RecordsChanged;
+			// RecordsetChanged is raised for records added and deleted.
+			LANROTOR.Globals.User.Services.RecordsetChanged += (s, e) => this.Services_RecordsChanged(s, null);
 
 			LANROTOR.App.Instance.OpenServiceChanged += Instance_OpenServiceChanged;
 		}

@@ -98,9 +98,9 @@ namespace LANROTOR.Tasks
 
 
 				if (value == EditServiceTaskMode.AddElement)
-					this.serviceOutline.Mode = ServiceOutlineMode.Build;
+					this.serviceOutline.Mode = ServiceOutlineMode.Insert;
 				else
-					this.serviceOutline.Mode = ServiceOutlineMode.Normal;
+					this.serviceOutline.Mode = ServiceOutlineMode.Edit;
 			}
 		}
 
@@ -227,11 +227,11 @@ namespace LANROTOR.Tasks
 		private void ProcessServiceElements(ServiceElementCollection collection)
 		{
 			omittedElements.Clear();
-			GetOmittedElementsRecursive(collection, App.Instance.OpenService.GetSeason(),
+			GetOmittedElementsRecursive(collection, App.Instance.OpenService.Season,
 				App.Preferences.AutoRemoveElements, ref omittedElements);
 			if (omittedElements.Count > 0)
 			{
-				string seasonName = App.Instance.OpenService.GetSeason().name;
+				string seasonName = App.Instance.OpenService.Season.name;
 				if (!App.Preferences.AutoRemoveElements)
 				{
 					foreach (var element in omittedElements)
@@ -330,11 +330,11 @@ namespace LANROTOR.Tasks
 			var elementBefore = e.ElementBefore;
 			if (elementBefore == null)
 			{
-				this.serviceOutline.InsertNode(e.NewElement, e.ElementBefore, DropAction.InsertLast);
+				this.serviceOutline.Nodes.Add(e.NewElement);
 			}
 			else
 			{
-				this.serviceOutline.InsertNode(e.NewElement, e.ElementBefore, DropAction.InsertBefore);
+				this.serviceOutline.InsertNode(e.NewElement, e.ElementBefore, DropAction.Before);
 			}
 
 			this.serviceOutline.SelectedNode = e.NewElement;
@@ -445,7 +445,7 @@ namespace LANROTOR.Tasks
 			var element = this.serviceOutline.SelectedElement;
 			if (element != null)
 				this.Mode = EditServiceTaskMode.EditElement;
-			this.SelectedElement = element;
+			this.SelectedElement = element as ServiceElement;
 		}
 
 		#endregion

@@ -234,7 +234,7 @@ namespace LANROTOR.Controls.BulletinTask
 			LANROTOR.Dialogs.ChooseStanzasDialog dlg =
 				new LANROTOR.Dialogs.ChooseStanzasDialog(content.Stanzas);
 
-			dlg.Owner = this.FindWindow();
+			dlg.Owner = Window.GetWindow(this);
 			dlg.SelectedStanzas = selectedPackage.SelectedStanzas;
 
 			if (dlg.ShowDialog().Value)

@@ -51,7 +51,7 @@ namespace LANROTOR.Controls.PlanServiceTask
 			{
 				editorType = value;
 
-				if (value == ServiceElementEditorType.NoSelection)
+				if (value == ServiceElementEditorType.None)
 				{
 					// NoSelection collapses the whole editor, and the other panels keep their last
 					// state.
@@ -186,7 +186,7 @@ namespace LANROTOR.Controls.PlanServiceTask
 					textHeadingRubric.SelectAll();
 					textHeadingRubric.Focus();
 				}
-				else if (editorType != ServiceElementEditorType.NoSelection)
+				else if (editorType != ServiceElementEditorType.None)
 				{
 					packageSelector.ServiceElement = selectedElement;
 				}

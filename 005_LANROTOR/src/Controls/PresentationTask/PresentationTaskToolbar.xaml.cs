@@ -45,7 +45,7 @@ namespace LANROTOR.Controls.PresentationTask
 				return;
 
 			var dlg = new ChooseStanzasDialog(cp.Stanzas);
-			dlg.Owner = this.FindWindow();
+			dlg.Owner = Window.GetWindow(this);
 			dlg.SelectedStanzas = selectedPackage.SelectedStanzas;
 
 			if (dlg.ShowDialog().Value)

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using LANROTOR.Data.Packages;
+
+namespace LANROTOR.Data
+{
+	/// <summary>
+	/// Usage statistics over the user's services, for the stats task, and the content name an
+	/// element actually shows.
+	/// </summary>
+	public static class _ServicesExtensions
+	{
+		/// <summary>
+		/// Maps each hymn used in a service to the services it was used in, in the order of the
+		/// services. A hymn chosen twice in one service lists that service once.
+		/// </summary>
+		public static Dictionary<Hymn, List<Service>> GetHymnStats(this IEnumerable<Service> services)
+		{
+			var stats = new Dictionary<Hymn, List<Service>>();
+			foreach (Service service in services)
+			{
+				foreach (PackageMetadata md in service.Metadata.SelectedPackages)
+				{
+					LiturgyElementPackage p = md.SelectedPackage;
+					HymnPackage hymnPackage = p == null ? null : p.Package.ToContentPackage() as HymnPackage;
+					Hymn hymn = hymnPackage == null ? null : hymnPackage.Hymn;
+					if (hymn == null)
+						continue;
+					List<Service> list;
+					if (!stats.TryGetValue(hymn, out list))
+						stats.Add(hymn, list = new List<Service>());
+					if (!list.Contains(service))
+						list.Add(service);
+				}
+			}
+			return stats;
+		}
+
+		/// <summary>
+		/// The content name the element shows for the package it actually uses.
+		/// </summary>
+		public static ContentName GetActualContentName(this ServiceElement element)
+		{
+			return element.GetActualContentName(element.ActualSelectedPackage);
+		}
+	}
+}
