@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Documents;
 using RENVATRA;
-using RENVATRA.Drawing;
 using LANROTOR.Data;
-using LANROTOR.Data.Bible;
 using RENVATRA.Controls;
 using RENVATRA.Documents;
 using System.Windows.Controls;
@@ -805,7 +803,7 @@ namespace LANROTOR.Presentations
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		void slideTextStylesheet_ItemPropertyChanged(object sender, ItemPropertyChangedEventArgs e)
+		void slideTextStylesheet_ItemPropertyChanged(object sender, RENVATRA.Data.ItemPropertyChangedEventArgs e)
 		{
 			RegenerateSlides();
 		}

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
 using System.Xml.Serialization;
 
-using _X2 = RENVATRA.Documents.Extensions2;
 
 using RENVATRA;
 using static RENVATRA.AppUtilities;
@@ -19,7 +18,6 @@ using LANROTOR;
 using LANROTOR.Controls;
 using LANROTOR.Data;
 using LANROTOR.Data.Packages;
-using LANROTOR.PowerPoint;
 
 namespace LANROTOR.Presentations.Serialization
 {
