@@ -4,6 +4,7 @@ namespace LANROTOR.Tasks{
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Documents;
     using System.Windows.Input;
     using RENVATRA.Controls;
     using LANROTOR.Controls;
@@ -258,7 +259,7 @@ namespace LANROTOR.Tasks{
                     var item = this.miPsalmTones.Items[i] as MenuItem;
                     item.IsChecked = item.Tag.Equals(this.contextNode.PsalmTone);
                 }
-                this.miChantLines.IsChecked = ((LANROTOR.Data.IFormattingContext)this.contextNode).IncludeChantPointing;
+                this.miChantLines.IsChecked = this.contextNode.IncludeChantPointing;
             }
         }
 
