@@ -186,8 +186,9 @@ namespace LANROTOR.Tasks{
             }
             else {
                 // Saves a clone of the shown document, together with the selected stylesheet and
-                // the service's paper settings.
-                this.viewer.Document.Clone().Save(fileName, this.toolbar.SelectedStylesheet.Values, LANROTOR.App.Instance.OpenService.Settings.PaperSettings);
+                // the service's paper settings; the service's name is the document's title.
+                this.viewer.Document.Clone().Save(fileName, this.toolbar.SelectedStylesheet.Values, LANROTOR.App.Instance.OpenService.Settings.PaperSettings,
+                    new RENVATRA.Documents.DocumentInfo { title = LANROTOR.App.Instance.OpenService.Name });
             }
         }
 
@@ -259,7 +260,7 @@ namespace LANROTOR.Tasks{
                     var item = this.miPsalmTones.Items[i] as MenuItem;
                     item.IsChecked = item.Tag.Equals(this.contextNode.PsalmTone);
                 }
-                this.miChantLines.IsChecked = this.contextNode.IncludeChantPointing;
+                this.miChantLines.IsChecked = this.contextNode.IncludeChantPointing == true;
             }
         }
 

@@ -546,29 +546,29 @@ namespace LANROTOR.Controls.PlanServiceTask {
                         // suggestions is used.
                         int index = holiday.Lectionary.GetIndexForDate(service.Date);
                         List<Suggestion> suggestions = null;
-                        suggestions = holiday.GetSuggestions(index, SuggestionType.Hymn);
+                        suggestions = holiday.GetSuggestions(index, SuggestionType.HymnOfTheDay);
                         node = new TreeNode("Hymn of the day");
                         node.IsSelectable = false;
                         foreach (Suggestion suggestion in suggestions) {
-                            node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(suggestion.Hymn)));
+                            node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(suggestion.Hymn)), string.Empty);
                         } // foreach
                         if (node.Nodes.Count > 0) {
                             nodes.Add(node);
                         } // if
-                        suggestions = holiday.GetSuggestions(index, SuggestionType.HymnRelatedToReadings);
+                        suggestions = holiday.GetSuggestions(index, SuggestionType.OtherHymnForDay);
                         node = new TreeNode("Hymns for the readings");
                         node.IsSelectable = false;
                         foreach (Suggestion suggestion in suggestions) {
-                            node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(suggestion.Hymn)));
+                            node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(suggestion.Hymn)), string.Empty);
                         } // foreach
                         if (node.Nodes.Count > 0) {
                             nodes.Add(node);
                         } // if
-                        suggestions = holiday.GetSuggestions(index, SuggestionType.Other);
+                        suggestions = holiday.GetSuggestions(index, SuggestionType.OtherSuggested);
                         node = new TreeNode("Other suggested hymns");
                         node.IsSelectable = false;
                         foreach (Suggestion suggestion in suggestions) {
-                            node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(suggestion.Hymn)));
+                            node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(suggestion.Hymn)), string.Empty);
                         } // foreach
                         if (node.Nodes.Count > 0) {
                             nodes.Add(node);
@@ -592,7 +592,7 @@ namespace LANROTOR.Controls.PlanServiceTask {
                     ObjectSearchResult searchResult = searchResults[index] as ObjectSearchResult;
                     if (searchResult != null) {
                         bool sharedRoleIsHit = false;
-                        List<iHit> hits = searchResult.GetAllHits();
+                        List<iHit> hits = searchResult.AllHits;
                         for (int j = 0; j < hits.Count; j++) {
                             // A result counts only if one of its hits is on the SharedRole field.
                             // A match on other text does not count.
@@ -680,7 +680,7 @@ namespace LANROTOR.Controls.PlanServiceTask {
                     node.IsSelectable = false;
                     foreach (Hymn hymn in hymnal.Hymns) {
                         e.Value += 1.0;
-                        node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(hymn)));
+                        node.Nodes.AddUsingPath(new TreeNode(new HymnPackageLink(hymn)), string.Empty);
                     } // foreach
                     // A hymnal with no hymns adds no heading.
                     if ((node != null) && (node.Nodes.Count > 0)) {
@@ -711,7 +711,7 @@ namespace LANROTOR.Controls.PlanServiceTask {
                     node.IsSelectable = false;
                     foreach (LANROTOR.Data.Collect collect in hymnal.Collects) {
                         e.Value += 1.0;
-                        node.Nodes.AddUsingPath(new TreeNode(new CollectPackageLink(collect)));
+                        node.Nodes.AddUsingPath(new TreeNode(new CollectPackageLink(collect)), string.Empty);
                     } // foreach
                     if ((node != null) && (node.Nodes.Count > 0)) {
                         allCollects.Add(node);
