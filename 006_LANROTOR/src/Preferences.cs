@@ -14,7 +14,7 @@ namespace LANROTOR
 	/// Settings are read from and written to the Ini store on every access unless a backing field
 	/// caches them; cached values are refreshed only through their own setters.
 	/// </summary>
-	public sealed class Preferences : RenvatraDatabaseAppPreferences
+	public sealed class Preferences : RenvatraDatabaseAppPreferences, IProxySettings
 	{
 		public Preferences()
 		{
@@ -778,6 +778,91 @@ namespace LANROTOR
 		{
 			get { return Ini.GetBool("Formatting", "IncludeWordsOfChristInRed", false); }
 			set { Ini.SetBool("Formatting", "IncludeWordsOfChristInRed", value); }
+		}
+		#endregion
+
+		/// <summary>
+		/// The congregation's name, entered in the setup wizard.
+		/// </summary>
+		public string CongregationName
+		{
+			get { return Ini.GetString("General", "CongregationName"); }
+			set { Ini.SetString("General", "CongregationName", value ?? ""); }
+		}
+
+		/// <summary>
+		/// Writes the changes of an open change block to the ini file; changes made outside a
+		/// block are already written.
+		/// </summary>
+		public void Save()
+		{
+			Ini.CommitChanges();
+		}
+
+		/// <summary>
+		/// Rereads the ini file, dropping the changes not yet written.
+		/// </summary>
+		public void Revert()
+		{
+			Ini.RevertChanges();
+		}
+
+		#region IProxySettings
+		public bool ProxyUseProxy
+		{
+			get { return Ini.GetBool("Proxy", "UseProxy"); }
+			set { Ini.SetBool("Proxy", "UseProxy", value); }
+		}
+
+		public string ProxyHost
+		{
+			get { return Ini.GetString("Proxy", "Host"); }
+			set { Ini.SetString("Proxy", "Host", value); }
+		}
+
+		public int ProxyPort
+		{
+			get { return Ini.GetInt32("Proxy", "Port", 80); }
+			set { Ini.SetInt32("Proxy", "Port", value); }
+		}
+
+		public bool ProxyLogin
+		{
+			get { return Ini.GetBool("Proxy", "Login"); }
+			set { Ini.SetBool("Proxy", "Login", value); }
+		}
+
+		public string ProxyUsername
+		{
+			get { return Ini.GetString("Proxy", "Username"); }
+			set { Ini.SetString("Proxy", "Username", value); }
+		}
+
+		public string ProxyPassword
+		{
+			get { return Ini.GetString("Proxy", "Password"); }
+			set { Ini.SetString("Proxy", "Password", value); }
+		}
+
+		public string[] ProxyBypassList
+		{
+			get { return Ini.GetMultiString("Proxy", "BypassList", new string[0]); }
+			set { Ini.SetMultiString("Proxy", "BypassList", value); }
+		}
+
+		public void BeginChanges()
+		{
+			Ini.BeginChanges();
+		}
+
+		public void CommitChanges()
+		{
+			Ini.CommitChanges();
+		}
+
+		public void RevertChanges()
+		{
+			Ini.RevertChanges();
 		}
 		#endregion
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Media;
 
 namespace LANROTOR.Data
 {
@@ -22,6 +23,7 @@ namespace LANROTOR.Data
 		private static readonly LiturgicalColor[] all = { None, White_Christmas, Blue, Green, Purple, Red, Scarlet, Rose, Black, Gold };
 
 		private readonly string name;
+		private Brush brush;
 
 		private LiturgicalColor(string name)
 		{
@@ -31,6 +33,37 @@ namespace LANROTOR.Data
 		public string Name
 		{
 			get { return name; }
+		}
+
+		/// <summary>
+		/// The brush the colour is painted with; null until Instantiate has run.
+		/// </summary>
+		public Brush Brush
+		{
+			get { return brush; }
+		}
+
+		/// <summary>
+		/// Makes the (frozen) brushes of all colours; the program calls it once on the UI thread
+		/// at start-up. None paints nothing.
+		/// </summary>
+		public static void Instantiate()
+		{
+			foreach (LiturgicalColor c in all)
+			{
+				Color color;
+				if (c == None)
+					color = Colors.Transparent;
+				else if (c == Scarlet)
+					color = Color.FromRgb(0xFF, 0x24, 0x00);
+				else if (c == Rose)
+					color = Color.FromRgb(0xE0, 0x7A, 0x9A);
+				else
+					color = (Color)ColorConverter.ConvertFromString(c.name);
+				SolidColorBrush b = new SolidColorBrush(color);
+				b.Freeze();
+				c.brush = b;
+			}
 		}
 
 		public override string ToString()
