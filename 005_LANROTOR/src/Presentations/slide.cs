@@ -439,11 +439,11 @@ namespace LANROTOR.Presentations
 
             if (border == this.selectedBorder)
             {
-                border.Background = LiveDocumentViewer.selectionBrush;
+                border.Background = RENVATRA.Controls.LiveDocumentViewer.selectionBrush;
             }
             else if (border.IsMouseOver)
             {
-                border.Background = LiveDocumentViewer.highlightBrush;
+                border.Background = RENVATRA.Controls.LiveDocumentViewer.highlightBrush;
             }
             else
             {
@@ -502,7 +502,7 @@ namespace LANROTOR.Presentations
                         this.backgroundImage.Height = origin.Height;
                         break;
                     }
-                case SlidesBgPosition.Center:
+                case SlidesBgPosition.Centered:
                     {
                         // Can come out negative when the image is larger than the slide;
                         // ClipToBounds crops the overflow.
@@ -516,7 +516,7 @@ namespace LANROTOR.Presentations
                     }
                 // The viewport matches the bitmap's own size, so the tiles repeat at their natural
                 // size across the full slide.
-                case SlidesBgPosition.Tile:
+                case SlidesBgPosition.Tiled:
                     {
                         // clear any positioning to take up the whole slide
                         this.backgroundImage.ClearValue(Canvas.LeftProperty);

@@ -307,7 +307,7 @@ namespace LANROTOR.Presentations.Serialization
 			{
 				placement = 3;
 				var document = new FlowDocument();
-				var copyright = new Copyright();
+				var copyright = new RENVATRA.Documents.Copyright();
 				AddRangeToInlines(slide.CopyrightRange, copyright.Inlines);
 				document.Blocks.Add(new Paragraph(copyright));
 				rtf = document.ToRtf(this.printStylesheet);
@@ -542,7 +542,7 @@ namespace LANROTOR.Presentations.Serialization
 			}
 			if (slide.CopyrightRange != null && cueType == CueType.Lyrics)
 			{
-				var copyright = new Copyright();
+				var copyright = new RENVATRA.Documents.Copyright();
 				AddRangeToInlines(slide.CopyrightRange, copyright.Inlines);
 				document.Blocks.Add(new Paragraph(copyright));
 			}
