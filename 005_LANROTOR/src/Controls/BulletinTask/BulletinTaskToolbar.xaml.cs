@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using RENVATRA.Controls;
 using RENVATRA.Documents;
-using RENVATRA.Extensions;
 using FcWindows =
 	System.Windows.Forms.Control;
 using LANROTOR.Data;
@@ -183,8 +182,8 @@ namespace LANROTOR.Controls.BulletinTask
 		/// </summary>
 		private void EditStylesheets()
 		{
-			LANROTOR.Controls.BulletinFormatDialog dlg =
-				new LANROTOR.Controls.BulletinFormatDialog(App.Instance.OpenService.Settings);
+			LANROTOR.Controls.BulletinTask.BulletinFormatDialog dlg =
+				new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings);
 
 			dlg.SelectedPropertySheet = 0;
 			dlg.SelectedStylesheet = this.SelectedStylesheet;
@@ -235,7 +234,7 @@ namespace LANROTOR.Controls.BulletinTask
 			LANROTOR.Dialogs.ChooseStanzasDialog dlg =
 				new LANROTOR.Dialogs.ChooseStanzasDialog(content.Stanzas);
 
-			dlg.Owner = this.FindWindow();
+			dlg.Owner = Window.GetWindow(this);
 			dlg.SelectedStanzas = selectedPackage.SelectedStanzas;
 
 			if (dlg.ShowDialog().Value)
@@ -321,7 +320,7 @@ namespace LANROTOR.Controls.BulletinTask
 
 		private void btnContent_Click(object sender, RoutedEventArgs e)
 		{
-			new LANROTOR.Controls.BulletinFormatDialog(App.Instance.OpenService.Settings)
+			new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings)
 			{
 				// Opens property sheet 1, where EditStylesheets opens sheet 0.
 				SelectedPropertySheet = 1

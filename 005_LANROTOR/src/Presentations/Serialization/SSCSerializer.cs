@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
 using System.Xml.Serialization;
 
-using _X2 = RENVATRA.Documents.Extensions2;
 
 using RENVATRA;
 using static RENVATRA.AppUtilities;
@@ -19,7 +18,6 @@ using LANROTOR;
 using LANROTOR.Controls;
 using LANROTOR.Data;
 using LANROTOR.Data.Packages;
-using LANROTOR.PowerPoint;
 
 namespace LANROTOR.Presentations.Serialization
 {
@@ -309,7 +307,7 @@ namespace LANROTOR.Presentations.Serialization
 			{
 				placement = 3;
 				var document = new FlowDocument();
-				var copyright = new Copyright();
+				var copyright = new RENVATRA.Documents.Copyright();
 				AddRangeToInlines(slide.CopyrightRange, copyright.Inlines);
 				document.Blocks.Add(new Paragraph(copyright));
 				rtf = document.ToRtf(this.printStylesheet);
@@ -544,7 +542,7 @@ namespace LANROTOR.Presentations.Serialization
 			}
 			if (slide.CopyrightRange != null && cueType == CueType.Lyrics)
 			{
-				var copyright = new Copyright();
+				var copyright = new RENVATRA.Documents.Copyright();
 				AddRangeToInlines(slide.CopyrightRange, copyright.Inlines);
 				document.Blocks.Add(new Paragraph(copyright));
 			}
