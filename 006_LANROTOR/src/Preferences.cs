@@ -112,6 +112,25 @@ namespace LANROTOR
 			set { Ini.SetString("General", "StartupPage", value); }
 		}
 
+		/// <summary>
+		/// How far back the usage statistics reach.
+		/// </summary>
+		public StatisticsRange StatisticsRange
+		{
+			get { return Ini.GetEnum("General", "StatisticsRange", StatisticsRange.OneYear); }
+			set { Ini.SetEnum("General", "StatisticsRange", value); }
+		}
+
+		/// <summary>
+		/// Whether the updater offers beta releases of the program; kept in the updater's own
+		/// ini file, in the program's section, where the updater reads it.
+		/// </summary>
+		public bool GimmeBetas
+		{
+			get { return new RenvatraApplicationUpdatePreferences().GimmeBetas; }
+			set { new RenvatraApplicationUpdatePreferences().GimmeBetas = value; }
+		}
+
 		public bool UseAnimation
 		{
 			get { return Ini.GetBool("General", "UseAnimation", true); }
