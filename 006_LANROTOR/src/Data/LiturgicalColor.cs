@@ -23,7 +23,9 @@ namespace LANROTOR.Data
 		private static readonly LiturgicalColor[] all = { None, White_Christmas, Blue, Green, Purple, Red, Scarlet, Rose, Black, Gold };
 
 		private readonly string name;
-		private Brush brush;
+		// Held as object so that loading this type does not load PresentationCore (the data
+		// model is also used where WPF is absent); only Brush and Instantiate touch WPF types.
+		private object brush;
 
 		private LiturgicalColor(string name)
 		{
@@ -40,7 +42,7 @@ namespace LANROTOR.Data
 		/// </summary>
 		public Brush Brush
 		{
-			get { return brush; }
+			get { return (Brush)brush; }
 		}
 
 		/// <summary>
