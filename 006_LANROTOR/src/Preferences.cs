@@ -14,7 +14,7 @@ namespace LANROTOR
 	/// Settings are read from and written to the Ini store on every access unless a backing field
 	/// caches them; cached values are refreshed only through their own setters.
 	/// </summary>
-	public sealed class Preferences : RenvatraDatabaseAppPreferences, IProxySettings
+	public sealed class Preferences : RenvatraDatabaseAppPreferences, IProxySettings, IEditableFormattingContext
 	{
 		public Preferences()
 		{
@@ -636,25 +636,25 @@ namespace LANROTOR
 		}
 
 		#region MediaLibrary - Ini only
-		internal CaptionNameSource DefaultCaptionNameForHymns
+		public CaptionNameSource DefaultCaptionNameForHymns
 		{
 			get { return Ini.GetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForHymns", CaptionNameSource.PackageName); }
 			set { Ini.SetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForHymns", value); }
 		}
 
-		internal CaptionNameSource DefaultCaptionNameForLiturgies
+		public CaptionNameSource DefaultCaptionNameForLiturgies
 		{
 			get { return Ini.GetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForLiturgies", CaptionNameSource.ElementName); }
 			set { Ini.SetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForLiturgies", value); }
 		}
 
-		internal CaptionNameSource DefaultCaptionNameForPropers
+		public CaptionNameSource DefaultCaptionNameForPropers
 		{
 			get { return Ini.GetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForPropers", CaptionNameSource.ElementName); }
 			set { Ini.SetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForPropers", value); }
 		}
 
-		internal CaptionNameSource DefaultCaptionNameForReadings
+		public CaptionNameSource DefaultCaptionNameForReadings
 		{
 			get { return Ini.GetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForReadings", CaptionNameSource.ElementName); }
 			set { Ini.SetEnum<CaptionNameSource>("Formatting", "DefaultCaptionNameForReadings", value); }
@@ -662,7 +662,7 @@ namespace LANROTOR
 
 		private ContentType defaultContentTypeForHymns;
 
-		internal ContentType DefaultContentTypeForHymns
+		public ContentType DefaultContentTypeForHymns
 		{
 			get
 			{
@@ -680,7 +680,7 @@ namespace LANROTOR
 
 		private ContentType defaultContentTypeForLiturgies;
 
-		internal ContentType DefaultContentTypeForLiturgies
+		public ContentType DefaultContentTypeForLiturgies
 		{
 			get
 			{
@@ -696,7 +696,7 @@ namespace LANROTOR
 
 		private ContentType defaultContentTypeForPropers;
 
-		internal ContentType DefaultContentTypeForPropers
+		public ContentType DefaultContentTypeForPropers
 		{
 			get
 			{
@@ -712,7 +712,7 @@ namespace LANROTOR
 
 		private ContentType defaultContentTypeForReadings;
 
-		internal ContentType DefaultContentTypeForReadings
+		public ContentType DefaultContentTypeForReadings
 		{
 			get
 			{
@@ -732,7 +732,7 @@ namespace LANROTOR
 			set { Ini.SetBool("Formatting", "IncludeAntiphon", value); }
 		}
 
-		internal bool IncludeChantPointing
+		public bool IncludeChantPointing
 		{
 			get { return Ini.GetBool("Scripture", "ShowChantLines", true); }
 			set { Ini.SetBool("Scripture", "ShowChantLines", value); }
@@ -750,7 +750,7 @@ namespace LANROTOR
 			set { Ini.SetBool("Scripture", "UseGloriaPatri", value); }
 		}
 
-		internal bool IncludeHeadings
+		public bool IncludeHeadings
 		{
 			get { return Ini.GetBool("Scripture", "ShowHeadingsInScripture", false); }
 			set { Ini.SetBool("Scripture", "ShowHeadingsInScripture", value); }
@@ -762,19 +762,19 @@ namespace LANROTOR
 			set { Ini.SetBool("Formatting", "IncludeSelahs", value); }
 		}
 
-		internal bool IncludeStanzaNumbers
+		public bool IncludeStanzaNumbers
 		{
 			get { return Ini.GetBool("General", "ShowStanzaNumbers", true); }
 			set { Ini.SetBool("General", "ShowStanzaNumbers", value); }
 		}
 
-		internal bool IncludeVerseNumbers
+		public bool IncludeVerseNumbers
 		{
 			get { return Ini.GetBool("Scripture", "ShowVerseNumbers", false); }
 			set { Ini.SetBool("Scripture", "ShowVerseNumbers", value); }
 		}
 
-		internal bool IncludeWordsOfChristInRed
+		public bool IncludeWordsOfChristInRed
 		{
 			get { return Ini.GetBool("Formatting", "IncludeWordsOfChristInRed", false); }
 			set { Ini.SetBool("Formatting", "IncludeWordsOfChristInRed", value); }

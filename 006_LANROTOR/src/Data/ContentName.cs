@@ -88,6 +88,14 @@ namespace LANROTOR.Data
 		}
 
 		/// <summary>
+		/// The icon of this content's type, shared with ContentTypeImage; null for types it has none for.
+		/// </summary>
+		public System.Windows.Media.ImageSource Image
+		{
+			get { return ContentTypeImage.GetImage(Type); }
+		}
+
+		/// <summary>
 		/// The key of this content's bytes in the module's ContentPackageValues.
 		/// </summary>
 		public Guid ValueID

@@ -36,7 +36,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 
         /// <summary>
         /// Loads the stored defaults into the controls. Any content type other than Title or Melody
-        /// shows as Text, and any caption source other than Blank or ModuleFile shows as Element,
+        /// shows as Text, and any caption source other than None or PackageName shows as Element,
         /// so exactly one button in each group is checked.
         /// </summary>
         public void DisplayProperties()
@@ -79,12 +79,12 @@ namespace LANROTOR.Dialogs.PropertySheets
 
             switch (settings.DefaultCaptionNameForHymns)
             {
-                // Blank maps to the "Hidden" button and ModuleFile to "Package"; every other
-                // source, including ContentElement, lands on "Element".
-                case CaptionNameSource.Blank:
+                // None maps to the "Hidden" button and PackageName to "Package"; every other
+                // source, including ElementName, lands on "Element".
+                case CaptionNameSource.None:
                     this.radioHymnHidden.IsChecked = true;
                     break;
-                case CaptionNameSource.ModuleFile:
+                case CaptionNameSource.PackageName:
                     this.radioHymnPackage.IsChecked = true;
                     break;
                 default:
@@ -93,10 +93,10 @@ namespace LANROTOR.Dialogs.PropertySheets
             }
             switch (settings.DefaultCaptionNameForReadings)
             {
-                case CaptionNameSource.Blank:
+                case CaptionNameSource.None:
                     this.radioReadingHidden.IsChecked = true;
                     break;
-                case CaptionNameSource.ModuleFile:
+                case CaptionNameSource.PackageName:
                     this.radioReadingPackage.IsChecked = true;
                     break;
                 default:
@@ -105,10 +105,10 @@ namespace LANROTOR.Dialogs.PropertySheets
             }
             switch (settings.DefaultCaptionNameForPropers)
             {
-                case CaptionNameSource.Blank:
+                case CaptionNameSource.None:
                     this.radioProperHidden.IsChecked = true;
                     break;
-                case CaptionNameSource.ModuleFile:
+                case CaptionNameSource.PackageName:
                     this.radioProperPackage.IsChecked = true;
                     break;
                 default:
@@ -117,10 +117,10 @@ namespace LANROTOR.Dialogs.PropertySheets
             }
             switch (settings.DefaultCaptionNameForLiturgies)
             {
-                case CaptionNameSource.Blank:
+                case CaptionNameSource.None:
                     this.radioLiturgyHidden.IsChecked = true;
                     break;
-                case CaptionNameSource.ModuleFile:
+                case CaptionNameSource.PackageName:
                     this.radioLiturgyPackage.IsChecked = true;
                     break;
                 default:
@@ -152,7 +152,7 @@ namespace LANROTOR.Dialogs.PropertySheets
         /// <summary>
         /// Writes the current control state to the given context rather than the one passed to the
         /// constructor, so the same choices can be applied to another context. Each group falls
-        /// back to Text or ContentElement when neither of its other buttons is checked, matching
+        /// back to Text or ElementName when neither of its other buttons is checked, matching
         /// the fallback used when displaying.
         /// </summary>
         public void SaveProperties(IEditableFormattingContext context)
@@ -187,29 +187,29 @@ namespace LANROTOR.Dialogs.PropertySheets
             // Save Captions
 
             if (radioHymnHidden.IsChecked == true)
-                context.DefaultCaptionNameForHymns = CaptionNameSource.Blank;
+                context.DefaultCaptionNameForHymns = CaptionNameSource.None;
             else if (radioHymnPackage.IsChecked == true)
-                context.DefaultCaptionNameForHymns = CaptionNameSource.ModuleFile;
+                context.DefaultCaptionNameForHymns = CaptionNameSource.PackageName;
             else
-                context.DefaultCaptionNameForHymns = CaptionNameSource.ContentElement;
+                context.DefaultCaptionNameForHymns = CaptionNameSource.ElementName;
             if (radioReadingHidden.IsChecked == true)
-                context.DefaultCaptionNameForReadings = CaptionNameSource.Blank;
+                context.DefaultCaptionNameForReadings = CaptionNameSource.None;
             else if (radioReadingPackage.IsChecked == true)
-                context.DefaultCaptionNameForReadings = CaptionNameSource.ModuleFile;
+                context.DefaultCaptionNameForReadings = CaptionNameSource.PackageName;
             else
-                context.DefaultCaptionNameForReadings = CaptionNameSource.ContentElement;
+                context.DefaultCaptionNameForReadings = CaptionNameSource.ElementName;
             if (radioProperHidden.IsChecked == true)
-                context.DefaultCaptionNameForPropers = CaptionNameSource.Blank;
+                context.DefaultCaptionNameForPropers = CaptionNameSource.None;
             else if (radioProperPackage.IsChecked == true)
-                context.DefaultCaptionNameForPropers = CaptionNameSource.ModuleFile;
+                context.DefaultCaptionNameForPropers = CaptionNameSource.PackageName;
             else
-                context.DefaultCaptionNameForPropers = CaptionNameSource.ContentElement;
+                context.DefaultCaptionNameForPropers = CaptionNameSource.ElementName;
             if (radioLiturgyHidden.IsChecked == true)
-                context.DefaultCaptionNameForLiturgies = CaptionNameSource.Blank;
+                context.DefaultCaptionNameForLiturgies = CaptionNameSource.None;
             else if (radioLiturgyPackage.IsChecked == true)
-                context.DefaultCaptionNameForLiturgies = CaptionNameSource.ModuleFile;
+                context.DefaultCaptionNameForLiturgies = CaptionNameSource.PackageName;
             else
-                context.DefaultCaptionNameForLiturgies = CaptionNameSource.ContentElement;
+                context.DefaultCaptionNameForLiturgies = CaptionNameSource.ElementName;
 
             // Save Options
 
