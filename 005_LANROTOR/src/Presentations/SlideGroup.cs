@@ -270,7 +270,7 @@ namespace LANROTOR.Presentations
 		private void WalkBlocksRecursive(BlockCollection blocks)
 		{
 			// Looked up once per call, including each recursive call.
-			SlideTextStyle normalStyle = slideTextStylesheet[SlideStyleNames.Normal];
+			SlideTextStyle normalStyle = slideTextStylesheet[SlideStyleNames.Body];
 			for (Block block = blocks.FirstBlock; block != null; block = block.NextBlock)
 			{
 				// check block type

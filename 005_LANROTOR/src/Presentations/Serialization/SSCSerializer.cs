@@ -150,7 +150,7 @@ namespace LANROTOR.Presentations.Serialization
 				new XmlTag("Skip", "0"),
 				new XmlTag("Notes", TagGate.Empty),
 			});
-			if (cueType != CueType.Lyrics)
+			if (cueType != CueType.Song)
 			{
 				cueTag.Children.Add(new XmlTag[]
 				{
@@ -520,7 +520,7 @@ namespace LANROTOR.Presentations.Serialization
 		private FlowDocument CreateFlowDocument(Slide slide, CueType cueType)
 		{
 			var document = new FlowDocument();
-			if (slide.CaptionRange != null && cueType == CueType.Lyrics)
+			if (slide.CaptionRange != null && cueType == CueType.Song)
 			{
 				var caption = new Caption();
 				AddRangeToBlocks(slide.CaptionRange, caption.Blocks);
@@ -540,7 +540,7 @@ namespace LANROTOR.Presentations.Serialization
 				}
 				document.Blocks.Add(body);
 			}
-			if (slide.CopyrightRange != null && cueType == CueType.Lyrics)
+			if (slide.CopyrightRange != null && cueType == CueType.Song)
 			{
 				var copyright = new RENVATRA.Documents.Copyright();
 				AddRangeToInlines(slide.CopyrightRange, copyright.Inlines);
