@@ -39,6 +39,10 @@ namespace RENVATRA.Data
         /// </summary>
         bool ExecuteBatch(List<string> commands);
         bool ExecuteBatch(List<string> commands, int timeout);
+        /// <summary>
+        /// The server's product version, or null when it can't be read.
+        /// </summary>
+        string GetServerVersion();
 		
 		/// <summary>
 		/// Commit or roll back exactly once for each BeginTransaction.

@@ -105,10 +105,10 @@ namespace RENVATRA.Documents
 				base.Blocks.Remove(content);
 			base.Blocks.Clear();
 
-			if (RenderMode == ResponsorialRenderMode.Indentation)
+			if (RenderMode == ResponsorialRenderMode.Indentation || RenderMode == ResponsorialRenderMode.Text)
 			{
 				base.Blocks.Add(new Paragraph(CreateMarker()));
-				content.Margin = new Thickness(MarkerWidth, 0, 0, 0);
+				content.Margin = new Thickness(RenderMode == ResponsorialRenderMode.Text ? 0 : MarkerWidth, 0, 0, 0);
 				base.Blocks.Add(content);
 			}
 			else

@@ -7,5 +7,9 @@ namespace RENVATRA.Documents
     {
         Tables,
         Indentation,
+        /// <summary>The marker as a plain-text paragraph of its own, the content unindented below it (for editing).</summary>
+        Text,
+        /// <summary>Laid out for print and slides: the two-column table.</summary>
+        Printing,
     }
 }

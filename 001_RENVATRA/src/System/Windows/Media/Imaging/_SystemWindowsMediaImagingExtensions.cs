@@ -31,6 +31,40 @@ namespace System.Windows.Media.Imaging {
       return pixels;
     }
 
+    //------------------------------------ 1-BIT ANALYSIS -------------------------------------
+    // In the Indexed1 pixels of GetPixels a set bit is palette entry 1 (transparent) and a clear
+    // bit entry 0 (ink); the leftmost pixel is the most significant bit.
+
+    public static bool IsPixelTransparent(this byte[] pixels, int stride, int x, int y) {
+      return IsSet(pixels, stride, x, y);
+    }
+
+    private static bool IsSet(byte[] pixels, int stride, int x, int y) {
+      return (pixels[y * stride + x / 8] & (1 << (7 - x % 8))) != 0;
+    }
+
+    /// <summary>True when every pixel of the column is transparent.</summary>
+    public static bool IsColumnTransparent(this byte[] pixels, int stride, int column) {
+      for (int y = 0; y < pixels.Length / stride; y++)
+        if (!IsSet(pixels, stride, column, y)) return false;
+      return true;
+    }
+
+    /// <summary>True when every pixel of the row is transparent.</summary>
+    public static bool IsRowTransparent(this byte[] pixels, int stride, int pixelWidth, int row) {
+      for (int x = 0; x < pixelWidth; x++)
+        if (!IsSet(pixels, stride, x, row)) return false;
+      return true;
+    }
+
+    /// <summary>Copies rows top (inclusive) to bottom (exclusive) into a new bitmap of the same
+    ///   format and palette.</summary>
+    public static BitmapSource CloneSection(this BitmapSource bitmap, byte[] pixels, int stride, int top, int bottom) {
+      byte[] section = new byte[(bottom - top) * stride];
+      Array.Copy(pixels, top * stride, section, 0, section.Length);
+      return BitmapSource.Create(bitmap.PixelWidth, bottom - top, bitmap.DpiX, bitmap.DpiY, bitmap.Format, bitmap.Palette, section, stride);
+    }
+
     //------------------------------------ INTERNAL -------------------------------------
 
     /// <summary>This is the internal method that actually does the work for extension method
