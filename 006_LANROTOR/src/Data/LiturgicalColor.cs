@@ -23,7 +23,8 @@ namespace LANROTOR.Data
 		private static readonly LiturgicalColor[] all = { None, White_Christmas, Blue, Green, Purple, Red, Scarlet, Rose, Black, Gold };
 
 		private readonly string name;
-		private Brush brush;
+		// Held as object so the data model loads without WPF (the tests run under Mono).
+		private object brush;
 
 		private LiturgicalColor(string name)
 		{
@@ -40,7 +41,7 @@ namespace LANROTOR.Data
 		/// </summary>
 		public Brush Brush
 		{
-			get { return brush; }
+			get { return (Brush)brush; }
 		}
 
 		/// <summary>
