@@ -65,6 +65,12 @@ namespace RENVATRA.Xml
 			Children.Add(children);
 		}
 
+		public XmlTag(string name, XmlTagCollection children)
+			: this(name, TagGate.Open)
+		{
+			Children.AddRange(children);
+		}
+
 		public XmlAttributeCollection Attributes
 		{
 			get

@@ -1668,6 +1668,16 @@ namespace LANROTOR.Data
 			return caption;
 		}
 
+		/// <summary>
+		/// The caption as GetCaption() gives it; with includeHidden a hidden caption falls back
+		/// to the element's name.
+		/// </summary>
+		public string GetCaption(bool includeHidden)
+		{
+			string caption = GetCaption();
+			return caption == null && includeHidden ? this.Name : caption;
+		}
+
 		public string GetSubcaption()
 		{
 			LiturgyElementType type = this.FunctionalType;

@@ -37,5 +37,33 @@ namespace LANROTOR.Presentations
         /// </summary>
         Heading = 12,
         #endregion
+
+        // Layout names the slide builder and the SSC writer use.
+        /// <summary>No caption is laid out (same as None).</summary>
+        NoCaption = None,
+        /// <summary>A heading slide precedes the content (same as Heading).</summary>
+        HeadingThenContent = Heading,
+        /// <summary>A rubric precedes the content (same as Rubric).</summary>
+        RubricThenContent = Rubric,
+        /// <summary>A title precedes the content.</summary>
+        TitleThenContent = 13,
+        /// <summary>The caption stands above the content.</summary>
+        CaptionThenContent,
+        /// <summary>The caption stands below the content.</summary>
+        ContentThenCaption,
+        /// <summary>The caption alone, centred in a huge font.</summary>
+        CenteredHuge,
+        /// <summary>The caption alone, centred in a large font.</summary>
+        CenteredLarge,
+        /// <summary>The caption is set to the right.</summary>
+        Right,
+        /// <summary>The caption stands at the top of the slide.</summary>
+        Top,
+        /// <summary>The caption stands at the bottom of the slide.</summary>
+        Bottom,
+        /// <summary>A description stands below the lyrics.</summary>
+        DescriptionBelowLyrics,
+        /// <summary>A description stands centred with the lyrics.</summary>
+        DescriptionCenterLyrics,
     }
 }

@@ -27,6 +27,10 @@ namespace LANROTOR.Presentations
         /// Headings defined by the content. &lt;h1&gt; - &lt;h6&gt;
         /// </summary>
         Heading,
+        /// <summary>
+        /// The title set before the content.
+        /// </summary>
+        Title,
         #endregion
     }
 }
