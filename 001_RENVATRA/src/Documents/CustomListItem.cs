@@ -72,6 +72,16 @@ namespace RENVATRA.Documents
 		}
 
 		/// <summary>
+		/// Lays the item out again once its font or colour were changed from outside, so the
+		/// marker and content take the new values.
+		/// </summary>
+		public void UpdateTextHack()
+		{
+			if (isLoaded)
+				Render();
+		}
+
+		/// <summary>
 		/// What stands beside the content.
 		/// </summary>
 		protected virtual Inline CreateMarker()

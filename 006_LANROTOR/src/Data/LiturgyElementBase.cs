@@ -1550,23 +1550,7 @@ namespace LANROTOR.Data
 					xdmlPackage.AppendXaml("<Body>");
 				}
 
-				bool anyStanzaWritten = false;
-				if (type.ExpectsContent)
-				{
-					LiturgyElementPackage selectedPackage = this.ActualSelectedPackage;
-					ReadingPackage readingPackage = selectedPackage == null ? null : selectedPackage.Package as ReadingPackage;
-					Pericope pericope = readingPackage == null ? null : readingPackage.Pericope;
-					// These two replace patterns are pushed before the stack is written and popped
-					// after it. The pushes and pops must stay balanced. Non-reading packages
-					// replace the tokens with empty strings.
-					xdmlPackage.PushReplacePattern(new StringReplacePattern("#book#", pericope == null ? "" : pericope.BookName));
-					xdmlPackage.PushReplacePattern(new StringReplacePattern("#chapter:ordinal#", pericope == null ? "" : pericope.FirstChapter.ToOrdinal()));
-					// package
-					Stack<LiturgyElementPackage> stack = this.GetPackageStack();
-					anyStanzaWritten = xdmlPackage.AppendStack(this, stack, token);
-					xdmlPackage.PopReplacePattern();
-					xdmlPackage.PopReplacePattern();
-				}
+				bool anyStanzaWritten = WriteContentToXamlPackage(xdmlPackage, type, token);
 				if (!(token is PresentationFormattingToken))
 				{
 					if (anyStanzaWritten)
@@ -1588,6 +1572,40 @@ namespace LANROTOR.Data
 			}
 			xdmlPackage.CommitChanges();
 			return xdmlPackage;
+		}
+
+		/// <summary>
+		/// Writes the element's content (its package stack) without heading, caption or
+		/// copyright, as slides show it.
+		/// </summary>
+		public void WriteContentToXamlPackage(XdmlPackage xdmlPackage)
+		{
+			WriteContentToXamlPackage(xdmlPackage, this.FunctionalType, new PresentationFormattingToken());
+		}
+
+		/// <summary>
+		/// Writes the element's package stack; true when any stanza was written.
+		/// </summary>
+		private bool WriteContentToXamlPackage(XdmlPackage xdmlPackage, LiturgyElementType type, FormattingToken token)
+		{
+			bool anyStanzaWritten = false;
+			if (type.ExpectsContent)
+			{
+				LiturgyElementPackage selectedPackage = this.ActualSelectedPackage;
+				ReadingPackage readingPackage = selectedPackage == null ? null : selectedPackage.Package as ReadingPackage;
+				Pericope pericope = readingPackage == null ? null : readingPackage.Pericope;
+				// These two replace patterns are pushed before the stack is written and popped
+				// after it. The pushes and pops must stay balanced. Non-reading packages
+				// replace the tokens with empty strings.
+				xdmlPackage.PushReplacePattern(new StringReplacePattern("#book#", pericope == null ? "" : pericope.BookName));
+				xdmlPackage.PushReplacePattern(new StringReplacePattern("#chapter:ordinal#", pericope == null ? "" : pericope.FirstChapter.ToOrdinal()));
+				// package
+				Stack<LiturgyElementPackage> stack = this.GetPackageStack();
+				anyStanzaWritten = xdmlPackage.AppendStack(this, stack, token);
+				xdmlPackage.PopReplacePattern();
+				xdmlPackage.PopReplacePattern();
+			}
+			return anyStanzaWritten;
 		}
 
 		public string GetCaption()

@@ -93,6 +93,42 @@ namespace LANROTOR.Presentations
         {
             get { return this.tagWidth; }
         }
+        /// <summary>
+        /// Sets this style's font, colour and (for blocks) alignment on the element; indents and
+        /// line height are left to the caller.
+        /// </summary>
+        public void ApplyStyle(System.Windows.Documents.TextElement element)
+        {
+            element.FontFamily = FontFamily;
+            element.FontSize = WpfFontSize;
+            element.FontStyle = FontStyle;
+            element.FontWeight = FontWeight;
+            element.Foreground = Foreground;
+            System.Windows.Documents.Block block = element as System.Windows.Documents.Block;
+            if (block != null)
+                block.TextAlignment = TextAlignment;
+            System.Windows.Documents.Paragraph paragraph = element as System.Windows.Documents.Paragraph;
+            if (paragraph != null)
+                paragraph.TextDecorations = TextDecorations;
+        }
+
+        /// <summary>
+        /// A WPF style for elements of the given type carrying this style's font, colour and,
+        /// for blocks, alignment.
+        /// </summary>
+        public Style ApplyStyle(Type targetType)
+        {
+            Style style = new Style(targetType);
+            style.Setters.Add(new Setter(System.Windows.Documents.TextElement.FontFamilyProperty, FontFamily));
+            style.Setters.Add(new Setter(System.Windows.Documents.TextElement.FontSizeProperty, WpfFontSize));
+            style.Setters.Add(new Setter(System.Windows.Documents.TextElement.FontStyleProperty, FontStyle));
+            style.Setters.Add(new Setter(System.Windows.Documents.TextElement.FontWeightProperty, FontWeight));
+            style.Setters.Add(new Setter(System.Windows.Documents.TextElement.ForegroundProperty, Foreground));
+            if (typeof(System.Windows.Documents.Block).IsAssignableFrom(targetType))
+                style.Setters.Add(new Setter(System.Windows.Documents.Block.TextAlignmentProperty, TextAlignment));
+            return style;
+        }
+
         #region <Xml />
         protected override XmlAttributeCollection ToAttributes()
         {
