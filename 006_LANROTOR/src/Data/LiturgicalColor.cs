@@ -46,6 +46,14 @@ namespace LANROTOR.Data
 		}
 
 		/// <summary>
+		/// The colour of Brush; computed from it, so it too needs Instantiate to have run.
+		/// </summary>
+		public Color color
+		{
+			get { return ((SolidColorBrush)Brush).Color; }
+		}
+
+		/// <summary>
 		/// Makes the (frozen) brushes of all colours; the program calls it once on the UI thread
 		/// at start-up. None paints nothing.
 		/// </summary>

@@ -7,7 +7,7 @@ namespace LANROTOR.Data {
 	/// Each grouped field (hymns, readings, propers, liturgy) is stored as an XML string and
 	/// converted to a GroupFormat on load and back to a string on save.
 	/// </summary>
-	public sealed class ServiceFormat : ModuleRecordBase<ServiceFormat, ServiceFormats>, INotifyPropertyChanged, IServiceFormat {
+	public sealed class ServiceFormat : ModuleRecordBase<ServiceFormat, ServiceFormats>, INotifyPropertyChanged, IServiceFormat, IEditableFormattingContext {
 		protected override RENVATRA.Data.RecordFieldSchema[] schema { get { return _schema; } }
 		private static RENVATRA.Data.RecordFieldSchema[] _schema = new RENVATRA.Data.RecordFieldSchema[] {
 				new RENVATRA.Data.RecordFieldSchema("id", typeof(Guid), true, false),
@@ -113,6 +113,15 @@ namespace LANROTOR.Data {
 			get { return (GroupFormat)this["liturgy"]; }
 			set { this["liturgy"] = value; }
 		}
+		// The format sheet edits the content and caption of each group through these.
+		public ContentType DefaultContentTypeForHymns { get { return HymnFormat.ContentType; } set { HymnFormat.ContentType = value; } }
+		public ContentType DefaultContentTypeForReadings { get { return ReadingFormat.ContentType; } set { ReadingFormat.ContentType = value; } }
+		public ContentType DefaultContentTypeForPropers { get { return ProperFormat.ContentType; } set { ProperFormat.ContentType = value; } }
+		public ContentType DefaultContentTypeForLiturgies { get { return LiturgyFormat.ContentType; } set { LiturgyFormat.ContentType = value; } }
+		public CaptionNameSource DefaultCaptionNameForHymns { get { return HymnFormat.CaptionName; } set { HymnFormat.CaptionName = value; } }
+		public CaptionNameSource DefaultCaptionNameForReadings { get { return ReadingFormat.CaptionName; } set { ReadingFormat.CaptionName = value; } }
+		public CaptionNameSource DefaultCaptionNameForPropers { get { return ProperFormat.CaptionName; } set { ProperFormat.CaptionName = value; } }
+		public CaptionNameSource DefaultCaptionNameForLiturgies { get { return LiturgyFormat.CaptionName; } set { LiturgyFormat.CaptionName = value; } }
 		// includeChantPointing
 		public bool IncludeChantPointing {
 			// A missing or non-boolean stored value falls back to a per-field default: true for

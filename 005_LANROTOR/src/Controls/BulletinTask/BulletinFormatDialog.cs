@@ -15,7 +15,7 @@ namespace LANROTOR.Controls.BulletinTask {
 				base(
 					new IPropertySheet[] {
 						new EditStylesheetsPropertySheet(),
-						new ServiceFormatPropertySheet(settings)
+						new ServiceFormatPropertySheet(settings.BulletinFormat)
 					}
 				) {
 			Title="Bulletin Format";
@@ -56,7 +56,7 @@ namespace LANROTOR.Controls.BulletinTask {
 		protected override void OnSelectionChanged(SelectionChangedEventArgs e) {
 			// Save as Default applies only to the service format sheet at index 1, so it is hidden
 			// on the other sheet.
-			btnSaveDefaults.Visibility=SelectedPropertySheet==1? Visibility.Visible: Visibility.Collapsed;
+			btnSaveDefaults.Visibility=SelectedPropertySheetIndex==1? Visibility.Visible: Visibility.Collapsed;
 			base.OnSelectionChanged(e);
 		}
 		private void btnSaveDefaults_Click(object sender, RoutedEventArgs e) {

@@ -185,7 +185,7 @@ namespace LANROTOR.Controls.BulletinTask
 			LANROTOR.Controls.BulletinTask.BulletinFormatDialog dlg =
 				new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings);
 
-			dlg.SelectedPropertySheet = 0;
+			dlg.SelectedPropertySheetIndex = 0;
 			dlg.SelectedStylesheet = this.SelectedStylesheet;
 
 			if (dlg.ShowDialog() == true)
@@ -323,7 +323,7 @@ namespace LANROTOR.Controls.BulletinTask
 			new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings)
 			{
 				// Opens property sheet 1, where EditStylesheets opens sheet 0.
-				SelectedPropertySheet = 1
+				SelectedPropertySheetIndex = 1
 			}.ShowDialog();
 		}
 

@@ -19,7 +19,7 @@ namespace LANROTOR.Controls.PresentationTask {
 				base(
 					new IPropertySheet[] {
 						new EditTemplatesPropertySheet(),
-						new ServiceFormatPropertySheet(settings)
+						new ServiceFormatPropertySheet(settings.PresentationFormat)
 					}
 				) {
 			Title="Presentation Format";
@@ -51,7 +51,7 @@ namespace LANROTOR.Controls.PresentationTask {
 			Globals.User.SlideTemplates.Revert();
 		}
 		protected override void OnSelectionChanged(SelectionChangedEventArgs e) {
-			btnSaveDefaults.Visibility=SelectedPropertySheet==1? Visibility.Visible: Visibility.Collapsed;
+			btnSaveDefaults.Visibility=SelectedPropertySheetIndex==1? Visibility.Visible: Visibility.Collapsed;
 			base.OnSelectionChanged(e);
 		}
 		private void btnSaveDefaults_Click(object sender, RoutedEventArgs e) {

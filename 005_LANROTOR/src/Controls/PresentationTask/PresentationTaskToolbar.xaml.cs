@@ -200,7 +200,7 @@ namespace LANROTOR.Controls.PresentationTask
 		private void EditStylesheets()
 		{
 			PresentationFormatDialog dlg = new PresentationFormatDialog(App.Instance.OpenService.Settings);
-			dlg.SelectedPropertySheet = 0;
+			dlg.SelectedPropertySheetIndex = 0;
 
 			dlg.SelectedSlideTemplate = this.SelectedSlideTemplate;
 			if (dlg.ShowDialog() == true)
@@ -356,7 +356,7 @@ namespace LANROTOR.Controls.PresentationTask
 		{
 			PresentationFormatDialog dlg = new PresentationFormatDialog(App.Instance.OpenService.Settings);
 			// Opens the dialog on the second sheet; EditStylesheets opens it on the first.
-			dlg.SelectedPropertySheet = 1;
+			dlg.SelectedPropertySheetIndex = 1;
 			
 			dlg.ShowDialog();
 		}
