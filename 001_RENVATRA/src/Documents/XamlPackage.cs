@@ -11,6 +11,7 @@ using System.Windows.Media;
 
 using RENVATRA.Imaging;
 using RENVATRA.Xml;
+using RENVATRA.Xml.Markup;
 
 namespace RENVATRA.Documents
 {
@@ -319,7 +320,7 @@ namespace RENVATRA.Documents
 
 			var fileName = "Image" + nextImageIndex + ".png";
 			nextImageIndex++;
-			var ppImage = ppDocument.AddImagePart(bitmap, fileName);
+			var ppImage = _X.AddImagePart(ppDocument, bitmap, fileName);
 
 			documentXaml.Append(
 				new XmlTag("Image", TagGate.StandAlone, new XmlAttributeCollection

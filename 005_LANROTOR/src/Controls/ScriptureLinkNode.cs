@@ -9,7 +9,7 @@ namespace LANROTOR.Controls {
 		/// Each node gets its own visual that holds this node, so the visual's search and view
 		/// links report back through it.
 		/// </summary>
-		protected override System.Windows.UIElement CreateVisual() {
+		protected override object CreateVisual() {
 			return new ScriptureLinkNodeVisual(this);
 		}
 		#endregion

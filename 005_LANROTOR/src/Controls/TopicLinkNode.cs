@@ -12,7 +12,7 @@ namespace LANROTOR.Controls {
 		public TopicLinkNode(string topic) : base(topic) {
 		}
 
-		protected override System.Windows.UIElement CreateVisual() {
+		protected override object CreateVisual() {
 			return new TopicLinkNodeVisual(this);
 		}
 

@@ -7,8 +7,10 @@ using System.Collections.Generic;
 
 using RENVATRA;
 using RENVATRA.Controls;
+using RENVATRA.Search;
 using LANROTOR;
 using LANROTOR.Data;
+using LANROTOR.Data.Modules;
 using LANROTOR.Data.Packages;
 
 namespace LANROTOR.Controls

@@ -371,16 +371,15 @@ namespace LANROTOR.Legacy
 					else
 					{
 						// Single quotes are doubled, so O'Neil becomes 'O''Neil'. A length of 0 or
-						// less means no truncation. The value is cut before its quotes are doubled,
-						// so a cut never splits a doubled quote and leaves the literal open.
-						string result = value.ToString();
+						// less means no truncation.
+						string result = value.ToString().Replace("'", "''");
 
 						if ((length > 0) && (result.Length > length))
 						{
 							result = result.Substring(0, length);
 						}
 
-						return ("'" + result.Replace("'", "''") + "'");
+						return ("'" + result + "'");
 					}
 					
 				case "DateTime":
