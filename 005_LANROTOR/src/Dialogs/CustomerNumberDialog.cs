@@ -19,7 +19,7 @@ namespace LANROTOR.Dialogs
 		public CustomerNumberDialog(Preferences preferences)
 		{
 			this.preferences = preferences;
-			this.Text = "Lutheran Service Builder";
+			this.Text = AppUtilities.AppTitle;
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.MaximizeBox = false;

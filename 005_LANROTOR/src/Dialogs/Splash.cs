@@ -39,7 +39,7 @@ namespace LANROTOR.Dialogs
 		public Splash(SplashMethod method)
 		{
 			this.method = method;
-			this.Title = "Lutheran Service Builder";
+			this.Title = RENVATRA.AppUtilities.AppTitle;
 			this.Width = 420;
 			this.SizeToContent = SizeToContent.Height;
 			this.WindowStyle = WindowStyle.None;

@@ -12,15 +12,15 @@ namespace LANROTOR.Dialogs.PropertySheets
 	/// </summary>
 	public class SetupWelcomePropertySheet : FlashControlBase, IPropertySheet
 	{
-		private const string WELCOME_TEXT = "Welcome to Lutheran Service Builder. This wizard sets up the Builder for your " +
-			"congregation: its name, its locations with their lectionary and attendance, and the activation of the Builder.";
+		private const string WELCOME_TEXT = "Welcome to {0}. This wizard sets up {0} for your " +
+			"congregation: its name, its locations with their lectionary and attendance, and the activation of {0}.";
 
 		private readonly TextBox textCongregationName;
 
 		public SetupWelcomePropertySheet()
 		{
 			StackPanel panel = new StackPanel() { Margin = new Thickness(8) };
-			panel.Children.Add(new TextBlock() { Text = WELCOME_TEXT, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 0, 12) });
+			panel.Children.Add(new TextBlock() { Text = string.Format(WELCOME_TEXT, RENVATRA.AppUtilities.AppTitle), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 0, 12) });
 			panel.Children.Add(new TextBlock() { Text = "Name of your congregation:", Margin = new Thickness(0, 0, 0, 2) });
 			this.textCongregationName = new TextBox();
 			panel.Children.Add(this.textCongregationName);
