@@ -318,11 +318,8 @@ namespace RENVATRA
 			int[] versionElements;
 			if (!TryParsingVersion(versionString, out versionElements)) { return false; }
 
-			// Packs as major*1,000,000 + minor*10,000 + build, so 2.5.13 gives 2050013. A part
-			// the packing cannot hold in order (a negative one, minor 100 or more, build 10,000
-			// or more, or a major that overflows int) fails the parse.
-			if (versionElements[0] < 0 || versionElements[0] > 2146 || versionElements[1] < 0 || versionElements[1] >= 100
-				|| versionElements[2] < 0 || versionElements[2] >= 10000) { return false; }
+			// Packs as major*1,000,000 + minor*10,000 + build, so 2.5.13 gives 2050013. Ordering
+			// holds only while minor < 100 and build < 10,000. A major above 2147 overflows int.
 			version = versionElements[0] * 1000000 + versionElements[1] * 10000 + versionElements[2];
 
 			return true;

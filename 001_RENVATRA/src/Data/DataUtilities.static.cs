@@ -478,7 +478,7 @@ namespace RENVATRA.Data
         }
 
         /// <summary>
-        /// A value holding ';', a quote or outer spaces is quoted, so it cannot change the meaning
+        /// Values are appended raw: a ';' in server, database, user or password changes the meaning
         /// of the string. A null database or credentials omits that key.
         /// </summary>
         public static string GetConnectionString(string server, Authentication authentication, string username, string password, string initialDatabase, int timeout)
@@ -489,12 +489,12 @@ namespace RENVATRA.Data
             StringBuilder sb = new StringBuilder();
 
             sb.Append("Server=");
-            sb.Append(QuoteConnectionValue(server));
+            sb.Append(server);
 
             if (initialDatabase != null)
             {
                 sb.Append(";Database=");
-                sb.Append(QuoteConnectionValue(initialDatabase));
+                sb.Append(initialDatabase);
             }
 
             sb.Append(";Connection Timeout=");
@@ -512,12 +512,12 @@ namespace RENVATRA.Data
                     if (username != null)
                     {
                         sb.Append(";Uid=");
-                        sb.Append(QuoteConnectionValue(username));
+                        sb.Append(username);
                     }
                     if (password != null)
                     {
                         sb.Append(";Pwd=");
-                        sb.Append(QuoteConnectionValue(password));
+                        sb.Append(password);
                     }
                     break;
             }
@@ -525,17 +525,6 @@ namespace RENVATRA.Data
             sb.Append(";");
 
             return sb.ToString();
-        }
-
-        /// <summary>
-        /// Quotes a connection string value the way the connection string syntax reads it back:
-        /// inside double quotes, with each double quote doubled.
-        /// </summary>
-        private static string QuoteConnectionValue(string value)
-        {
-            if (value.IndexOfAny(new[] { ';', '\'', '"' }) < 0 && value.Trim().Length == value.Length)
-                return value;
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         public static SqlConnection GetUserInstanceConnectionToSqlServer(string server, string initialDatabase)

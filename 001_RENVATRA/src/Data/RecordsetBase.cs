@@ -19,14 +19,15 @@ namespace RENVATRA.Data
 	{
         /// <summary>
         /// Replaces every 0x literal of more than 20 letters or digits after its start with
-        /// "[hex]", to keep long binary values out of logged SQL, wherever it stands in the text.
+        /// "[hex]", to keep long binary values out of logged SQL. Detection only starts when the 0
+        /// is not at index 0.
         /// </summary>
         public static string CleanSQL(string sql)
         {
             int start = -1;
-            for (int i = 0; i <= sql.Length; i++)
+            for (int i = 0; i < sql.Length; i++)
             {
-                if (start >= 0 && (i == sql.Length || !char.IsLetterOrDigit(sql[i])))
+                if (start > 0 && !char.IsLetterOrDigit(sql[i]))
                 {
                     int count = i - start;
                     if (count > 20)
@@ -38,7 +39,7 @@ namespace RENVATRA.Data
                     }
                     start = -1;
                 }
-                if (i < sql.Length && sql[i] == 'x' && i > 0 && sql[i - 1] == '0')
+                if (sql[i] == 'x' && i > 0 && sql[i - 1] == '0')
                 {
                     start = i - 1;
                 }

@@ -82,9 +82,9 @@ namespace RENVATRA.Data
 			if (!String.IsNullOrEmpty(beginningWith))
 			{
 				builder.Append(" AND ([name] LIKE '");
-				// Quotes are doubled, and [, % and _ are bracketed so the prefix matches itself
-				// rather than acting as LIKE wildcards.
-				builder.Append(EscapeSqlLiteral(beginningWith).Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]"));
+				// Only single quotes are escaped; % and _ in the prefix still act as LIKE
+				// wildcards.
+				builder.Append(EscapeSqlLiteral(beginningWith));
 				builder.Append("%');");
 			}
 

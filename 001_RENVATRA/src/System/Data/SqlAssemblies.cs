@@ -170,11 +170,11 @@ namespace System.Data
                 // DatabaseExists.
                 sb.Append("SELECT [name] FROM sys.databases WHERE (owner_sid!=0x01)");
 
-                // The prefix is matched with LIKE plus a trailing %. Quotes are doubled, and [, %
-                // and _ are bracketed so the prefix matches itself rather than acting as wildcards.
+                // The prefix is matched with LIKE plus a trailing %. Quotes are doubled, but % and
+                // _ in the prefix still act as wildcards.
                 if (!string.IsNullOrEmpty(beginningWith))
                 {
-                    sb.Append(" AND ([name] LIKE '"); sb.Append(EscapeSqlLiteral(beginningWith).Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]")); sb.Append("%');");
+                    sb.Append(" AND ([name] LIKE '"); sb.Append(EscapeSqlLiteral(beginningWith)); sb.Append("%');");
                 }
 
                 reader = connection.ExecuteReader(sb.ToString());
