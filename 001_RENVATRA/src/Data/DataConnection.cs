@@ -251,6 +251,35 @@ namespace RENVATRA.Data
             }
         }
 
+        /// <summary>
+        /// As ExecuteScalar(commandText, timeout); each value is passed as the parameter of its name.
+        /// </summary>
+        public object ExecuteScalar(string commandText, IDictionary<string, object> parameters, int timeout)
+        {
+            IDbCommand command = null;
+
+            try
+            {
+                command = this.connection.CreateCommand();
+                command.CommandText = commandText;
+                command.CommandTimeout = timeout;
+                command.Transaction = this.transaction;
+                foreach (KeyValuePair<string, object> parameter in parameters)
+                {
+                    IDbDataParameter dataParameter = command.CreateParameter();
+                    dataParameter.ParameterName = parameter.Key;
+                    dataParameter.Value = parameter.Value ?? DBNull.Value;
+                    command.Parameters.Add(dataParameter);
+                }
+
+                return AssertOpenAndTry(() => { return command.ExecuteScalar(); }, command);
+            }
+            finally
+            {
+                if (command != null) { command.Dispose(); }
+            }
+        }
+
         public int ExecuteNonQuery(string commandText)
         {
             return ExecuteNonQuery(commandText, this.defaultTimeout);

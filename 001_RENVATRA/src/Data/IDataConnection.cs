@@ -32,6 +32,10 @@ namespace RENVATRA.Data
         IDataReader ExecuteReader(string commandText, CommandBehavior behavior, int timeout);
         object ExecuteScalar(string commandText);
         object ExecuteScalar(string commandText, int timeout);
+        /// <summary>
+        /// Each value is passed as the parameter of its name.
+        /// </summary>
+        object ExecuteScalar(string commandText, IDictionary<string, object> parameters, int timeout);
         int ExecuteNonQuery(string commandText);
         int ExecuteNonQuery(string commandText, int timeout);
         /// <summary>

@@ -336,26 +336,13 @@ namespace RENVATRA.Data
         /// </summary>
         public object ExecuteScalar(string commandText, IDictionary<string, object> parameters)
         {
-            IDbCommand command = null;
             try
             {
                 _connection.ExceptionHandlers += this.handler;
-                this.Connection.AssertOpen();
-                command = this.Connection.CreateCommand();
-                command.CommandText = commandText;
-                command.CommandTimeout = this.defaultTimeout;
-                foreach (KeyValuePair<string, object> parameter in parameters)
-                {
-                    IDbDataParameter dataParameter = command.CreateParameter();
-                    dataParameter.ParameterName = parameter.Key;
-                    dataParameter.Value = parameter.Value ?? DBNull.Value;
-                    command.Parameters.Add(dataParameter);
-                }
-                return command.ExecuteScalar();
+                return this.Connection.ExecuteScalar(commandText, parameters, this.defaultTimeout);
             }
             finally
             {
-                if (command != null) command.Dispose();
                 _connection.ExceptionHandlers -= this.handler;
             }
         }
