@@ -53,12 +53,12 @@ namespace LANROTOR.Data
 			CommonElement element = CreateDefault();
 			element.id = id;
 			element.Name = name;
-			element.data.Type = type;
+			element.Data.Type = type;
 			return element;
 		}
 
 		/// <summary>
-		/// A new common element always gets its root element first, so data finds it.
+		/// A new common element always gets its root element first, so Data finds it.
 		/// </summary>
 		protected override void OnInstantiateNew()
 		{
@@ -70,7 +70,7 @@ namespace LANROTOR.Data
 		/// <summary>
 		/// Gets the root element that holds this common element's content; null when there is none.
 		/// </summary>
-		public LiturgyElement data
+		public LiturgyElement Data
 		{
 			get
 			{
@@ -80,11 +80,19 @@ namespace LANROTOR.Data
 		}
 
 		/// <summary>
+		/// Data, under the name ServiceElement and the element editors give it.
+		/// </summary>
+		public LiturgyElement data
+		{
+			get { return this.Data; }
+		}
+
+		/// <summary>
 		/// Keeps the root element's name equal to the common element's name.
 		/// </summary>
 		protected override void OnNameChanged(EventArgs e)
 		{
-			LiturgyElement root = this.data;
+			LiturgyElement root = this.Data;
 			if (root != null)
 				root.Name = this.Name;
 			base.OnNameChanged(e);

@@ -713,7 +713,7 @@ namespace LANROTOR.Data
 				CommonElement commonElement = this.CommonElement;
 				if (commonElement != null)
 				{
-					return commonElement.data;
+					return commonElement.Data;
 				}
 				return null;
 			}
