@@ -55,7 +55,7 @@ namespace RENVATRA
         public static extern bool DestroyWindow(int hWnd);
 
         [DllImport("comdlg32.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern bool GetOpenFileName([In, Out] ref OPENFILENAME ofn);
+        public static extern bool GetOpenFileName([In, Out] ref RENVATRA.Dialogs.OPENFILENAME ofn);
 
         [DllImport("comdlg32.dll")]
         public static extern int CommDlgExtendedError();
@@ -75,37 +75,5 @@ namespace RENVATRA
         public const uint WS_CHILD = 0x40000000;
         public const uint WS_VISIBLE = 0x10000000;
         public const uint WS_TABSTOP = 0x00010000;
-    }
-
-    /// <summary>
-    /// The common file dialog's structure with a hook procedure (OFN.ENABLEHOOK). Marshaled by
-    /// layout, so field order and types must match the native structure.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
-    public struct OPENFILENAME
-    {
-        public int lStructSize;
-        public IntPtr hwndOwner;
-        public IntPtr hInstance;
-        public string lpstrFilter;
-        public string lpstrCustomFilter;
-        public int nMaxCustFilter;
-        public int nFilterIndex;
-        public string lpstrFile;
-        public int nMaxFile;
-        public string lpstrFileTitle;
-        public int nMaxFileTitle;
-        public string lpstrInitialDir;
-        public string lpstrTitle;
-        public int Flags;
-        public short nFileOffset;
-        public short nFileExtension;
-        public string lpstrDefExt;
-        public IntPtr lCustData;
-        public OFNHookProcDelegate lpfnHook;
-        public string lpTemplateName;
-        public IntPtr pvReserved;
-        public int dwReserved;
-        public int flagsEx;
     }
 }

@@ -467,7 +467,7 @@ namespace RENVATRA.Dialogs
 	/// pairs with the Auto imports below.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
-	internal struct OPENFILENAME
+	public struct OPENFILENAME
 	{
 		public int lStructSize;
 		public IntPtr hwndOwner;
@@ -487,7 +487,7 @@ namespace RENVATRA.Dialogs
 		public short nFileExtension;
 		public string lpstrDefExt;
 		public IntPtr lCustData;
-		public IntPtr lpfnHook;
+		public OFNHookProcDelegate lpfnHook;
 		public string lpTemplateName;
 		public IntPtr pvReserved;
 		public int dwReserved;

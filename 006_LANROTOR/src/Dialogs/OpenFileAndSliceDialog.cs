@@ -2,6 +2,7 @@ using System.Runtime.InteropServices;
 using System;
 using System.IO;
 using RENVATRA;
+using OPENFILENAME = RENVATRA.Dialogs.OPENFILENAME;
 namespace LANROTOR.Dialogs
 {
     /// <summary>
