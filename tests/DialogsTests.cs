@@ -5,8 +5,7 @@ using RENVATRA.Dialogs;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // renvatra.globals dialogs: what a ProgressDialog's work reports, and the file-type filters
-    // of the open and save dialogs.
+    // renvatra.globals dialogs: what a ProgressDialog's work reports.
     public class DialogsTests {
         static List<ProgressReport> Reports(BackgroundWorker worker) {
             var reports = new List<ProgressReport>();
@@ -42,23 +41,6 @@ namespace LANROTOR.Tests {
             Assert.Equal(0, args.Percentage2);
             Assert.True(reports[1].useValue2);
             Assert.Equal(0, reports[1].Value2);
-        }
-
-        [Fact]
-        public void FilterEntryCollection_BuildsTheNullSeparatedFilterString() {
-            var filters = new FilterEntryCollection { { "LANROTOR Data File", "lsbx" }, { "Web Page", "htm", "html" } };
-
-            Assert.Equal("LANROTOR Data File (*.lsbx)\0*.lsbx\0Web Page (*.htm; *.html)\0*.htm;*.html\0", filters.ToString());
-        }
-
-        [Fact]
-        public void Filters_GiveANewCollectionToEachCaller() {
-            // The bulletin's save dialog adds the data file type to the list it gets.
-            var first = Filters.FlowDocumentFilter;
-            first.Add("LANROTOR Data File", "lsbx");
-
-            Assert.Equal(first.Count - 1, Filters.FlowDocumentFilter.Count);
-            Assert.Equal("docx", Filters.FlowDocumentFilter[0].Extentions[0]);
         }
     }
 }

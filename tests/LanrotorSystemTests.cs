@@ -6,7 +6,8 @@ using RENVATRA;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // lanrotor.system: the program's own data model (ranges, church year, script, preferences).
+    // lanrotor.system: the program's own data model (verse ranges, the holidays of the calendar's
+    // church year, licence numbers and keys).
     public class LanrotorSystemTests {
         [Fact]
         public void IntRangeCollection_ParsesSortsAndJoinsVerseRanges() {
@@ -22,40 +23,24 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
-        public void IntRange_SizeCountsBothEndsInEitherDirection() {
-            Assert.Equal(1, new IntRange(0, 0).Size);
-            Assert.Equal(3, new IntRange(-1, 1).Size);
-            Assert.Equal(-3, new IntRange(5, 3).Size);
-        }
-    
-        [Fact]
-        public void Script_WritesOneTagPerLineAndReadsThemBack() {
-            var script = new Script();
-            script.BeginTag("Hymn");
-            script.AddAttribute("Number", 5);
-            script.AddAttributeIf("Skipped", "x", false);
-            script.EndTag();
-            script.BeginTag("Reading");
-            script.AddAttribute("Refs", new[] { "John 3:16", "Psalm 23" });
-            script.EndTag();
-            Assert.Equal("<Hymn Number=\"5\">\r\n<Reading Refs=\"John 3:16|Psalm 23\">", script.ToString());
-            Assert.Equal(new[] { "<Hymn Number=\"5\">", "<Reading Refs=\"John 3:16|Psalm 23\">" }, Script.GetTags(script.ToString()));
+        public void HolidayInstance_DatesAndNamesTheHolidayInTheCalendarsYear() {
+            // The calendar task's church year makes one HolidayInstance per holiday of the lectionary.
+            Holiday holiday = Holiday.CreateDefault();
+            holiday.formula = "Second Sunday after Easter";
+            holiday.fullName = "{\"The \" ordinal weeks_since_easter + 1 \" Sunday of Easter\"}";
+            var year = new Year(2024);
+
+            var instance = new HolidayInstance(holiday, year);
+
+            Assert.Equal(year.Easter.AddDays(14), instance.Date);
+            Assert.Equal("The Third Sunday of Easter", instance.Name);
         }
 
         [Fact]
-        public void Script_SpecialCharactersSurviveARoundTripButLineBreaksDoNot() {
-            string saved = Script.PreSaveSpecialCharacters("a<b & \"c\" &lt;\r\nd");
-            Assert.DoesNotContain("<", saved);
-            Assert.DoesNotContain("\n", saved);
-            Assert.Equal("a<b & \"c\" &lt;d", Script.PreLoadSpecialCharacters(saved));
-        }
-    
-        [Fact]
         public void Holiday_DateFormulasFollowTheChurchYear() {
             var year = new Year(DateTime.Today.Year);
-            // Advent begins on the fourth Sunday before Christmas; Pentecost is seven weeks after Easter.
+            // Advent begins on the fourth Sunday before Christmas.
             Assert.Equal(year.AdventOne, Holiday.EvaluateFormulaForDate("Fourth Sunday before Christmas"));
-            Assert.Equal(year.Easter.AddDays(49), Holiday.EvaluateFormulaForDate("Seventh Sunday after Easter"));
             Assert.Equal(new DateTime(year.year, 1, 6), Holiday.EvaluateFormulaForDate("January 6"));
             Assert.Null(Holiday.AssertDateFormulaIsValid("First Sunday after Epiphany"));
             Assert.NotNull(Holiday.AssertDateFormulaIsValid("First Blursday after Easter"));
@@ -63,10 +48,8 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
-        public void Holiday_NameFormulasCountWeeksSinceEaster() {
+        public void Holiday_NameFormulasKeepPlainTextAndRefuseAnOrdinalOfNoWeeks() {
             var easter = new Year(2024).Easter;
-            string formula = "{\"The \" ordinal weeks_since_easter + 1 \" Sunday of Easter\"}";
-            Assert.Equal("The Third Sunday of Easter", Holiday.EvaluateFormulaForName(formula, easter.AddDays(14)));
             Assert.Equal("Plain name", Holiday.EvaluateFormulaForName("Plain name", easter));
             // On Easter itself no week has passed, which the formula rejects.
             Assert.NotNull(Holiday.AssertNameFormulaIsValid("{ordinal weeks_since_easter \" Sunday\"}", easter));

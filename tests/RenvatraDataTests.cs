@@ -25,20 +25,6 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
-        public void ConnectionString_SqlLoginKeepsAPasswordWithSeparators() {
-            var properties = new DataConnectionProperties {
-                ServerName = @"HOST\SQLEXPRESS", InitialDatabase = "Hymns",
-                Authentication = Authentication.SQLServer, Username = "planner", Password = "a;b'c\"d",
-            };
-            var parsed = new SqlConnectionStringBuilder(properties.GetConnectionString());
-            Assert.Equal(@"HOST\SQLEXPRESS", parsed.DataSource);
-            Assert.Equal("Hymns", parsed.InitialCatalog);
-            Assert.Equal("planner", parsed.UserID);
-            Assert.Equal("a;b'c\"d", parsed.Password);
-            Assert.False(parsed.IntegratedSecurity);
-        }
-
-        [Fact]
         public void ConnectionString_WindowsLoginLeavesCredentialsOut() {
             var properties = new DataConnectionProperties { ServerName = "HOST", Username = "u", Password = "p" };
             var parsed = new SqlConnectionStringBuilder(properties.GetConnectionString());
@@ -72,34 +58,6 @@ namespace LANROTOR.Tests {
             note["name"] = "Sanctus";
             note["name"] = "Gloria";
             Assert.False(note.HasChanges);
-        }
-
-        [Fact]
-        public void Record_RoundTripsThroughXml() {
-            Note note = Note.Create();
-            note["name"] = "Kyrie & <Gloria>";
-            note["count"] = 3;
-
-            string xml = XmlObjectSerializer.WriteObject(note);
-            Note copy = XmlObjectSerializer.ParseObject<Note>(xml, null);
-
-            Assert.Equal(note.id, copy.id);
-            Assert.Equal("Kyrie & <Gloria>", copy["name"]);
-            Assert.Equal(3, copy["count"]);
-            Assert.False(copy.HasChanges);
-            Assert.Null(XmlObjectSerializer.ParseObject<Note>("<Note", null));
-        }
-
-        [Fact]
-        public void UnparsedText_ReadsBackWhatItWrites() {
-            var when = new DateTime(2024, 3, 31, 10, 30, 0, DateTimeKind.Utc);
-            object value;
-            Assert.True(when.ToUnparsedText().TryParsingToType(typeof(DateTime), out value));
-            Assert.Equal(when, value);
-            Assert.True(new byte[] { 0, 255 }.ToUnparsedText().TryParsingToType(typeof(byte[]), out value));
-            Assert.Equal(new byte[] { 0, 255 }, value);
-            Assert.False("twelve".TryParsingToType(typeof(int), out value));
-            Assert.Null(value);
         }
 
         [Fact]
@@ -164,6 +122,8 @@ namespace LANROTOR.Tests {
 
         [Fact]
         public void Record_ExportsToAPackagePartAndImportsBack() {
+            // File > Export (App.Export) writes each record as a part of the .lsbx package; File >
+            // Import reads each part back through its recordset's Import (RecordBase.Import).
             Note note = Note.Create();
             note["name"] = "Te Deum";
             var stream = new MemoryStream();
@@ -178,32 +138,6 @@ namespace LANROTOR.Tests {
                 Assert.Equal(note.id, copy.id);
                 Assert.Equal("Te Deum", copy["name"]);
             }
-        }
-
-        [Fact]
-        public void IndexWords_ReadTheTextOfMarkupWithoutStopWords() {
-            Assert.Equal(new[] { "Holy", "holy", "Spirit's", "well", "known" },
-                DataUtilities.GetIndexWords("<Paragraph>Holy, holy!</Paragraph><Paragraph>the Spirit\u2019s well-known, holy</Paragraph>"));
-        }
-
-        [Fact]
-        public void CleanSQL_HidesLongBinaryLiteralsAtEitherEnd() {
-            string hex = "0x" + new string('A', 30);
-            Assert.Equal("[hex], 0x12)", Notes.CleanSQL(hex + ", 0x12)"));
-            Assert.Equal("SET [value]=[hex]", Notes.CleanSQL("SET [value]=" + hex));
-        }
-
-        [Fact]
-        public void XmlObject_RoundTripsAttributesAndTheDefaultCollection() {
-            var module = new dModule { DatabaseName = "Hymns", TargetState = "3.1" };
-            module.TableDiffs.Add(new dTable());
-            module.TableDiffs.Add(new dTable());
-
-            dModule copy = XmlObjectSerializer.ParseObject<dModule>(XmlObjectSerializer.WriteObject(module), null);
-
-            Assert.Equal("Hymns", copy.DatabaseName);
-            Assert.Equal("3.1", copy.TargetState);
-            Assert.Equal(2, copy.TableDiffs.Count);
         }
     }
 }

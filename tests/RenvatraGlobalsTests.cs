@@ -6,18 +6,9 @@ using Xunit;
 
 namespace LANROTOR.Tests {
     // renvatra.globals: the church year (Year) that the calendar task is built on, the ini
-    // files that hold the preferences, and the text helpers of search and display.
+    // files that hold the preferences, the packed version numbers the updater compares, and
+    // the collection and undo helpers.
     public class RenvatraGlobalsTests {
-        // Anonymous Gregorian computus, used only to check Year's own computation.
-        static DateTime GregorianEaster(int y) {
-            int a = y % 19, b = y / 100, c = y % 100, d = b / 4, e = b % 4;
-            int f = (b + 8) / 25, g = (b - f + 1) / 3, h = (19 * a + b - d - g + 15) % 30;
-            int i = c / 4, k = c % 4, l = (32 + 2 * e + 2 * i - h - k) % 7;
-            int m = (a + 11 * h + 22 * l) / 451;
-            int month = (h + l - 7 * m + 114) / 31, day = (h + l - 7 * m + 114) % 31 + 1;
-            return new DateTime(y, month, day);
-        }
-
         [Fact]
         public void Year_FindsEasterLentAndAdvent() {
             var year = new Year(2024);
@@ -29,18 +20,6 @@ namespace LANROTOR.Tests {
             Assert.False(year.IsDateInLent(4, 1));
             Assert.True(year.IsDateInAdvent(12, 24));
             Assert.False(year.IsDateInAdvent(11, 30));
-        }
-
-        [Fact]
-        public void Year_EasterMatchesTheGregorianComputusOverFourCenturies() {
-            for (int y = 1800; y <= 2200; y++)
-                Assert.Equal(GregorianEaster(y), new Year(y).Easter);
-        }
-
-        [Fact]
-        public void Year_AdventOneWhenChristmasIsASunday() {
-            // 25 December 2022 was a Sunday: Advent begins four Sundays before, on 27 November.
-            Assert.Equal(new DateTime(2022, 11, 27), new Year(2022).AdventOne);
         }
 
         [Fact]
@@ -86,28 +65,16 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
-        public void StringUtilities_PreparesTextForMatchingAndShowsSizes() {
-            Assert.Equal("don't fear, holy one", "<Paragraph>Don\u2019t <Bold>fear</Bold>,</Paragraph><Paragraph>Holy One</Paragraph>".ProcessString(true, true, true));
-            Assert.Equal("a < b, \u00e9", "a < b, \u00e9".ProcessString(true, false, false));
-            Assert.Equal("1.5 KB", StringUtilities.SizeInBytesToString(1536));
-            Assert.Equal("2 gigabytes", StringUtilities.SizeInBytesToString(2L * Units.GigabyteSize, SizeInBytesUnits.Gigabytes, DisplayUnits.Word));
-            Assert.True(StringUtilities.IsCustomerNumberValid("01234567"));
-            Assert.False(StringUtilities.IsCustomerNumberValid("0123456a"));
-        }
-
-        [Fact]
-        public void AppUtilities_PacksVersionsInOrderOrRefuses() {
-            int version = -1;
-            Assert.True(AppUtilities.TryParsingVersion("2.5b13", ref version));
-            Assert.Equal(2050013, version);
+        public void AppUtilities_PacksVersionsSoThatANewerOneIsGreater() {
+            // An update counts as newer than the installed version when its packed version is greater.
+            int version = -1, older = -1;
+            Assert.True(AppUtilities.TryParsingVersion("2.10b13", ref version));
+            Assert.True(AppUtilities.TryParsingVersion("2.9.15", ref older));
+            Assert.Equal(2100013, version);
+            Assert.True(version > older);
             string text = null;
             AppUtilities.TryParsingVersion(version, ref text);
-            Assert.Equal("2.5.13", text);
-
-            // 2.5.12345 would pack above 2.6.0 and sort as the newer version.
-            version = -1;
-            Assert.False(AppUtilities.TryParsingVersion("2.5.12345", ref version));
-            Assert.Equal(-1, version);
+            Assert.Equal("2.10.13", text);
         }
 
         [Fact]

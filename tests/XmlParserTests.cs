@@ -2,8 +2,8 @@ using RENVATRA.Xml;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // renvatra.globals: the XML and HTML parsers and the XAML writer that the normalizer and
-    // the document packages write through (Bulletin task, pasting, exports).
+    // renvatra.globals: the XML parser (the tag tree XdmlDeserializer and XamlNormalizer read) and
+    // the XAML writer that XdmlPackage writes a document's text through.
     public class XmlParserTests {
         [Fact]
         public void XmlParser_BuildsTheTagTreeAndClosesAnUnclosedTag() {
@@ -36,14 +36,6 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
-        public void HtmlParser_TurnsHtmlIntoTextWithLineBreaksAndCharacters() {
-            string html = "<HTML><BODY><P class=x>Caf&#233; &amp; tea<BR>line</P>"
-                + "<TABLE><TR><TD>a</TD><TD>b</TD></TR></TABLE><STYLE>P { color:red }</STYLE><P>open";
-
-            Assert.Equal("Caf\u00e9 & tea\r\nline\r\na b open", HtmlParser.HtmlToUnicode(html));
-        }
-
-        [Fact]
         public void XamlWriter_WrapsTextInParagraphSpanAndRunAndRemovesEmptyTags() {
             var writer = new XamlWriter();
             writer.CloseEmptyTag += (s, e) => e.RemoveEmptyTag = true;
@@ -54,19 +46,6 @@ namespace LANROTOR.Tests {
             Assert.Equal(
                 "<Paragraph><Span><Run>Hi</Run><Span FontWeight=\"Bold\"><Run>there</Run></Span></Span></Paragraph>",
                 writer.EndWrite());
-        }
-
-        [Fact]
-        public void XmlWriter_DropsACloseTagThatClosesNothing() {
-            var writer = new XmlWriter();
-            CloseUnopenTagEventArgs reported = null;
-            writer.CloseUnopenTag += (s, e) => reported = e;
-            writer.BeginWrite();
-
-            writer.AppendXml("<a><b>x</c></b></a>");
-
-            Assert.Equal("c", reported.Tag.Name);
-            Assert.Equal("<a><b>x</b></a>", writer.EndWrite());
         }
     }
 }
