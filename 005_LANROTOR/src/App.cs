@@ -43,7 +43,7 @@ namespace LANROTOR {
     private static readonly long startTime = DateTime.Now.Ticks;
     private static TaskSet homeTasks;
     private static TaskSet planServiceTasks;
-    private bool justActivated;
+    internal bool justActivated;
     private Service openService;
     private Location location;
     private ChurchYear churchYear;
@@ -121,6 +121,9 @@ namespace LANROTOR {
         Environment.Exit(-1);
       }
       AppLog.WriteLine("Total load time: " + new TimeSpan(DateTime.Now.Ticks - startTime).TotalSeconds.ToString("#0.00s"));
+      // The files given at the first start are imported once the window is shown, as a further
+      // start's are in OnStartupNextInstance.
+      ExecuteArguments(CommandLine);
     }
 
     /// <summary>

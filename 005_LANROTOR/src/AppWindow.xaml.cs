@@ -26,11 +26,6 @@ namespace LANROTOR
         #region Private
         
         /// <summary>
-        /// Nothing shown here sets this, so the licence checks at first activation always run for a
-        /// licensee.
-        /// </summary>
-        private bool justActivated;
-        /// <summary>
         /// Empty means no file to import; OnFirstActivation imports only when this is non-empty.
         /// </summary>
         private string commandLineFile = "";
@@ -48,6 +43,8 @@ namespace LANROTOR
         /// </summary>
         public AppWindow()
         {
+            // The main window is shown with Show(), so a close must not set DialogResult.
+            ActionOnClose = RENVATRA.Dialogs.ActionOnClose.PromptToSave;
         }
         public void Initialize()
         {
@@ -299,13 +296,13 @@ namespace LANROTOR
         protected override void OnFirstActivation(EventArgs e)
         {
             base.OnFirstActivation(e);
-            // Each licence is checked only for the Licensee edition, and not right after an
-            // activation.
+            // Each licence is checked only for the Congregation edition, and not right after the
+            // setup or activation wizard of this start (App.justActivated).
             ResetConditionalMenuItems();
             
             // check for expired license
             Preferences prefs = App.Preferences;
-            if (prefs.Edition == LANROTOREdition2.Congregation && !justActivated)
+            if (prefs.Edition == LANROTOREdition2.Congregation && !App.Instance.justActivated)
             {
                 if (prefs.OwnsLiturgyLicense)
                 {
@@ -617,6 +614,8 @@ namespace LANROTOR
             // own export.
             miExport.IsEnabled = App.Instance.OpenService != null ||
                 (SelectedTask != null && SelectedTask.CanExport);
+            // Save and Print act on the selected task's copy/print/save content.
+            miSave.IsEnabled = miPrint.IsEnabled = copyPrintSaveContent != null;
         }
 
         private void miImport_Click(object sender, RoutedEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Threading;
 using RENVATRA.Dialogs;
@@ -34,6 +35,12 @@ namespace RENVATRA.ApplicationServices
         {
             get { return AppUtilities.AppTitle; }
         }
+
+        /// <summary>
+        /// The arguments of the first start, without the executable's name, as
+        /// SingleInstanceLauncher hands them on.
+        /// </summary>
+        public ReadOnlyCollection<string> CommandLine { get; internal set; }
 
         /// <summary>
         /// Supplies the description that identifies this application in exception reports.

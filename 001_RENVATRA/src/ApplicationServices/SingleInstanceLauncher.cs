@@ -27,12 +27,14 @@ namespace RENVATRA.ApplicationServices
         }
 
         /// <summary>
-        /// The first start: creates the WPF application and runs it here. Returning false keeps
-        /// the base class from starting a Windows Forms message loop of its own.
+        /// The first start: creates the WPF application, hands it the command line and runs it
+        /// here. Returning false keeps the base class from starting a Windows Forms message loop
+        /// of its own.
         /// </summary>
         protected override bool OnStartup(Microsoft.VisualBasic.ApplicationServices.StartupEventArgs eventArgs)
         {
             application = new TApplication();
+            application.CommandLine = eventArgs.CommandLine;
             application.Run();
             return false;
         }
