@@ -41,6 +41,7 @@ namespace LANROTOR.Tasks {
 			App app = App.Instance;
 			this.openService = app.OpenService;
 			app.OpenServiceChanged += new ServiceChangedEventHandler(app_OpenServiceChanged);
+			app.OpenLocationChanged += (s, e) => { this.runLocation.Text = App.Instance.OpenLocation.Name; if (this.IsInTask) this.calendar.RefreshCalendar(); };
 			this.keyboardHook = new KeyboardHook();
 			// The hook is only installed while the task is shown, so Delete is seen here only in
 			// that window.

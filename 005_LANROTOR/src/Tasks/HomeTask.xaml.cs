@@ -25,6 +25,7 @@ namespace LANROTOR.Tasks
 			LANROTOR.Globals.User.Services.RecordsetChanged += (s, e) => this.Services_RecordsChanged(s, null);
 
 			LANROTOR.App.Instance.OpenServiceChanged += Instance_OpenServiceChanged;
+			LANROTOR.App.Instance.OpenLocationChanged += (s, e) => { this.runLocation.Text = LANROTOR.App.Instance.OpenLocation.Name; if( this.IsVisible ) this.RelistRecentAndUpcomingServices(); };
 		}
 
 		protected override void OnEnterTask()

@@ -86,14 +86,22 @@ namespace LANROTOR.Dialogs.PropertySheets
 			ShowLocation(this.listLocations.SelectedItem as Location);
 		}
 
+		/// <summary>
+		/// Saves the locations, and the one selected becomes the open location.
+		/// </summary>
 		public void SaveProperties()
 		{
 			StoreLocation();
+			Globals.User.Locations.Save();
+			App.Instance.OpenLocation = this.listLocations.SelectedItem as Location;
 		}
 
+		/// <summary>
+		/// Drops the edits: appended locations go, deleted ones come back.
+		/// </summary>
 		public void RevertProperties()
 		{
-			this.DisplayProperties();
+			Globals.User.Locations.Revert();
 		}
 
 		protected override void OnValidateControl(CancelEventArgs e)
@@ -170,7 +178,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 		}
 
 		/// <summary>
-		/// When the open location is removed, the first remaining location becomes the open one.
+		/// The first remaining location is selected, so it becomes the open one on accept.
 		/// </summary>
 		private void btnRemove_Click(object sender, RoutedEventArgs e)
 		{
@@ -183,8 +191,6 @@ namespace LANROTOR.Dialogs.PropertySheets
 			this.duringDisplay = false;
 			location.Delete();
 			Location next = this.listLocations.Items.Count > 0 ? (Location)this.listLocations.Items[0] : null;
-			if (next != null && App.Instance.OpenLocation == location)
-				App.Instance.OpenLocation = next;
 			this.listLocations.SelectedItem = next;
 			ShowLocation(next);
 		}

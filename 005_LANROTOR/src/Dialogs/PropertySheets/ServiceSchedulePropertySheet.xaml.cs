@@ -10,6 +10,8 @@ namespace LANROTOR.Dialogs.PropertySheets
     /// </summary>
     public partial class ServiceSchedulePropertySheet : FlashControlBase, IPropertySheet
     {
+        private Location location;
+
         // Constructors
 
         public ServiceSchedulePropertySheet()
@@ -39,7 +41,8 @@ namespace LANROTOR.Dialogs.PropertySheets
 
             // Show Selections
 
-            var loc = App.Instance.OpenLocation;
+            // The location shown is the one saved, even if the Locations sheet opens another.
+            var loc = this.location = App.Instance.OpenLocation;
             // A stored liturgy that matches no menu item is not selected here.
             this.comboWeeklyLiturgy.SelectedValue = loc.WeeklyLiturgy;
             this.comboAdventLiturgy.SelectedValue = loc.AdventLiturgy;
@@ -54,7 +57,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 
         public void SaveProperties()
         {
-            Location loc = App.Instance.OpenLocation;
+            Location loc = this.location;
             // With no open location, the choices are not written anywhere.
             if (loc != null)
             {
@@ -62,6 +65,7 @@ namespace LANROTOR.Dialogs.PropertySheets
                 loc.WeeklyLiturgy = (Liturgy)this.comboWeeklyLiturgy.SelectedValue;
                 loc.AdventLiturgy = (Liturgy)this.comboAdventLiturgy.SelectedValue;
                 loc.LentenLiturgy = (Liturgy)this.comboLentLiturgy.SelectedValue;
+                Globals.User.Locations.Save();
             }
         }
 
