@@ -59,7 +59,8 @@ namespace LANROTOR.Dialogs {
 			this.Width = 700;
 			this.Height = 480;
 			this.Title = "Activation Wizard";
-			
+			// The pages save as the wizard moves on; Finish commits this change block, Cancel drops it.
+			App.Preferences.BeginChanges();
 		}
 
 		protected override void OnAccept() {

@@ -5,8 +5,8 @@ namespace LANROTOR.Dialogs{
     using RENVATRA.Dialogs;
 
 	/// <summary>
-	/// Preferences editor: Accept saves the shared preferences and Reject reverts them. The base
-	/// class is called first in both.
+	/// Preferences editor: the sheets' changes go into the preferences' change block opened here;
+	/// Accept saves it and Reject reverts it. The base class is called first in both.
 	/// </summary>
 	public class PreferencesDialog : PropertySheetsDialogBase {
         public PreferencesDialog()
@@ -15,6 +15,7 @@ namespace LANROTOR.Dialogs{
             this.Width = 772;
             this.Height = 560;
             this.Title = "Preferences";
+            LANROTOR.App.Preferences.BeginChanges();
         }
 
         protected override void OnAccept() {
