@@ -1,9 +1,12 @@
+using System;
 using RENVATRA;
 using RENVATRA.Controls;
 using System.Windows.Controls;
 
 namespace LANROTOR.Dialogs.PropertySheets {
     public partial class GeneralPropertySheet : FlashControlBase, IPropertySheet {
+        // The statistics combo's items, in order; a stored range not among them selects none.
+        private static readonly StatisticsRange[] StatisticsRanges = { StatisticsRange.OneYear, StatisticsRange.TwoYears, StatisticsRange.Forever };
         public GeneralPropertySheet() {
             InitializeComponent();
         }
@@ -17,9 +20,7 @@ namespace LANROTOR.Dialogs.PropertySheets {
             Preferences preferences = App.Preferences;
             this.checkAutoDial.IsChecked = preferences.AutoDialModem;
             this.checkAutoUpdate.IsChecked = preferences.AutoUpdates;
-            // The statistics combo's item order must match the StatisticsRange numeric values,
-            // since the index is cast both ways.
-            this.comboStatistics.SelectedIndex = (int)preferences.StatisticsRange;
+            this.comboStatistics.SelectedIndex = Array.IndexOf(StatisticsRanges, preferences.StatisticsRange);
             switch (preferences.StartupPage) {
                 case "Calendar":
                     this.comboStartup.SelectedIndex = 1;
@@ -49,7 +50,8 @@ namespace LANROTOR.Dialogs.PropertySheets {
             Preferences preferences = App.Preferences;
             preferences.AutoDialModem   = this.checkAutoDial.IsChecked == true;
             preferences.AutoUpdates     = this.checkAutoUpdate.IsChecked == true;
-            preferences.StatisticsRange = (StatisticsRange)this.comboStatistics.SelectedIndex;
+            if (this.comboStatistics.SelectedIndex >= 0)
+                preferences.StatisticsRange = StatisticsRanges[this.comboStatistics.SelectedIndex];
             // Saves the displayed string, so the case labels in DisplayProperties must match the
             // combo's strings exactly.
             preferences.StartupPage     = (string)this.comboStartup.SelectionBoxItem;
