@@ -123,12 +123,22 @@ namespace LANROTOR
 
 		/// <summary>
 		/// Whether the updater offers beta releases of the program; kept in the updater's own
-		/// ini file, in the program's section, where the updater reads it.
+		/// ini file, in the entry whose executable is this program, where the updater reads it.
+		/// Without that entry (the updater does not update this program) nothing is kept.
 		/// </summary>
 		public bool GimmeBetas
 		{
-			get { return new RenvatraApplicationUpdatePreferences().GimmeBetas; }
-			set { new RenvatraApplicationUpdatePreferences().GimmeBetas = value; }
+			get { RenvatraApplicationUpdatePreferences app = UpdaterEntry; return app != null && app.GimmeBetas; }
+			set { RenvatraApplicationUpdatePreferences app = UpdaterEntry; if (app != null) app.GimmeBetas = value; }
+		}
+
+		private static RenvatraApplicationUpdatePreferences UpdaterEntry
+		{
+			get
+			{
+				string path = AppUtilities.GetAppIniPath(RenvatraApplicationUpdatePreferences.RENVATRA_UPDATE_DISPLAY_NAME, RenvatraApplicationUpdatePreferences.RENVATRA_UPDATE_EXECUTABLE_NAME);
+				return RenvatraApplicationUpdatePreferences.ForExecutable(new IniFile(path), AppUtilities.ExecutableName);
+			}
 		}
 
 		public bool UseAnimation

@@ -51,6 +51,20 @@ namespace RENVATRA.IO
             this.applicationName = applicationName;
         }
         #endregion
+
+        #region ForExecutable (ini, executableName)
+        /// <summary>
+        /// The application entry of the updater's ini whose ExecutableName is the given executable
+        /// (as the updater lists its updatable applications), or null when there is none.
+        /// </summary>
+        public static RenvatraApplicationUpdatePreferences ForExecutable( IniFile ini, string executableName )
+        {
+            foreach ( string section in ini.Sections )
+                if ( string.Equals( ini.GetString( section, "ExecutableName" ), executableName, System.StringComparison.OrdinalIgnoreCase ) )
+                    return new RenvatraApplicationUpdatePreferences( ini, section );
+            return null;
+        }
+        #endregion
         #endregion
 
         #region Properties
