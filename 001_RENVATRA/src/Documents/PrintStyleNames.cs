@@ -11,14 +11,7 @@ namespace RENVATRA.Documents
         Rubric,
         Subcaption,
         Copyright,
-        // Further styles a sheet may hold: the stylesheet editor's text, title and reading
-        // styles and the bulletin's song text. A sheet without them gives null for them.
-        Text,
-        Subtitle,
-        ScriptureReference,
-        ScriptureTitle,
-        ReadingText,
-        ReadingVerseNumber,
+        // The font the bulletin toolbar shows each stylesheet's name in.
         SongText,
     }
 }

@@ -37,7 +37,7 @@ namespace LANROTOR.Data
 			Default = CreateDefault();
 			Default.id = Guid.Empty;
 			Default.Name = "Default";
-			Default.Values = new PrintTextStylesheet();
+			Default.Values = CreateValues();
 		}
 
 		/// <summary>
@@ -46,7 +46,18 @@ namespace LANROTOR.Data
 		protected override void OnInstantiateNew()
 		{
 			base.OnInstantiateNew();
-			this.Values = new PrintTextStylesheet();
+			this.Values = CreateValues();
+		}
+
+		/// <summary>
+		/// The default print styles: one plain style for each name the bulletin uses.
+		/// </summary>
+		private static PrintTextStylesheet CreateValues()
+		{
+			PrintTextStylesheet values = new PrintTextStylesheet();
+			foreach (PrintStyleNames name in Enum.GetValues(typeof(PrintStyleNames)))
+				values[name] = new PrintTextStyle() { Name = name.ToString() };
+			return values;
 		}
 
 		/// <summary>
@@ -83,7 +94,7 @@ namespace LANROTOR.Data
 			{
 				case "values2":
 					// A missing or unreadable value gives the default print styles.
-					return XmlObjectSerializer.ParseObject<PrintTextStylesheet>(value as string, null) ?? new PrintTextStylesheet();
+					return XmlObjectSerializer.ParseObject<PrintTextStylesheet>(value as string, null) ?? CreateValues();
 			}
 			return value;
 		}

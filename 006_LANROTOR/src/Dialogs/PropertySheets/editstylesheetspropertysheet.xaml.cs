@@ -149,7 +149,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 
             //Then, reselect the current style
             if (selectedStyleNode == null) {
-                this.SelectStyle(this.GetStyleNode(PrintStyleNames.Text.ToString()), false);
+                this.SelectStyle(this.GetStyleNode(PrintStyleNames.Body.ToString()), false);
             }
             else {
                 this.SelectStyle(selectedStyleNode, false);
@@ -166,42 +166,42 @@ namespace LANROTOR.Dialogs.PropertySheets
         {
             TreeNodeCollection collection = new TreeNodeCollection();
 
-            //TextTitle
-            TreeNode textTitle = collection.Append(PrintStyleNames.Text);
-            textTitle.IsSelectable = false;
-            textTitle.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            textTitle.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            //Body
+            TreeNode body = collection.Append(PrintStyleNames.Body);
+            body.IsSelectable = false;
+            body.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            body.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
 
-            //Subtitle
-            TreeNode subtitle = collection.Append(PrintStyleNames.Subtitle);
-            subtitle.IsSelectable = false;
-            subtitle.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            subtitle.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
-            subtitle.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
+            //Heading
+            TreeNode heading = collection.Append(PrintStyleNames.Heading);
+            heading.IsSelectable = false;
+            heading.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            heading.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            heading.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
 
-            //ScriptureReference
-            TreeNode scriptureReference = collection.Append(PrintStyleNames.ScriptureReference);
-            scriptureReference.IsSelectable = false;
-            scriptureReference.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            scriptureReference.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
-            scriptureReference.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
+            //Caption
+            TreeNode caption = collection.Append(PrintStyleNames.Caption);
+            caption.IsSelectable = false;
+            caption.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            caption.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            caption.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
 
-            //ScriptureTitle
-            TreeNode scriptureTitle = collection.Append(PrintStyleNames.ScriptureTitle);
-            scriptureTitle.IsSelectable = false;
-            scriptureTitle.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            scriptureTitle.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
-            scriptureTitle.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
+            //Rubric
+            TreeNode rubric = collection.Append(PrintStyleNames.Rubric);
+            rubric.IsSelectable = false;
+            rubric.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            rubric.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            rubric.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
 
-            //ReadingText
-            TreeNode readingText = collection.Append(PrintStyleNames.ReadingText);
-            readingText.IsSelectable = false;
-            readingText.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            //Subcaption
+            TreeNode subcaption = collection.Append(PrintStyleNames.Subcaption);
+            subcaption.IsSelectable = false;
+            subcaption.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
 
-            //ReadingVerseNumber
-            TreeNode readingVerseNumber = collection.Append(PrintStyleNames.ReadingVerseNumber);
-            readingVerseNumber.IsSelectable = false;
-            readingVerseNumber.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            //Copyright
+            TreeNode copyright = collection.Append(PrintStyleNames.Copyright);
+            copyright.IsSelectable = false;
+            copyright.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
 
             return collection;
         }
@@ -289,7 +289,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 
         /// <summary>
         /// Keeps the current tab if the newly chosen style supports it, and otherwise falls to the
-        /// style's first property. For example, moving from Subtitle on Advanced to ReadingText,
+        /// style's first property. For example, moving from Heading on Advanced to Subcaption,
         /// which has only Font, lands on Font.
         /// </summary>
         private void styleViewer_SelectionChanged(object sender, EventArgs e)
