@@ -7,7 +7,8 @@ namespace RENVATRA.Controls
 {
 	/// <summary>
 	/// Shows one month ("March 2026") between a back and a forward button. It starts on the
-	/// current month; each change of month raises CurrentStateChanged.
+	/// current month; CurrentStateChanged announces the month shown each time the browser is loaded
+	/// and on each change of month.
 	/// </summary>
 	public class MonthBrowser : UserControl
 	{
@@ -32,6 +33,7 @@ namespace RENVATRA.Controls
 			DateTime today = DateTime.Today;
 			date = new DateTime(today.Year, today.Month, 1);
 			textMonth.Text = date.ToString("MMMM yyyy", CultureInfo.CurrentCulture);
+			this.Loaded += (sender, e) => OnCurrentStateChanged(EventArgs.Empty);
 		}
 
 		public event EventHandler CurrentStateChanged;

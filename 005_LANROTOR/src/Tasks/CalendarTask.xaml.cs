@@ -35,8 +35,10 @@ namespace LANROTOR.Tasks {
 			this.browser.ClearValue(FrameworkElement.HeightProperty);
 			this.calendar.ClearValue(FrameworkElement.WidthProperty);
 			this.calendar.ClearValue(FrameworkElement.HeightProperty);
-			// RecordsetChanged is raised for records added and deleted.
+			// RecordsetChanged is raised for records added and deleted, RecordModified for a change
+			// of a field such as the name or date.
 			Globals.User.Services.RecordsetChanged += (s, e) => Services_RecordsChanged(s, null);
+			Globals.User.Services.RecordModified += (s, e) => Services_RecordsChanged(s, null);
 			Globals.User.Services.RecordImported += new RecordEventHandler(Services_RecordsChanged);
 			App app = App.Instance;
 			this.openService = app.OpenService;
@@ -168,6 +170,8 @@ namespace LANROTOR.Tasks {
 		}
 
 		private void Services_RecordsChanged(object sender, RecordEventArgs e) {
+			// The days list their services; OnEnterTask refreshes them when the task is hidden.
+			if (this.IsVisible) this.Dispatcher.BeginInvokeSafe(new Action(this.calendar.RefreshMonth));
 			// Only rebuilt when visible and expanded, since the lists are not shown otherwise.
 			if (this.IsVisible && this.expander.IsExpanded) {
 				this.Dispatcher.BeginInvokeSafe(new Action(this.RelistRecentAndUpcomingServices));
