@@ -10,7 +10,9 @@ namespace LANROTOR.Controls
 {
 	/// <summary>
 	/// Shows the text of one object (a package, an element, a search result) as a document. A
-	/// hyperlink in the text is a cross reference: clicking it asks for a search on its text.
+	/// hyperlink in the text is a cross reference: clicking it asks for a search on its text. A
+	/// holiday result is shown as its HolidayLinks above the document; clicking one of them raises
+	/// CrossReferenceLinkClicked2 with that link's result.
 	/// IsXamlVisible tells whether a document is shown, which is when copy, print and save
 	/// have something to act on.
 	/// </summary>
@@ -22,16 +24,23 @@ namespace LANROTOR.Controls
 		public static readonly DependencyProperty IsXamlVisibleProperty = IsXamlVisiblePropertyKey.DependencyProperty;
 
 		private readonly XdmlViewer viewer = new XdmlViewer();
+		private readonly HolidayLinks holidayLinks = new HolidayLinks { Visibility = Visibility.Collapsed };
 		private IContent content;
 		private ISearchResult searchResult;
 
 		public event EventHandler ObjectSelected;
 		public event SearchEventHandler CrossReferenceLinkClicked;
+		public event CrossReferenceLinkEventHandler CrossReferenceLinkClicked2;
 		public event DependencyPropertyChangedEventHandler IsXamlVisibleChanged;
 
 		public ObjectViewer()
 		{
-			this.Content = this.viewer;
+			var panel = new DockPanel();
+			DockPanel.SetDock(this.holidayLinks, Dock.Top);
+			panel.Children.Add(this.holidayLinks);
+			panel.Children.Add(this.viewer);
+			this.Content = panel;
+			this.holidayLinks.CrossReferenceLinkClicked += (sender, e) => { if (this.CrossReferenceLinkClicked2 != null) this.CrossReferenceLinkClicked2(this, e); };
 			this.viewer.AddHandler(Hyperlink.ClickEvent, new RoutedEventHandler(hyperlink_Click));
 		}
 
@@ -66,7 +75,8 @@ namespace LANROTOR.Controls
 		}
 
 		/// <summary>
-		/// A search result, shown through its package.
+		/// A search result, shown through its package; a holiday result, which has none, through
+		/// its links.
 		/// </summary>
 		public ISearchResult SearchResult
 		{
@@ -75,6 +85,10 @@ namespace LANROTOR.Controls
 			{
 				this.searchResult = value;
 				this.Object = value == null || value.Package == null ? null : new LiturgyElementPackageEx(value.Package);
+				var holidayResult = value as HolidayInstanceSearchResult;
+				if (holidayResult != null)
+					this.holidayLinks.HolidayInstance = holidayResult.HolidayInstance;
+				this.holidayLinks.Visibility = holidayResult != null ? Visibility.Visible : Visibility.Collapsed;
 			}
 		}
 
