@@ -10,26 +10,25 @@ namespace LANROTOR.Data
 	public static class _ServicesExtensions
 	{
 		/// <summary>
-		/// Maps each hymn used in a service to the services it was used in, in the order of the
-		/// services. A hymn chosen twice in one service lists that service once.
+		/// Maps each of the given hymns (those of the user's hymnals), and any other hymn used in a
+		/// service, to the services it was used in, in the order of the services; a hymn never used
+		/// maps to an empty list. A hymn chosen twice in one service lists that service once.
 		/// </summary>
-		public static Dictionary<Hymn, List<Service>> GetHymnStats(this IEnumerable<Service> services)
+		public static Dictionary<Hymn, List<Service>> GetHymnStats(this IEnumerable<Service> services, IEnumerable<Hymn> hymns)
 		{
 			var stats = new Dictionary<Hymn, List<Service>>();
+			foreach (Hymn hymn in hymns)
+				stats[hymn] = new List<Service>();
 			foreach (Service service in services)
 			{
-				foreach (PackageMetadata md in service.Metadata.SelectedPackages)
+				foreach (Hymn hymn in service.Metadata.GetUniqueHymns())
 				{
-					LiturgyElementPackage p = md.SelectedPackage;
-					HymnPackage hymnPackage = p == null ? null : p.Package.ToContentPackage() as HymnPackage;
-					Hymn hymn = hymnPackage == null ? null : hymnPackage.Hymn;
 					if (hymn == null)
 						continue;
 					List<Service> list;
 					if (!stats.TryGetValue(hymn, out list))
 						stats.Add(hymn, list = new List<Service>());
-					if (!list.Contains(service))
-						list.Add(service);
+					list.Add(service);
 				}
 			}
 			return stats;

@@ -31,7 +31,10 @@ namespace LANROTOR.Tasks
         {
             base.OnEnterTask();
 
-            rawStats = LANROTOR.Globals.User.Services.GetHymnStats();
+            // Without a chosen start date, the range reaches back as far as the preferences say.
+            if (!this.datePickerStart.SelectedDate.HasValue) minDate2 = DefaultMinDate;
+            if (!this.datePickerStart1.SelectedDate.HasValue) minDate1 = DefaultMinDate;
+            rawStats = LANROTOR.Globals.User.Services.GetHymnStats(LANROTOR.Globals.Hymnals.SelectMany(hymnal => hymnal.Hymns));
             RegenerateStats();
         }
 
@@ -65,8 +68,8 @@ namespace LANROTOR.Tasks
                 for (int index = 0; index < hymnServices.Count; )
                 {
                     DateTime date = hymnServices[index].Date;
-                    // Both date bounds are inclusive. With the default bounds of 1753-01-01 to
-                    // MaxValue, no service is removed.
+                    // Both date bounds are inclusive. With the Forever range and no end date, no
+                    // service is removed.
                     if (date < minDate1 || date > maxDate1)
                         hymnServices.RemoveAt(index);
                     else
@@ -104,6 +107,8 @@ namespace LANROTOR.Tasks
             {
                 System.Windows.Rect r = data.Points.GetArea();
                 
+                // Without points the area is empty and the chart stays empty, without labels.
+                if (!r.IsEmpty)
                 {
                     {
                         DateTime start = new DateTime((Int64)(TimeSpan.TicksPerDay * r.Left));
@@ -316,8 +321,8 @@ namespace LANROTOR.Tasks
         }
 
         /// <summary>
-        /// 1753-01-01 is the default lower bound, and clearing a start picker restores it; the end
-        /// bound defaults to MaxValue.
+        /// The default lower bound (set on entering the task, and restored by clearing a start
+        /// picker) is DefaultMinDate; the end bound defaults to MaxValue.
         /// </summary>
         DateTime minDate1 = new DateTime(1753, 1, 1);
         DateTime maxDate1 = DateTime.MaxValue;
@@ -325,13 +330,27 @@ namespace LANROTOR.Tasks
         DateTime minDate2 = new DateTime(1753, 1, 1);
         DateTime maxDate2 = DateTime.MaxValue;
 
+        /// <summary>
+        /// The start of Preferences.StatisticsRange: that many months before today, or 1753-01-01
+        /// (no limit) for Forever.
+        /// </summary>
+        static DateTime DefaultMinDate
+        {
+            get
+            {
+                int[] months = { 3, 6, 12, 15, 24, 36, 60 };
+                int range = (int)LANROTOR.Globals.Preferences.StatisticsRange;
+                return range < months.Length ? DateTime.Today.AddMonths(-months[range]) : new DateTime(1753, 1, 1);
+            }
+        }
+
         private void datePickerStart_SelectionChanged(object sender, EventArgs e)
         {
             if (IsLoaded == false)
                 return;
 
-            // With no date selected, the bound goes back to its default, which removes the limit.
-            minDate2 = this.datePickerStart.SelectedDate.HasValue ? this.datePickerStart.SelectedDate.Value : new DateTime(1753, 1, 1);
+            // With no date selected, the bound goes back to its default, the preferences' range.
+            minDate2 = this.datePickerStart.SelectedDate.HasValue ? this.datePickerStart.SelectedDate.Value : DefaultMinDate;
             RegeneratePopularityStats();
         }
 
@@ -349,7 +368,7 @@ namespace LANROTOR.Tasks
             if (IsLoaded == false)
                 return;
 
-            minDate1 = this.datePickerStart1.SelectedDate.HasValue ? this.datePickerStart1.SelectedDate.Value : new DateTime(1753, 1, 1);
+            minDate1 = this.datePickerStart1.SelectedDate.HasValue ? this.datePickerStart1.SelectedDate.Value : DefaultMinDate;
             RegenerateHistoryStats();
         }
 
