@@ -53,9 +53,9 @@ namespace LANROTOR.Tests {
             string dir = Path.GetDirectoryName(typeof(Ini).Assembly.Location) + Path.DirectorySeparatorChar;
             string path = Path.GetTempFileName();
             try {
-                File.WriteAllText(path, "[RENVATRA Software Updater]\r\nExecutableName=RENVATRA.Update\r\nInstallPath=" + dir + "\r\n");
+                File.WriteAllText(path, "[RENVATRA Software Updater]\r\nExecutableName=cphupdate\r\nInstallPath=" + dir + "\r\n");
                 var app = new Ini(path).UpdatableApps.Single();
-                var info = System.Diagnostics.FileVersionInfo.GetVersionInfo(dir + "RENVATRA.Update.exe");
+                var info = System.Diagnostics.FileVersionInfo.GetVersionInfo(dir + "cphupdate.exe");
                 Assert.Equal(info.FileMajorPart * 1000000 + info.FileMinorPart * 10000 + info.FileBuildPart, app.GetAppVersion());
             }
             finally { File.Delete(path); }

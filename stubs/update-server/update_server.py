@@ -9,7 +9,7 @@ the request's path (0 internal, 1 beta, 2 release); a data migration when its st
 database's state.
 
 Run:   python3 update_server.py [port]          (default 8731, this machine only)
-Point the updater at it in RENVATRA.Update.exe.config (004_RENVATRAUpdate/App.config):
+Point the updater at it in cphupdate.exe.config (004_RENVATRAUpdate/App.config):
     http://localhost:8731/services/2.0/update.asmx   (the update service)
     http://localhost:8731/                           (the internet connection test)
 """
