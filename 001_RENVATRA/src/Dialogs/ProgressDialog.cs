@@ -9,9 +9,9 @@ namespace RENVATRA.Dialogs
 	/// <summary>
 	/// Runs the DoWork handlers on a background worker while it shows their progress: a label,
 	/// a bar, an optional second bar and a log. The handlers report through ProgressedMethodArgs.
-	/// ShowDialog returns true when the work ran to its end, false when the user cancelled it; an
-	/// exception thrown by the work is thrown again, wrapped in a HandoffException, once the dialog
-	/// has closed.
+	/// ShowDialog returns true when the work ran to its end, false when the user cancelled it or
+	/// the work set its result false; an exception thrown by the work is thrown again, wrapped in
+	/// a HandoffException, once the dialog has closed.
 	/// </summary>
 	public class ProgressDialog : WindowBase
 	{
@@ -172,7 +172,7 @@ namespace RENVATRA.Dialogs
 		private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			error = e.Error;
-			this.DialogResult = e.Error == null && !e.Cancelled;
+			this.DialogResult = e.Error == null && !e.Cancelled && (result as bool?) != false;
 		}
 	}
 }
