@@ -40,13 +40,15 @@ namespace RENVATRA.Controls
         }
 
         /// <summary>
-        /// A page added after another is shown starts hidden.
+        /// The first page added is shown; a page added after it starts hidden.
         /// </summary>
         protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
         {
             base.OnVisualChildrenChanged(visualAdded, visualRemoved);
             UIElement added = visualAdded as UIElement;
-            if (added != null && shownElement != null && added != shownElement)
+            if (added != null && shownElement == null)
+                shownElement = added;
+            else if (added != null && added != shownElement)
                 added.Visibility = Visibility.Collapsed;
         }
     }
