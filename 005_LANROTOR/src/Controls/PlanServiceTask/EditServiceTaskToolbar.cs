@@ -4,9 +4,10 @@ using System.Windows.Controls;
 namespace LANROTOR.Controls.PlanServiceTask
 {
 	/// <summary>
-	/// The toolbar of the Plan Service task: Add Element (shown while an element is edited) opens
-	/// the package selector, Delete removes the selected element, Select Package puts the package
-	/// chosen in the selector into the service.
+	/// The toolbar of the Plan Service task: Add Element (enabled while an element is edited) turns
+	/// the selector to add mode, Delete removes the selected element, and Select (enabled in add
+	/// mode once something is chosen, like a double-click) puts what the selector chose into the
+	/// service as a new element after the element selected last.
 	/// </summary>
 	public class EditServiceTaskToolbar : ToolbarBase
 	{

@@ -224,12 +224,12 @@ namespace LANROTOR.Controls.PlanServiceTask {
         } // ShowSearch
         
         /// <summary>
-        /// In add mode a cached browse tree is reused. Otherwise the tree is built through
-        /// DoSearch. In edit mode the liturgy drop-down is refilled from the modules on every call.
+        /// In edit mode a cached browse tree is reused. Otherwise the tree is built through
+        /// DoSearch. In add mode the liturgy drop-down is refilled from the modules on every call.
         /// </summary>
         public void ShowBrowse() {
             SearchMode = SearchMode.Browse;
-            if (mode == EditServiceTaskMode.AddElement) {
+            if (mode != EditServiceTaskMode.AddElement) {
                 if (browseNodes is null) {
                     if (treeResults != null) {
                         treeResults.DoSearch();
@@ -475,10 +475,10 @@ namespace LANROTOR.Controls.PlanServiceTask {
                     e.NewNodes = searchNodes;
                     break;
                 case SearchMode.Browse:
-                    // Browse is built only in add mode, and only for hymn or collect editors. In
+                    // Browse is built only in edit mode, and only for hymn or collect editors. In
                     // any other case the tree gets whatever browseNodes already holds, which may
                     // be null.
-                    if (mode == EditServiceTaskMode.AddElement) {
+                    if (mode != EditServiceTaskMode.AddElement) {
                         if (editorType == ServiceElementEditorType.Hymn) {
                             browseNodes = GetAllHymns(progress);
                         } else if (editorType == ServiceElementEditorType.Collect) {

@@ -140,14 +140,38 @@ namespace LANROTOR.Controls.PlanServiceTask
 
 		public void SelectObject()
 		{
-			// The viewer content is read before the null check, but nothing is written unless an
-			// element is selected. Content that is not a package clears the element's selection.
+			// In add mode the object in the viewer becomes a new element after the one selected
+			// last. In edit mode nothing is written unless an element is selected; content that
+			// is not a package clears the element's selection.
 			var objectInViewer = viewer.Object;
+			if (mode == EditServiceTaskMode.AddElement)
+			{
+				if (objectInViewer != null)
+					OnAddElement(new AddElementEventArgs(lastElementSelected, NewElement(objectInViewer)));
+				return;
+			}
 			if (selectedElement == null) return;
 			if (objectInViewer is LiturgyElementPackageEx)
 				selectedElement.SelectPackage(((LiturgyElementPackageEx)objectInViewer).LiturgyElementPackage);
 			else
 				selectedElement.SelectPackage(null);
+		}
+
+		/// <summary>
+		/// A new service element for what the selector offers in add mode: an element of a
+		/// service or liturgy is copied, a rite or common element is made from its root element,
+		/// and a package becomes the selected package of an element named after it.
+		/// </summary>
+		private static ServiceElement NewElement(object o)
+		{
+			if (o is ServiceElement)
+				return ((ServiceElement)o).Clone();
+			if (o is ILiturgyElementOwner)
+				return ServiceElement.FromLiturgyElement((LiturgyElement)((ILiturgyElementOwner)o).elements.FirstNode);
+			var package = ((LiturgyElementPackageEx)o).LiturgyElementPackage;
+			var element = new ServiceElement { Name = package.Name };
+			element.SelectPackage(package);
+			return element;
 		}
 
 		private void ShowSelectedElement()
