@@ -13,7 +13,7 @@ namespace LANROTOR.Data
     /// <summary>
     /// Represents the settings of a service.
     /// </summary>
-    public class ServiceSettings : XmlObjectBase
+    public class ServiceSettings : XmlObjectBase, IEditableFormattingContext
     {
         #region Private Fields
         private PaperSettings paperSettings;
@@ -200,6 +200,36 @@ namespace LANROTOR.Data
                 presentationFormat = value;
                 PresentationFormatID = value == null ? Guid.Empty : value.id;
             }
+        }
+        #endregion
+
+        #region IEditableFormattingContext Members
+        // The service's own formatting, edited by the bulletin and presentation format dialogs. Each
+        // value is a dynamic property, so it is saved with the service; one never set is the
+        // preferences' value.
+        public ContentType DefaultContentTypeForHymns { get { return GetFormatting("DefaultContentTypeForHymns", Globals.Preferences.DefaultContentTypeForHymns); } set { SetFormatting("DefaultContentTypeForHymns", value); } }
+        public ContentType DefaultContentTypeForReadings { get { return GetFormatting("DefaultContentTypeForReadings", Globals.Preferences.DefaultContentTypeForReadings); } set { SetFormatting("DefaultContentTypeForReadings", value); } }
+        public ContentType DefaultContentTypeForPropers { get { return GetFormatting("DefaultContentTypeForPropers", Globals.Preferences.DefaultContentTypeForPropers); } set { SetFormatting("DefaultContentTypeForPropers", value); } }
+        public ContentType DefaultContentTypeForLiturgies { get { return GetFormatting("DefaultContentTypeForLiturgies", Globals.Preferences.DefaultContentTypeForLiturgies); } set { SetFormatting("DefaultContentTypeForLiturgies", value); } }
+        public CaptionNameSource DefaultCaptionNameForHymns { get { return GetFormatting("DefaultCaptionNameForHymns", Globals.Preferences.DefaultCaptionNameForHymns); } set { SetFormatting("DefaultCaptionNameForHymns", value); } }
+        public CaptionNameSource DefaultCaptionNameForReadings { get { return GetFormatting("DefaultCaptionNameForReadings", Globals.Preferences.DefaultCaptionNameForReadings); } set { SetFormatting("DefaultCaptionNameForReadings", value); } }
+        public CaptionNameSource DefaultCaptionNameForPropers { get { return GetFormatting("DefaultCaptionNameForPropers", Globals.Preferences.DefaultCaptionNameForPropers); } set { SetFormatting("DefaultCaptionNameForPropers", value); } }
+        public CaptionNameSource DefaultCaptionNameForLiturgies { get { return GetFormatting("DefaultCaptionNameForLiturgies", Globals.Preferences.DefaultCaptionNameForLiturgies); } set { SetFormatting("DefaultCaptionNameForLiturgies", value); } }
+        public bool IncludeChantPointing { get { return GetFormatting("IncludeChantPointing", Globals.Preferences.IncludeChantPointing); } set { SetFormatting("IncludeChantPointing", value); } }
+        public bool IncludeHeadings { get { return GetFormatting("IncludeHeadings", Globals.Preferences.IncludeHeadings); } set { SetFormatting("IncludeHeadings", value); } }
+        public bool IncludeStanzaNumbers { get { return GetFormatting("IncludeStanzaNumbers", Globals.Preferences.IncludeStanzaNumbers); } set { SetFormatting("IncludeStanzaNumbers", value); } }
+        public bool IncludeVerseNumbers { get { return GetFormatting("IncludeVerseNumbers", Globals.Preferences.IncludeVerseNumbers); } set { SetFormatting("IncludeVerseNumbers", value); } }
+        public bool IncludeWordsOfChristInRed { get { return GetFormatting("IncludeWordsOfChristInRed", Globals.Preferences.IncludeWordsOfChristInRed); } set { SetFormatting("IncludeWordsOfChristInRed", value); } }
+        private T GetFormatting<T>(string name, T preference)
+        {
+            if (!ContainsDynamicProperty(name)) return preference;
+            string text = GetDynamicProperty(name);
+            if (typeof(T) == typeof(ContentType)) return (T)(object)Globals.FindContentType(new Guid(text));
+            return typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), text) : (T)(object)bool.Parse(text);
+        }
+        private void SetFormatting(string name, object value)
+        {
+            SetDynamicProperty(name, value is ContentType ? ((ContentType)value).id.ToString() : value.ToString());
         }
         #endregion
 

@@ -10,7 +10,7 @@ namespace LANROTOR.Controls.BulletinTask {
 	public class BulletinFormatDialog: ServiceFormatDialogBase {
 		private EditStylesheetsPropertySheet editStylesheetsPropertySheet;
 		public BulletinFormatDialog(ServiceSettings settings):
-				base(new EditStylesheetsPropertySheet(), settings.BulletinFormat) {
+				base(new EditStylesheetsPropertySheet(), settings) {
 			Title="Bulletin Format";
 			editStylesheetsPropertySheet=(EditStylesheetsPropertySheet)PropertySheets[0];
 		}

@@ -10,7 +10,7 @@ namespace LANROTOR.Controls.PresentationTask {
 	public class PresentationFormatDialog: ServiceFormatDialogBase {
 		private EditTemplatesPropertySheet editTemplatesPropertySheet;
 		public PresentationFormatDialog(ServiceSettings settings):
-				base(new EditTemplatesPropertySheet(), settings.PresentationFormat) {
+				base(new EditTemplatesPropertySheet(), settings) {
 			Title="Presentation Format";
 			editTemplatesPropertySheet=(EditTemplatesPropertySheet)PropertySheets[0];
 		}

@@ -703,8 +703,8 @@ namespace System.Windows.Documents
 		}
 
 		/// <summary>
-		/// The writer is chosen by lower-cased extension: .docx, .rtf or .doc, .htm or .html; any
-		/// other extension returns false. Errors are reported to the user and return false. The
+		/// The writer is chosen by lower-cased extension: .docx, .rtf or .doc, .htm or .html, .txt;
+		/// any other extension returns false. Errors are reported to the user and return false. The
 		/// cursor is reset in every case.
 		/// </summary>
 		public static bool Save(this FlowDocument flowDocument, string fileName, PrintTextStylesheet stylesheet, PaperSettings paperSettings, DocumentInfo documentInfo)
@@ -728,6 +728,8 @@ namespace System.Windows.Documents
 					writer = new RtfSerializer(stream);
 				else if (extension.Equals(".htm") || extension.Equals(".html"))
 					writer = new HtmlSerializer(stream, fileName);
+				else if (extension.Equals(".txt"))
+					writer = new UnicodeTxtSerializer(stream);
 				else
 					return false;
 
