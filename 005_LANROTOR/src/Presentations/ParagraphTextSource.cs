@@ -48,6 +48,19 @@ namespace LANROTOR.Presentations
 			return lines;
 		}
 
+		/// <summary>
+		/// The paragraph's characters as its lines count them, a line break or the paragraph's end
+		/// being a newline.
+		/// </summary>
+		public static string GetText(Paragraph paragraph)
+		{
+			ParagraphTextSource source = new ParagraphTextSource(paragraph);
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			for (int i = 0; i < source.runs.Count; i++)
+				text.Append(source.texts[i] ?? new string('\n', source.runs[i].Length));
+			return text.ToString();
+		}
+
 		void AddInline(Inline inline)
 		{
 			Run run = inline as Run;

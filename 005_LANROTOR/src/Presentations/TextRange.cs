@@ -19,6 +19,7 @@ namespace LANROTOR.Presentations
 		readonly DocParagraph paragraph;
 		readonly List<TextLine> lines = new List<TextLine>();
 		List<TextLine>          allLines = new List<TextLine>();
+		readonly int           start; // where the first line starts in the paragraph's text
 		double                  totalHeight;
 
 		#region Constructors
@@ -27,14 +28,15 @@ namespace LANROTOR.Presentations
 		{
 		}
 
-		public TextRange(SlideGroup group, DocParagraph paragraph, double width, int lineLimit) : this(group, paragraph, ParagraphTextSource.GetLines(paragraph, width), lineLimit)
+		public TextRange(SlideGroup group, DocParagraph paragraph, double width, int lineLimit) : this(group, paragraph, ParagraphTextSource.GetLines(paragraph, width), lineLimit, 0)
 		{
 			
 		}
 
-		private TextRange(SlideGroup group, DocParagraph paragraph, List<TextLine> lines, int lineLimit)
+		private TextRange(SlideGroup group, DocParagraph paragraph, List<TextLine> lines, int lineLimit, int start)
 		{
 			this.group = group;
+			this.start = start;
 			this.paragraph = paragraph;
 
 			//remove the blank line that might follow
@@ -98,6 +100,18 @@ namespace LANROTOR.Presentations
 		public List<TextLine> Lines
 		{
 			get { return lines; }
+		}
+
+		/// <summary>
+		/// The text of the lines kept, a line break being a newline.
+		/// </summary>
+		public string Text
+		{
+			get
+			{
+				string text = ParagraphTextSource.GetText(paragraph);
+				return text.Substring(start, System.Math.Min(GetLength(lines), text.Length - start)).TrimEnd('\n');
+			}
 		}
 
 		public DocParagraph OriginalParagraph
@@ -170,10 +184,18 @@ namespace LANROTOR.Presentations
 			// After a split AllLines becomes the same list as Lines, so it now holds only the kept
 			// lines.
 			allLines = lines;
-			return new TextRange(group, paragraph, splitLines, int.MaxValue);
+			return new TextRange(group, paragraph, splitLines, int.MaxValue, start + GetLength(lines));
 		}
 
 		#endregion
+
+		static int GetLength(List<TextLine> lines)
+		{
+			int length = 0;
+			foreach (TextLine line in lines)
+				length += line.Length;
+			return length;
+		}
 
 		/// <summary>
 		/// Returns how many lines stay on this slide: all of them if the range is under maxHeight,
