@@ -10,7 +10,8 @@ namespace LANROTOR.Tasks
 	/// The My Resources task: the resource editor on the user's module (hymns, orders of service,
 	/// elements, copyrights and the rest) under its toolbar, whose buttons add a record or a
 	/// category to the selected list and delete the selected node. Leaving the task saves the
-	/// edits; when saving fails the user stays in the task.
+	/// edits; when saving fails the user stays in the task. Exiting it, also when the program
+	/// closes, saves what is left.
 	/// </summary>
 	public sealed class MyResourcesTask : TaskBase
 	{
@@ -53,6 +54,13 @@ namespace LANROTOR.Tasks
 				return;
 			}
 			base.CanExitTask(callback);
+		}
+
+		protected override void OnExitTask()
+		{
+			base.OnExitTask();
+			if (this.editor.Module != null)
+				this.editor.SaveChanges(false);
 		}
 
 		private void editor_RecordsetChanged(object sender, RecordsetTabListEventArgs e)
