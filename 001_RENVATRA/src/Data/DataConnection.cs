@@ -234,25 +234,12 @@ namespace RENVATRA.Data
         /// the command.</returns>
         public object ExecuteScalar(string commandText, int timeout)
         {
-            IDbCommand command = null;
-
-            try
-            {
-                command = this.connection.CreateCommand();
-                command.CommandText = commandText;
-                command.CommandTimeout = timeout;
-                command.Transaction = this.transaction;
-
-                return AssertOpenAndTry(() => { return command.ExecuteScalar(); }, command);
-            }
-            finally
-            {
-                if (command != null) { command.Dispose(); }
-            }
+            return ExecuteScalar(commandText, null, timeout);
         }
 
         /// <summary>
-        /// As ExecuteScalar(commandText, timeout); each value is passed as the parameter of its name.
+        /// As ExecuteScalar(commandText, timeout); each value is passed as the parameter of its name
+        /// (none when parameters is null).
         /// </summary>
         public object ExecuteScalar(string commandText, IDictionary<string, object> parameters, int timeout)
         {
@@ -264,7 +251,7 @@ namespace RENVATRA.Data
                 command.CommandText = commandText;
                 command.CommandTimeout = timeout;
                 command.Transaction = this.transaction;
-                foreach (KeyValuePair<string, object> parameter in parameters)
+                foreach (KeyValuePair<string, object> parameter in parameters ?? new Dictionary<string, object>())
                 {
                     IDbDataParameter dataParameter = command.CreateParameter();
                     dataParameter.ParameterName = parameter.Key;

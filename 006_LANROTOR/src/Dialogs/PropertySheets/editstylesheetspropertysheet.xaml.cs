@@ -166,42 +166,42 @@ namespace LANROTOR.Dialogs.PropertySheets
         {
             TreeNodeCollection collection = new TreeNodeCollection();
 
-            //Body
-            TreeNode body = collection.Append(PrintStyleNames.Body);
-            body.IsSelectable = false;
-            body.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            body.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            //TextTitle
+            TreeNode textTitle = collection.Append(PrintStyleNames.Body);
+            textTitle.IsSelectable = false;
+            textTitle.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            textTitle.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
 
-            //Heading
-            TreeNode heading = collection.Append(PrintStyleNames.Heading);
-            heading.IsSelectable = false;
-            heading.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            heading.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
-            heading.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
+            //Subtitle
+            TreeNode subtitle = collection.Append(PrintStyleNames.Heading);
+            subtitle.IsSelectable = false;
+            subtitle.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            subtitle.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            subtitle.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
 
-            //Caption
-            TreeNode caption = collection.Append(PrintStyleNames.Caption);
-            caption.IsSelectable = false;
-            caption.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            caption.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
-            caption.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
+            //ScriptureReference
+            TreeNode scriptureReference = collection.Append(PrintStyleNames.Caption);
+            scriptureReference.IsSelectable = false;
+            scriptureReference.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            scriptureReference.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            scriptureReference.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
 
-            //Rubric
-            TreeNode rubric = collection.Append(PrintStyleNames.Rubric);
-            rubric.IsSelectable = false;
-            rubric.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
-            rubric.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
-            rubric.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
+            //ScriptureTitle
+            TreeNode scriptureTitle = collection.Append(PrintStyleNames.Rubric);
+            scriptureTitle.IsSelectable = false;
+            scriptureTitle.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            scriptureTitle.Nodes.Add(new TreeNode(styleEditor.TabPosition, "Position"));
+            scriptureTitle.Nodes.Add(new TreeNode(styleEditor.TabAdvanced, "Advanced"));
 
-            //Subcaption
-            TreeNode subcaption = collection.Append(PrintStyleNames.Subcaption);
-            subcaption.IsSelectable = false;
-            subcaption.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            //ReadingText
+            TreeNode readingText = collection.Append(PrintStyleNames.Subcaption);
+            readingText.IsSelectable = false;
+            readingText.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
 
-            //Copyright
-            TreeNode copyright = collection.Append(PrintStyleNames.Copyright);
-            copyright.IsSelectable = false;
-            copyright.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
+            //ReadingVerseNumber
+            TreeNode readingVerseNumber = collection.Append(PrintStyleNames.Copyright);
+            readingVerseNumber.IsSelectable = false;
+            readingVerseNumber.Nodes.Add(new TreeNode(styleEditor.TabFont, "Font"));
 
             return collection;
         }
