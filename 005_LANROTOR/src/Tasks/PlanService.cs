@@ -322,7 +322,7 @@ namespace LANROTOR.Tasks
 		}
 
 		/// <summary>
-		/// With no element before, the new element is appended last; otherwise it goes after
+		/// With no element before, the new element is appended last; otherwise it goes before
 		/// ElementBefore.
 		/// </summary>
 		private void serviceElementEditor_AddElement(object sender, AddElementEventArgs e)
@@ -334,7 +334,7 @@ namespace LANROTOR.Tasks
 			}
 			else
 			{
-				this.serviceOutline.InsertNode(e.NewElement, e.ElementBefore, DropAction.After);
+				this.serviceOutline.InsertNode(e.NewElement, e.ElementBefore, DropAction.Before);
 			}
 
 			this.serviceOutline.SelectedNode = e.NewElement;

@@ -141,13 +141,13 @@ namespace LANROTOR.Controls.PlanServiceTask
 		public void SelectObject()
 		{
 			// In add mode the object in the viewer becomes a new element after the one selected
-			// last. In edit mode nothing is written unless an element is selected; content that
+			// last, that is before its next sibling (last when it has none). In edit mode nothing is written unless an element is selected; content that
 			// is not a package clears the element's selection.
 			var objectInViewer = viewer.Object;
 			if (mode == EditServiceTaskMode.AddElement)
 			{
 				if (objectInViewer != null)
-					OnAddElement(new AddElementEventArgs(lastElementSelected, NewElement(objectInViewer)));
+					OnAddElement(new AddElementEventArgs(lastElementSelected == null ? null : lastElementSelected.NextSibling, NewElement(objectInViewer)));
 				return;
 			}
 			if (selectedElement == null) return;
