@@ -44,6 +44,7 @@ namespace LANROTOR.Tasks{
             this.RelistPsalmTones();
             this.toolbar.StylesheetChanged += new RoutedEventHandler(toolbar_StylesheetChanged);
             this.toolbar.SaveClicked += new RoutedEventHandler(toolbar_SaveClicked);
+            this.toolbar.FormatChanged += delegate { this.UpdatePreview(); };
         }
         #endregion
 
@@ -107,6 +108,7 @@ namespace LANROTOR.Tasks{
             Mouse.OverrideCursor = Cursors.Wait;
             try {
                 this.styleProvider.Refresh();
+                LANROTOR.App.Instance.OpenService.SetServiceFormatRepresentation(ServiceFormatRepresentation.Bulletin);
                 var root = LANROTOR.App.Instance.OpenService.GetLiveDocumentNodes(true);
                 this.viewer.LoadDocument(root);
             }

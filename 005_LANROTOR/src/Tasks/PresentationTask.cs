@@ -40,6 +40,7 @@ namespace LANROTOR.Tasks
 
 			this.toolbar.SaveClicked += toolbar_SaveClicked;
 			this.toolbar.SlideTemplateChanged += toolbar_SlideTemplateChanged;
+			this.toolbar.FormatChanged += delegate { ResetTrays(); };
 			this.CanExport = true;
 		}
 
@@ -90,6 +91,7 @@ namespace LANROTOR.Tasks
 		private void ResetTrays()
 		{
 			ClearTrays();
+			App.Instance.OpenService.SetServiceFormatRepresentation(ServiceFormatRepresentation.Presentation);
 			AddTrays(App.Instance.OpenService.Elements);
 			this.browser.SetTrays(this.trays.ToArray());
 		}
@@ -153,7 +155,7 @@ namespace LANROTOR.Tasks
 				FileName = App.Instance.GetSuggestedFilenameForOpenService()
 			};
 			dlg.ShowSave(App.Instance.Window, fileName => {
-				PresentationSerializationUtilities.SavePresentation(fileName, this.trays.ToArray(), service.Settings.SlideSettings, new DocumentInfo());
+				PresentationSerializationUtilities.SavePresentation(fileName, this.trays.ToArray(), service.Settings.SlideSettings, new DocumentInfo { title = service.Name });
 			});
 		}
 	}

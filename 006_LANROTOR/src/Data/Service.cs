@@ -438,7 +438,8 @@ namespace LANROTOR.Data
 
         /// <summary>
         /// Sets the field directly, bypassing the property setter, so element formats are not
-        /// refreshed here.
+        /// refreshed here. The format is the representation's record with the service's own
+        /// formatting applied.
         /// </summary>
         public void SetServiceFormatRepresentation(ServiceFormatRepresentation representation)
         {
@@ -450,6 +451,7 @@ namespace LANROTOR.Data
             {
                 serviceFormat = Settings.PresentationFormat;
             }
+            serviceFormat = serviceFormat.ApplyFormatting(Settings);
         }
 
         public HolidayInstance GetHolidayInstance()

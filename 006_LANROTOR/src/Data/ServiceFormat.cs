@@ -7,7 +7,7 @@ namespace LANROTOR.Data {
 	/// Each grouped field (hymns, readings, propers, liturgy) is stored as an XML string and
 	/// converted to a GroupFormat on load and back to a string on save.
 	/// </summary>
-	public sealed class ServiceFormat : ModuleRecordBase<ServiceFormat, ServiceFormats>, INotifyPropertyChanged, IServiceFormat, IEditableFormattingContext {
+	public sealed class ServiceFormat : ModuleRecordBase<ServiceFormat, ServiceFormats>, INotifyPropertyChanged, IServiceFormat {
 		protected override RENVATRA.Data.RecordFieldSchema[] schema { get { return _schema; } }
 		private static RENVATRA.Data.RecordFieldSchema[] _schema = new RENVATRA.Data.RecordFieldSchema[] {
 				new RENVATRA.Data.RecordFieldSchema("id", typeof(Guid), true, false),
@@ -113,15 +113,6 @@ namespace LANROTOR.Data {
 			get { return (GroupFormat)this["liturgy"]; }
 			set { this["liturgy"] = value; }
 		}
-		// The format sheet edits the content and caption of each group through these.
-		public ContentType DefaultContentTypeForHymns { get { return HymnFormat.ContentType; } set { HymnFormat.ContentType = value; } }
-		public ContentType DefaultContentTypeForReadings { get { return ReadingFormat.ContentType; } set { ReadingFormat.ContentType = value; } }
-		public ContentType DefaultContentTypeForPropers { get { return ProperFormat.ContentType; } set { ProperFormat.ContentType = value; } }
-		public ContentType DefaultContentTypeForLiturgies { get { return LiturgyFormat.ContentType; } set { LiturgyFormat.ContentType = value; } }
-		public CaptionNameSource DefaultCaptionNameForHymns { get { return HymnFormat.CaptionName; } set { HymnFormat.CaptionName = value; } }
-		public CaptionNameSource DefaultCaptionNameForReadings { get { return ReadingFormat.CaptionName; } set { ReadingFormat.CaptionName = value; } }
-		public CaptionNameSource DefaultCaptionNameForPropers { get { return ProperFormat.CaptionName; } set { ProperFormat.CaptionName = value; } }
-		public CaptionNameSource DefaultCaptionNameForLiturgies { get { return LiturgyFormat.CaptionName; } set { LiturgyFormat.CaptionName = value; } }
 		// includeChantPointing
 		public bool IncludeChantPointing {
 			// A missing or non-boolean stored value falls back to a per-field default: true for
@@ -180,6 +171,33 @@ namespace LANROTOR.Data {
 					return GroupFormat.PreSave(value as GroupFormat);
 			}
 			return value;
+		}
+
+		/// <summary>
+		/// Returns a copy of this format that carries the given formatting, as
+		/// ServiceFormats.OnCreated builds "User Settings" from the preferences. This format and its
+		/// group formats stay unchanged.
+		/// </summary>
+		public ServiceFormat ApplyFormatting(IEditableFormattingContext formatting) {
+			var format = Create();
+			format.HymnFormat = CopyGroupFormat(HymnFormat, formatting.DefaultContentTypeForHymns, formatting.DefaultCaptionNameForHymns);
+			format.ReadingFormat = CopyGroupFormat(ReadingFormat, formatting.DefaultContentTypeForReadings, formatting.DefaultCaptionNameForReadings);
+			format.ProperFormat = CopyGroupFormat(ProperFormat, formatting.DefaultContentTypeForPropers, formatting.DefaultCaptionNameForPropers);
+			format.LiturgyFormat = CopyGroupFormat(LiturgyFormat, formatting.DefaultContentTypeForLiturgies, formatting.DefaultCaptionNameForLiturgies);
+			format.IncludeChantPointing = formatting.IncludeChantPointing;
+			format.IncludeHeadings = formatting.IncludeHeadings;
+			format.IncludeStanzaNumbers = formatting.IncludeStanzaNumbers;
+			format.IncludeVerseNumbers = formatting.IncludeVerseNumbers;
+			format.IncludeWordsOfChristInRed = formatting.IncludeWordsOfChristInRed;
+			format.SetDefaultSubcaptionValues();
+			return format;
+		}
+
+		private static GroupFormat CopyGroupFormat(GroupFormat group, ContentType contentType, CaptionNameSource captionName) {
+			var copy = GroupFormat.PreLoad(GroupFormat.PreSave(group));
+			copy.ContentType = contentType;
+			copy.CaptionName = captionName;
+			return copy;
 		}
 
 		/// <summary>

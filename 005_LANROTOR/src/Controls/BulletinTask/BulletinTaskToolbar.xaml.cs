@@ -53,6 +53,11 @@ namespace LANROTOR.Controls.BulletinTask
 			remove { this.btnSave.Click -= value; }
 		}
 
+		/// <summary>
+		/// Raised after OK in the format dialog, so the bulletin is drawn again with its values.
+		/// </summary>
+		public event EventHandler FormatChanged;
+
 		public Stylesheet SelectedStylesheet
 		{
 			get
@@ -192,6 +197,7 @@ namespace LANROTOR.Controls.BulletinTask
 			{
 				this.RelistStylesheets();
 				this.SelectedStylesheet = dlg.SelectedStylesheet;
+				this.FormatChanged?.Invoke(this, EventArgs.Empty);
 			}
 		}
 
@@ -320,11 +326,12 @@ namespace LANROTOR.Controls.BulletinTask
 
 		private void btnContent_Click(object sender, RoutedEventArgs e)
 		{
-			new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings)
+			if (new LANROTOR.Controls.BulletinTask.BulletinFormatDialog(App.Instance.OpenService.Settings)
 			{
 				// Opens property sheet 1, where EditStylesheets opens sheet 0.
 				SelectedPropertySheetIndex = 1
-			}.ShowDialog();
+			}.ShowDialog() == true)
+				this.FormatChanged?.Invoke(this, EventArgs.Empty);
 		}
 
 		#endregion

@@ -74,6 +74,11 @@ namespace LANROTOR.Controls.PresentationTask
 			remove { this.btnSave.Click -= value; }
 		}
 
+		/// <summary>
+		/// Raised after OK in the format dialog, so the slides are drawn again with its values.
+		/// </summary>
+		public event EventHandler FormatChanged;
+
 
 		#endregion
 
@@ -210,6 +215,7 @@ namespace LANROTOR.Controls.PresentationTask
 				RelistSlideTemplates();
 
 				this.SelectedSlideTemplate = dlg.SelectedSlideTemplate;
+				this.FormatChanged?.Invoke(this, EventArgs.Empty);
 			}
 		}
 
@@ -358,7 +364,8 @@ namespace LANROTOR.Controls.PresentationTask
 			// Opens the dialog on the second sheet; EditStylesheets opens it on the first.
 			dlg.SelectedPropertySheetIndex = 1;
 			
-			dlg.ShowDialog();
+			if (dlg.ShowDialog() == true)
+				this.FormatChanged?.Invoke(this, EventArgs.Empty);
 		}
 
 		#endregion
