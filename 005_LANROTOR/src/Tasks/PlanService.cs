@@ -322,15 +322,15 @@ namespace LANROTOR.Tasks
 		}
 
 		/// <summary>
-		/// With no element before, the new element is appended last; otherwise it goes before
-		/// ElementBefore.
+		/// With no element before, the new element is appended last to its family (the service's
+		/// top level when it has none); otherwise it goes before ElementBefore.
 		/// </summary>
 		private void serviceElementEditor_AddElement(object sender, AddElementEventArgs e)
 		{
 			var elementBefore = e.ElementBefore;
 			if (elementBefore == null)
 			{
-				this.serviceOutline.Nodes.Add(e.NewElement);
+				(e.Family ?? this.serviceOutline.Nodes).Add(e.NewElement);
 			}
 			else
 			{

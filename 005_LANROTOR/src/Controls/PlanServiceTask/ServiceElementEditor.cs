@@ -141,13 +141,14 @@ namespace LANROTOR.Controls.PlanServiceTask
 		public void SelectObject()
 		{
 			// In add mode the object in the viewer becomes a new element after the one selected
-			// last, that is before its next sibling (last when it has none). In edit mode nothing is written unless an element is selected; content that
-			// is not a package clears the element's selection.
+			// last, in that element's family: before its next sibling, or last when it has none. In
+			// edit mode nothing is written unless an element is selected; content that is not a
+			// package clears the element's selection.
 			var objectInViewer = viewer.Object;
 			if (mode == EditServiceTaskMode.AddElement)
 			{
 				if (objectInViewer != null)
-					OnAddElement(new AddElementEventArgs(lastElementSelected == null ? null : lastElementSelected.NextSibling, NewElement(objectInViewer)));
+					OnAddElement(new AddElementEventArgs(lastElementSelected == null ? null : lastElementSelected.NextSibling, NewElement(objectInViewer)) { Family = lastElementSelected == null ? null : lastElementSelected.Family });
 				return;
 			}
 			if (selectedElement == null) return;
@@ -370,6 +371,8 @@ namespace LANROTOR.Controls.PlanServiceTask
 	{
 		public ServiceElement ElementBefore;
 		public ServiceElement NewElement;
+		/// <summary>The collection the new element is appended to when ElementBefore is null.</summary>
+		public RENVATRA.Controls.ITreeNodeCollection Family;
 		public AddElementEventArgs(ServiceElement elementBefore, ServiceElement newElement)
 		{
 			ElementBefore = elementBefore;
