@@ -7,7 +7,7 @@ namespace LANROTOR.Data.Search {
    /// </summary>
    public class SuggestionSearchResult : ObjectSearchResult {
       public SuggestionSearchResult(Suggestion suggestion)
-         : base(suggestion.Hymn.Module, new ObjectReference(suggestion.Hymn), suggestion.ToString(), "Suggested Hymns") {
+         : base(suggestion.Hymn.Module, new ObjectReference(suggestion.Hymn.Package), suggestion.ToString(), "Suggested Hymns") {
       }
    }
 }
