@@ -43,7 +43,12 @@ namespace LANROTOR.Tasks {
 			App app = App.Instance;
 			this.openService = app.OpenService;
 			app.OpenServiceChanged += new ServiceChangedEventHandler(app_OpenServiceChanged);
-			app.OpenLocationChanged += (s, e) => { this.runLocation.Text = App.Instance.OpenLocation.Name; if (this.IsInTask) this.calendar.RefreshCalendar(); };
+			app.OpenLocationChanged += (s, e) => {
+				this.runLocation.Text = App.Instance.OpenLocation.Name;
+				if (this.IsInTask) this.calendar.RefreshCalendar();
+				// The side lists follow the location as they do on entering the task.
+				if (this.IsInTask && this.expander.IsExpanded) this.Dispatcher.BeginInvokeSafe(new Action(this.RelistRecentAndUpcomingServices));
+			};
 			this.keyboardHook = new KeyboardHook();
 			// The hook is only installed while the task is shown, so Delete is seen here only in
 			// that window.
