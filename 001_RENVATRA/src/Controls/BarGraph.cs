@@ -83,18 +83,27 @@ namespace RENVATRA.Controls
                 dc.DrawRectangle(BarBrush, null, new Rect(new Point(x - barWidth / 2, Math.Min(y0, y1)), new Point(x + barWidth / 2, Math.Max(y0, y1))));
             }
 
+            // Labels outside the range drawn, or that would overlap the one before, are left out.
+            double lastTop = double.MaxValue;
             foreach (ChartLabel label in data.LabelsY)
             {
+                if (label.Position < range.Top || label.Position > range.Bottom)
+                    continue;
                 var text = new FormattedText(label.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, LabelFace, 10, Brushes.Black);
-                dc.DrawText(text, new Point(plot.Left - text.Width - 4, MapY(label.Position, range, plot) - text.Height / 2));
+                double top = MapY(label.Position, range, plot) - text.Height / 2;
+                if (Math.Abs(top - lastTop) < text.Height)
+                    continue;
+                dc.DrawText(text, new Point(plot.Left - text.Width - 4, top));
+                lastTop = top;
             }
 
             double lastRight = double.MinValue;
             foreach (ChartLabel label in data.LabelsX)
             {
+                if (label.Position < range.Left || label.Position > range.Right)
+                    continue;
                 var text = new FormattedText(label.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, LabelFace, 10, Brushes.Black);
                 double left = MapX(label.Position, range, plot) - text.Width / 2;
-                // Labels that would overlap the one before are left out.
                 if (left < lastRight + 4)
                     continue;
                 dc.DrawText(text, new Point(left, plot.Bottom + 2));
