@@ -15,6 +15,7 @@ namespace RENVATRA.Controls {
 		private TextBlock textBlockFlash;
 		private FlashAdorner currentAdorner;
 
+		static FlashControlBase() { DefaultStyleKeyProperty.OverrideMetadata(typeof(FlashControlBase), new FrameworkPropertyMetadata(typeof(FlashControlBase))); }
 		public FlashControlBase() {}
 
 		/// <summary>
