@@ -1012,6 +1012,8 @@ namespace LANROTOR {
     }
     public void ShowPopupServiceName(Service service, ServiceNameEditorMode mode) {
         window.ShowPopupServiceName(service, mode, new AsyncResultCallback(new Action(()=> {
+          // The open service is announced again, as on a reload, so its new name is shown.
+          if (OpenService == service) openService_Reloaded(this, EventArgs.Empty);
           OpenService = service;
         })));
     }
