@@ -463,7 +463,9 @@ namespace LANROTOR {
     }
     public static bool RequiresActivation {
       get {
-        return StartupChecks.RequiresActivation(Preferences.Edition, Preferences.CustomerNumber);
+        // Activation is needed either when no edition is recorded or when the customer number
+        // fails the format check.
+        return Preferences.Edition == LANROTOREdition2.Unknown || !StringUtilities.IsCustomerNumberValid(Preferences.CustomerNumber);
       }
     }
     /// <summary>
