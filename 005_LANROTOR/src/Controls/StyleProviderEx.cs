@@ -28,15 +28,5 @@ namespace LANROTOR.Controls
 			get { return (double)GetValue(MusicScaleProperty); }
 			set { SetValue(MusicScaleProperty, value); }
 		}
-
-		public static double GetMusicScale(DependencyObject element)
-		{
-			return (double)element.GetValue(MusicScaleProperty);
-		}
-
-		public static void SetMusicScale(DependencyObject element, double value)
-		{
-			element.SetValue(MusicScaleProperty, value);
-		}
 	}
 }
