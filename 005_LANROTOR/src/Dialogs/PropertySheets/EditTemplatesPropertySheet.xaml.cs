@@ -49,12 +49,10 @@ namespace LANROTOR.Dialogs.PropertySheets
 
 		public void RevertProperties()
 		{
-			Globals.User.SlideTemplates.Revert();
 		}
 
 		public void SaveProperties()
 		{
-			Globals.User.SlideTemplates.Save();
 		}
 
 		bool IPropertySheet.ValidateControl()
