@@ -23,6 +23,17 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
+        public void StaticPackage_DynamicPropertiesComeBackWhenTheServiceIsOpenedAgain() {
+            var package = new LANROTOR.Data.Packages.StaticPackage { PageNumber = 12, RelatedTopics = new[] { "Advent" } };
+
+            string xml = RENVATRA.Data.XmlObjectSerializer.WriteObject(package);
+            var read = RENVATRA.Data.XmlObjectSerializer.ParseObject<LANROTOR.Data.Packages.StaticPackage>(xml);
+
+            Assert.Equal(12, read.PageNumber);
+            Assert.Equal(new[] { "Advent" }, read.RelatedTopics);
+        }
+
+        [Fact]
         public void HolidayInstance_DatesAndNamesTheHolidayInTheCalendarsYear() {
             // The calendar task's church year makes one HolidayInstance per holiday of the lectionary.
             Holiday holiday = Holiday.CreateDefault();

@@ -256,29 +256,40 @@ namespace RENVATRA.Data
 							ReadItem(collection, itemElement, context);
 					}
 				}
-				else if (!string.IsNullOrEmpty(defaultProperty))
+				else
 				{
-					// Content that names no property goes to the default one.
-					if (collections.TryGetValue(defaultProperty, out collection) && collection != null)
-						ReadItem(collection, child, context);
-					else if (properties.Contains(defaultProperty))
-						ReadProperty(o, defaultProperty, child, context);
+					// Content that names no property goes to the default one; what that does not
+					// take is kept as an unparsed (dynamic) property.
+					bool taken = false;
+					if (!string.IsNullOrEmpty(defaultProperty))
+					{
+						if (collections.TryGetValue(defaultProperty, out collection) && collection != null)
+							taken = ReadItem(collection, child, context);
+						else if (properties.Contains(defaultProperty))
+							taken = ReadProperty(o, defaultProperty, child, context);
+					}
+					if (!taken)
+						o.TrySettingUnparsedProperty(name, child.InnerText);
 				}
 			}
 		}
 
-		private static void ReadProperty(IXmlObject o, string name, SystemXml.XmlElement valueElement, object context)
+		private static bool ReadProperty(IXmlObject o, string name, SystemXml.XmlElement valueElement, object context)
 		{
 			IXmlObject value;
-			if (o.TrySettingProperty(name, valueElement.LocalName, context, out value) && value != null)
-				ReadElement(valueElement, value, context);
+			if (!o.TrySettingProperty(name, valueElement.LocalName, context, out value) || value == null)
+				return false;
+			ReadElement(valueElement, value, context);
+			return true;
 		}
 
-		private static void ReadItem(IXmlCollection collection, SystemXml.XmlElement itemElement, object context)
+		private static bool ReadItem(IXmlCollection collection, SystemXml.XmlElement itemElement, object context)
 		{
 			IXmlObject item;
-			if (collection.TryAppendingType(itemElement.LocalName, context, out item) && item != null)
-				ReadElement(itemElement, item, context);
+			if (!collection.TryAppendingType(itemElement.LocalName, context, out item) || item == null)
+				return false;
+			ReadElement(itemElement, item, context);
+			return true;
 		}
 
 		private static SystemXml.XmlElement FirstElement(SystemXml.XmlElement parent)
