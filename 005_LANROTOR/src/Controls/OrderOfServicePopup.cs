@@ -76,7 +76,7 @@ namespace LANROTOR.Controls
 				// A service that has no liturgy yet loses nothing, so it is not warned about.
 				if (this.current != null && !App.WarnBeforeReplacingLiturgy())
 					return;
-				service.Liturgy = liturgy;
+				service.SetLiturgy(liturgy);
 			}
 			base.Accept();
 		}
