@@ -148,6 +148,8 @@ namespace LANROTOR.Tasks
 			if (this.serviceElementEditor == null) //cannot call Reset before XAML is initialized
 				return;
 			this.serviceElementEditor.ServiceElement = null;
+			// Leaving add mode first makes it start again from no element selected.
+			this.serviceElementEditor.Mode = EditServiceTaskMode.EditElement;
 			this.serviceElementEditor.Mode = EditServiceTaskMode.AddElement;
 		}
 
