@@ -101,11 +101,18 @@ namespace LANROTOR.Tasks
 			for (int i = 0; i < elements.Count; i++)
 			{
 				ServiceElement element = elements[i];
-				ServiceElementSlideTray tray = new ServiceElementSlideTray(element);
-				if (tray.Count > 0)
-					this.trays.Add(tray);
-				else
-					tray.Dispose();
+				// As in the bulletin: an unselected option is left out with its children, and an
+				// invisible element gets no tray of its own.
+				if (element.IsOption && !element.IsOptionSelected)
+					continue;
+				if (!element.Type.IsInvisible)
+				{
+					ServiceElementSlideTray tray = new ServiceElementSlideTray(element);
+					if (tray.Count > 0)
+						this.trays.Add(tray);
+					else
+						tray.Dispose();
+				}
 				AddTrays(element.Elements);
 			}
 		}
