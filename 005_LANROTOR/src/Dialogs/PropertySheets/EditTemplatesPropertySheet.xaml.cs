@@ -44,7 +44,6 @@ namespace LANROTOR.Dialogs.PropertySheets
 
 		public void DisplayProperties()
 		{
-			this.treeTemplates.Relist();
 		}
 
 		public void RevertProperties()
