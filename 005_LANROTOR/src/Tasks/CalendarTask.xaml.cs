@@ -35,9 +35,10 @@ namespace LANROTOR.Tasks {
 			this.browser.ClearValue(FrameworkElement.HeightProperty);
 			this.calendar.ClearValue(FrameworkElement.WidthProperty);
 			this.calendar.ClearValue(FrameworkElement.HeightProperty);
-			// RecordsetChanged is raised for records added and deleted, RecordModified for a change
-			// of a field such as the name or date.
-			Globals.User.Services.RecordsetChanged += (s, e) => Services_RecordsChanged(s, null);
+			// RecordsetChanged is raised for records added and deleted, and for a reset, which Backup
+			// and Restore run on a worker thread; RecordModified for a change of a field such as the
+			// name or date. The lists are touched on the UI thread.
+			Globals.User.Services.RecordsetChanged += (s, e) => this.Dispatcher.InvokeSafe(() => Services_RecordsChanged(s, null));
 			Globals.User.Services.RecordModified += (s, e) => Services_RecordsChanged(s, null);
 			Globals.User.Services.RecordImported += new RecordEventHandler(Services_RecordsChanged);
 			App app = App.Instance;

@@ -6,6 +6,7 @@ namespace LANROTOR.Tasks
 	using System.Windows.Controls;
 	using System.Windows.Documents;
 	using System.Windows.Input;
+	using System.Windows.Threading;
 	using RENVATRA.Data;
 	using LANROTOR.Controls;
 	using LANROTOR.Data;
@@ -21,8 +22,9 @@ namespace LANROTOR.Tasks
 
 			// These handlers are never removed, so the services collection and the app keep this
 			// task alive.
-			// RecordsetChanged is raised for records added and deleted.
-			LANROTOR.Globals.User.Services.RecordsetChanged += (s, e) => this.Services_RecordsChanged(s, null);
+			// RecordsetChanged is raised for records added and deleted, and for a reset, which Backup
+			// and Restore run on a worker thread; the lists are touched on the UI thread.
+			LANROTOR.Globals.User.Services.RecordsetChanged += (s, e) => this.Dispatcher.InvokeSafe(() => this.Services_RecordsChanged(s, null));
 
 			LANROTOR.App.Instance.OpenServiceChanged += Instance_OpenServiceChanged;
 			LANROTOR.App.Instance.OpenLocationChanged += (s, e) => { this.runLocation.Text = LANROTOR.App.Instance.OpenLocation.Name; if( this.IsVisible ) this.RelistRecentAndUpcomingServices(); };
