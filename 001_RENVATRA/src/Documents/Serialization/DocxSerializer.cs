@@ -813,7 +813,7 @@ namespace RENVATRA.Documents.Serialization {
         ImageSerializationUtilities.SavePng(bitmap, ms);
 
         stream = part.GetStream(FileMode.Create);
-        ms.CopyTo(stream);
+        _SystemIOExtensions.CopyTo(ms, stream);
 
         string rId = docPart.GetIdOfPart(part);
 
