@@ -183,7 +183,7 @@ namespace RENVATRA.Documents
       if (!isReadOnly)
       {
         MemoryStream temp = new MemoryStream();
-        stream.CopyTo(temp);
+        _SystemIOExtensions.CopyTo(stream, temp);
         stream = temp;
       }
 
