@@ -38,7 +38,7 @@ namespace RENVATRA
 		{
 			get
 			{
-				// Built once, on first access, from the ini path in effect at that moment.
+				// Built on first access, and again after SetIniFileName, from the ini path in effect at that moment.
 				if (appIni == null)
 				{
 					appIni = new RENVATRA.IO.IniFile(AppIniPath);
@@ -104,8 +104,9 @@ namespace RENVATRA
 		public static void SetIniFileName(string iniFileName)
 		{
 			AppUtilities.iniFileName = iniFileName;
-			// Only the log is reset here; the ini path is recomputed on each AppIniPath read.
+			// The log and the cached ini are reset here; the ini path is recomputed on each AppIniPath read.
 			appLog = null;
+			appIni = null;
 		}
 
 		public static bool? ReportException(params Exception[] exception)
