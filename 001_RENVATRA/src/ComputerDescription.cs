@@ -94,9 +94,9 @@ namespace RENVATRA {
 						}
 						cd.OS = osName.ToString();
 						// FreePhysicalMemory is reported in kilobytes, unlike TotalPhysicalMemory,
-						// yet both go through the same byte formatter.
+						// so it is converted to bytes before going through the same byte formatter.
 						if (o.Properties.TryGettingProperty("FreePhysicalMemory", out propertyValue) && propertyValue != null)
-							cd.FreeRAM = Convert.ToInt64(propertyValue);
+							cd.FreeRAM = Convert.ToInt64(propertyValue) * 1024;
 					}
 				}
 
