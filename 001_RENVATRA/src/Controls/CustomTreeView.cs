@@ -361,6 +361,11 @@ namespace RENVATRA.Controls
                 // items are transparent.
                 element1.SetValue(BackgroundProperty, new SolidColorBrush(Color.FromArgb(40, 40, 80, 180)));
             }
+            else if (node == nHighlight)
+            {
+                // The highlighted item uses the system highlight brush.
+                element1.SetValue(BackgroundProperty, SystemColors.HighlightBrush);
+            }
             else
             {
                 if (element1.IsMouseOver)
@@ -662,7 +667,13 @@ namespace RENVATRA.Controls
             // the delete.
             INode visible = node.PreviousVisible;
             if (visible == null)
-                SelectedNode = node.NextVisible;
+            {
+                // The node's own descendants go with it, so they are skipped.
+                visible = node.NextVisible;
+                while (visible != null && visible.Level > node.Level)
+                    visible = visible.NextVisible;
+                SelectedNode = visible;
+            }
             else
                 SelectedNode = visible;
             DeleteNodeInternal(node);
@@ -1042,12 +1053,12 @@ namespace RENVATRA.Controls
             INode node = ((CustomTreeViewItem)sender).Node;
             nMouseGrab = null;
             nMouseDown = null;
-            // Both blocks below depend on entireNodeToggles. entireNodeChecks is not consulted.
+            // Expansion depends on entireNodeToggles; checking depends on entireNodeChecks.
             if (entireNodeToggles)
             {
                 node.IsExpanded = !node.IsExpanded;
             }
-            if (entireNodeToggles)
+            if (entireNodeChecks)
             {
                 if (node.ShowCheckBox)
                     node.IsChecked = !node.IsChecked;
@@ -1061,7 +1072,7 @@ namespace RENVATRA.Controls
                 // that was not already selected.
                 allowLabelEdit2 = false;
             }
-            if (allowLabelEdit2)
+            else if (allowLabelEdit2)
             {
                 BeginEdit(node);
             }
