@@ -454,7 +454,12 @@ namespace RENVATRA.Controls {
       }
       ITreeNode prev = node.PreviousVisible;
       if (prev == null) {
-        SelectedNode = node.NextVisible;
+        // The node's own descendants go with it, so they are skipped.
+        ITreeNode next = node.NextVisible;
+        while (next != null && next.Level > node.Level) {
+          next = next.NextVisible;
+        }
+        SelectedNode = next;
       }
       else {
         SelectedNode = prev;
@@ -566,10 +571,7 @@ namespace RENVATRA.Controls {
       if (itemsControl == null) {
         return;
       }
-      ListBoxItem item = GetItem(node);
-      if (item != null) {
-        itemsControl.ScrollIntoView(item);
-      }
+      itemsControl.ScrollIntoView(node);
     }
 
     /// <summary>
@@ -594,7 +596,13 @@ namespace RENVATRA.Controls {
       bool oldEventOnlyOnNewSelection = eventOnlyOnNewSelection;
       eventOnlyOnNewSelection = false;
 
-      SelectedNode = selected;
+      if (selected == null) {
+        SetValue(SelectedNodeProperty, null);
+        OnAfterSelect(EventArgs.Empty);
+      }
+      else {
+        SelectedNode = selected;
+      }
 
       eventOnlyOnNewSelection = oldEventOnlyOnNewSelection;
       EndUpdate();
@@ -1222,7 +1230,7 @@ namespace RENVATRA.Controls {
 
     protected virtual void CreateInsertionPoint(ITreeNode node) {
       EraseInsertionPoint();
-      insertionPoint = new InsertionPointAdorner(node.Header);
+      insertionPoint = new InsertionPointAdorner(node != null ? (UIElement) node.Header : itemsControl);
       AdornerLayer al = AdornerLayer.GetAdornerLayer(this);
       al.Add(insertionPoint);
     }
