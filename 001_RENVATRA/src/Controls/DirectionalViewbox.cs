@@ -150,13 +150,12 @@ namespace RENVATRA.Controls
                 // size there, which is the size the scale factor then works from.
                 if (ConstrainDimensionsInScaleDirection)
                 {
-                    // Because Both matches here, the else branch only runs for Vertical, and Both
-                    // only frees the width.
+                    // Both matches each check, so Both frees the width and the height.
                     if (stretchDimensions == StretchDimensions.Both || stretchDimensions == StretchDimensions.Horizontal)
                     {
                         childConstraint.Width = double.PositiveInfinity;
                     }
-                    else if (stretchDimensions == StretchDimensions.Both || stretchDimensions == StretchDimensions.Vertical)
+                    if (stretchDimensions == StretchDimensions.Both || stretchDimensions == StretchDimensions.Vertical)
                     {
                         childConstraint.Height = double.PositiveInfinity;
                     }
@@ -171,13 +170,13 @@ namespace RENVATRA.Controls
                 resultSize.Height = scale.Height * childSize.Height;
 
                 // On the axis that is not stretched, the box claims the whole offered length; if
-                // that length is infinite the desired size is infinite too.
-                if (stretchDimensions == StretchDimensions.Vertical)
+                // that length is infinite the scaled content length is kept.
+                if (stretchDimensions == StretchDimensions.Vertical && !double.IsPositiveInfinity(constraint.Width))
                 {
                     resultSize.Width = constraint.Width;
                 }
 
-                if (stretchDimensions == StretchDimensions.Horizontal)
+                if (stretchDimensions == StretchDimensions.Horizontal && !double.IsPositiveInfinity(constraint.Height))
                 {
                     resultSize.Height = constraint.Height;
                 }
