@@ -132,6 +132,7 @@ namespace RENVATRA.Controls
 						miSelected.IsChecked = false;
 
 					miSelected = value;
+					this.SetValue(DropDownButtonBase.SelectedTextPropertyKey, value != null && value.Header != null && !(value.Header is Visual) ? value.Header.ToString() : "");
 					if (value == null)
 						rcSelected.Fill = Brushes.Transparent;
 					else
