@@ -111,7 +111,7 @@ namespace RENVATRA.Controls
                     current = current.Parent;
 
                     // sorry, not found
-                    if (current == null)
+                    if (current == null || current.Family == null)
                         return null;
 
                     // The ancestor's own position plus one means the search goes on with the
