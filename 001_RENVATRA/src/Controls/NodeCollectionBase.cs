@@ -108,8 +108,8 @@ namespace RENVATRA.Controls
         }
 
         /// <summary>
-        /// Climbs parent to Family until a collection with no parent is found; a collection that is
-        /// never placed under a node is its own root.
+        /// Climbs parent to Family until a collection with no parent, or whose parent sits in no
+        /// collection, is found; a collection that is never placed under a node is its own root.
         /// </summary>
         INodeCollection INodeCollection.RootCollection
         {
@@ -122,7 +122,7 @@ namespace RENVATRA.Controls
                 {
                     parent = source.Parent;
 
-                    if (parent == null)
+                    if (parent == null || parent.Family == null)
                         return source;
 
                     source = parent.Family;
