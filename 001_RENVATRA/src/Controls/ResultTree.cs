@@ -167,6 +167,7 @@ namespace RENVATRA.Controls
             DestroySearchThread(searchWorker);
             if (doSearchOnReset)
             {
+               this.Dispatcher.InvokeSafe(RestoreTreeView);
                this.Dispatcher.InvokeSafe(DoSearchOnReset);
             }
             else
@@ -187,6 +188,7 @@ namespace RENVATRA.Controls
          // A pending restart wins over applying this result.
          if (doSearchOnReset)
          {
+            RestoreTreeView();
             DoSearchOnReset();
             return;
          }
