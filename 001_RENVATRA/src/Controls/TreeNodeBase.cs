@@ -96,7 +96,7 @@ namespace RENVATRA.Controls
 				while (index >= node.Family.Count)
 				{
 					node = node.Parent;
-					if (node == null)
+					if (node == null || node.Family == null)
 						return default(NodeT);
 
 					index = node.Index + 1;
