@@ -400,10 +400,10 @@ namespace RENVATRA.Controls
         {
             get
             {
-                // Climbs until a collection has no parent node; if a parent exists but has no
-                // family, the loop ends on null.
+                // Climbs until a collection has no parent node, or has a parent that has no
+                // family.
                 ITreeNodeCollection root = this;
-                while (root.Parent != null)
+                while (root.Parent != null && root.Parent.Family != null)
                     root = root.Parent.Family;
                 return root;
             }
@@ -729,7 +729,7 @@ namespace RENVATRA.Controls
                 // Children are visited only when forChildren returns true for their parent, but
                 // the parent itself always gets the action.
                 if (forChildren(node))
-                    DoRecursive(node.Nodes, action);
+                    DoRecursive(node.Nodes, action, forChildren);
             }
         }
 
