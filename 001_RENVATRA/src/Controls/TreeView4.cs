@@ -391,7 +391,11 @@ namespace RENVATRA.Controls {
             // New selection
             ITreeNode previous = node.PreviousVisible;
             if (previous == null) {
-                SelectedNode = node.NextVisible;
+                // The node's own descendants go with it, so they are skipped.
+                ITreeNode next = node.NextVisible;
+                while (next != null && next.Level > node.Level)
+                    next = next.NextVisible;
+                SelectedNode = next;
             } else {
                 SelectedNode = previous;
             }
