@@ -45,8 +45,7 @@ namespace RENVATRA.Controls.Utilities
 				stylesheet, paperSettings, documentInfo);
 			dataObject.SetData(DataFormats.Html, html, true);
 
-			string unicodeText = SerializeFlowDocument(document, new RtfSerializer(new MemoryStream()), 
-				stylesheet, paperSettings, documentInfo);
+			string unicodeText = new TextRange(document.ContentStart, document.ContentEnd).Text;
 			dataObject.SetData(DataFormats.UnicodeText, unicodeText, true);
 
 			// The plain Text format comes from the UnicodeText string after it goes through
