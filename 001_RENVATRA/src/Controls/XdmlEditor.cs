@@ -201,15 +201,28 @@ namespace RENVATRA.Controls
             }
          }
 
-         // we need to split the inline
+         // we need to split the inline at the level that holds the pointer
+         Run run = textPointer.Parent as Run;
+         if (run == null)
+         {
+            // the pointer sits between child inlines of a span, no text needs to be split
+            inlines = ((Span)textPointer.Parent).Inlines;
+            inlineBefore = textPointer.GetAdjacentElement(LogicalDirection.Backward) as Inline;
+            if (inlineBefore == textPointer.Parent)
+            {
+               inlineBefore = null;
+            }
+            return;
+         }
+
          // get the portion of the inline after the break
          string remaining = textPointer.GetTextInRun(LogicalDirection.Forward);
          // remove the portion of the run that will become a new inline
          textPointer.DeleteTextInRun(textPointer.GetTextRunLength(LogicalDirection.Forward));
 
          // set the inline collection
-         inlines = insideInline.SiblingInlines;
-         inlineBefore = insideInline;
+         inlines = run.SiblingInlines;
+         inlineBefore = run;
 
          // add the remaining text to a new inline
          inlines.InsertAfter(inlineBefore, new Run(remaining));
@@ -249,7 +262,7 @@ namespace RENVATRA.Controls
          }
          else
          {
-            blocks = null;
+            blocks = parentParagraph.SiblingBlocks;
          }
 
          // set the block before
@@ -333,7 +346,7 @@ namespace RENVATRA.Controls
             }
             else
             {
-               package = ConvertRtfToXaml();
+               package = e.IsDragDrop ? ConvertRtfToXaml(e.DataObject) : ConvertRtfToXaml();
                xaml = package.GetXaml();
             }
          }
@@ -429,6 +442,30 @@ namespace RENVATRA.Controls
          textRange.Save(ms, DataFormats.XamlPackage);
          XdmlPackage package = XdmlPackage.Open(ms, false);
          return package;
+      }
+
+      /// <summary>
+      /// Convert the RTF or plain text held by a data object into XAML
+      /// </summary>
+      /// <param name="data">The data object to read</param>
+      /// <returns>An Xdml package holding the converted XAML</returns>
+      private XdmlPackage ConvertRtfToXaml(IDataObject data)
+      {
+         RichTextBox rtb = new RichTextBox();
+         TextRange textRange = new TextRange(rtb.Document.ContentStart, rtb.Document.ContentEnd);
+         string rtf = data.GetData(DataFormats.Rtf) as string;
+         if (rtf != null)
+         {
+            textRange.Load(new MemoryStream(System.Text.Encoding.Default.GetBytes(rtf)), DataFormats.Rtf);
+         }
+         else
+         {
+            textRange.Text = data.GetData(DataFormats.UnicodeText) as string ?? String.Empty;
+         }
+         textRange = new TextRange(rtb.Document.ContentStart, rtb.Document.ContentEnd);
+         MemoryStream ms = new MemoryStream();
+         textRange.Save(ms, DataFormats.XamlPackage);
+         return XdmlPackage.Open(ms, false);
       }
 
       /// <summary>
