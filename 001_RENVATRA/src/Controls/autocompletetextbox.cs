@@ -42,7 +42,7 @@ namespace RENVATRA.Controls {
 
 			string suggestion = null;
 			IEnumerable list = this.AutoCompleteSource as IEnumerable;
-			if (list != null) {
+			if (list != null && currText.Length > 0) {
 				string item;
 				foreach (object value in list) {
 					item = value.ToString();
