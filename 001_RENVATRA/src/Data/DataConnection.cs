@@ -381,9 +381,15 @@ namespace RENVATRA.Data
                 throw new System.InvalidOperationException("There is no open transaction to roll back.");
             }
 
-            AssertOpenAndTry(new System.Action(this.transaction.Rollback), null);
-            this.transaction.Dispose();
-            this.transaction = null;
+            try
+            {
+                AssertOpenAndTry(new System.Action(this.transaction.Rollback), null);
+            }
+            finally
+            {
+                this.transaction.Dispose();
+                this.transaction = null;
+            }
         }
 
         public void ChangeDatabase(string databaseName)
@@ -562,11 +568,17 @@ namespace RENVATRA.Data
 
                 // special cases: things we can handle and should not pass onto the user's custom handler
                 // if we've previously tried to handle this exception, do not continue
-                if (error.SpecificError == DataExceptionSpecific.BadConnection && this.timesTriedReopeningConnection == 0)
+                if (error.SpecificError == DataExceptionSpecific.BadConnection && this.timesTriedReopeningConnection == 0 && !this.reopeningConnection)
                 {
                     // connection is bad (e.g. is closed), but we now know it's closed, so directly attempt to reopen it
-                    this.timesTriedReopeningConnection++;
-                    this.AssertOpen();
+                    int timesTried = ++this.timesTriedReopeningConnection;
+                    this.reopeningConnection = true;
+                    try { this.AssertOpen(); }
+                    finally
+                    {
+                        this.reopeningConnection = false;
+                        this.timesTriedReopeningConnection = timesTried;
+                    }
                     isResolved = true;
                 }
                 else
@@ -686,5 +698,6 @@ namespace RENVATRA.Data
         private readonly IDataConnectionProperties properties;
         private bool useDefaultExceptionHandler;
         private int timesTriedReopeningConnection = 0;
+        private bool reopeningConnection;
     }
 }
