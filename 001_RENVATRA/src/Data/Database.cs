@@ -804,6 +804,7 @@ namespace RENVATRA.Data
             var wasLdfPath = ActualLdfPath;
             var nowMdfPath = tempPath + stateName + ".mdf";
             var nowLdfPath = tempPath + stateName + "_log.ldf";
+            bool loaded = false;
             // A missing archive returns before anything is closed or detached.
             if (!File.Exists(path)) return;
             e.Label = "Closing module";
@@ -824,26 +825,27 @@ namespace RENVATRA.Data
                     {
                         try
                         {
+                            e.Label = "Unpacking state";
+                            RENVATRA.IO.ZipUtilities.Extract(path, tempPath, progress);
+                            e.Value++;
+                            if (!File.Exists(nowMdfPath) || !File.Exists(nowLdfPath))
+                                throw new FileNotFoundException("The state archive does not contain the expected database files.");
                             // The current files are deleted only after a detach succeeds, since
                             // the server holds attached files open.
                             File.Delete(wasMdfPath);
                             File.Delete(wasLdfPath);
+                            e.Value++;
+                            e.Label = "Moving files";
+                            File.Move(nowMdfPath, wasMdfPath);
+                            File.Move(nowLdfPath, wasLdfPath);
+                            e.Value++;
+                            loaded = true;
                         }
                         catch (Exception ex)
                         {
                             AppUtilities.AppLog.WriteLine(
                                 "Editor.progressLoadState_DoWork: " + ex.Message);
-                            return;
                         }
-
-                        e.Value++;
-                        e.Label = "Unpacking state";
-                        RENVATRA.IO.ZipUtilities.Extract(path, tempPath, progress);
-                        e.Value++;
-                        e.Label = "Moving files";
-                        File.Move(nowMdfPath, wasMdfPath);
-                        File.Move(nowLdfPath, wasLdfPath);
-                        e.Value++;
                     }
 
                     // Runs even when cancelled after detaching, so the database is always
@@ -867,7 +869,7 @@ namespace RENVATRA.Data
                 rs.Reset();
             e.Value++;
             // A cancelled load leaves the stored state name unchanged.
-            if (!e.UserCancelled)
+            if (!e.UserCancelled && loaded)
             {
                 StateString = stateName;
                 Properties.Save();
