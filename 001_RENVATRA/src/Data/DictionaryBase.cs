@@ -156,7 +156,6 @@ namespace RENVATRA.Data
                 if (unsavedUpdates.Contains(key))
                 {
                     unsavedUpdates.Remove(key);
-                    return;
                 }
                 if (!unsavedDeletes.Contains(key))
                 {
@@ -173,6 +172,10 @@ namespace RENVATRA.Data
         public void Erase()
         {
             ExecuteDeleteAllValues();
+            cache.Clear();
+            unsavedDeletes.Clear();
+            unsavedInserts.Clear();
+            unsavedUpdates.Clear();
         }
 
         public ValueT GetValue(KeyT key)
@@ -220,6 +223,10 @@ namespace RENVATRA.Data
                 if (value != null)
                 {
                     InsertValue(key, value);
+                }
+                else if (unsavedInserts.Contains(key))
+                {
+                    DeleteValue(key);
                 }
             }
             this.OnValueChanged(new RecordFieldChangedEventArgs(key.ToString(), null, value));
@@ -354,8 +361,9 @@ namespace RENVATRA.Data
             get { return waitsForSave; }
             set
             {
-                waitsForSave = value;
                 if (!value && this.HasChanges) { Save(); }
+                waitsForSave = value;
+                if (!CachesValues) { cache.Clear(); }
             }
         }
 
