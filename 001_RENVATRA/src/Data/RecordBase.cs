@@ -188,6 +188,7 @@ namespace RENVATRA.Data {
 				if (DataUtilities.AreValuesEqual(@field.currentValue, value))
 					return;
 				object oldValue = GetFieldOriginalValue(@field, index);
+				@field = fields[index];
 				object fieldValue;
 				// Setting a field back to its original value drops the change instead of storing a
 				// duplicate. No event fires if nothing had changed.
@@ -526,6 +527,10 @@ namespace RENVATRA.Data {
 			RecordField @field;
 			for (int i = 0; i < fields.Length; ++i) {
 				@field = fields[i];
+				if (@field.currentValue != null) {
+					OnUnsetValue(schema[i].name, @field.currentValue);
+					OnSetValue(schema[i].name, @field.originalValue);
+				}
 				@field.currentValue = null;
 				fields[i] = @field;
 			}
