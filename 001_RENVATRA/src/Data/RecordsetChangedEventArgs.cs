@@ -123,10 +123,28 @@ namespace RENVATRA.Data
         /// </summary>
         public NotifyCollectionChangedEventArgs ToNotifyCollectionChangedEventArgs()
         {
-            return new NotifyCollectionChangedEventArgs(
-                (NotifyCollectionChangedAction)Action,
-                (System.Collections.IList)NewRecords,
-                (System.Collections.IList)OldRecords);
+            NotifyCollectionChangedAction action = (NotifyCollectionChangedAction)Action;
+
+            switch (action)
+            {
+                case NotifyCollectionChangedAction.Add:
+                    return new NotifyCollectionChangedEventArgs(
+                        action, (System.Collections.IList)NewRecords);
+
+                case NotifyCollectionChangedAction.Remove:
+                    return new NotifyCollectionChangedEventArgs(
+                        action, (System.Collections.IList)OldRecords);
+
+                case NotifyCollectionChangedAction.Replace:
+                    return new NotifyCollectionChangedEventArgs(
+                        action,
+                        (System.Collections.IList)NewRecords,
+                        (System.Collections.IList)OldRecords);
+
+                // Move carries no indices here, so it is reported as a reset like any other action.
+                default:
+                    return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
+            }
         }
     }
 }
