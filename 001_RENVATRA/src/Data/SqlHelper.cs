@@ -147,7 +147,7 @@ namespace RENVATRA.Data {
 			sb.Append(EscapeLiteral(tableName));
 			sb.Append("') AND (COLUMN_NAME='");
 			sb.Append(EscapeLiteral(columnName));
-			sb.Append("');");
+			sb.Append("') AND (CONSTRAINT_NAME IN (SELECT name FROM sys.objects WHERE type='UQ'));");
 			sb.Append("IF NOT @constraintName IS NULL");
 			sb.Append(" EXEC( 'ALTER TABLE [");
 			sb.Append(EscapeLiteral(EscapeName(tableName)));
