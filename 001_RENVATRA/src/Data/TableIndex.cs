@@ -98,7 +98,7 @@ namespace RENVATRA.Data
         /// <filterpriority>2</filterpriority>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (FieldNames.Length * 4) ^ (IsClustered ? 1 : 0) ^ (IsUnique ? 2 : 0);
         }
         #endregion
 
