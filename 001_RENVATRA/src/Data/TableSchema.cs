@@ -53,9 +53,9 @@ namespace RENVATRA.Data
             return sb.ToString();
         }
         /// <summary>
-        /// Returns the statements in the order they must run. A changed key is dropped first, then
-        /// columns, then indexes, and the key is added back last, once its columns have their final
-        /// shape.
+        /// Returns the statements in the order they must run. Removed or changed indexes are dropped
+        /// first, then a changed key, then columns, then indexes are added, and the key is added back
+        /// last, once its columns have their final shape.
         /// </summary>
         public List<string> GetAlterSchemaCommands(TableSchema targetSchema)
         {
@@ -185,7 +185,7 @@ namespace RENVATRA.Data
                 TableIndex actual = actualIndices[i];
                 if(!intendedIndices.Contains(actual.Name, (TableIndex index) => index.Name))
                 {
-                    commands.Add(SqlHelper.GetDropIndexCommand(tableName, actual.Name));
+                    commands.Insert(0, SqlHelper.GetDropIndexCommand(tableName, actual.Name));
                 }
             }
 
@@ -201,7 +201,7 @@ namespace RENVATRA.Data
                         // is added again below.
                         if(!actual.Equals(intended))
                         {
-                            commands.Add(SqlHelper.GetDropIndexCommand(tableName, actual.Name));
+                            commands.Insert(0, SqlHelper.GetDropIndexCommand(tableName, actual.Name));
                         }
                         else
                         {
