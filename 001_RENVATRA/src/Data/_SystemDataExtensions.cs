@@ -270,10 +270,10 @@ EXEC(@SQL)");
 					if (autonumber)
 						columnType = typeof(Autonumber);
 
-					// Halving assumes two-byte characters, for example nvarchar(50) has max_length
-					// 100 and gives 50. For varchar or varbinary the result is half the real
-					// length. max_length -1 (MAX) stays at -1.
-					if (columnSize > 0)
+					// Halving applies only to two-byte character types, for example nvarchar(50) has
+					// max_length 100 and gives 50. Other types keep max_length as is.
+					// max_length -1 (MAX) stays at -1.
+					if (columnSize > 0 && (reader.GetString(1) == "nvarchar" || reader.GetString(1) == "nchar"))
 						columnSize /= 2; // max_length returns number of bytes; we want number of characters
 
 					result.Add(new RecordFieldSchema(columnName, columnType, columnSize, isUnique, allowNull));
@@ -635,7 +635,7 @@ from {1}.dbo.{2}
 
 		private static Type GetType(string sqlTypeName)
 		{
-			// Every type not listed here, such as nchar, decimal, or datetime2, maps to null.
+			// Every type not listed here maps to null.
 			switch (sqlTypeName.ToLower())
 			{
 				case "bigint":
@@ -644,15 +644,23 @@ from {1}.dbo.{2}
 				case "bit":
 					return typeof(bool);
 
+				case "char":
+				case "nchar":
+					return typeof(string);
+
 				case "datetime":
+				case "datetime2":
 					return typeof(DateTime);
+
+				case "decimal":
+					return typeof(decimal);
 
 				case "double":
 				case "double precision":
 					return typeof(double);
 
 				case "float":
-					return typeof(float);
+					return typeof(double);
 
 				case "int":
 					return typeof(int);
