@@ -1,6 +1,7 @@
 using System.Windows;
 using RENVATRA.IO;
 using System;
+using System.Globalization;
 
 namespace RENVATRA.Dialogs
 {
@@ -68,6 +69,8 @@ namespace RENVATRA.Dialogs
 			WindowState = WindowState.Normal;
 
 			Rect rect = PreLoadRect(ini[persistentWindowName, "WindowLocation"]);
+			// A record that is not four numbers keeps the window's default placement.
+			if (rect.IsEmpty) return;
 			Left = rect.Left;
 			Top = rect.Top;
 			Width = rect.Width;
@@ -103,7 +106,7 @@ namespace RENVATRA.Dialogs
 			double element;
 			for (int i = 0; i < values.Length; i++)
 			{
-				if (double.TryParse(values[i], out element))
+				if (double.TryParse(values[i], NumberStyles.Float, CultureInfo.InvariantCulture, out element))
 				{
 					elements[i] = element;
 				}
@@ -124,10 +127,10 @@ namespace RENVATRA.Dialogs
 		private string PreSaveRect(Rect rect)
 		{
 			return
-				rect.X.ToString() + "," +
-				rect.Y.ToString() + "," +
-				rect.Width.ToString() + "," +
-				rect.Height.ToString();
+				rect.X.ToString(CultureInfo.InvariantCulture) + "," +
+				rect.Y.ToString(CultureInfo.InvariantCulture) + "," +
+				rect.Width.ToString(CultureInfo.InvariantCulture) + "," +
+				rect.Height.ToString(CultureInfo.InvariantCulture);
 		}
 	}
 }
