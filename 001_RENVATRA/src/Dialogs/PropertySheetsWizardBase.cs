@@ -68,8 +68,10 @@ namespace RENVATRA.Dialogs {
 
 			// selectedIndex still holds any value set during init, so it is shown here; -1 means
 			// none was set and the first sheet is shown.
-			if (this.selectedIndex >= 0)
-				ShowIndex(this.selectedIndex, true);
+			int initialIndex = this.selectedIndex;
+			this.selectedIndex = -1;
+			if (initialIndex >= 0)
+				ShowIndex(initialIndex, true);
 			else
 				ShowIndex(0, true);
 		}
