@@ -132,7 +132,8 @@ namespace RENVATRA.Dialogs
             this.settings.BeginChanges();
             this.settings.ProxyUseProxy = this.UseProxySettings;
             this.settings.ProxyHost = this.Host;
-            this.settings.ProxyPort = this.Port;
+            int port;
+            this.settings.ProxyPort = int.TryParse(this.textPort.Text, out port) ? port : this.settings.ProxyPort;
             this.settings.ProxyLogin = this.UseLogin;
             this.settings.ProxyUsername = this.Username;
             this.settings.ProxyPassword = this.Password;
