@@ -95,7 +95,7 @@ namespace RENVATRA.Documents
 			// The header is added after the page content, so it is drawn on top of it.
 			newPage.Children.Add(header);
 
-			return new DocumentPage(newPage, pageSize, page.BleedBox, page.ContentBox);
+			return new DocumentPage(newPage, this.PageSize, page.BleedBox, page.ContentBox);
 		}
 	}
 }
