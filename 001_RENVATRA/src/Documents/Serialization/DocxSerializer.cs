@@ -288,11 +288,6 @@ namespace RENVATRA.Documents.Serialization {
       writer.Write(">");
 
       writer.Write("<w:body>");
-      // Page size and margins go into a section-properties element in the body.
-      writer.Write("<w:sectPr>");
-      writer.Write(GetPageSizeTag(paperSettings));
-      writer.Write(GetPageMarginsTag(paperSettings));
-      writer.Write("</w:sectPr>");
 
       using (var stream = docPart.AddNewPart<DocumentSettingsPart>().GetStream()) {
         using (var sw = new StreamWriter(stream)) {
@@ -310,6 +305,11 @@ namespace RENVATRA.Documents.Serialization {
     }
 
     private void CloseDocument() {
+      // Page size and margins go into a section-properties element, the last child of the body.
+      writer.Write("<w:sectPr>");
+      writer.Write(GetPageSizeTag(this.PaperSettings));
+      writer.Write(GetPageMarginsTag(this.PaperSettings));
+      writer.Write("</w:sectPr>");
       writer.Write("</w:body>");
       writer.Write("</w:document>");
     }
