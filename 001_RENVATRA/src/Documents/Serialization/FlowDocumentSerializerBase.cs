@@ -127,8 +127,9 @@ namespace RENVATRA.Documents.Serialization
             if (obj.DependencyObject is Paragraph && handleFigureAtEndOfParagraph != null)
             {
                 WriteTab();
-                // The figure's first block must be a Paragraph.
-                WalkTextTree(((Paragraph)handleFigureAtEndOfParagraph.Blocks.FirstBlock).Inlines);
+                // Only the inlines of the figure's first block are written, and only when it is a Paragraph.
+                Paragraph figureParagraph = handleFigureAtEndOfParagraph.Blocks.FirstBlock as Paragraph;
+                if (figureParagraph != null) WalkTextTree(figureParagraph.Inlines);
                 handleFigureAtEndOfParagraph = null;
             }
 
