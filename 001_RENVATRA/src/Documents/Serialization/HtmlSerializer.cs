@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows;
@@ -259,14 +260,14 @@ namespace RENVATRA.Documents.Serialization
 
                 case "Margin":
                     Thickness th = (Thickness)value;
-                    // Values in device-independent pixels are scaled by 1.3333; for example 12
-                    // becomes about 16 in the output.
-                    properties.AppendFormat("margin: {0}pt {1}pt {2}pt {3}pt; ",
-                        th.Top * 1.3333, th.Right * 1.3333, th.Bottom * 1.3333, th.Left * 1.3333);
+                    // Values in device-independent pixels are scaled by 0.75; for example 16
+                    // becomes 12 in the output.
+                    properties.AppendFormat(CultureInfo.InvariantCulture, "margin: {0}pt {1}pt {2}pt {3}pt; ",
+                        th.Top * 0.75, th.Right * 0.75, th.Bottom * 0.75, th.Left * 0.75);
                     return true;
 
                 case "TextIndent":
-                    properties.AppendFormat("text-indent: {0}pt; ", (double)value * 1.3333);
+                    properties.AppendFormat(CultureInfo.InvariantCulture, "text-indent: {0}pt; ", (double)value * 0.75);
                     return true;
             }
             return false;
@@ -325,11 +326,13 @@ namespace RENVATRA.Documents.Serialization
             BitmapSource src = (BitmapSource)image.Source;
             try 
             {
-                // A zero pixel size gives an arithmetic error; it is logged and the unscaled
-                // bitmap is written instead.
-                src = new TransformedBitmap(src, new ScaleTransform(
-                    (double) intWidth / (double) src.PixelWidth, 
-                    (double) intHeight / (double) src.PixelHeight));
+                // A zero or invalid size is not scaled; the unscaled bitmap is written instead.
+                if (intWidth > 0 && intHeight > 0 && src.PixelWidth > 0 && src.PixelHeight > 0)
+                {
+                    src = new TransformedBitmap(src, new ScaleTransform(
+                        (double) intWidth / (double) src.PixelWidth, 
+                        (double) intHeight / (double) src.PixelHeight));
+                }
             }
             catch (ArithmeticException ex)
             {
@@ -371,7 +374,7 @@ namespace RENVATRA.Documents.Serialization
                 writer.WriteLine(style.Name);
                 writer.WriteLine("{");
                 writer.WriteLine(string.Format("\tfont-family:'{0}';", style.FontFamily.Source));
-                writer.WriteLine(string.Format("\tfont-size:{0}pt;", style.FontSize));
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "\tfont-size:{0}pt;", style.FontSize));
                 
                 if (style.FontWeight == FontWeights.Bold)
                 {
@@ -420,7 +423,7 @@ namespace RENVATRA.Documents.Serialization
                         case TextAlignment.Left:
                             writer.WriteLine("\ttext-align:left;");
                             writer.WriteLine(
-                                string.Format("\tleft:{0}in;",style.LeftIndent));
+                                string.Format(CultureInfo.InvariantCulture, "\tleft:{0}in;",style.LeftIndent));
                             break;
                         case TextAlignment.Center:
                             writer.WriteLine("\ttext-align:center;");
@@ -428,16 +431,16 @@ namespace RENVATRA.Documents.Serialization
                         case TextAlignment.Right:
                             writer.WriteLine("\ttext-align:right;");
                             writer.WriteLine(
-                                string.Format("\tright:{0}in;",style.RightIndent));
+                                string.Format(CultureInfo.InvariantCulture, "\tright:{0}in;",style.RightIndent));
                             break;
                         default:
                             break;
                     }
                 }
 
-                writer.WriteLine(string.Format("\ttext-indent:{0};", style.FirstLineIndent));
-                writer.WriteLine(string.Format("\tmargin-top:{0}pt;", style.SpaceBeforeParagraph));
-                writer.WriteLine(string.Format("\tmargin-bottom:{0}pt;", style.SpaceAfterParagraph));
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "\ttext-indent:{0}in;", style.FirstLineIndent));
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "\tmargin-top:{0}pt;", style.SpaceBeforeParagraph));
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "\tmargin-bottom:{0}pt;", style.SpaceAfterParagraph));
                 // Only non-single spacing is written; for example 1.5 gives line-height:150%.
                 if (style.LineSpacing != 1.0)
                 {
