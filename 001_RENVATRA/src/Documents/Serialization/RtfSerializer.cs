@@ -126,7 +126,7 @@ namespace RENVATRA.Documents.Serialization
 					writer.Write( ConvertUnicodeToEscapeCodes( ( ( Run )o.DependencyObject ).Text ) );
 					return;
 				case "Table":
-					writer.Write( "\r\n" ); // creates space between document and table
+					writer.Write( "\r\n{" ); // creates space between document and table
 					WriteTable( ( Table )o.DependencyObject );
 					// Set after the table definition is written. EndWriteObject reads it to drop
 					// the trailing \par on a cell's last paragraph.
@@ -184,7 +184,7 @@ namespace RENVATRA.Documents.Serialization
 					// current style, if any, without its page width.
 					writer.Write( "\\pard\\plain" );
 					if ( selectedStyle != null ) WriteStyle( selectedStyle );
-					writer.Write( " {" ); break; // we don't actually close the document with this '}'. we must open a new bracket
+					writer.Write( " " ); break; // the '}' above closes only the group opened for the table
 				case "TableCell":
 					writer.Write( "\\cell" );
 					justClosedTableCell = true; break;
@@ -832,7 +832,7 @@ namespace RENVATRA.Documents.Serialization
 						{
 							// Char is a Unicode Character
 							// must be 16-bit signed value, so the following call will return a Unicode
-							string sym = string.Format( @"\u{0}", value );
+							string sym = string.Format( @"\u{0}?", value );
 							b.Append( sym );
 						}
 						break;
