@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -534,9 +535,13 @@ namespace RENVATRA.Documents.Serialization
 							{
 								using (Stream stream = part.GetStream())
 								{
-									// The stream is disposed as soon as this block ends, and the
-									// bitmap reads the stream only at EndInit.
-									bitmapImage.StreamSource = stream;
+									// The part stream is disposed as soon as this block ends, so
+									// its bytes are copied into a memory stream that the bitmap
+									// reads at EndInit.
+									MemoryStream memoryStream = new MemoryStream();
+									stream.CopyTo(memoryStream);
+									memoryStream.Position = 0;
+									bitmapImage.StreamSource = memoryStream;
 									bitmapImage.CacheOption = BitmapCacheOption.Default;
 								}
 							}
@@ -559,9 +564,8 @@ namespace RENVATRA.Documents.Serialization
 						return;
 					}
 
-					// Conversion from a string uses the current culture, since no culture is
-					// passed.
-					value = typeConverter.ConvertFrom(value);
+					// Conversion from a string uses the invariant culture, as XAML values do.
+					value = typeConverter.ConvertFrom(null, CultureInfo.InvariantCulture, value);
 				}
 
 				propertyInfo.SetValue(obj, value, null);
