@@ -337,9 +337,9 @@ namespace RENVATRA.Documents.Serialization
                 ReportError("XdmlSerializer.WriteAttribute: Could not find a type converter for \"" + type.Name + "\".");
                 return null;
             }
-            // ConvertToString without a culture also formats with the current culture, so numeric
-            // attributes follow the machine's settings.
-            return new XmlAttribute(property.Property.Name, converter.ConvertToString(property.Value));
+            // Values are formatted with the invariant culture, as the deserializer reads them, so
+            // numeric attributes do not follow the machine's settings.
+            return new XmlAttribute(property.Property.Name, converter.ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, property.Value));
         }
         static
         void
@@ -374,15 +374,15 @@ namespace RENVATRA.Documents.Serialization
             // sequence.
             ++nextImageIndex;
             PackagePart part = this.docPart.AddImagePart(bitmap, fileName);
-            // double.ToString uses the current culture, so 1.5 is written as "1,5" under a culture
-            // with a comma decimal separator.
+            // Width and height are written with the invariant culture, so 1.5 is always written
+            // as "1.5".
             writer.Write(new XmlTag(
                 "Image",
                 TagGate.StandAlone,
                 new XmlAttributeCollection
                 {
-                    new XmlAttribute("Width", width.ToString()),
-                    new XmlAttribute("Height", height.ToString()),
+                    new XmlAttribute("Width", width.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                    new XmlAttribute("Height", height.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                     new XmlAttribute("Uri", part.Uri.OriginalString),
                 }).ToString());
         }
