@@ -159,9 +159,8 @@ namespace RENVATRA.Documents
             if (fileName == null)
                 throw new ArgumentNullException("fileName");
 
-            // always replace the file
-            if (File.Exists(fileName))
-                File.Delete(fileName);
+            // always replace the file, once the new content has been written in full
+            string tempFileName = Path.GetTempFileName();
 
             // determine the format
             string ext = Path.GetExtension(fileName).ToLower();
@@ -187,10 +186,12 @@ namespace RENVATRA.Documents
                             try
                             {
                                 clonedFlowDocument = CloneFlowDocument(flowDocument);
-                                stream = File.Create(fileName);
+                                stream = File.Create(tempFileName);
 
                                 writer = serializerProvider.CreateSerializerWriter(d, stream);
                                 writer.Write(clonedFlowDocument.DocumentPaginator, null);
+                                stream.Close();
+                                File.Copy(tempFileName, fileName, true);
                                 // The finally block still closes the stream after this return.
                                 return true;
                             }
@@ -203,6 +204,7 @@ namespace RENVATRA.Documents
                             {
                                 if (stream != null)
                                     stream.Close();
+                                File.Delete(tempFileName);
                             }
                         }
                     }
@@ -217,7 +219,7 @@ namespace RENVATRA.Documents
             IFlowDocumentSerializer serializer = null;
             try
             {
-                stream = File.Create(fileName);
+                stream = File.Create(tempFileName);
 
                 // These comparisons use the lower-cased extension. ".doc" is written in RTF
                 // format.
@@ -235,11 +237,13 @@ namespace RENVATRA.Documents
                 }
                 else
                 {
-                    // The file was already created empty before this return, and the finally block
-                    // closes it.
+                    // The temporary file was already created empty before this return, and the
+                    // finally block closes and removes it.
                     return false;
                 }
                 serializer.WriteDocument(flowDocument, stylesheet, paperSettings, documentInfo);
+                stream.Close();
+                File.Copy(tempFileName, fileName, true);
             }
             catch (Exception e)
             {
@@ -250,6 +254,7 @@ namespace RENVATRA.Documents
             {
                 if (stream != null)
                     stream.Close();
+                File.Delete(tempFileName);
             }
 
             return true;
