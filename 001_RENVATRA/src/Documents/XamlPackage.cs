@@ -42,8 +42,8 @@ namespace RENVATRA.Documents
 		public const String ImageType = "image/png";
 
 		/// <summary>
-		/// -1 means no edit session has started yet. BeginChanges sets 1 for a new document and 0
-		/// for an existing one, and each image added uses the value and then adds one.
+		/// -1 means no edit session has started yet. BeginChanges sets 1 for a new document and the
+		/// first unused number from 1 for an existing one, and each image added uses the value and then adds one.
 		/// </summary>
 		private int nextImageIndex = -1;
 		private readonly List<IReplacePattern> replacePatterns = new List<IReplacePattern>();
@@ -192,7 +192,11 @@ namespace RENVATRA.Documents
 				this.documentXaml = new StringBuilder(xaml);
 
 				if (nextImageIndex == -1)
-					nextImageIndex = 0;
+				{
+					nextImageIndex = 1;
+					while (package.PartExists(PackUriHelper.CreatePartUri(new Uri("Xaml\\Image" + nextImageIndex + ".png", UriKind.Relative))))
+						nextImageIndex++;
+				}
 			}
 			else
 			{
@@ -384,9 +388,11 @@ namespace RENVATRA.Documents
 					var blockMatch = (BlockReplacePattern)match;
 					AppendXamlPackage(blockMatch.Provider.ToXamlPackage());
 					startIndex = patternIndex + match.TextPattern.Length;
-					// Skips past the closing Paragraph, which replaces the value set on the line
-					// above.
-					startIndex = xaml.IndexOf("</Paragraph>", patternIndex) + "</Paragraph>".Length;
+					// Skips past the closing Paragraph when one is found, which replaces the value
+					// set on the line above.
+					var closeIndex = xaml.IndexOf("</Paragraph>", patternIndex);
+					if (closeIndex >= 0)
+						startIndex = closeIndex + "</Paragraph>".Length;
 				}
 				else if (match is StringReplacePattern)
 				{
@@ -405,6 +411,11 @@ namespace RENVATRA.Documents
 		/// </summary>
 		private void AppendBitmapImage(String xaml_part, XamlPackage xamlPackage)
 		{
+			if (xamlPackage == null)
+			{
+				documentXaml.Append(xaml_part);
+				return;
+			}
 			var xmlTags = XmlParser.GetAllTagsHierarchical(xaml_part);
 			XmlTag tag = null;
 			if (!xmlTags.TryFindingName(ref tag, "Image"))
