@@ -218,9 +218,10 @@ namespace RENVATRA.IO
         /// </summary>
         public string[] GetMultiString(string section, string property, string[] defaultValue)
         {
-            // The default is packed and unpacked again, so it comes back as a new array; an empty
-            // default gives one empty string, not an empty array.
-            string compressedValue = GetString(section, property, CompressStrings(defaultValue));
+            // A missing or empty value returns the default array itself.
+            string compressedValue = GetString(section, property, null);
+            if (compressedValue == null)
+                return defaultValue;
             return ExplodeStrings(compressedValue);
         }
 
