@@ -150,9 +150,9 @@ namespace RENVATRA.IO
 				if (!dirParts1[i].Equals(dirParts2[i]))
 					break;
 
-				// Empty segments, such as the one before a leading separator, are matched but not
-				// added to the result.
-				if (dirParts1[i].Length > 0)
+				// Empty segments, such as the one before a leading separator, are kept so the
+				// result's length matches the original path; only a trailing empty one is skipped.
+				if (dirParts1[i].Length > 0 || i < dirParts1.Length - 1)
 					commonPath += dirParts1[i] + "\\";
 			}
 
