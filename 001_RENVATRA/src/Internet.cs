@@ -143,8 +143,8 @@ namespace RENVATRA
 				}
 				else
 				{
-					// A null default proxy means requests connect directly, with no system proxy.
-					WebRequest.DefaultWebProxy = null;
+					// Without custom settings, requests use the system's default proxy.
+					WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
 				}
 
 				return null;
