@@ -246,8 +246,10 @@ namespace System.Collections.Generic {
 		/// <returns>The maximum value.</returns>
 		public static double Max<T>(this IEnumerable<T> collection, Func<T, double> selector, double valueIfEmpty) {
 			double max = valueIfEmpty;
+			bool empty = true;
 			foreach (T item in collection) {
-				max = Math.Max(selector(item), max);
+				max = empty ? selector(item) : Math.Max(selector(item), max);
+				empty = false;
 			}
 			return max;
 		}
