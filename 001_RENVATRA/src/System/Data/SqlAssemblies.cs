@@ -843,8 +843,7 @@ from {1}.dbo.{2}
         }
 
         /// <summary>
-        /// The match ignores case. Any type not listed returns null, for example decimal, char,
-        /// nchar or datetime2.
+        /// The match ignores case. Any type not listed returns null.
         /// </summary>
         private static Type GetType(string sqlTypeName)
         {
@@ -852,7 +851,9 @@ from {1}.dbo.{2}
             {
                 case "bigint"   : return typeof(long);
                 case "bit"      : return typeof(bool);
-                case "datetime" : return typeof(DateTime);
+                case "char"     : case "nchar" : return typeof(string);
+                case "datetime" : case "datetime2" : return typeof(DateTime);
+                case "decimal"  : return typeof(decimal);
                 case "double"   : case "double precision" : return typeof(double);
                 case "float"    : return typeof(float);
                 case "int"      : return typeof(int);
