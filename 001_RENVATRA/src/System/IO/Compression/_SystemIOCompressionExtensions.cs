@@ -14,7 +14,7 @@ namespace System.IO.Compression {
 
 			byte[] buffer = new byte[bufferSize];
 
-			readZipStream.Seek(0, SeekOrigin.Begin);
+			readZipStream.BaseStream.Seek(0, SeekOrigin.Begin);
 
 			int numBytesJustRead;
             long position;
