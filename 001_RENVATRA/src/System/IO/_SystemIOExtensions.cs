@@ -77,7 +77,8 @@ namespace System.IO {
       // seekable and report its length.
       stream.Seek(0, SeekOrigin.Begin);
       buffer = new byte[stream.Length];
-      stream.Read(buffer, 0, buffer.Length);
+      int offset = 0, read;
+      while (offset < buffer.Length && (read = stream.Read(buffer, offset, buffer.Length - offset)) > 0) offset += read;
       if (closeStream) stream.Close();
       return buffer;
     }
@@ -129,8 +130,9 @@ namespace System.IO {
       // Null bytes leave the stream untouched.
       if (bytes == null) return;
       // Setting the length first drops old bytes beyond the new end; the write itself starts at
-      // the stream's current position.
+      // the beginning of the stream.
       stream.SetLength(bytes.LongLength);
+      stream.Seek(0, SeekOrigin.Begin);
       stream.Write(bytes, 0, bytes.Length);
       stream.Flush();
     }
