@@ -663,8 +663,8 @@ namespace System.Windows.Documents
 				// stays 96.
 				pagePadding.Left = Math.Max(pagePadding.Left, pageimArea.OriginWidth);
 				pagePadding.Top = Math.Max(pagePadding.Top, pageimArea.OriginHeight);
-				pagePadding.Right = Math.Min(pagePadding.Right, pageSize.Width.Value - (pageimArea.OriginWidth+pageimArea.ExtentWidth));
-				pagePadding.Bottom = Math.Min(pagePadding.Bottom, pageSize.Height.Value - (pageimArea.OriginHeight+pageimArea.ExtentHeight));
+				pagePadding.Right = Math.Max(pagePadding.Right, pageSize.Width.Value - (pageimArea.OriginWidth+pageimArea.ExtentWidth));
+				pagePadding.Bottom = Math.Max(pagePadding.Bottom, pageSize.Height.Value - (pageimArea.OriginHeight+pageimArea.ExtentHeight));
 				flowDocument.PagePadding = pagePadding;
 
 				// Speed bug fix ?
@@ -712,10 +712,13 @@ namespace System.Windows.Documents
 			if (fileName == null)
 				throw new ArgumentNullException("fileName");
 
+			var extension = Path.GetExtension(fileName).ToLower();
+			if (!extension.Equals(".docx") && !extension.Equals(".rtf") && !extension.Equals(".doc") && !extension.Equals(".htm") && !extension.Equals(".html") && !extension.Equals(".txt"))
+				return false;
+
 			if (File.Exists(fileName))
 				File.Delete(fileName);
 
-			var extension = Path.GetExtension(fileName).ToLower();
 			Stream stream = null;
 			IFlowDocumentSerializer writer = null;
 			try
@@ -813,6 +816,7 @@ namespace System.Windows.Documents
 			MemoryStream buffer = new MemoryStream();
 			var source = new TextRange(flowDocument.ContentStart, flowDocument.ContentEnd);
 			source.Save(buffer, DataFormats.XamlPackage);
+			buffer.Position = 0;
 
 			var target = new TextRange(result.ContentStart, result.ContentEnd);
 			target.Load(buffer, DataFormats.XamlPackage);
