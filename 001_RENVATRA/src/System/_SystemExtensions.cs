@@ -259,7 +259,7 @@ namespace System
         {
             // Same range as ToNumeral; anything else returns digits.
             if (value <= 0 || value > 999) return value.ToString();
-            if (value == 111) return "eleventy-first";
+            if (value == 111) return "one hundred eleventh";
 
             string ordinalized;
             string rawOrdinalized = ToNumeral(value);
@@ -740,7 +740,7 @@ namespace System
                     return "BIGINT";
 
                 case "SByte":
-                    return "TINYINT"; // SQL Server does not have an 8-bit signed integer. Not that it matters since SQL doesn't detect signed numbers.
+                    return "SMALLINT"; // SQL Server does not have an 8-bit signed integer, and TINYINT is unsigned.
 
                 case "Single":
                     return "FLOAT";
