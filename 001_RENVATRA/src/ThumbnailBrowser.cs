@@ -187,6 +187,8 @@ namespace RENVATRA.Controls
 
         private Canvas grid;
         private NameScope nameScope;
+        private int runningStoryboards = 0;
+        private List<string> animatedTargets = new List<string>();
         private double center = double.NaN;
 
         //   animation acceleration and deceleration should be less than 1
@@ -489,6 +491,7 @@ namespace RENVATRA.Controls
             double[] newPositions = GetTargetPositionsOfIndices(iNewIndex, indices);
 
             Storyboard storyboard = new Storyboard();
+            List<string> targets = new List<string>();
             for (int i = 0; i < indices.Count; i++)
             {
                 SlideIndex index = indices[i];
@@ -520,6 +523,7 @@ namespace RENVATRA.Controls
                     animation.DecelerationRatio = DecelerationRatio;
 
                     storyboard.Children.Add(animation);
+                    targets.Add(element.Name);
                 }
             }
 
@@ -530,6 +534,8 @@ namespace RENVATRA.Controls
                 // continues from the current animated positions. If Begin throws, the strip is
                 // laid out at once without animation.
                 storyboard.Begin(grid, HandoffBehavior.Compose);
+                runningStoryboards++;
+                animatedTargets.AddRange(targets);
             }
             catch (Exception exn)
             {
@@ -662,7 +668,7 @@ namespace RENVATRA.Controls
             {
                 return false;
             }
-            if (index.tray >= trays.Length)
+            if (trays == null || index.tray >= trays.Length)
             {
                 return false;
             }
@@ -847,6 +853,8 @@ namespace RENVATRA.Controls
             // animations added in AnimateToNewIndex.
             ClockGroup group = (ClockGroup)sender;
             TimelineGroup timeline = group.Timeline;
+            // A later storyboard is still running when this one is not the last begun.
+            bool superseded = --runningStoryboards > 0;
             for (int i = 0; i < timeline.Children.Count; i++)
             {
                 DoubleAnimation child = timeline.Children[i] as DoubleAnimation;
@@ -854,7 +862,9 @@ namespace RENVATRA.Controls
                 {
                     string name = Storyboard.GetTargetName(child);
                     FrameworkElement element = grid.FindName(name) as FrameworkElement;
-                    if (element != null)
+                    // An element still animated by any later storyboard is left to that one.
+                    animatedTargets.Remove(name);
+                    if (element != null && !animatedTargets.Contains(name))
                     {
                         object obj = child.To;
 
@@ -872,6 +882,11 @@ namespace RENVATRA.Controls
                         }
                     }
                 }
+            }
+
+            if (superseded)
+            {
+                return;
             }
 
             // The current slide is brightened only here, once the slide-in has finished.
