@@ -37,11 +37,16 @@ namespace RENVATRA
 			if( limit == null )
 				return;
 			// Drops the oldest states first and moves index down with them, so it keeps pointing
-			// at the same state.
+			// at the same state. Once the current state is the oldest, redo states are dropped from the end.
 			while( history.Count > limit.Value )
 			{
-				history.RemoveAt( 0 );
-				--index;
+				if( index == 0 && history.Count > 1 )
+					history.RemoveAt( history.Count - 1 );
+				else
+				{
+					history.RemoveAt( 0 );
+					--index;
+				}
 			}
 		}
 
