@@ -15,8 +15,8 @@ namespace RENVATRA
         public const double CentimetersPerInch = 2.54;
         public const double MillimetersPerInch = 25.4;
         public const int EmusPerInch = 914400;
-        public const int EmusPerPoint = 9525;
-        public const int EmusPerPixel = 12700;
+        public const int EmusPerPoint = 12700;
+        public const int EmusPerPixel = 9525;
         /// <summary>
         /// 1440 twips / 96 WPF units = 15 twips per WPF unit.
         /// </summary>
