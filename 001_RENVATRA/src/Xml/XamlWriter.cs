@@ -63,6 +63,7 @@ namespace RENVATRA.Xml
 							{
 								openTag = this.openTagStack.Pop();
 							} while (!openTag.Name.Equals(ParagraphTag));
+							return;
 						}
 					}
 					else if (!contentSinceLastLineBreakTag)
