@@ -408,15 +408,15 @@ namespace RENVATRA.Xml
                 // Close off each open tag from last to first
                 // until reaching original tag.
                 int i;
-                // The matching entry always exists here, so the loop returns inside it and the
-                // reopen step after it is never reached.
+                // The matching entry always exists here, so the loop stops on it and leaves i
+                // where the inner tags now sit for the reopen step after it.
                 for (i = _openTagStack.Count - 1; i >= 0; i--)
                 {
                     processed.Append(string.Format("</{0}>", _openTagStack[i].Name));
                     if (_openTagStack[i].Name.Equals(xtag.Name))
                     {
                         _openTagStack.RemoveAt(i);
-                        return;
+                        break;
                     }
                 }
 
@@ -426,6 +426,13 @@ namespace RENVATRA.Xml
                     for (int j = i; j < _openTagStack.Count; j++)
                     {
                         processed.Append(_openTagStack[j].Original);
+                    }
+                }
+                else
+                {
+                    while (_openTagStack.Count > i)
+                    {
+                        _openTagStack.RemoveAt(i);
                     }
                 }
             }
