@@ -120,6 +120,8 @@ namespace LANROTOR.Legacy
           if (package == null)
             throw new NullReferenceException();
           selectedStanzas = SelectedStanzaCollection.PreLoad(package.Stanzas, attribute.Value);
+          ((INotifyRecordFieldChanged)selectedStanzas).RecordFieldChanged +=
+            new RecordFieldChangedEventHandler(selectedStanzas_Changed);
           return true;
       }
       return base.TryReadingAttribute(attribute);
