@@ -91,7 +91,10 @@ namespace LANROTOR.Legacy
 			Stream stream = assembly.GetManifestResourceStream(resource);
 			if( stream != null )
 			{
-				image = Image.FromStream( stream );
+				// GDI+ needs the image's stream for the image's whole life, so the resource is copied
+				// into a memory stream that stays open with the image.
+				byte[] data = new BinaryReader( stream ).ReadBytes( (int) stream.Length );
+				image = Image.FromStream( new MemoryStream( data ) );
 				stream.Close();
 			}
 
