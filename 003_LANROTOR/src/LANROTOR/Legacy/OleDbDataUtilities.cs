@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Data;
+using System.Globalization;
 using RENVATRA.IO;
 using RENVATRA.Data;
 
@@ -338,7 +339,7 @@ namespace LANROTOR.Legacy
 					}
 					else
 					{
-						return value.ToString();
+						return Convert.ToString(value, CultureInfo.InvariantCulture);
 					}
 					
 				case "Double":
@@ -348,7 +349,7 @@ namespace LANROTOR.Legacy
 					}
 					else
 					{
-						return value.ToString();
+						return Convert.ToString(value, CultureInfo.InvariantCulture);
 					}
 					
 				case "Boolean":
@@ -372,14 +373,14 @@ namespace LANROTOR.Legacy
 					{
 						// Single quotes are doubled, so O'Neil becomes 'O''Neil'. A length of 0 or
 						// less means no truncation.
-						string result = value.ToString().Replace("'", "''");
+						string result = value.ToString();
 
 						if ((length > 0) && (result.Length > length))
 						{
 							result = result.Substring(0, length);
 						}
 
-						return ("'" + result + "'");
+						return ("'" + result.Replace("'", "''") + "'");
 					}
 					
 				case "DateTime":
