@@ -116,7 +116,7 @@ namespace LANROTOR.Legacy
 									result.Append("<BR>");
 									break;
 								case TextDataFormat.Rtf:
-									result.Append("<BR>");
+									result.Append("\\line ");
 									break;
 								case TextDataFormat.Text:
 									result.Append("\r\n ");
