@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.IO.Packaging;
 using System.Data;
+using System.Globalization;
 using System.Drawing;
 using System.Linq;
 using System.Text;
@@ -490,6 +491,7 @@ namespace RENVATRA
 
                             char c;
                             bool gotIcon = false;
+                            int start = iHtml;
                             // This reads ahead in the raw HTML, skipping nested tags and line
                             // breaks, and uses the first other character as the speaker icon. It
                             // does not move iHtml past that character, so the main loop also
@@ -561,6 +563,7 @@ namespace RENVATRA
                                 iHtml++;
                             }
 
+                            iHtml = start;
                             HtmlToXaml_AppendXamlTag(resp);
                             isResponsorialOpen = true;
                         }
@@ -585,7 +588,7 @@ namespace RENVATRA
                 switch (att.Name.ToUpper())
                 {
                     case "FACE":
-                        style.Properties.Add("FontFamily", att.Value);
+                        style.Properties["FontFamily"] = att.Value;
                         break;
 
                     case "STYLE":
@@ -617,16 +620,16 @@ namespace RENVATRA
                 {
                     case "font-size":
                         // The font size is stored as a pixel value converted from the CSS units.
-                        style.Properties.Add("FontSize", CssParser.ConvertCSSUnitsToPixels(att.Value).ToString());
+                        style.Properties["FontSize"] = CssParser.ConvertCSSUnitsToPixels(att.Value).ToString(CultureInfo.InvariantCulture);
                         break;
                     case "font-family":
-                        style.Properties.Add("FontFamily", att.Value);
+                        style.Properties["FontFamily"] = att.Value;
                         break;
                     case "font-variant":
                         switch (att.Value.ToLower())
                         {
                             case "small-caps":
-                                style.Properties.Add("!ignore!", "SmallCaps");
+                                style.Properties["!ignore!"] = "SmallCaps";
                                 break;
                         }
                         break;
@@ -735,6 +738,16 @@ namespace RENVATRA
             ppDocument.CreateRelationship(ppImage.Uri, TargetMode.Internal, "http://schemas.microsoft.com/wpf/2005/10/xaml/component");
 
             // create image
+            if (isRunOpen)
+            {
+                HtmlToXaml_AppendXamlTag(new XmlTag("Run", TagGate.Close));
+                isRunOpen = false;
+            }
+            if (isSpanOpen)
+            {
+                HtmlToXaml_AppendXamlTag(new XmlTag("Span", TagGate.Close));
+                isSpanOpen = false;
+            }
             if (isParagraphOpen)
             {
                 HtmlToXaml_AppendXamlTag(new XmlTag("Paragraph", TagGate.Close));
@@ -742,8 +755,8 @@ namespace RENVATRA
             }
 
             XmlAttributeCollection atts = new XmlAttributeCollection();
-            atts.Add(new XmlAttribute("Width", width.ToString()));
-            atts.Add(new XmlAttribute("Height", height.ToString()));
+            atts.Add(new XmlAttribute("Width", width.ToString(CultureInfo.InvariantCulture)));
+            atts.Add(new XmlAttribute("Height", height.ToString(CultureInfo.InvariantCulture)));
             atts.Add(new XmlAttribute("Uri", ppImage.Uri.OriginalString));
             XmlTag imageTag = new XmlTag("Image", TagGate.Empty, atts);
             HtmlToXaml_AppendXamlTag(imageTag);
