@@ -131,17 +131,19 @@ namespace RENVATRA
 						iHtml++;
 						return tagText;
 					case '&':
-						i = html.IndexOf(';', iHtml);
-						if( i < 0 )
+						i = iHtml + 1;
+						while( i < html.Length && (char.IsLetterOrDigit(html[i]) || html[i] == '#') )
+							i++;
+						if( i >= html.Length || html[i] != ';' || i == iHtml + 1 )
 						{
-							iHtml = html.Length;
+							HtmlToBml_ProcessCharacter(c);
 							continue;
 						}
 						length = i - iHtml;
 						tagText = html.Substring(iHtml, length + 1);
 						iHtml += length;
 						// An entity such as "&amp;" is decoded to one character and handled like
-						// plain text. An unterminated "&" discards the rest of the input.
+						// plain text. An unterminated "&" is kept as a plain character.
 						c = HtmlParser.EscapeCodeToUnicode(tagText);
 						HtmlToBml_ProcessCharacter(c);
 						continue;
