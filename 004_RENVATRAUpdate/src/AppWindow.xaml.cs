@@ -733,7 +733,7 @@ namespace RENVATRA.Update
 					if (version.CompanyName == null || !version.CompanyName.Equals("Ixnenor Publishing House"))
 						continue;
 
-					if (process.Equals(Process.GetCurrentProcess()))
+					if (process.Id == Process.GetCurrentProcess().Id)
 						continue;
 
 					ad.product = version.ProductName;
@@ -771,7 +771,8 @@ namespace RENVATRA.Update
 		{
 			try
 			{
-				if (process.CloseMainWindow())
+				// A program that does not exit within a minute is left to the user below.
+				if (process.CloseMainWindow() && process.WaitForExit(60000))
 					return true;
 			}
 			catch (Exception ex)
@@ -1043,6 +1044,8 @@ namespace RENVATRA.Update
 								{
 									if (!ex.Handled)
 										throw new HandoffException(ex);
+
+									batch = new StringBuilder();
 								}
 							}
 							
