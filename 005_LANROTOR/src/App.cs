@@ -499,9 +499,9 @@ namespace LANROTOR {
       window.ChangeToTask(App.CalendarTask);
     }
     public void PlanService(Service service) {
-			// The service is added only when it is already attached; an unattached one is added by
-			// the OpenService setter on the next line.
-			if (service != null && service.IsAttached) {
+			// The service is added only when it is not yet attached; the OpenService setter on the
+			// next line then finds it attached and does not add it again.
+			if (service != null && !service.IsAttached) {
 				Globals.User.Services.Add(service);
 			}
       OpenService = service;
