@@ -88,14 +88,18 @@ namespace LANROTOR.Dialogs.PropertySheets
         {
             var preferences = LANROTOR.App.Preferences;
 
+            // A port that does not parse keeps the stored port, as in the proxy settings dialog.
+            int port;
+            if (!int.TryParse(textPort.Text, out port))
+                port = preferences.ProxyPort;
+
             // The changes are grouped between BeginChanges and CommitChanges so the six proxy
             // values are committed together.
             preferences.BeginChanges();
 
             preferences.ProxyUseProxy = this.UseProxySettings;
             preferences.ProxyHost = Host;
-            // Port is parsed here, so an invalid port throws before CommitChanges runs.
-            preferences.ProxyPort = Port;
+            preferences.ProxyPort = port;
             preferences.ProxyLogin = UseLogin;
             preferences.ProxyUsername = Username;
             preferences.ProxyPassword = Password;
