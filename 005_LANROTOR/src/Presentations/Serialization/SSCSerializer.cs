@@ -302,8 +302,8 @@ namespace LANROTOR.Presentations.Serialization
 			string rtf =
 				@"{\rtf1\ansi\ansicpg1252\uc0\deff0{\fonttbl {\f0\fswiss\fcharset0\fprq2 Arial;} {\f1\froman\fcharset2\fprq2 Symbol;}} {\colortbl;\red0\green0\blue0;\red255\green255\blue255;\red255\green255\blue255;} {\stylesheet{\s0\f0\fs24 [Normal];}{\*\cs10\additive Default Paragraph Font;}} {\*\generator TX_RTF32 10.1.323.500;} \deftab1134\paperw12240\paperh15840\margl0\margt0\margr0\margb0\pard\plain\f0\fs44\cf3\par }";
 			int placement = 0;
-			var slide = tray.GetSlideForIndex(tray.Count - 1);
-			if (slide.CopyrightRange != null)
+			var slide = tray.Count > 0 ? tray.GetSlideForIndex(tray.Count - 1) : null;
+			if (slide != null && slide.CopyrightRange != null)
 			{
 				placement = 3;
 				var document = new FlowDocument();
@@ -627,12 +627,22 @@ namespace LANROTOR.Presentations.Serialization
 		private static void CopySpanProperties(GlyphRun glyphRun, Span span)
 		{
 			var glyphTypeface = glyphRun.GlyphTypeface;
-			// The family name is looked up for the current UI culture's entry in the typeface's
-			// name table.
-			span.FontFamily = new FontFamily(glyphTypeface.FamilyNames[System.Globalization.CultureInfo.CurrentCulture]);
+			// The family name is looked up for the current culture's entry in the typeface's
+			// name table, or the first entry if that culture is not listed.
+			span.FontFamily = new FontFamily(GetFamilyName(glyphTypeface));
 			span.FontSize = glyphRun.FontRenderingEmSize;
 			// The weight is converted through its OpenType number, so it keeps the same value.
 			span.FontWeight = FontWeight.FromOpenTypeWeight(glyphTypeface.Weight.ToOpenTypeWeight());
+		}
+
+		private static string GetFamilyName(GlyphTypeface glyphTypeface)
+		{
+			string name;
+			if (glyphTypeface.FamilyNames.TryGetValue(System.Globalization.CultureInfo.CurrentCulture, out name))
+				return name;
+			foreach (var entry in glyphTypeface.FamilyNames)
+				return entry.Value;
+			return null;
 		}
 
 		/// <summary>
