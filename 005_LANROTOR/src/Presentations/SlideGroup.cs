@@ -170,6 +170,10 @@ namespace LANROTOR.Presentations
 				if (slideCaptionStyle != value)
 				{
 					slideCaptionStyle = value;
+
+					// invalidate the caption range
+					this.captionRange = null;
+
 					RecreateSlides(RecreateSlidesMode.ReflowRanges);
 				}
 			}
@@ -198,9 +202,9 @@ namespace LANROTOR.Presentations
 						this.slideTextStylesheet.ItemPropertyChanged += slideTextStylesheet_ItemPropertyChanged;
 					}
 
-					// The body ranges depend on the stylesheet, so they are measured again, while
-					// the intermediate objects are kept.
-					ReflowSlides();
+					// The intermediate objects and body ranges depend on the stylesheet, so they
+					// are all rebuilt.
+					RegenerateSlides();
 				}
 			}
 		}
