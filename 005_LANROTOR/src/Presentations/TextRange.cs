@@ -64,7 +64,7 @@ namespace LANROTOR.Presentations
 
 			for (int i = 0; i < this.lines.Count; i++)
 			{
-				totalHeight += this.lines[i].TextHeight;
+				totalHeight += this.lines[i].Height;
 			}
 		}
 
@@ -178,6 +178,7 @@ namespace LANROTOR.Presentations
 			while (lines.Count > linesKept)
 			{
 				splitLines.Add(lines[linesKept]);
+				totalHeight -= lines[linesKept].Height;
 				lines.RemoveAt(linesKept);
 			}
 
