@@ -67,16 +67,15 @@ namespace LANROTOR.Tasks{
                 this.ApplyPaperSettings();
             }
             this.UpdatePreview();
-            // This reads service.Settings outside the null check above, so entering the task
-            // relies on a service being open.
-            this.styleProvider.Stylesheet = service.Settings.Stylesheet.Values;
+            // With no service open, the provider's styles are cleared.
+            this.styleProvider.Stylesheet = (service == null) ? null : service.Settings.Stylesheet.Values;
 
             this.viewer.SelectedNode = LANROTOR.App.Instance.SelectedElement;
         }
 
         /// <summary>
         /// Clearing the viewer and unsubscribing first keeps later paper setting changes from
-        /// reaching this task once it is left; the open service is then saved on every exit.
+        /// reaching this task once it is left; the open service, if any, is then saved on every exit.
         /// </summary>
         protected override void OnExitTask() {
             base.OnExitTask();
@@ -84,7 +83,9 @@ namespace LANROTOR.Tasks{
             if (null != this.paperSettings) {
                 this.paperSettings.PropertyChanged -= this.paperSettings_PropertyChanged;
             }
-            LANROTOR.App.Instance.OpenService.Save();
+            if (null != LANROTOR.App.Instance.OpenService) {
+                LANROTOR.App.Instance.OpenService.Save();
+            }
         }
         #endregion
 
@@ -100,10 +101,10 @@ namespace LANROTOR.Tasks{
         /// <summary>
         /// Rebuilds the whole preview. The style provider is refreshed before the document nodes
         /// are loaded so the new layout picks up current styles. The wait cursor is reset in
-        /// finally, so a failed load does not leave it stuck.
+        /// finally, so a failed load does not leave it stuck. With no service open, nothing is loaded.
         /// </summary>
         private void UpdatePreview() {
-            if (null == this.viewer) return;
+            if (null == this.viewer || null == LANROTOR.App.Instance.OpenService) return;
 
             Mouse.OverrideCursor = Cursors.Wait;
             try {
@@ -140,7 +141,7 @@ namespace LANROTOR.Tasks{
         /// </summary>
         public double GetMusicScale() {
             if (this.paperSettings.AutoScaleMusic) {
-                return (this.paperSettings.Size.Width - (this.paperSettings.Margins.Left + this.paperSettings.Margins.Right)) / MAX_MUSIC_WIDTH;
+                return ((this.paperSettings.IsFolded ? this.paperSettings.Size.Width / 2 : this.paperSettings.Size.Width) - (this.paperSettings.Margins.Left + this.paperSettings.Margins.Right)) / MAX_MUSIC_WIDTH;
             }
             return this.paperSettings.MusicScale;
         }
