@@ -94,9 +94,12 @@ namespace LANROTOR.Tasks
                             // X is the whole day count since 0001-01-01, so each point sits on a
                             // day axis; the labels below convert back through TicksPerDay.
                             point.X = service.Date.Ticks / TimeSpan.TicksPerDay;
-                            // Y is the hymn number itself. A number that is not numeric but got
-                            // past includeHymn would throw here.
-                            point.Y = double.Parse(hymn.number);
+                            // Y is the hymn number itself. A number that is not numeric has no
+                            // place on the Y axis, so it gets no point.
+                            double y;
+                            if (double.TryParse(hymn.number, out y) == false)
+                                continue;
+                            point.Y = y;
                             data.Points.Add(point);
                         }
                     }
@@ -407,13 +410,19 @@ namespace LANROTOR.Tasks
             else if (parts.Length == 1)
             {
                 // A single number makes a one-hymn range; for example, "450" gives 450..450.
-                minHymnNumber = maxHymnNumber = Int32.Parse(parts[0]);
+                int single;
+                if (Int32.TryParse(parts[0], out single) == false)
+                    return;
+                minHymnNumber = maxHymnNumber = single;
             }
             else
             {
                 // Any parts after the second are ignored, so "1-2-3" gives the range 1..2.
-                minHymnNumber = Int32.Parse(parts[0]);
-                maxHymnNumber = Int32.Parse(parts[1]);
+                int first, second;
+                if (Int32.TryParse(parts[0], out first) == false || Int32.TryParse(parts[1], out second) == false)
+                    return;
+                minHymnNumber = first;
+                maxHymnNumber = second;
             }
 
             RegenerateHistoryStats();
