@@ -203,17 +203,17 @@ namespace LANROTOR.Controls
                     // We're already in a pending change state
                     return;
                 }
-
-                // Record in the changed state
-                //=============================
-
-                this.stateForChange = new TaskState(task);
-
-                // Going back restores the task that was visible before this change, which may be
-                // null on the first change.
-                this.stateForChange.UndoCommands.Add(new TaskStateCommand("ChangeTask", this.visibleTask));
-                this.stateForChange.RedoCommands.Add(new TaskStateCommand("ChangeTask", task));
             }
+
+            // Record in the changed state
+            //=============================
+
+            this.stateForChange = new TaskState(task);
+
+            // Going back restores the task that was visible before this change, which may be
+            // null on the first change.
+            this.stateForChange.UndoCommands.Add(new TaskStateCommand("ChangeTask", this.visibleTask));
+            this.stateForChange.RedoCommands.Add(new TaskStateCommand("ChangeTask", task));
 
             // Call the method that will actually start the task change
             //==========================================================
@@ -301,6 +301,11 @@ namespace LANROTOR.Controls
                 {
                     this.RegisterName(task.Name, task);
                 }
+            }
+            else if (task == null)
+            {
+                // There is no task to enter, so the change is cancelled.
+                task_EntryDenied(task, panic);
             }
             else
             {
@@ -529,8 +534,7 @@ namespace LANROTOR.Controls
                 case ChangeToTaskCaller.Default:
                     TaskBase task = SelectedTask;
 
-                    // A panicked change records the stateForChange left from the last non-panic
-                    // request, which may describe a different task.
+                    // A panicked change records its own stateForChange, as a normal change does.
                     if (task != null)
                         history.Do(stateForChange);
 
