@@ -103,6 +103,7 @@ namespace LANROTOR.Controls
 					stanzas = value;
 
 					bool visible = value != null && value.Count > 0;
+					showStanzas = visible;
 					authorsList.ShowStanzas = visible;
 					panelStanzas.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
 					this.ListStanzas();
@@ -134,6 +135,9 @@ namespace LANROTOR.Controls
 				checkTranslator.IsChecked = selectedAuthor.IsTranslator;
 				checkAltered.IsChecked = selectedAuthor.IsAltered;
 
+				bool wasInit = duringInit;
+				duringInit = true;
+
 				nodes = treeContentNames.Nodes;
 
 				if( nodes != null )
@@ -155,6 +159,8 @@ namespace LANROTOR.Controls
 						else
 							AppLog.WriteLine( "AuthorsEditor.DisplaySelectedAuthor: ApplicableStanzas is null." );
 					}
+
+				duringInit = wasInit;
 			}
 			else {
 				panelAuthor.IsEnabled = false;
