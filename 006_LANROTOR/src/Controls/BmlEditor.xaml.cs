@@ -37,8 +37,8 @@ namespace LANROTOR.Controls
         {
             get
             {
-                // Reading the property clears the change flag, and RefreshXaml reads it on every
-                // edit. HasChanges therefore becomes true again only after the next text change.
+                // Reading the property clears the change flag. HasChanges therefore becomes true
+                // again only after the next text change.
                 this.hasChanges = false;
 
                 return XmlParser.RemoveCosmeticWhiteSpace(this.textBml.Text);
@@ -73,8 +73,7 @@ namespace LANROTOR.Controls
         {
             RefreshXaml();
 
-            // This is set after RefreshXaml, because that call reads Bml, and reading Bml clears
-            // the flag.
+            // Any edit to the text counts as a change.
             this.hasChanges = true;
         }
 
@@ -84,7 +83,7 @@ namespace LANROTOR.Controls
         /// </summary>
         private void RefreshXaml()
         {
-            this.viewer.Xaml = translator.Translate(this.Bml);
+            this.viewer.Xaml = translator.Translate(XmlParser.RemoveCosmeticWhiteSpace(this.textBml.Text));
         }
 
         private void checkContextualizations_CheckedChanged(object sender, RoutedEventArgs e)
