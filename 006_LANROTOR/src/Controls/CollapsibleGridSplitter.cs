@@ -95,6 +95,9 @@ namespace LANROTOR.Controls
 			if(this.gridParent==null)
 				return;
 			GetCollapsableColumn();
+			if(!this.IsExpanded)
+				Dispatcher.BeginInvoke(new Action(() => { if(!this.IsExpanded) Collapse(); }),
+					System.Windows.Threading.DispatcherPriority.Loaded);
 		}
 
 		private static void ExpandDirectionPropertyChanged(DependencyObject o,DependencyPropertyChangedEventArgs e)
@@ -112,7 +115,7 @@ namespace LANROTOR.Controls
 		private static void IsExpandedPropertyChanged(DependencyObject o,DependencyPropertyChangedEventArgs e)
 		{
 			CollapsibleGridSplitter splitter = o as CollapsibleGridSplitter;
-			if(splitter==null) return;
+			if(splitter==null || splitter.gridParent==null) return;
 			if((bool)e.NewValue)
 				splitter.Expand();
 			else
@@ -192,7 +195,7 @@ namespace LANROTOR.Controls
 					// has a name keeps it.
 					if(String.IsNullOrEmpty(this.collapsableRow.Name))
 					{
-						this.collapsableRow.Name = "collapsableRow";
+						this.collapsableRow.Name = "collapsableRow" + Guid.NewGuid().ToString("N");
 						this.gridParent.RegisterName(this.collapsableRow.Name,this.collapsableRow);
 					}
 					break;
@@ -204,7 +207,7 @@ namespace LANROTOR.Controls
 					this.collapsableRow = this.gridParent.RowDefinitions[index];
 					if(String.IsNullOrEmpty(this.collapsableRow.Name))
 					{
-						this.collapsableRow.Name = "collapsableRow";
+						this.collapsableRow.Name = "collapsableRow" + Guid.NewGuid().ToString("N");
 						this.gridParent.RegisterName(this.collapsableRow.Name,this.collapsableRow);
 					}
 					break;
@@ -216,7 +219,7 @@ namespace LANROTOR.Controls
 					this.collapsableColumn = this.gridParent.ColumnDefinitions[index];
 					if(String.IsNullOrEmpty(this.collapsableColumn.Name))
 					{
-						this.collapsableColumn.Name = "collapsableColumn";
+						this.collapsableColumn.Name = "collapsableColumn" + Guid.NewGuid().ToString("N");
 						this.gridParent.RegisterName(this.collapsableColumn.Name,this.collapsableColumn);
 					}
 					break;
@@ -228,7 +231,7 @@ namespace LANROTOR.Controls
 					this.collapsableColumn = this.gridParent.ColumnDefinitions[index];
 					if(String.IsNullOrEmpty(this.collapsableColumn.Name))
 					{
-						this.collapsableColumn.Name = "collapsableColumn";
+						this.collapsableColumn.Name = "collapsableColumn" + Guid.NewGuid().ToString("N");
 						this.gridParent.RegisterName(this.collapsableColumn.Name,this.collapsableColumn);
 					}
 					break;
