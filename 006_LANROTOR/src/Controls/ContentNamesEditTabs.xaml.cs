@@ -111,9 +111,9 @@ namespace LANROTOR.Controls
                 if (this.allowsEditingNames != value)
                 {
                     this.allowsEditingNames = value;
-                    // The buttons appear here only once a package is loaded. LoadPackage
-                    // additionally requires the content package to allow changing names.
-                    if (value && this.package != null)
+                    // The buttons appear here only once a package is loaded. As in LoadPackage,
+                    // the content package must also allow changing names.
+                    if (value && this.contentPackage != null && this.contentPackage.AllowsChangingContentNames)
                     {
                         this.AddEditNamesButtons();   
                     }
@@ -156,11 +156,16 @@ namespace LANROTOR.Controls
                     }
                     else
                     {
-                        this.radioAuthors.Visibility = Visibility.Visible;
-                        this.radioCopyrights.Visibility = Visibility.Visible;
-                        this.radioStanzas.Visibility = Visibility.Visible;
-                        this.btnCreate.Visibility = Visibility.Visible;
-                        this.btnDelete.Visibility = Visibility.Visible;
+                        this.radioAuthors.Visibility = this.allowsEditingAuthors ? Visibility.Visible : Visibility.Collapsed;
+                        this.radioCopyrights.Visibility = this.allowsEditingCopyrights ? Visibility.Visible : Visibility.Collapsed;
+                        this.radioStanzas.Visibility = this.contentPackage != null && this.contentPackage.AllowsEditingStanzas ?
+                            Visibility.Visible :
+                            Visibility.Collapsed;
+                        if (this.allowsEditingNames && this.contentPackage != null && this.contentPackage.AllowsChangingContentNames)
+                        {
+                            this.AddEditNamesButtons();
+                        }
+                        else this.RemoveEditNamesButtons();
                     }
                 }
             }
@@ -194,6 +199,13 @@ namespace LANROTOR.Controls
             }
             // the name may have changed; we have to restore this selection
             ContentName cachedName = this.SelectedName;
+            // A pseudo-name whose tab is now hidden is dropped rather than restored.
+            if ((cachedName == ContentName.Authors && !this.allowsEditingAuthors) || (cachedName == ContentName.Copyrights && !this.allowsEditingCopyrights) ||
+                (cachedName == ContentName.Stanzas && (this.contentPackage == null || !this.contentPackage.AllowsEditingStanzas)))
+            {
+                cachedName = null;
+                this.selectedName = null;
+            }
             // The pseudo-names are not tabs. The tabs therefore load with no selection and the
             // pseudo-name is reapplied quietly. A real name is left to the tabs' own load.
             if (cachedName == ContentName.Authors || cachedName == ContentName.Copyrights || cachedName == ContentName.Stanzas)
@@ -320,10 +332,20 @@ namespace LANROTOR.Controls
 
         private void SetContentNameQuietly(ContentName selectedName)
         {
-            // Listeners may cancel. In that case neither the tabs nor the radios change.
+            if (this.ignoreEvents) return;
+            // Listeners may cancel. In that case the tabs do not change and the radios are set
+            // back to the current selection.
             SelectedNameChangingEventArgs temp = new SelectedNameChangingEventArgs(this.selectedName, selectedName);
             this.OnSelectedNameChanging(temp);
-            if (temp.Cancel) return;
+            if (temp.Cancel)
+            {
+                this.ignoreEvents = true;
+                this.radioAuthors.IsChecked = this.selectedName == ContentName.Authors;
+                this.radioCopyrights.IsChecked = this.selectedName == ContentName.Copyrights;
+                this.radioStanzas.IsChecked = this.selectedName == ContentName.Stanzas;
+                this.ignoreEvents = false;
+                return;
+            }
 
             // Clearing the tabs would otherwise run their handlers and set selectedName to null.
             this.ignoreEvents = true;
