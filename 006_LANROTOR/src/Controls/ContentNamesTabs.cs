@@ -438,7 +438,7 @@ namespace LANROTOR.Controls {
                     index = -1;
                 }
                 insertionIndex = index;
-                if(index == children.Count - 1) {
+                if(index == children.Count) {
                     children.Add(insertionPoint);
                     return;
                 }
@@ -498,6 +498,7 @@ namespace LANROTOR.Controls {
         private void RemoveInsertionPoint() {
             UIElementCollection children = Panel.Children;
             if(children.Contains(insertionPoint)) children.Remove(insertionPoint);
+            insertionIndex = -1;
         }
 
         /// <summary>
