@@ -119,6 +119,7 @@ public partial class CopyrightsEditor : EditorBase
 				// An empty stanza list counts like null: the stanza column is hidden and the list
 				// is told not to show stanzas.
 				bool show = (value != null) && (value.Count > 0);
+				showStanzas = show;
 				copyrightsList.ShowStanzas = show;
 				panelStanzas.Visibility = show
 					? Visibility.Visible
