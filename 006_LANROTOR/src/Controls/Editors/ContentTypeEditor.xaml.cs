@@ -77,11 +77,13 @@ namespace LANROTOR.Controls.Editors {
 						FileStream fs = File.OpenRead(od.FileName);
 						fs.Close();
 						Mouse.OverrideCursor = Cursors.Wait;
-						BitmapSource b = ImageSerializationUtilities.LoadBitmap(od.FileName);
-						this.image.Source = b;
-						// Reached only on success; if LoadBitmap throws, the wait cursor stays
-						// overridden.
-						Mouse.OverrideCursor = null;
+						try {
+							BitmapSource b = ImageSerializationUtilities.LoadBitmap(od.FileName);
+							this.image.Source = b;
+						} finally {
+							// Cleared whether or not LoadBitmap succeeds.
+							Mouse.OverrideCursor = null;
+						}
 					}
 					break;
 				} catch (UnauthorizedAccessException) {
@@ -96,6 +98,17 @@ namespace LANROTOR.Controls.Editors {
 						break;
 					}
 				} catch (IOException exception) {
+					if (
+						MessageBox.Show(
+							exception.Message,
+							"Insert Image",
+							MessageBoxButton.OKCancel,
+							MessageBoxImage.Error
+						) == MessageBoxResult.Cancel
+					) {
+						break;
+					}
+				} catch (Exception exception) {
 					if (
 						MessageBox.Show(
 							exception.Message,
