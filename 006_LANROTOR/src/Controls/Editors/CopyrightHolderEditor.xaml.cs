@@ -94,7 +94,8 @@ namespace LANROTOR.Controls.Editors
 				this.treeOffices.Nodes = nodes;
 
 				// Selecting the first office raises AfterSelect, which fills the contact fields;
-				// with no offices the fields keep whatever they showed before.
+				// with no offices, setting Nodes has already raised AfterSelect with no selection,
+				// which cleared and disabled them.
 				if (nodes.Count > 0)
 				{
 					this.treeOffices.SelectedNode = nodes[0];
