@@ -278,7 +278,9 @@ namespace LANROTOR.Controls.Editors {
 			if (module is Bible) {
 				// The current width is kept so the next non-Bible module gets back the width the
 				// user last had.
-				gridLeftWidth = gridLeft.Width.Value;
+				if (gridSplitter.Visibility == Visibility.Visible) {
+					gridLeftWidth = gridLeft.Width.Value;
+				}
 				gridLeft.Width = new GridLength(0);
 				gridSplitter.Visibility = Visibility.Hidden;
 				// With a null recordset no record editor is chosen, so only the Bible text editor
