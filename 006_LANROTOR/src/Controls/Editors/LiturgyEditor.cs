@@ -146,9 +146,10 @@ namespace LANROTOR.Controls.Editors {
 		/// the same instance; selection then follows the stored preference.
 		/// </summary>
 		private void RelistStylesheets() {
+			var preferred = Globals.Preferences.Stylesheet;
 			this.comboStyle.ItemsSource = null;
 			this.comboStyle.ItemsSource = Globals.User.Stylesheets.ToArray();
-			this.comboStyle.SelectedItem = Globals.Preferences.Stylesheet;
+			this.comboStyle.SelectedItem = preferred;
 		}
 
 		protected override void OnValidateControl(CancelEventArgs e) {
@@ -384,8 +385,8 @@ namespace LANROTOR.Controls.Editors {
 				btnMoveDown.IsEnabled = (element.Index < (element.Family.Count - 1));
 			}
 			else {
-				btnMoveUp.IsEnabled = element.CanMoveUp();
-				btnMoveDown.IsEnabled = element.CanMoveDown();
+				btnMoveUp.IsEnabled = (element != null) && element.CanMoveUp();
+				btnMoveDown.IsEnabled = (element != null) && element.CanMoveDown();
 			}
 		}
 		
