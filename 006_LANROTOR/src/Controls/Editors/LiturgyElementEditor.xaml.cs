@@ -95,6 +95,8 @@ namespace LANROTOR.Controls.Editors
 			timerObserve.Interval = 800;
 			timerObserve.Elapsed += new System.Timers.ElapsedEventHandler(this.timerObserve_Elapsed);
 			timerObserve.Start();
+			Loaded += (s, e) => timerObserve.Start();
+			Unloaded += (s, e) => timerObserve.Stop();
 		}
 
 
@@ -254,7 +256,7 @@ namespace LANROTOR.Controls.Editors
 				comboLectionaryField.Text = liturgyElement.ProperName;
 
 				this.ListCommonElements();
-				treeCommonElements.SelectedValue = liturgyElement.CommonElement;
+				treeCommonElements.SelectedValue = originalLiturgyElement.CommonElement;
 
 				this.ListSeasons();
 				checkSilentRemoval.IsChecked = liturgyElement.SilentRemoval;
@@ -489,7 +491,11 @@ namespace LANROTOR.Controls.Editors
 				// After the loop or AddStaticPackage the list holds at least one entry, so index 0
 				// is always valid here.
 				liturgyElement.SelectedPackageIndex = 0;
-				this.ShowPackage(liturgyElement.SuggestedPackages[0]);
+				LiturgyElementPackage shown = this.ShowPackage(liturgyElement.SuggestedPackages[0]);
+				int shownIndex = packages.IndexOf(liturgyElement.SuggestedPackages[0]);
+				if (shownIndex >= 0) packages[shownIndex] = shown;
+				liturgyElement.SuggestedPackages.Clear();
+				liturgyElement.SuggestedPackages.Add(shown);
 				return;
 			}
 			else if (showHymns)
@@ -923,9 +929,9 @@ namespace LANROTOR.Controls.Editors
 			{
 				// we don't allow multiple packages for defaults
 				this.originalLiturgyElement.SuggestedPackages.Clear();
-				if (this.packages.Count > 0)
+				if (this.liturgyElement.SuggestedPackages.Count > 0)
 				{
-					this.originalLiturgyElement.SuggestedPackages.Add(this.packages[0]);
+					this.originalLiturgyElement.SuggestedPackages.Add(this.liturgyElement.SuggestedPackages[0]);
 					selectedPackageIndex = 0;
 				}
 			}
@@ -964,7 +970,9 @@ namespace LANROTOR.Controls.Editors
 			{
 				if (this.templatePackage != null)
 				{
-					this.templatePackage.DeleteValues();
+					LiturgyElementPackage shared = this.selectedCommonElement == null ? null : this.selectedCommonElement.TemplatePackage;
+					if (shared == null || shared.Package != this.templatePackage)
+						this.templatePackage.DeleteValues();
 					this.templatePackage = null;
 					this.originalLiturgyElement.TemplatePackage = null;
 				}
