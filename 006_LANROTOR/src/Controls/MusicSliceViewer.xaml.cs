@@ -282,7 +282,7 @@ namespace LANROTOR.Controls
 			// empties the selection.
 			if (((Keyboard.Modifiers & ModifierKeys.Control) == 0) || (hoveredSlices == null) || (selectedSlices == null))
 			{
-				selectedSlices = hoveredSlices;
+				selectedSlices = ((hoveredSlices == null) ? null : new List<MusicSlice>(hoveredSlices));
 			}
 			else
 			{
