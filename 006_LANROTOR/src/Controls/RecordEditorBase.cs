@@ -180,9 +180,11 @@ namespace LANROTOR.Controls
 			set
 			{
 				this.hideIfInvalid = value;
-				// ShowHide runs even when this is set to false, so a null record collapses the
-				// editor either way.
-				this.ShowHide();
+				// When hiding is switched off, the editor is shown whatever the record is.
+				if (this.hideIfInvalid)
+					this.ShowHide();
+				else
+					this.Visibility = System.Windows.Visibility.Visible;
 			}
 		}
 		#endregion
