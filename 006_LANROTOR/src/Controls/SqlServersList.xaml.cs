@@ -289,6 +289,7 @@ namespace LANROTOR.Controls
             ListViewItem item = list.SelectedItem as ListViewItem;
             // Selecting the "My Computer" item gives a null server because that item has no Tag.
             this.SelectedServer = (item == null ? null : item.Tag as RENVATRA.Data.SqlServer);
+            OnServerSelected(EventArgs.Empty);
         }
 
         #endregion
