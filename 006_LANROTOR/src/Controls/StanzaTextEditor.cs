@@ -93,13 +93,13 @@ namespace LANROTOR.Controls
 		}
 
 		/// <summary>
-		/// Needs the template applied first, because xamlEditor is null before that.
+		/// Reports false until the template is applied, because xamlEditor is null before that.
 		/// </summary>
 		public bool HasChanges
 		{
 			get
 			{
-				return xamlEditor.IsDirty;
+				return xamlEditor != null && xamlEditor.IsDirty;
 			}
 		}
 
