@@ -102,8 +102,9 @@ namespace LANROTOR.Controls
 			stanza.Number = high.ToString();
 			stanza.Name = "Stanza " + stanza.Number;
 
-			// Unlike nodes built by the Stanzas setter, this node gets no Tag and no
-			// PropertyChanged handler, so Stanzas leaves it out.
+			// The TreeNode constructor sets the stanza as the node's Tag, so Stanzas includes it.
+			// As in the Stanzas setter, property changes mark the editor changed and rename the node.
+			stanza.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(stanza_PropertyChanged);
 			ITreeNode node2 = new TreeNode(stanza);
 			this.treeStanzas.Nodes.Add(node2);
 			this.treeStanzas.SelectedNode = node2;
