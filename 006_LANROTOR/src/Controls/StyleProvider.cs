@@ -43,6 +43,9 @@ namespace LANROTOR.Controls {
          sSubcaption = InstantiateStyle(typeof(Subcaption), tsSubcaption);
          sCopyright = InstantiateStyle(typeof(Copyright), tsCopyright);
          
+         // Each instance gets its own stylesheet so edits raise this control's change handlers.
+         Stylesheet = new PrintTextStylesheet();
+
          // Values are only applied once loaded, so the Loaded handler performs the first Refresh.
          this.Loaded += new RoutedEventHandler(StyleProvider_Loaded);
       }
