@@ -315,9 +315,9 @@ namespace LANROTOR.Controls
             }
 
             DependencyObject parent = selectedBlocks[0].Parent;
-            // The first paragraph's parent is assumed to be either the FlowDocument or a Section.
-            // Any other parent makes this cast throw.
-            BlockCollection parentCollection = (parent is FlowDocument) ? ((FlowDocument)parent).Blocks : ((Section)parent).Blocks;
+            // The first paragraph's parent may be the FlowDocument, a Section, a ListItem or a
+            // TableCell. Its sibling collection is used whichever it is.
+            BlockCollection parentCollection = selectedBlocks[0].SiblingBlocks;
             // The index is taken before the paragraphs are moved out. The responsorial then lands
             // where the first selected paragraph used to be.
             int insertIndex = parentCollection.IndexOf(selectedBlocks[0]);
@@ -400,9 +400,8 @@ namespace LANROTOR.Controls
             OpenFileAndSliceDialog dialog = new OpenFileAndSliceDialog();
             dialog.Filter = "Image Files (*. bmp; *.gif; *.jpeg; *.png; *.tiff)|*.bmp;*.gif;*.jpg;*.jpeg;*.png;*.tif;*.tiff|All Files (*.*)|*.*";
 
-            // The dialog is shown again after a permission or IO error until the user picks
-            // Cancel. Success, a cancelled dialog or any other outcome leaves the loop through the
-            // final break.
+            // The dialog is shown again after a permission, IO or other load error until the user
+            // picks Cancel. Success or a cancelled dialog leaves the loop through the final break.
             while (true)
             {
                 BitmapImage bitmap = null;
@@ -410,7 +409,7 @@ namespace LANROTOR.Controls
                 {
                     if (dialog.ShowDialog() == true)
                     {
-                        FileStream fileStream = File.OpenWrite(dialog.FileName);
+                        FileStream fileStream = File.OpenRead(dialog.FileName);
                         fileStream.Close();
 
                         Mouse.OverrideCursor = Cursors.Wait;
@@ -437,6 +436,12 @@ namespace LANROTOR.Controls
                 catch (IOException io)
                 {
                     if (MessageBox.Show(io.Message, "Insert Image", MessageBoxButton.OKCancel, MessageBoxImage.Error) == MessageBoxResult.Cancel)
+                        break;
+                    continue;
+                }
+                catch (Exception ex)
+                {
+                    if (MessageBox.Show(ex.Message, "Insert Image", MessageBoxButton.OKCancel, MessageBoxImage.Error) == MessageBoxResult.Cancel)
                         break;
                     continue;
                 }
