@@ -222,7 +222,7 @@ namespace LANROTOR.Data
 			{
 				// The all-words form keeps rows whose verse appears in the INTERSECT of each
 				// word's verse set, so for words "a" and "b" only verses containing both remain.
-				sb.Append("SELECT [id], A.[verseNumber] FROM [");
+				sb.Append("SELECT A.[verseNumber], master.dbo.ConcatCSV(A.[id]) FROM [");
 				sb.Append(this.TableName);
 				sb.Append("] A INNER JOIN ( ");
 				for (int i = 0; i < words.Count; i++)
@@ -237,7 +237,7 @@ namespace LANROTOR.Data
 						sb.Append("] WHERE [word]=");
 					sb.Append(DataUtilities.FormatSQLValue(words[i]));
 				}
-				sb.Append(") B ON (A.verseNumber=B.verseNumber) ");
+				sb.Append(") B ([matchedVerseNumber]) ON (A.verseNumber=B.matchedVerseNumber) ");
 			}
 			else
 			{
