@@ -526,7 +526,7 @@ namespace LANROTOR.Data
                 case Preposition.Before:
                     // Starts from a value in -7..-1 when the weekday precedes the base, otherwise
                     // it is pushed back a week, so "before" is always 1 to 7 days earlier.
-                    // Example: base Wednesday (3), weekday Sunday (0), gives -4; base Sunday (0),
+                    // Example: base Wednesday (4), weekday Sunday (0), gives -3; base Sunday (0),
                     // weekday Sunday, gives -7.
                     result = baseWeekday - 7 + weekday;
                     if (result >= 0)
@@ -768,11 +768,18 @@ namespace LANROTOR.Data
             }
 
             // Zero is rejected as well as negatives, so the ordinal table is never indexed at its
-            // empty first slot. Values above 28 have no entry in Ordinals.
+            // empty first slot; values above 28 have no entry in Ordinals and are rejected too.
             if (result <= 0)
             {
                 if (throwExceptions)
                     throw new Exception("Error in Name '" + parameter + "'.\r\nThe formula evaluated to a negative number.");
+                else
+                    return "Error";
+            }
+            if (rankAsOrdinal && result >= Holiday.Ordinals.Length)
+            {
+                if (throwExceptions)
+                    throw new Exception("Error in Name '" + parameter + "'.\r\nThe formula evaluated to a number too large to write as an ordinal.");
                 else
                     return "Error";
             }
