@@ -127,7 +127,7 @@ namespace LANROTOR.Data
 			{
 				// AND mode keeps rows whose record/package pair appears for every word, by
 				// intersecting one subquery per word.
-				sb.Append("SELECT [id], [recordsetName], A.[recordID], A.[packageID], [title], [year] FROM [");
+				sb.Append("SELECT [recordsetName], A.[recordID], A.[packageID], [title], [year], master.dbo.ConcatCSV(A.[id]) FROM [");
 				sb.Append(this.TableName);
 				sb.Append("] A INNER JOIN ( ");
 				for (int i = 0; i < words.Count; i++)
@@ -143,6 +143,8 @@ namespace LANROTOR.Data
 					sb.Append(RENVATRA.Data.DataUtilities.FormatSQLValue(words[i]));
 				}
 				sb.Append(") B ON ((A.recordID=B.recordID) and (A.packageID=B.packageID)) ");
+				sb.Append(GetWhereClause(words, allowWildcards));
+				sb.Append(" GROUP BY [recordsetName], A.[recordID], A.[packageID], [title], [year]");
 			}
 			else	// Or
 			{
