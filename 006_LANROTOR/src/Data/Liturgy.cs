@@ -62,7 +62,7 @@ namespace LANROTOR.Data
         {
             switch (e.Field)
             {
-                case "category":
+                case "categoryID":
                     OnCategoryChanged(EventArgs.Empty);
                     break;
             }
