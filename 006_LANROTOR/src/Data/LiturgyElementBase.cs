@@ -791,7 +791,8 @@ namespace LANROTOR.Data
 				if (this.RefersToValidCommonElement)
 				{
 					// A valid common element whose data has the Default type is read-only here.
-					return !this.CommonElementData.Type.IsDefault;
+					LiturgyElement data = this.CommonElementData;
+					return data == null || !data.Type.IsDefault;
 				}
 				return true;
 			}
@@ -1360,7 +1361,10 @@ namespace LANROTOR.Data
 			for (int i = 0; i < this.SuggestedPackages.Count; i++)
 			{
 				package = this.SuggestedPackages[i].Package;
-				package.PopulateScriptureIndex(index);
+				if (package != null)
+				{
+					package.PopulateScriptureIndex(index);
+				}
 			}
 		}
 
