@@ -108,7 +108,7 @@ namespace LANROTOR.Data {
 				var passage = re.Pericope.WellFormatedPassage;
 				xamlPackage.AppendXaml("<Figure><Paragraph>");
 				xamlPackage.AppendXaml("<Subcaption>");
-				xamlPackage.AppendXaml(passage);
+				xamlPackage.AppendXaml(System.Security.SecurityElement.Escape(passage));
 				xamlPackage.AppendXaml("</Subcaption>");
 				xamlPackage.AppendXaml("</Paragraph></Figure>");
 			}
@@ -116,7 +116,7 @@ namespace LANROTOR.Data {
 			// The stylesheet's caption transformations apply to the name only when a caption style
 			// is defined.
 			xamlPackage.AppendXaml(
-				style == null ? name : style.ApplyTextTransformations(name)
+				System.Security.SecurityElement.Escape(style == null ? name : style.ApplyTextTransformations(name))
 			);
 			xamlPackage.AppendXaml("</Run></Paragraph>");
 			xamlPackage.AppendXaml("</Caption>");
