@@ -149,6 +149,12 @@ namespace LANROTOR.Data
 		{
 			RecordT obj = base.Clone();
 
+			LiturgyRecordBase<ElementT, RecordT, RecordsetT, CollectionT, ModuleT> liturgy = obj as LiturgyRecordBase<ElementT, RecordT, RecordsetT, CollectionT, ModuleT>;
+			if (liturgy != null && liturgy.Elements != null)
+			{
+				CloneElementsRecursive(liturgy.Elements);
+			}
+
 			return obj;
 		}
 
