@@ -205,7 +205,7 @@ namespace LANROTOR.Data {
 		/// <summary>
 		/// Expects the five columns of the OR form of GetSelectClause, with column 4 a comma list
 		/// of row ids (for example "3,17" gives WixEntries 3 and 17). The And form returns
-		/// different columns, so a subclass must override one or both to pair them.
+		/// the same columns, grouped the same way.
 		/// </summary>
 		public virtual void Search(IList<TKey> keys, SearchCommandOperator op, bool allowWildcards, SearchResultCollection results) {
          if (keys.Count > 0) {
@@ -285,12 +285,14 @@ namespace LANROTOR.Data {
                else sb.Append("]=");
                sb.AppendLine(DataUtilities.FormatSQLValue(keys[i]));
             }
-            sb.AppendLine("SELECT [id], [recordsetName], A.[recordID], A.[packageID], [title]");
+            sb.AppendLine("SELECT [recordsetName], A.[recordID], A.[packageID], [title], master.dbo.ConcatCSV(A.[id])");
             sb.Append("FROM [");
             sb.Append(TableName);
             sb.AppendLine("] A");
             sb.AppendLine(" INNER JOIN @combined as B");
             sb.AppendLine(" ON ((A.recordID=B.recordID) and (A.packageID=B.packageID))");
+            sb.AppendLine(GetWhereClause(keys, allowWildcards));
+            sb.AppendLine(" GROUP BY [recordsetName], A.[recordID], A.[packageID], [title]");
          } else {
             // Groups rows per record, package and title, and concatenates their ids through
             // master.dbo.ConcatCSV, which must exist on the server.
