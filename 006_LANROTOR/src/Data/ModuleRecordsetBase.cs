@@ -183,7 +183,7 @@ namespace LANROTOR.Data
 			// automatically: the user is asked to repair instead. Every other exception goes to
 			// the base handler.
 			if (e.DataException == DataException.ObjectMissing
-				&& module.OpenMode == ModuleOpenMode.Empty
+				&& (module == null || module.OpenMode == ModuleOpenMode.Empty)
 				&& !(this.module is UserModule))
 			{
 				e.Handled = true;
