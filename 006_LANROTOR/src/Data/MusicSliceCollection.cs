@@ -267,7 +267,7 @@ namespace LANROTOR.Data
                         // entry throws on groups.Count before reaching it.
                         if (groups != null && groups.Count > 0)
                         {
-                            if (addPara)
+                            if (addPara && j == 0)
                             {
                                 d.AppendXaml("<Paragraph BreakPageBefore=\"True\"/>");
                             }
