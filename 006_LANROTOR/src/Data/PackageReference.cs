@@ -91,14 +91,13 @@ namespace LANROTOR.Data
 			if (reference == null)
 				return false;
 
-			// Only the package ID is compared, while GetHashCode also mixes in the recordset name
-			// and record ID, so two equal references can hash differently.
+			// Only the package ID is compared, and GetHashCode likewise uses only the package ID.
 			return this.packageID.Equals(reference.packageID);
 		}
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode() ^ this.packageID.GetHashCode();
+			return this.packageID.GetHashCode();
 		}
 
 		public static new PackageReference PreLoad(string oml)
