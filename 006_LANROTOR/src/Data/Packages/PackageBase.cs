@@ -142,8 +142,8 @@ namespace LANROTOR.Data.Packages {
 
         public virtual IList<string> GetTextIndicated(iHitContext context, IList<iHit> hits) {
             var candidate = new List<string>();
-            if(context.Field.Equals("Title")) candidate.Add(Name);
-            if(context.Field.Equals("SharedRole") && owner != null) candidate.Add(owner.SharedRole.Name);
+            if("Title".Equals(context.Field)) candidate.Add(Name);
+            if("SharedRole".Equals(context.Field) && owner != null) candidate.Add(owner.SharedRole.Name);
             return candidate;
         }
 
