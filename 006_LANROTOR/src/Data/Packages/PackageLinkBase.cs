@@ -38,8 +38,10 @@ namespace LANROTOR.Data.Packages
                 this.cachedProvider = provider;
                 this.cachedPackage = provider.Package;
                 // Subscribing here re-raises the linked package's changes as this object's change;
-                // provider.Package must not be null on this path.
-                this.cachedPackage.Changed += new EventHandler(cachedPackage_Changed);
+                // a null provider.Package is left for the lazy getter to resolve.
+                if (this.cachedPackage != null) {
+                    this.cachedPackage.Changed += new EventHandler(cachedPackage_Changed);
+                }
             }
         }
 
@@ -116,17 +118,19 @@ namespace LANROTOR.Data.Packages
 
         #region IIndexableObject and Magic
         /// <summary>
-        /// Unlike the other members these do not guard against a null Package.
+        /// Like the other members these guard against a null Package.
         /// </summary>
         public override IList<string> GetTextIndicated(iHitContext context, IList<iHit> hits)
         {
-            return this.Package.GetTextIndicated(context, hits);
+            var package = this.Package;
+            return package == null ? new List<string>() : package.GetTextIndicated(context, hits);
         }
 
 
         public override string GetPericopesIndicated(iHit hit)
         {
-            return this.Package.GetPericopesIndicated(hit);
+            var package = this.Package;
+            return package == null ? string.Empty : package.GetPericopesIndicated(hit);
         }
         #endregion
 
