@@ -86,7 +86,7 @@ namespace LANROTOR.Data.Packages
             if (name == "AntiphonPackage")
                 return antiphonPackage;
             else
-                return null;
+                return base.GetProperty(name);
         }
         protected override bool TrySettingProperty(string name, string typeName, object context, out IXmlObject o)
         {
