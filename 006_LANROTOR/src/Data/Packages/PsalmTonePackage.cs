@@ -88,7 +88,7 @@ namespace LANROTOR.Data.Packages
 		{
 			get
 			{
-				if (this.cachedPsalmTone == null)
+				if (this.PsalmTone == null)
 					return true;
 				return false;
 			}
@@ -147,7 +147,7 @@ namespace LANROTOR.Data.Packages
 		{
 			switch (attribute.Name)
 			{
-				case "ID":
+				case "id":
 					return attribute.TryParseGuid(ref this.psalmToneID);
 				default:
 					return base.TryReadingAttribute(attribute);
