@@ -86,9 +86,8 @@ namespace LANROTOR.Data.Packages
 
 		public Tune Tune {
 			get {
-				// The tune is looked up lazily only when the cache is null, but the cache starts
-				// as Tune.Empty, so until the setter stores null no lookup runs.
-				if( cachedTune == null && properties.ContainsKey("TuneID") )
+				// The tune is looked up lazily while the cache is null or still Tune.Empty.
+				if( (cachedTune == null || cachedTune == Tune.Empty) && properties.ContainsKey("TuneID") )
 					cachedTune = Globals.Modules.FindTune( TuneID );
 				return cachedTune;
 			}
