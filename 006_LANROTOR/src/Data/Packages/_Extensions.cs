@@ -75,10 +75,12 @@ namespace LANROTOR.Data.Packages
 			{
                 // get the package
                 IPackage pkg = lep.Package;
-                // Returning here skips PopReplacePattern, so the pattern pushed above stays on the
-                // package.
+                // The pattern pushed above is popped before returning.
                 if (pkg == null)
+                {
+                    xdmlPackage.PopReplacePattern();
                     return false;
+                }
 				// Get the content.
 				xdmlPackage.Append(pkg, actualName, new FormattingProperties(element, lep, token));
 			}
