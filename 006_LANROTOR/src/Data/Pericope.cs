@@ -908,6 +908,12 @@ namespace LANROTOR.Data
 
                     // Search for index position of the test abbreviation with a space at the end.
                     testIndex = text.IndexOf(testAbbreviation, startIndex, StringComparison.InvariantCultureIgnoreCase);
+                    // A match that starts inside a longer word is skipped, so "ex " inside
+                    // "complex " is not taken as a book name.
+                    while (testIndex > 0 && char.IsLetter(text[testIndex - 1]))
+                    {
+                        testIndex = text.IndexOf(testAbbreviation, testIndex + 1, StringComparison.InvariantCultureIgnoreCase);
+                    }
                     if (testIndex >= 0)
                     {
                         // Closer to the start, or first found abbreviation.
