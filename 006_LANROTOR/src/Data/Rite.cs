@@ -133,7 +133,7 @@ namespace LANROTOR.Data
         {
             switch (e.Field)
             {
-                case "category":
+                case "categoryID":
                     this.OnCategoryChanged(EventArgs.Empty);
                     break;
             }
