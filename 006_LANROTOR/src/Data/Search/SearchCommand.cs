@@ -131,7 +131,8 @@ namespace LANROTOR.Data.Search
 								stack.Push(group);
 								break;
 							case ')':
-								stack.Pop();
+								if (stack.Count > 1)
+									stack.Pop();
 								break;
 
 							// The hyphen only sets the operator for the next term, which lets
