@@ -287,6 +287,11 @@ namespace LANROTOR.Data.Search
 			while (!(firstWord = exactPhrase[wordIndex]).IsIndexableWord())
 			{
 				wordIndex++;
+				if (wordIndex >= exactPhrase.Count)
+				{
+					hits.Clear();
+					return;
+				}
 			}
 
 			// Get all list of hits containing first word
