@@ -125,34 +125,25 @@ namespace LANROTOR.Data.Search
             int compare;
             while (true)
             {
-                // Running out of text1 first returns -1 even when both strings end together, so
-                // equal strings never compare as 0.
+                while (index1 < text1.Length && !char.IsLetterOrDigit(text1[index1]) && text1[index1] != ' ')
+                {
+                    index1++;
+                }
+
+                while (index2 < text2.Length && !char.IsLetterOrDigit(text2[index2]) && text2[index2] != ' ')
+                {
+                    index2++;
+                }
+
+                // Both strings ending together compare as 0; the one that ends first sorts first.
                 if (index1 >= text1.Length)
                 {
-                    return -1;
+                    return index2 >= text2.Length ? 0 : -1;
                 }
 
                 if (index2 >= text2.Length)
                 {
                     return 1;
-                }
-
-                while (!char.IsLetterOrDigit(text1[index1]) && text1[index1] != ' ')
-                {
-                    index1++;
-                    if (index1 >= text1.Length)
-                    {
-                        return -1;
-                    }
-                }
-
-                while (!char.IsLetterOrDigit(text2[index2]) && text2[index2] != ' ')
-                {
-                    index2++;
-                    if (index2 >= text2.Length)
-                    {
-                        return 1;
-                    }
                 }
                 
                 compare = char.ToUpperInvariant(text1[index1]) - char.ToUpperInvariant(text2[index2]);
