@@ -63,7 +63,7 @@ namespace LANROTOR.Data
         {
             Service service = Service.Create();
             service.Date = date;
-            service.Location = location;
+            if (location != null) { service.Location = location; }
             service.HolidayInstance = holidayInstance;
             service.Name = holidayInstance.Name;
             // Without a location the service starts with no times and no liturgy.
@@ -397,6 +397,7 @@ namespace LANROTOR.Data
             set
             {
                 // A null category is stored as Guid.Empty.
+                whereCategory = null;
                 this["whereCategoryID"] = value == null ? Guid.Empty : value.id;
             }
         }
