@@ -237,20 +237,24 @@ namespace LANROTOR.Data
         public ServiceSettings Clone()
         {
             // The constructor runs first and fills in the values from the preferences. The
-            // initializer then writes the fields directly, skipping change events, and overwrites
-            // them. The cached stylesheet, format and template objects keep their preference
-            // values until the ID is looked up again.
+            // initializer then overwrites them, writing most fields directly and skipping change
+            // events; paper and slide settings go through their properties so handlers move. The
+            // cached stylesheet, format and template objects are copied along with their IDs.
             ServiceSettings copy = new ServiceSettings()
             {
                 automaticallyScaleMusic = automaticallyScaleMusic,
                 masterSlideTemplateID = masterSlideTemplateID,
+                masterSlideTemplate = masterSlideTemplate,
                 printMusicScale = printMusicScale,
-                paperSettings = paperSettings.Clone(),
+                PaperSettings = paperSettings.Clone(),
                 presentationMusicScale = presentationMusicScale,
-                slideSettings = slideSettings.Clone(),
+                SlideSettings = slideSettings.Clone(),
                 stylesheetID = stylesheetID,
+                stylesheet = stylesheet,
                 bulletinFormatID = bulletinFormatID,
-                presentationFormatID = presentationFormatID
+                bulletinFormat = bulletinFormat,
+                presentationFormatID = presentationFormatID,
+                presentationFormat = presentationFormat
             };
             return copy;
         }
