@@ -166,9 +166,9 @@ namespace LANROTOR.Data
 			// field values.
 			result.AddAttributeIf("IsRefrain", true, isRefrain);
 			result.AddAttributeIf("IsDoxological", true, isDoxological);
-            // Because an absent attribute reads back as true, a false IsSelectedDefault is never
-            // written and is lost on reload.
-            result.AddAttributeIf("IsSelectedDefault", true, isSelectedDefault);
+            // Because an absent attribute reads back as true, IsSelectedDefault is written only
+            // when false.
+            result.AddAttributeIf("IsSelectedDefault", false, !isSelectedDefault);
 			return result;
 		}
 
