@@ -83,8 +83,8 @@ namespace LANROTOR.Data
             switch (fieldName)
             {
                 case "meter": return true;
-                case "authors": return true;
-                case "copyrights": return true;
+                case "authors2": return true;
+                case "copyrights2": return true;
                 default: return base.FieldChangeRequiresReindex(fieldName);
             }
         }
