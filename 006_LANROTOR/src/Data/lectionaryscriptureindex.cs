@@ -109,7 +109,7 @@ namespace LANROTOR.Data
             // 2, an object with rows for only verse 1 drops out.
             if (op == SearchCommandOperator.And)
             {
-                strSQL.Append("SELECT [id], [recordsetName], A.[recordID], A.[packageID], [title], [year] FROM [");
+                strSQL.Append("SELECT [recordsetName], A.[recordID], A.[packageID], [title], [year], master.dbo.ConcatCSV(A.[id]) FROM [");
                 strSQL.Append(TableName);
                 strSQL.Append("] A INNER JOIN ( ");
 
@@ -127,6 +127,8 @@ namespace LANROTOR.Data
                 }
 
                 strSQL.Append(") B ON ((A.recordID=B.recordID) and (A.packageID=B.packageID)) ");
+                strSQL.Append(GetWhereClause(verseNumbers, allowWildcards));
+                strSQL.Append(" GROUP BY [recordsetName], A.[recordID], A.[packageID], [title], [year]");
             }
             else
             {
