@@ -150,6 +150,7 @@ namespace LANROTOR.Data
         Liturgy lentenLiturgy;
         List<Service> localServices;
         List<Service> deletedServices;
+        bool servicesHandlerAttached;
 
         #endregion
 
@@ -377,11 +378,16 @@ namespace LANROTOR.Data
                         if (service.LocationID.Equals(this.id))
                             localServices.Add(service);
 
-                    // The handler is attached each time the list is rebuilt and is never detached,
-                    // so handlers pile up after every reset.
+                    // The handler is attached once and keeps the list current across rebuilds.
+                    if (!servicesHandlerAttached)
+                    {
+                    servicesHandlerAttached = true;
                     services.RecordsetChanged +=
                         delegate(object sender, RecordsetChangedEventArgs e)
                         {
+                            if (localServices == null)
+                                return;
+
                             switch (e.Action)
                             {
                                 default: return;
@@ -403,6 +409,7 @@ namespace LANROTOR.Data
                                     break;
                             }
                         };
+                    }
                 }
 
                 return localServices;
