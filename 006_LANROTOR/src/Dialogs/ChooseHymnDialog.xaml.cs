@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -31,7 +32,7 @@ namespace LANROTOR.Dialogs
         {
             base.OnInitialized(e);
 
-            IList<IModule> modules = Globals.Modules.Where(module => module.ContainsTable<Hymns>());
+            IList<IModule> modules = Globals.Modules.Where(module => module.ContainsTable<Hymns>()).ToList();
 
             // With exactly one hymn module there is nothing to choose, so its hymns are listed at
             // once and the hymnal picker is hidden.
