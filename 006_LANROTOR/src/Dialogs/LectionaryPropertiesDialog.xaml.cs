@@ -37,8 +37,8 @@ namespace LANROTOR.Dialogs
         {
             base.OnAccept();
             lectionary.Name = textName.Text;
-            // Parsing relies on the input filters and on OnValidateDialog having rejected empty
-            // boxes. A value too large for int still throws here.
+            // Parsing relies on the input filters and on OnValidateDialog having rejected boxes
+            // that do not hold a valid int.
             lectionary.SeriesLength = int.Parse(textSeriesLength.Text);
             lectionary.YearOne = int.Parse(textFirstYear.Text);
         }
@@ -60,14 +60,15 @@ namespace LANROTOR.Dialogs
                 return;
             }
 
-            if (textSeriesLength.Text.Length == 0)
+            int parsed;
+            if (!int.TryParse(textSeriesLength.Text, out parsed))
             {
                 Flash = "How many years does this lectionary span?";
                 textSeriesLength.Focus();
                 e.Cancel = true;
                 return;
             }
-            if (textFirstYear.Text.Length == 0)
+            if (!int.TryParse(textFirstYear.Text, out parsed))
             {
                 Flash = "In what year does this lectionary start?";
                 textFirstYear.Focus();
