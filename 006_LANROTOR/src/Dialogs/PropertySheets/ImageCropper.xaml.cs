@@ -110,18 +110,18 @@ namespace LANROTOR.Dialogs.PropertySheets {
 			c.Bottom = bitmap.PixelHeight - 1;
 			int stride;
 			byte[] pixels = bitmap.GetPixels(out stride);
-			// None of these loops is bounded by the opposite edge, so the result depends on at
-			// least one non-transparent pixel.
-			while (pixels.IsColumnTransparent(stride, c.Left)) {
+			// Each loop stops at the opposite edge, so an image with no visible pixel ends with
+			// the lines meeting there.
+			while (c.Left < c.Right && pixels.IsColumnTransparent(stride, c.Left)) {
 				c.Left++;
 			}
-			while (pixels.IsRowTransparent(stride, bitmap.PixelWidth, c.Top)) {
+			while (c.Top < c.Bottom && pixels.IsRowTransparent(stride, bitmap.PixelWidth, c.Top)) {
 				c.Top++;
 			}
-			while (pixels.IsColumnTransparent(stride, c.Right)) {
+			while (c.Right > c.Left && pixels.IsColumnTransparent(stride, c.Right)) {
 				c.Right--;
 			}
-			while (pixels.IsRowTransparent(stride, bitmap.PixelWidth, c.Bottom)) {
+			while (c.Bottom > c.Top && pixels.IsRowTransparent(stride, bitmap.PixelWidth, c.Bottom)) {
 				c.Bottom--;
 			}
 			return c;
@@ -171,21 +171,21 @@ namespace LANROTOR.Dialogs.PropertySheets {
 				Int32Point point = this.GetPointInPixelSpace(cursor);
 				switch (cl) {
 					case CropLine.Left:
-						// Left and Top are clamped to 0; Right and Bottom are clamped to the pixel
-						// width and height, one past the last index.
-						this.cropLines.Left = Math.Max(point.X, 0);
+						// Every line is clamped between 0 and the pixel width or height, one past
+						// the last index.
+						this.cropLines.Left = Math.Min(Math.Max(point.X, 0), this.originalBitmap.PixelWidth);
 						this.cachedResult = null;
 						break;
 					case CropLine.Top:
-						this.cropLines.Top = Math.Max(point.Y, 0);
+						this.cropLines.Top = Math.Min(Math.Max(point.Y, 0), this.originalBitmap.PixelHeight);
 						this.cachedResult = null;
 						break;
 					case CropLine.Right:
-						this.cropLines.Right = Math.Min(point.X, this.originalBitmap.PixelWidth);
+						this.cropLines.Right = Math.Max(Math.Min(point.X, this.originalBitmap.PixelWidth), 0);
 						this.cachedResult = null;
 						break;
 					case CropLine.Bottom:
-						this.cropLines.Bottom = Math.Min(point.Y, this.originalBitmap.PixelHeight);
+						this.cropLines.Bottom = Math.Max(Math.Min(point.Y, this.originalBitmap.PixelHeight), 0);
 						this.cachedResult = null;
 						break;
 				}
