@@ -121,6 +121,8 @@ namespace LANROTOR.Dialogs.PropertySheets
 				value = 0;
 			sliderThreshold.Value = value;
 			internalUpdate = false;
+
+			RefreshImage();
 		}
 
 		private void RefreshImage()
