@@ -182,7 +182,8 @@ namespace LANROTOR.Dialogs.PropertySheets
         {
             base.OnRenderSizeChanged(sizeInfo);
 
-            this.RefreshCutLines();
+            if (this.bitmap != null)
+                this.RefreshCutLines();
         }
 
         /// <summary>
