@@ -141,6 +141,8 @@ namespace LANROTOR.Presentations
                 this.prefix, this.prefix != null && this.prefix.Length > 0);
             attributes.AddAttributeIf("Suffix",
                 this.suffix, this.suffix != null && this.suffix.Length > 0);
+            attributes.AddAttributeIf("VerticalAlignment",
+                this.verticalAlignment.ToString(), this.verticalAlignment != VerticalAlignment.Center);
             return attributes;
         }
         protected override bool TryReadingAttribute(XmlAttribute attribute)
@@ -156,6 +158,8 @@ namespace LANROTOR.Presentations
 				case "Suffix":
 					this.suffix = attribute.Value;
 					return true;
+				case "VerticalAlignment":
+					return attribute.TryParseEnum<VerticalAlignment>(ref this.verticalAlignment);
             }
             // Other names are passed to the base class, so the base style attributes are still
             // read.
@@ -183,6 +187,7 @@ namespace LANROTOR.Presentations
                 clone.LetterCase = this.LetterCase;
                 clone.Prefix = this.Prefix;
                 clone.Suffix = this.Suffix;
+                clone.VerticalAlignment = this.VerticalAlignment;
             }
             else if (otherStyle is PrintTextStyle)
             {
