@@ -399,8 +399,9 @@ namespace LANROTOR
 				}
 			}
 		
-			// Clears all registries and resets the flag so OpenModules can run again; openModules
-			// itself is not cleared here.
+			// Clears all registries, including openModules, and resets the flag so OpenModules
+			// can run again.
+			openModules.Clear();
 			bibles.Clear();
 			hymnals.Clear();
 			hymnalCompanions.Clear();
