@@ -63,7 +63,9 @@ namespace LANROTOR.Tests {
             var easter = new Year(2024).Easter;
             Assert.Equal("Plain name", Holiday.EvaluateFormulaForName("Plain name", easter));
             // On Easter itself no week has passed, which the formula rejects.
-            Assert.NotNull(Holiday.AssertNameFormulaIsValid("{ordinal weeks_since_easter \" Sunday\"}", easter));
+            Assert.NotNull(Holiday.AssertNameFormulaIsValid("{ordinal weeks_since_easter }", easter));
+            // Past the twenty-eighth week the ordinal table has no word, which the formula rejects too.
+            Assert.IsType<Exception>(Holiday.AssertNameFormulaIsValid("{ordinal weeks_since_easter }", easter.AddDays(7 * 30)));
         }
 
         [Fact]
