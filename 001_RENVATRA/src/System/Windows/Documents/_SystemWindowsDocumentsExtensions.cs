@@ -716,15 +716,15 @@ namespace System.Windows.Documents
 			if (!extension.Equals(".docx") && !extension.Equals(".rtf") && !extension.Equals(".doc") && !extension.Equals(".htm") && !extension.Equals(".html") && !extension.Equals(".txt"))
 				return false;
 
-			if (File.Exists(fileName))
-				File.Delete(fileName);
+			// The existing file is replaced only once the new content has been written in full.
+			string tempFileName = Path.GetTempFileName();
 
 			Stream stream = null;
 			IFlowDocumentSerializer writer = null;
 			try
 			{
 				Mouse.SetCursor(Cursors.Wait);
-				stream = File.Create(fileName);
+				stream = File.Create(tempFileName);
 				if (extension.Equals(".docx"))
 					writer = new DocxSerializer(stream);
 				else if (extension.Equals(".rtf") || extension.Equals(".doc"))
@@ -737,6 +737,8 @@ namespace System.Windows.Documents
 					return false;
 
 				writer.WriteDocument(flowDocument, stylesheet, paperSettings, documentInfo);
+				stream.Close();
+				File.Copy(tempFileName, fileName, true);
 			}
 			catch (Exception e)
 			{
@@ -747,6 +749,7 @@ namespace System.Windows.Documents
 			{
 				if (stream != null)
 					stream.Close();
+				File.Delete(tempFileName);
 				Mouse.SetCursor(null);
 			}
 
