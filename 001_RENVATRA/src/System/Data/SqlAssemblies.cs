@@ -855,7 +855,7 @@ from {1}.dbo.{2}
                 case "datetime" : case "datetime2" : return typeof(DateTime);
                 case "decimal"  : return typeof(decimal);
                 case "double"   : case "double precision" : return typeof(double);
-                case "float"    : return typeof(float);
+                case "float"    : return typeof(double);
                 case "int"      : return typeof(int);
                 case "nvarchar" : return typeof(string);
                 case "smallint" : return typeof(short);
