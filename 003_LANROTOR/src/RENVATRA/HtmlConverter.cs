@@ -181,17 +181,19 @@ namespace RENVATRA
 
                         break;
                     case '&':
-                        i = html.IndexOf(';', iHtml);
-                        if (i < 0)
+                        i = iHtml + 1;
+                        while (i < html.Length && (char.IsLetterOrDigit(html[i]) || html[i] == '#'))
+                            i++;
+                        if (i >= html.Length || html[i] != ';' || i == iHtml + 1)
                         {
-                            iHtml = html.Length;
+                            HtmlToXaml_ProcessCharacter(c);
                             break;
                         }
                         l = i - iHtml;
                         tag = html.Substring(iHtml, l + 1);
                         iHtml += l;
-                        // An entity with no ';' after it ends the scan and discards the rest of
-                        // the input.
+                        // An entity such as "&amp;" is decoded to one character. A "&" that does
+                        // not start an entity is kept as a plain character.
                         c = HtmlParser.EscapeCodeToUnicode(tag);
                         HtmlToXaml_ProcessCharacter(c);
                         break;
