@@ -273,10 +273,14 @@ namespace RENVATRA.Documents
         // what the document already holds.
         document = new XamlWriter(keyholeXaml);
         // A value of -1 means the counter has not been set yet. For an existing document it starts
-        // at 0; for a newly created document it starts at 1. A value set by an earlier editing
-        // session is kept.
+        // at the first unused number from 1; for a newly created document it starts at 1. A value
+        // set by an earlier editing session is kept.
         if (nextImageIndex == -1)
-          nextImageIndex = 0;
+        {
+          nextImageIndex = 1;
+          while (package.PartExists(System.IO.Packaging.PackUriHelper.CreatePartUri(new Uri("Xaml\\Image" + nextImageIndex + ".png", UriKind.Relative))))
+            nextImageIndex++;
+        }
       }
       else
       {
@@ -486,8 +490,8 @@ namespace RENVATRA.Documents
       PackagePart imagePart = ppDocument.AddImagePart(bitmap, imageRelativeUri);
 
       document.AppendTag(new XmlTag("Image", TagGate.StandAlone, new XmlAttributeCollection() {
-        new XmlAttribute("Width", width.ToString()),
-        new XmlAttribute("Height", height.ToString()),
+        new XmlAttribute("Width", width.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+        new XmlAttribute("Height", height.ToString(System.Globalization.CultureInfo.InvariantCulture)),
         new XmlAttribute("Uri", imagePart.Uri.OriginalString)
       }));
     }
@@ -563,7 +567,7 @@ namespace RENVATRA.Documents
       doc.RenderCustomListItemWithIndentationStyle();
       string rtfDoc = doc.SerializeFlowDocument(new RENVATRA.Documents.Serialization.RtfSerializer(new MemoryStream()), stylesheet, paperSettings, documentInfo);
       dataObject.SetData(DataFormats.Rtf, rtfDoc, true);
-      string xamlDoc = doc.SerializeFlowDocument(new RENVATRA.Documents.Serialization.RtfSerializer(new MemoryStream()), stylesheet, paperSettings, documentInfo);
+      string xamlDoc = new TextRange(doc.ContentStart, doc.ContentEnd).Text;
       dataObject.SetData(DataFormats.UnicodeText, xamlDoc, true);
 
       // The plain-text clipboard entry is derived from the Unicode text entry.
