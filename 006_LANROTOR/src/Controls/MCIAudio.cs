@@ -42,9 +42,7 @@ namespace LANROTOR.Controls
 				Close();
 				if (value == null)
 					return;
-				value.Seek(0, SeekOrigin.Begin);
-				data = new byte[value.Length];
-				value.Read(data, 0, data.Length);
+				data = value.ReadAllBytes();
 				if (data.Length == 0)
 					return;
 				fileName = Path.Combine(Path.GetTempPath(), alias + ".mid");
