@@ -250,11 +250,17 @@ namespace RENVATRA.Xml
 						continue;
 
 					case '&':
-						// An entity runs to the next ';' anywhere: "a & b; c" reads "& b;", which
-						// becomes a space. A '&' with no later ';' is dropped alone.
-						end = xml.IndexOf( ';', pos ) - pos;
-						if(end < 0)
+						// An entity is letters, digits or '#' closed by ';'. Any other '&' is kept as a
+						// plain character.
+						end = pos + 1;
+						while( end < xml.Length && (char.IsLetterOrDigit(xml[end]) || xml[end] == '#') )
+							end++;
+						if( end >= xml.Length || xml[end] != ';' || end == pos + 1 )
+						{
+							result.Append( ch );
 							continue;
+						}
+						end -= pos;
 						xml_code = xml.Substring( pos, end + 1 );
 						xml_code = xml_code.ToLower();
 						pos += end;
