@@ -251,7 +251,7 @@ namespace LANROTOR.Data
 			PrintTextStyle ps = Globals.Preferences.Stylesheet.Values[PrintStyleNames.Heading];
 			package.AppendXaml("<Heading>");
 			package.AppendXaml("<Paragraph><Run>");
-			package.AppendXaml(ps == null ? this.Title : ps.ApplyTextTransformations(this.Title));
+			package.AppendText(ps == null ? this.Title : ps.ApplyTextTransformations(this.Title));
 			package.AppendXaml("</Run></Paragraph>");
 			package.AppendXaml("</Heading>");
 			package.AppendXaml("<Body><Paragraph></Paragraph></Body>");
