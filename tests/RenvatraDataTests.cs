@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Data.SqlClient;
 using System.IO;
 using System.IO.Packaging;
@@ -58,6 +59,12 @@ namespace LANROTOR.Tests {
             note["name"] = "Sanctus";
             note["name"] = "Gloria";
             Assert.False(note.HasChanges);
+
+            // A recordset's Add and Reset reach its list views as collection changes.
+            var added = new RecordsetChangedEventArgs(RecordsetChangedAction.Add, note).ToNotifyCollectionChangedEventArgs();
+            Assert.Same(note, added.NewItems[0]);
+            Assert.Equal(NotifyCollectionChangedAction.Reset,
+                new RecordsetChangedEventArgs(RecordsetChangedAction.Reset).ToNotifyCollectionChangedEventArgs().Action);
         }
 
         [Fact]

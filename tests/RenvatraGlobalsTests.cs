@@ -54,6 +54,7 @@ namespace LANROTOR.Tests {
                 Assert.Equal(30, reread.GetInt32("General", "Timeout"));
                 Assert.Equal(new[] { "a.lsb", "b c.lsb" }, reread.GetMultiString("Recent", "Files"));
                 Assert.Equal(7, reread.GetInt32("General", "Missing", 7));
+                Assert.Empty(reread.GetMultiString("Recent", "Missing"));
 
                 reread.BeginChanges();
                 reread.SetString("General", "Server", "OTHER");
@@ -97,6 +98,11 @@ namespace LANROTOR.Tests {
             Assert.Equal("A", history.Undo());
             Assert.False(history.CanUndo);
             Assert.Throws<Exception>(() => history.Undo());
+
+            // A limit set after undoing keeps the current step.
+            history.Limit = 2;
+            Assert.Equal("A", history.Current);
+            Assert.Equal(new[] { "A", "B" }, history);
         }
     }
 }

@@ -40,6 +40,11 @@ namespace LANROTOR.Tests {
             terms[0].WriteCommand(command);
             Assert.Equal("{" + Pericope.Parse("John 3:16").WellFormatedPassage + "}", command.ToString());
             Assert.Equal("love", ((SearchCommandWord)terms[1]).Word);
+
+            // A book's abbreviation inside a word ("is" in "Paris") is no reference.
+            int book;
+            string abbreviation;
+            Assert.Equal(6, Pericope.FindBookName("Paris John 3:16", 0, out book, out abbreviation));
         }
 
         [Fact]
@@ -51,6 +56,9 @@ namespace LANROTOR.Tests {
 
         [Fact]
         public void Parse_OrGroupsNotExcludesRangesAndFields() {
+            // A closing parenthesis with no opening one is ignored.
+            Assert.Equal(new[] { "grace", "mercy" }, Terms(new SearchCommand("grace) mercy")).ConvertAll(t => ((SearchCommandWord)t).Word));
+
             var command = new SearchCommand("grace or mercy not wrath 100-103 author:watts");
             var terms = Terms(command);
             Assert.Equal(3, terms.Count);

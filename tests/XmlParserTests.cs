@@ -33,6 +33,9 @@ namespace LANROTOR.Tests {
                 "<Section Tag=\"a &amp; b\"><Paragraph TextAlignment=\"Center\" FontWeight=\"Bold\">Hi <Bold>there</Bold><LineBreak /></Paragraph>"
                 + "<Paragraph>open</Paragraph></Section>",
                 tags.ToStringHierarchical());
+
+            // A tag closed by its parent's end is reopened after it.
+            Assert.Equal("<DIV><I>a</I></DIV><I>b</I>", XmlParser.NormalizeXml("<DIV><I>a</DIV>b</I>"));
         }
 
         [Fact]
@@ -46,6 +49,11 @@ namespace LANROTOR.Tests {
             Assert.Equal(
                 "<Paragraph><Span><Run>Hi</Run><Span FontWeight=\"Bold\"><Run>there</Run></Span></Span></Paragraph>",
                 writer.EndWrite());
+        }
+
+        [Fact]
+        public void HtmlToBml_KeepsAnAmpersandThatStartsNoEntity() {
+            Assert.Equal("<Line>Tom & Jerry</Line><Line>here</Line>", RENVATRA.HtmlToBmlConverter.ToBml("<P>Tom & Jerry</P><P>here</P>", false, true));
         }
     }
 }
