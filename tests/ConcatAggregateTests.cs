@@ -3,7 +3,7 @@ using System.IO;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // Job 14: the SQL CLR aggregates' own calls (Init, Accumulate, Merge, Terminate, and the
+    // The SQL CLR aggregates' own calls (Init, Accumulate, Merge, Terminate, and the
     // Write/Read of a partial group). Installing them into SQL Server (ModuleBase) and the index
     // queries that use them need a server and are not run here.
     public class ConcatAggregateTests {

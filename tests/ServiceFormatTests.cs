@@ -2,7 +2,7 @@ using LANROTOR.Data;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // Bulletin and Presentation (jobs 8, 9): a service is drawn with its format record carrying the
+    // Bulletin and Presentation: a service is drawn with its format record carrying the
     // values its format dialogs set (Service.SetServiceFormatRepresentation). Service and
     // ServiceSettings need PresentationCore, so the values come from a context of the test's own.
     public class ServiceFormatTests {

@@ -2,7 +2,7 @@ using LANROTOR.Data;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // Stats task (job 5). GetHymnStats counts a service's hymns through its metadata's
+    // Stats task. GetHymnStats counts a service's hymns through its metadata's
     // GetUniqueHymns; a Service itself cannot be made under Mono (its stylesheet needs PresentationCore).
     public class StatsTests {
         [Fact]
