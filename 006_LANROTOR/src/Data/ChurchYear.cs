@@ -224,26 +224,26 @@ namespace LANROTOR.Data
 			// loop through days
 			while (day <= this.GetLengthOfMonth(month))
 			{
-				DateTime dieCracks;
-				TimeSpan howTheFinalCurtainRises;
-				int whoCanSay;
-				int ofAllThouRuled;
-				HolidayInstanceCollection weGrewUpPoor;
-				HolidayInstance somebodyToLoveAnybodToLove;
+				DateTime serviceDate;
+				TimeSpan sinceSeasonStart;
+				int weekNumber;
+				int holidayDayOfYear;
+				HolidayInstanceCollection dayHolidays;
+				HolidayInstance holiday;
 				if (this.IsDateInAdvent(month, day))
 				{
-					dieCracks = new DateTime(this.year, month, day);
-					howTheFinalCurtainRises = new TimeSpan(dieCracks.Ticks - this.AdventOne.Ticks);
+					serviceDate = new DateTime(this.year, month, day);
+					sinceSeasonStart = new TimeSpan(serviceDate.Ticks - this.AdventOne.Ticks);
 					// The week number counts whole weeks since AdventOne, plus 1. For example, 10
 					// days after AdventOne gives 10/7+1 = 2, "Advent 2 Midweek Service".
-					whoCanSay = howTheFinalCurtainRises.Days / 7 + 1;
-					ofAllThouRuled = dieCracks.DayOfYear - (int)location.midweekDay;
+					weekNumber = sinceSeasonStart.Days / 7 + 1;
+					holidayDayOfYear = serviceDate.DayOfYear - (int)location.midweekDay;
 					// Only an exact-day match counts. With none, the service is built on
 					// HolidayInstance.Empty.
-					weGrewUpPoor = this.GetHolidaysInRange(ofAllThouRuled, 0);
-					somebodyToLoveAnybodToLove = (weGrewUpPoor.Count == 0) ? HolidayInstance.Empty : weGrewUpPoor[0];
-					service = Service.Create(dieCracks, somebodyToLoveAnybodToLove, location);
-					service.Name = "Advent " + whoCanSay + " Midweek Service";
+					dayHolidays = this.GetHolidaysInRange(holidayDayOfYear, 0);
+					holiday = (dayHolidays.Count == 0) ? HolidayInstance.Empty : dayHolidays[0];
+					service = Service.Create(serviceDate, holiday, location);
+					service.Name = "Advent " + weekNumber + " Midweek Service";
 					service.PotentialTimes = location.midweekTimes;
 					service.ServiceTimes = location.midweekTimes;
 					service.SetLiturgy(location.AdventLiturgy);
@@ -261,29 +261,29 @@ namespace LANROTOR.Data
 			// loop through days
 			while (day <= this.GetLengthOfMonth(month))
 			{
-				DateTime dieCracks;
-				TimeSpan howTheFinalCurtainRises;
-				int whoCanSay;
-				int ofAllThouRuled;
-				HolidayInstanceCollection weGrewUpPoor;
-				HolidayInstance somebodyToLoveAnybodToLove;
+				DateTime serviceDate;
+				TimeSpan sinceSeasonStart;
+				int weekNumber;
+				int holidayDayOfYear;
+				HolidayInstanceCollection dayHolidays;
+				HolidayInstance holiday;
 				if (this.IsDateInLent(month, day))
 				{
-					int v = this.FindDayOfYear(month, day);
+					int dayOfYear = this.FindDayOfYear(month, day);
 					// Lent services fall strictly after LentOne's day and before Easter's day + 7,
 					// on top of IsDateInLent.
-					if (v > this.LentOne.DayOfYear)
+					if (dayOfYear > this.LentOne.DayOfYear)
 					{
-						if (v < this.Easter.DayOfYear + 7)
+						if (dayOfYear < this.Easter.DayOfYear + 7)
 						{
-							dieCracks = new DateTime(this.year, month, day);
-							howTheFinalCurtainRises = new TimeSpan(dieCracks.Ticks - this.LentOne.Ticks);
-							whoCanSay = howTheFinalCurtainRises.Days / 7 + 1;
-							ofAllThouRuled = v - (int)location.midweekDay;
-							weGrewUpPoor = this.GetHolidaysInRange(ofAllThouRuled, 0);
-							somebodyToLoveAnybodToLove = (weGrewUpPoor.Count == 0) ? HolidayInstance.Empty : weGrewUpPoor[0];
-							service = Service.Create(dieCracks, somebodyToLoveAnybodToLove, location);
-							service.Name = "Lent " + whoCanSay + " Midweek Service";
+							serviceDate = new DateTime(this.year, month, day);
+							sinceSeasonStart = new TimeSpan(serviceDate.Ticks - this.LentOne.Ticks);
+							weekNumber = sinceSeasonStart.Days / 7 + 1;
+							holidayDayOfYear = dayOfYear - (int)location.midweekDay;
+							dayHolidays = this.GetHolidaysInRange(holidayDayOfYear, 0);
+							holiday = (dayHolidays.Count == 0) ? HolidayInstance.Empty : dayHolidays[0];
+							service = Service.Create(serviceDate, holiday, location);
+							service.Name = "Lent " + weekNumber + " Midweek Service";
 							service.PotentialTimes = location.midweekTimes;
 							service.ServiceTimes = location.midweekTimes;
 							service.SetLiturgy(location.LentenLiturgy);
