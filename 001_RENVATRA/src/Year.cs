@@ -42,8 +42,8 @@ namespace RENVATRA
       int c = year / 100;
       int d = c >> 2;
       int e = 2-c+d;
-      int young = year + 4716;
-      int g = young *1461;
+      int julianDayYear = year + 4716;
+      int g = julianDayYear *1461;
       int h = g >> 2;
       int i = (month *306001) / 10000;
       // This is the Julian day number, with 365.25 and 30.6001 kept as integers (1461/4,
@@ -225,16 +225,16 @@ namespace RENVATRA
     private static DateTime FindEaster(int year) {
       int month;
       int day;
-      int metonCycle = year / 100;
-      int epact = year % 19;
-      int corrx = (metonCycle - 17) / 25;
-      int sigmaTimesPhi = metonCycle - (metonCycle / 4) - ( (metonCycle - corrx) / 3) + (19 * epact) + 15;
+      int century = year / 100;
+      int lunarCycleYear = year % 19;
+      int centuryCorrection = (century - 17) / 25;
+      int sigmaTimesPhi = century - (century / 4) - ( (century - centuryCorrection) / 3) + (19 * lunarCycleYear) + 15;
       int paschalMoon = sigmaTimesPhi % 30;
       int tempModifier = paschalMoon / 28;//Tr
       int daysFromMarch21ToFirstFullMoon
-         = paschalMoon - (tempModifier * (1 - (tempModifier * (29 / (paschalMoon + 1)) * ((21 - epact) / 11))));
+         = paschalMoon - (tempModifier * (1 - (tempModifier * (29 / (paschalMoon + 1)) * ((21 - lunarCycleYear) / 11))));
 
-      int lambda = year + (year / 4) + daysFromMarch21ToFirstFullMoon + 2 - metonCycle + (metonCycle / 4);
+      int lambda = year + (year / 4) + daysFromMarch21ToFirstFullMoon + 2 - century + (century / 4);
 
       int firstPossibleSundayAfter21March = (daysFromMarch21ToFirstFullMoon - (lambda % 7));
 
