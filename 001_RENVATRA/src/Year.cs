@@ -51,8 +51,7 @@ namespace RENVATRA
       a = e + day + h + i -1524;
       // Gives the days left until the next Sunday: 0 for Sunday, 1 for Saturday, up to 6 for
       // Monday. Example: 1 Jan 2000 (a Saturday) has remainder 5, so the result is 1.
-      int zeller = -((a++ % 7) - 6);
-      return zeller;
+      return 6 - a % 7;
     }
     protected DateTime easter;
     protected DateTime ashWednesday;
