@@ -848,9 +848,9 @@ namespace LANROTOR.Data
 
             // Chapters are numbered from 1, so the loop index is shifted by one when looking up
             // each chapter.
-            for (var chirch = 0; chirch < chapterCount; chirch++)
+            for (var chapterIndex = 0; chapterIndex < chapterCount; chapterIndex++)
             {
-                cumulativeVerseCount += Pericope.GetVersesInChapter(bookNumber, chirch + 1);
+                cumulativeVerseCount += Pericope.GetVersesInChapter(bookNumber, chapterIndex + 1);
             }
 
             return cumulativeVerseCount;
