@@ -33,7 +33,7 @@ namespace LANROTOR.Data
         /// <summary>
         /// String representation of the parsed pericope.
         /// </summary>
-        private string parsedPasage;
+        private string parsedPassage;
 
         /// <summary>
         /// Allow parsing of a book name only - i.e. Genesis, Mark, or John.
@@ -298,7 +298,7 @@ namespace LANROTOR.Data
         {
             get 
             {
-                return this.parsedPasage;
+                return this.parsedPassage;
             }
         }
 
@@ -641,7 +641,7 @@ namespace LANROTOR.Data
 
                     // The parsed passage runs from the book name to the last accepted character.
                     // Example: "see Gen 1:1 now" gives "Gen 1:1".
-                    pericope.parsedPasage = text.Substring(bookIndex, chapterIndex + extraText.Length - bookIndex);
+                    pericope.parsedPassage = text.Substring(bookIndex, chapterIndex + extraText.Length - bookIndex);
                 }
             }
             catch (ArgumentException ae)
@@ -966,7 +966,7 @@ namespace LANROTOR.Data
                     // Removes exactly the parsed text, from the book name to the last accepted
                     // character. The rest of the text stays, and the search goes on from the same
                     // spot.
-                    text = text.Remove(index, parsedPericope.parsedPasage.Length);
+                    text = text.Remove(index, parsedPericope.parsedPassage.Length);
                 }
 
                 // Moves on one character so the loop cannot match the same position again when
