@@ -632,13 +632,13 @@ namespace LANROTOR.Data
                         return new Exception("The phrase \"" + line + "\" cannot be evaluated.\nAll lines must contain an '='.");
 
                     string subject = line.Substring(0, index).Trim();
-                    string oject = line.Substring(index + 1).Trim();
+                    string objectText = line.Substring(index + 1).Trim();
 
                     if (subject.Length == 0)
                         return new Exception("You must specify a subject in the line \"" + line + "\"");
-                    if (oject.Length == 0)
+                    if (objectText.Length == 0)
                         return new Exception("You must specify an object in the line \"" + line + "\"");
-                    if (oject[0] != '\'' || oject[oject.Length - 1] != '\'')
+                    if (objectText[0] != '\'' || objectText[objectText.Length - 1] != '\'')
                         return new Exception("The object in line \"" + line + "\" cannot be evaluated.\nAll objects must be contained in ' '.");
                 }
             }
