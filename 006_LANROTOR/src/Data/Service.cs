@@ -553,9 +553,9 @@ namespace LANROTOR.Data
                 var reading = proper as ReadingPackage;
                 if (reading != null && reading.Reference.Length > 0)
                 {
-                    LiturgyElementPackage lliturgyElementPackage = new LiturgyElementPackage(reading);
-                    lliturgyElementPackage.Name = reading.Reference;
-                    list.Add(lliturgyElementPackage);
+                    LiturgyElementPackage liturgyElementPackage = new LiturgyElementPackage(reading);
+                    liturgyElementPackage.Name = reading.Reference;
+                    list.Add(liturgyElementPackage);
                 }
             }
             return list;
@@ -647,17 +647,17 @@ namespace LANROTOR.Data
             {
                 if (proper != null && proper.Name.Equals(properName, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    LiturgyElementPackage lliturgyElementPackage;
+                    LiturgyElementPackage liturgyElementPackage;
 
                     if (proper is ProperPackage)
                     {
                         // Proper packages are wrapped in a link to their holiday rather than added
                         // directly.
-                        lliturgyElementPackage = new LiturgyElementPackage(new ProperPackageLink(holiday, (ProperPackage)proper));
+                        liturgyElementPackage = new LiturgyElementPackage(new ProperPackageLink(holiday, (ProperPackage)proper));
                     }
                     else
                     {
-                        lliturgyElementPackage = new LiturgyElementPackage(proper);
+                        liturgyElementPackage = new LiturgyElementPackage(proper);
                     }
 
                     if (proper is ReadingPackage)
@@ -672,21 +672,21 @@ namespace LANROTOR.Data
                         {
                             // Example: reference "John 3:16" for an observed holiday named
                             // "Trinity" becomes "John 3:16 (Trinity)".
-                            lliturgyElementPackage.Name = string.Format("{0} ({1})", reading.Reference, hi.Name);
+                            liturgyElementPackage.Name = string.Format("{0} ({1})", reading.Reference, hi.Name);
                         }
                         else
                         {
-                            lliturgyElementPackage.Name = reading.Reference;
+                            liturgyElementPackage.Name = reading.Reference;
                         }
                     }
                     else
                     {
                         // Example: proper "Introit" for "Easter" becomes "Introit for Easter",
                         // with " (observed)" appended for nearby holidays.
-                        lliturgyElementPackage.Name = string.Format("{0} for {1}", proper.Name, hi.Name);
-                        if (isObserved) { lliturgyElementPackage.Name += " (observed)"; }
+                        liturgyElementPackage.Name = string.Format("{0} for {1}", proper.Name, hi.Name);
+                        if (isObserved) { liturgyElementPackage.Name += " (observed)"; }
                     }
-                    packages.Add(lliturgyElementPackage);
+                    packages.Add(liturgyElementPackage);
                 }
             }
         }
