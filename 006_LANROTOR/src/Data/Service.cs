@@ -498,22 +498,22 @@ namespace LANROTOR.Data
         public HolidayInstanceCollection GetHolidaysInRange(int range)
         {
             ChurchYear cy = this.ChurchYear;
-            HolidayInstanceCollection hiac = (cy == null) ? new HolidayInstanceCollection() : cy.GetHolidaysInRange(this.Date, range);
+            HolidayInstanceCollection holidays = (cy == null) ? new HolidayInstanceCollection() : cy.GetHolidaysInRange(this.Date, range);
 
             // Index is advanced only when nothing is removed, so adjacent matches are not skipped.
             int i = 0;
-            while (i < hiac.Count)
+            while (i < holidays.Count)
             {
-                if (hiac[i].Holiday == this.Holiday)
+                if (holidays[i].Holiday == this.Holiday)
                 {
-                    hiac.RemoveAt(i);
+                    holidays.RemoveAt(i);
                 }
                 else
                 {
                     i++;
                 }
             }
-            return hiac;
+            return holidays;
         }
         public List<LiturgyElementPackage> GetSuggestedPropers(string properName)
         {
@@ -527,8 +527,8 @@ namespace LANROTOR.Data
             GetSuggestedPropers(this.HolidayInstance, properName, false, ref list);
             if (range > 0)
             {
-                HolidayInstanceCollection hiac = this.GetHolidaysInRange(range);
-                foreach (HolidayInstance hi in hiac)
+                HolidayInstanceCollection holidays = this.GetHolidaysInRange(range);
+                foreach (HolidayInstance hi in holidays)
                 {
                     GetSuggestedPropers(hi, properName, true, ref list);
                 }
