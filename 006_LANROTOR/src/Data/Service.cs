@@ -623,8 +623,7 @@ namespace LANROTOR.Data
                     return null;
                 }
             }
-            ServiceElement service = ServiceElement.FromLiturgyElement(liturgyElement, ConvertLiturgyElement);
-            return service;
+            return ServiceElement.FromLiturgyElement(liturgyElement, ConvertLiturgyElement);
         }
         public ILiveDocumentNodeCollection GetLiveDocumentNodes(bool includeAcknowledgments)
         {
