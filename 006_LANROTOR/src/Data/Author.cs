@@ -184,9 +184,9 @@ namespace LANROTOR.Data
 		{
 		}
 
-		public static AuthorCollection PreLoad(string bytes)
+		public static AuthorCollection PreLoad(string xml)
 		{
-			AuthorCollection authors = XmlObjectSerializer.ParseObject<AuthorCollection>(bytes, null);
+			AuthorCollection authors = XmlObjectSerializer.ParseObject<AuthorCollection>(xml, null);
 			// A failed or empty parse gives an empty collection instead of null.
 			return authors ?? new AuthorCollection();
 		}

@@ -378,10 +378,10 @@ namespace LANROTOR.Legacy
       }
     }
 
-    public static OldAuthorCollection PreLoad(string bytes)
+    public static OldAuthorCollection PreLoad(string xml)
     {
       // An unparsable string yields an empty collection that has no package.
-      OldAuthorCollection o = XmlObjectSerializer.ParseObject<OldAuthorCollection>(bytes, null);
+      OldAuthorCollection o = XmlObjectSerializer.ParseObject<OldAuthorCollection>(xml, null);
       if (o == null)
         return new OldAuthorCollection();
       return o;
