@@ -165,20 +165,20 @@ namespace LANROTOR.Controls {
 			}
 			// Puts OR only between terms, never before the first; empty or-boxes were already
 			// dropped.
-			bool wit = false;
+			bool afterFirstTerm = false;
 			for (int i = 0; i < ors.Count; i++) {
-				if (wit) {
+				if (afterFirstTerm) {
 					textSearchPreview.Inlines.Add(new Bold(new Run("OR ")));
 				}
-				wit = true;
+				afterFirstTerm = true;
 				s = ors[i];
 				// A term holding a space is quoted so it stays one phrase within the OR list.
-				bool wq = s.IndexOf(' ') >= 0;
-				if (wq) {
+				bool needsQuotes = s.IndexOf(' ') >= 0;
+				if (needsQuotes) {
 					textSearchPreview.Inlines.Add(new Bold(new Run("\"")));
 				}
 				textSearchPreview.Inlines.Add(s);
-				if (wq) {
+				if (needsQuotes) {
 					textSearchPreview.Inlines.Add(new Bold(new Run("\"")));
 				}
 				textSearchPreview.Inlines.Add(" ");
@@ -193,12 +193,12 @@ namespace LANROTOR.Controls {
 					ors.Add(s);
 				}
 			}
-			wit = false;
+			afterFirstTerm = false;
 			for (int i = 0; i < ors.Count; i++) {
-				if (wit) {
+				if (afterFirstTerm) {
 					textSearchPreview.Inlines.Add(new Bold(new Run("OR ")));
 				}
-				wit = true;
+				afterFirstTerm = true;
 				textSearchPreview.Inlines.Add(ors[i]);
 				textSearchPreview.Inlines.Add(" ");
 			}
@@ -221,20 +221,20 @@ namespace LANROTOR.Controls {
 				if (holidays.Length > 1) {
 					textSearchPreview.Inlines.Add("(");
 				}
-				bool wjt = false;
+				bool afterFirstHoliday = false;
 				for (int i = 0; i < holidays.Length; i++) {
 					s = holidays[i].Trim();
 					// A piece of only spaces survives RemoveEmptyEntries, so it is skipped here.
 					if (s.Length == 0) {
 						continue;
 					}
-					if (wjt) {
+					if (afterFirstHoliday) {
 						textSearchPreview.Inlines.Add(new Bold(new Run(" OR ")));
 					}
 					textSearchPreview.Inlines.Add(new Bold(new Run("\"")));
 					textSearchPreview.Inlines.Add(s);
 					textSearchPreview.Inlines.Add(new Bold(new Run("\"")));
-					wjt = true;
+					afterFirstHoliday = true;
 				}
 				if (holidays.Length > 1) {
 					textSearchPreview.Inlines.Add(new Run(")"));
