@@ -256,7 +256,7 @@ namespace RENVATRA.Controls
 		}
 
 
-		[Xma, Html(Tag = "td", Position = X.Before), Dependencies("HasChildren")]
+		[Xma, Html(Tag = "td", Position = HtmlPosition.Before), Dependencies("HasChildren")]
 		public virtual bool AllowsChildren
 		{
 			get
@@ -435,7 +435,7 @@ namespace RENVATRA.Controls
 			}
 		}
 
-		[Xma, Html(Tag = "p", Position = X.Before)]
+		[Xma, Html(Tag = "p", Position = HtmlPosition.Before)]
 		public virtual string Text
 		{
 			get

@@ -24,7 +24,7 @@ namespace RENVATRA.Data
 	/// <summary>
 	/// Where an HtmlAttribute's element goes relative to the object's children.
 	/// </summary>
-	public enum X
+	public enum HtmlPosition
 	{
 		Before,
 		After,
@@ -38,6 +38,6 @@ namespace RENVATRA.Data
 	public sealed class HtmlAttribute : Attribute
 	{
 		public string Tag { get; set; }
-		public X Position { get; set; }
+		public HtmlPosition Position { get; set; }
 	}
 }
