@@ -605,7 +605,7 @@ namespace LANROTOR.Presentations
         }
     }
 
-    public static class _X
+    public static class _IRangeExtensions
     {
         /// <summary>
         /// Draws a single range into a DrawingImage starting at y = 0.

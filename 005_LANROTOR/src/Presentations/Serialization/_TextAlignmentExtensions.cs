@@ -1,6 +1,6 @@
 using System.Windows;
 namespace LANROTOR.Presentations.Serialization {
-	static class _X {
+	static class _TextAlignmentExtensions {
 		/// <summary>
 		/// Returns a ready-to-embed attribute string including quotes, not just the alignment
 		/// value.

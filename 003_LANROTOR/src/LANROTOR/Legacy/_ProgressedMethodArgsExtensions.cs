@@ -2,7 +2,7 @@ using RENVATRA.Controls;
 
 namespace LANROTOR.Legacy
 {
-	public static class _X
+	public static class _ProgressedMethodArgsExtensions
 	{
 		public static void Log(this ProgressedMethodArgs e, string line)
 		{

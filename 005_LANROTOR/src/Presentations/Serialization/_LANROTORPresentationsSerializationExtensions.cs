@@ -7,7 +7,7 @@ namespace LANROTOR.Presentations.Serialization
     /// <summary>
     /// Chooses a cue type for a service element and writes flow documents out as RTF for slides.
     /// </summary>
-    internal static class _X2
+    internal static class _LANROTORPresentationsSerializationExtensions
     {
         public static CueType GetCueType(this Data.ServiceElement element)
         {
