@@ -23,7 +23,7 @@ namespace LANROTOR.Controls
 		#region Fields
 
 		readonly ServiceElement serviceElement;
-		ServiceElementSlideGroup sesc;
+		ServiceElementSlideGroup slideGroup;
 		Size thumbnailSize;
 
 		#endregion
@@ -34,10 +34,10 @@ namespace LANROTOR.Controls
 		{
 			this.serviceElement = serviceElement;
 
-			this.sesc = new ServiceElementSlideGroup(serviceElement);
-			this.sesc.SlidesChanged += sesc_SlidesChanged;
+			this.slideGroup = new ServiceElementSlideGroup(serviceElement);
+			this.slideGroup.SlidesChanged += slideGroup_SlidesChanged;
 			// Example: an aspect ratio of 4/3 gives thumbnails 80 wide and 60 high.
-			this.thumbnailSize = new Size(NaturalHeight * sesc.AspectRatio, NaturalHeight);
+			this.thumbnailSize = new Size(NaturalHeight * slideGroup.AspectRatio, NaturalHeight);
 		}
 
 		#endregion
@@ -52,7 +52,7 @@ namespace LANROTOR.Controls
 
 		public ServiceElementSlideGroup ServiceElementSlideGroup
 		{
-			get { return sesc; }
+			get { return slideGroup; }
 		}
 
 		#endregion
@@ -61,7 +61,7 @@ namespace LANROTOR.Controls
 
 		public int Count
 		{
-			get { return sesc.Count; }
+			get { return slideGroup.Count; }
 		}
 
 		public int InitialIndex
@@ -98,7 +98,7 @@ namespace LANROTOR.Controls
 			}
 			else
 			{
-				return sesc[index];
+				return slideGroup[index];
 			}
 		}
 
@@ -107,18 +107,18 @@ namespace LANROTOR.Controls
 		/// </summary>
 		public void Dispose()
 		{
-			this.sesc.SlidesChanged -= sesc_SlidesChanged;
+			this.slideGroup.SlidesChanged -= slideGroup_SlidesChanged;
 		}
 
 		#endregion
 
 		#region Event Handlers
 
-		private void sesc_SlidesChanged(object sender, EventArgs e)
+		private void slideGroup_SlidesChanged(object sender, EventArgs e)
 		{
 			// The aspect ratio can change along with the slides, so the size is worked out again
 			// before listeners are told.
-			this.thumbnailSize = new Size(NaturalHeight * sesc.AspectRatio, NaturalHeight);
+			this.thumbnailSize = new Size(NaturalHeight * slideGroup.AspectRatio, NaturalHeight);
 
 			if (this.SlidesChanged != null)
 			{
