@@ -38,10 +38,10 @@ namespace RENVATRA.Dialogs {
 		#region CoerceCallback
 		private static object CoerceTitleCallback(DependencyObject o, object baseValue) {
 			string title = baseValue as string;
-			string titleWithAppapp = AppUtilities.AppTitle;
+			string appTitle = AppUtilities.AppTitle;
 			if (title != null && title.Length > 0)
-				return titleWithAppapp + " - " + title;
-			return titleWithAppapp;
+				return appTitle + " - " + title;
+			return appTitle;
 		}
 		#endregion
 		#endregion

@@ -66,10 +66,10 @@ namespace RENVATRA.Dialogs {
 		/// </summary>
 		private static object CoerceTitleCallback(DependencyObject o, object baseValue) {
 			string title = baseValue as string;
-			string titleWithAppapp = AppUtilities.AppTitle;
+			string appTitle = AppUtilities.AppTitle;
 			if( title != null && title.Length > 0 )
-				return title + " - " + titleWithAppapp;
-			return titleWithAppapp;
+				return title + " - " + appTitle;
+			return appTitle;
 		}
 
 		protected override void OnActivated(EventArgs e) {
