@@ -13,7 +13,7 @@ namespace LANROTOR.Dialogs
         /// <summary>
         /// The element argument is accepted but not used; the dialog shows an empty grid.
         /// </summary>
-        public LinkNamedContentDialog(ServiceElement gapingHole) {
+        public LinkNamedContentDialog(ServiceElement element) {
             InitializeComponent();
         }
     }
