@@ -288,20 +288,20 @@ namespace RENVATRA.Dialogs
 					FilterEntry fe = filter[ofn.nFilterIndex - 1];
 					{
 						string fileExtention;
-						bool extantionValid = false;
+						bool extensionValid = false;
 						for (int i = 0; i < fe.Extentions.Length; ++i)
 						{
 							fileExtention = fe.Extentions[i];
 							if (extention.Equals("." + fileExtention, StringComparison.OrdinalIgnoreCase))
 							{
-								extantionValid = true;
+								extensionValid = true;
 								break;
 							}
 
 						}
 						// This break leaves the do-while, so a name whose extension matched
 						// returns true without the replace prompt.
-						if (extantionValid) break;
+						if (extensionValid) break;
 					}
 
 					fileName = fileName + "." + fe.Extentions[0]; // try to take the first extension of the list
