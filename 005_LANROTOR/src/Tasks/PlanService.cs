@@ -20,7 +20,7 @@ namespace LANROTOR.Tasks
 			// Subscribes to the service open at construction; later services are rewired in
 			// Instance_OpenServiceChanged.
 			if (App.Instance.OpenService != null)
-				App.Instance.OpenService.LiturgyChanged += new EventHandler(this.Openervice_LiturgyChanged);
+				App.Instance.OpenService.LiturgyChanged += new EventHandler(this.OpenService_LiturgyChanged);
 			App.Instance.OpenServiceChanged += new ServiceChangedEventHandler(this.Instance_OpenServiceChanged);
 		}
 
@@ -46,13 +46,13 @@ namespace LANROTOR.Tasks
 		{
 			// Unhooks the old service so a replaced service no longer refreshes this task.
 			if (e.OldService != null)
-				e.OldService.LiturgyChanged -= new EventHandler(this.Openervice_LiturgyChanged);
+				e.OldService.LiturgyChanged -= new EventHandler(this.OpenService_LiturgyChanged);
 			if (e.NewService != null)
-				e.NewService.LiturgyChanged += new EventHandler(this.Openervice_LiturgyChanged);
+				e.NewService.LiturgyChanged += new EventHandler(this.OpenService_LiturgyChanged);
 			this.OnOpenServiceChanged(e);
 		}
 
-		private void Openervice_LiturgyChanged(object sender, EventArgs e)
+		private void OpenService_LiturgyChanged(object sender, EventArgs e)
 		{
 			this.OnOpenServiceLiturgyChanged();
 		}
