@@ -256,7 +256,7 @@ namespace LANROTOR.Tasks
             if (IsLoaded == false)
                 return;
 
-            Visibility uorTimesVisible = Visibility.Collapsed;
+            Visibility minUsesVisible = Visibility.Collapsed;
             Visibility graphVisible = Visibility.Visible;
 
             // The maximum is reset on each change, so leaving "never used" does not keep its limit
@@ -278,7 +278,7 @@ namespace LANROTOR.Tasks
                         // Option 2 takes its minimum from the up-down control, which is shown only
                         // for this option.
                         minimumUses = (int)this.upDownMinUses.Value;
-                        uorTimesVisible = Visibility.Visible;
+                        minUsesVisible = Visibility.Visible;
                         break;
                     }
 
@@ -291,8 +291,8 @@ namespace LANROTOR.Tasks
                     }
             }
 
-            this.upDownMinUses.Visibility = uorTimesVisible;
-            this.textTimes.Visibility = uorTimesVisible;
+            this.upDownMinUses.Visibility = minUsesVisible;
+            this.textTimes.Visibility = minUsesVisible;
             this.graph2.Visibility = graphVisible;
 
             RegeneratePopularityStats();
