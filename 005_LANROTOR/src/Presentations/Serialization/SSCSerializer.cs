@@ -473,8 +473,8 @@ namespace LANROTOR.Presentations.Serialization
 				alignment = 2;
 			return new XmlTag("TextData", new XmlTag[]
 			{
-				new cf().ToTag(),
-				new pf().ToTag(),
+				new CharacterFormat().ToTag(),
+				new ParagraphFormat().ToTag(),
 				new XmlTag("GridLines", "1"),
 				new XmlTag("TopIndent", top.ToString()),
 				new XmlTag("BottomIndent", bottom.ToString()),
@@ -649,7 +649,7 @@ namespace LANROTOR.Presentations.Serialization
 		/// Character format defaults written into TextData. The values are emitted exactly as they
 		/// are set here.
 		/// </summary>
-		private class cf
+		private class CharacterFormat
 		{
 			public int Mask = -536870897;
 			public string Face = "Georgia";
@@ -685,7 +685,7 @@ namespace LANROTOR.Presentations.Serialization
 		/// <summary>
 		/// Paragraph format defaults written into TextData. Only Alignment differs from zero.
 		/// </summary>
-		private class pf
+		private class ParagraphFormat
 		{
 			public int StartIndent;
 			public int RightIndent;
