@@ -6,7 +6,7 @@ using RENVATRA.Controls;
 using LANROTOR.Controls;
 using LANROTOR.Data;
 using LANROTOR.UnlockWebServices;
-using WPHApp = System.Windows.Application;
+using WApplication = System.Windows.Application;
 using DataView = System.Windows.Controls.DataGrid;
 using Extensions = System.Windows._SystemWindowsExtensions;
 using WMessageBox = System.Windows.MessageBox;
@@ -693,7 +693,7 @@ namespace LANROTOR
 
         private void miExit_Click(object sender, RoutedEventArgs e)
         {
-            WPHApp.Current.Shutdown();
+            WApplication.Current.Shutdown();
         }
 
         #endregion
