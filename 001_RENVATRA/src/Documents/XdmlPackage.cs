@@ -567,11 +567,11 @@ namespace RENVATRA.Documents
       doc.RenderCustomListItemWithIndentationStyle();
       string rtfDoc = doc.SerializeFlowDocument(new RENVATRA.Documents.Serialization.RtfSerializer(new MemoryStream()), stylesheet, paperSettings, documentInfo);
       dataObject.SetData(DataFormats.Rtf, rtfDoc, true);
-      string xamlDoc = new TextRange(doc.ContentStart, doc.ContentEnd).Text;
-      dataObject.SetData(DataFormats.UnicodeText, xamlDoc, true);
+      string unicodeText = new TextRange(doc.ContentStart, doc.ContentEnd).Text;
+      dataObject.SetData(DataFormats.UnicodeText, unicodeText, true);
 
       // The plain-text clipboard entry is derived from the Unicode text entry.
-      string plainTextDoc = StringUtilities.ProcessString(xamlDoc, true, false, false);
+      string plainTextDoc = StringUtilities.ProcessString(unicodeText, true, false, false);
       dataObject.SetData(DataFormats.Text, plainTextDoc, true);
 
       Clipboard.SetDataObject(dataObject);
