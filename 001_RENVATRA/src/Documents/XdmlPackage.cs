@@ -263,15 +263,15 @@ namespace RENVATRA.Documents
       {
         ppDocument = package.GetPart(DocumentUri);
 
-        string keyholeXaml;
-        using (StreamReader keyholeReader = new StreamReader(ppDocument.GetStream()))
+        string existingXaml;
+        using (StreamReader reader = new StreamReader(ppDocument.GetStream()))
         {
-          keyholeXaml = keyholeReader.ReadToEnd();
+          existingXaml = reader.ReadToEnd();
         }
 
         // The editable writer is seeded with the existing XAML, so appended content goes after
         // what the document already holds.
-        document = new XamlWriter(keyholeXaml);
+        document = new XamlWriter(existingXaml);
         // A value of -1 means the counter has not been set yet. For an existing document it starts
         // at the first unused number from 1; for a newly created document it starts at 1. A value
         // set by an earlier editing session is kept.
