@@ -342,12 +342,12 @@ EXEC(@SQL)"
         {
             // Fields, indices and primary key are read by three separate queries, so the schema is
             // not a single atomic snapshot.
-            TableSchema txd = new TableSchema();
-            txd.Name = tableName;
-            txd.Fields.Add(connection.GetColumns(tableName));
-            txd.Indices.Add(connection.GetIndices(tableName));
-            txd.PrimaryKey.Add(connection.GetPrimaryKeyColumns(tableName));
-            return txd;
+            TableSchema schema = new TableSchema();
+            schema.Name = tableName;
+            schema.Fields.Add(connection.GetColumns(tableName));
+            schema.Indices.Add(connection.GetIndices(tableName));
+            schema.PrimaryKey.Add(connection.GetPrimaryKeyColumns(tableName));
+            return schema;
         }
 
         public static void AddColumn(this IDbConnection connection, string tableName, DataColumn columnSchema)
