@@ -330,14 +330,14 @@ namespace LANROTOR.Data.Search
 			// Remove hits that are not part of the phrase
 			List<String> keysToRemove = new List<string>();
 			List<iHit> hitsByWord;
-			foreach (var wix in hits)
+			foreach (var wordHits in hits)
 			{
-				hitsByWord = wix.Value;
+				hitsByWord = wordHits.Value;
 				// Cull runs the predicate on each hit, keeping only those in a confirmed phrase.
 				hitsByWord.Cull( (hit) => { return confirmedHits.Contains(hit); } );
 				if (hitsByWord.Count == 0)
 				{
-					keysToRemove.Add(wix.Key);
+					keysToRemove.Add(wordHits.Key);
 				}
 			}
 
