@@ -818,7 +818,7 @@ namespace RENVATRA.Documents.Serialization {
         string rId = docPart.GetIdOfPart(part);
 
         // Extents are in EMUs at 9525 per 96-dpi pixel; a 100 px wide image gives 952500.
-        string svml = @"<w:drawing>
+        string drawingXml = @"<w:drawing>
    <wp:inline distT=""0"" distB=""0"" distL=""0"" distR=""0"">
     <wp:extent cx=""" + (long)(image.Width * 9525) + @""" cy=""" + (long)(image.Height * 9525) + @""" /> 
     <wp:effectExtent l=""0"" t=""0"" r=""0"" b=""0"" /> 
@@ -851,7 +851,7 @@ namespace RENVATRA.Documents.Serialization {
    </a:graphic>
   </wp:inline>
  </w:drawing>";
-        writer.Write(svml);
+        writer.Write(drawingXml);
       }
       catch (Exception ex) {
         AppUtilities.AppLog.Write("DocxSerializer.WriteImage: " + ex.Message);
