@@ -35,7 +35,7 @@ namespace RENVATRA.Documents
 				// Either ':' or '=' separates name from value, and the first of them wins, so
 				// "a=b:c" gives name "a" and value "b:c". A segment that starts with a separator
 				// has pos 0 and is kept whole as a name.
-				pos = obj.IndexOfAny(new char[] {(char)':', (char)'='});
+				pos = obj.IndexOfAny(new char[] {':', '='});
 				if(pos > 0)
 				{
 					item.Name = obj.Substring(0, pos).Replace("'", "").Trim();
