@@ -130,7 +130,7 @@ namespace RENVATRA.Documents
 					result = (int)Math.Round(inchValue * 1440);
 					break;
 				case "em":
-					result = (int)0;
+					result = 0;
 					break;
 				default:
 					result = 0;
