@@ -187,10 +187,10 @@ namespace RENVATRA.Xml
 				case "&ndash;":
 					return '–';
 				case "&nbsp;":
-					return (char)32;
+					return ' ';
 				default:
 					AppLog.WriteLine( "XmlParser.EscapeCodeToUnicode: " + code + " not found." );
-					return (char)32;
+					return ' ';
 			}
 		}
 
