@@ -33,7 +33,7 @@ namespace RENVATRA.Documents.Serialization
 		/// </summary>
 		int pageWidth
 		{
-			get { return ( int )( this.PaperSettings.ContentWidth * 1440 ); }
+			get { return ( int )( this.PaperSettings.ContentWidth * Units.TwipsPerInch ); }
 		}
 		#endregion
 
@@ -333,10 +333,10 @@ namespace RENVATRA.Documents.Serialization
 					// Margins are in device-independent pixels, 96 to the inch, and add to the
 					// style's indent. For example, a left margin of 48 adds 0.5 inch, which is 720
 					// twips.
-					currentLeftIndent += thickness.Left / 96; // convert from device-independent pixel to inches
-					currentRightIndent += thickness.Right / 96; // convert from device-independent pixel to inches
-					writer.Write( "\\li" ); writer.Write( ( int )( currentLeftIndent * 1440 ) ); // convert from inches to twips
-					writer.Write( "\\ri" ); writer.Write( ( int )( currentRightIndent * 1440 ) ); // convert from inches to twips
+					currentLeftIndent += thickness.Left / Units.WpfPointsPerInch; // convert from device-independent pixel to inches
+					currentRightIndent += thickness.Right / Units.WpfPointsPerInch; // convert from device-independent pixel to inches
+					writer.Write( "\\li" ); writer.Write( ( int )( currentLeftIndent * Units.TwipsPerInch ) ); // convert from inches to twips
+					writer.Write( "\\ri" ); writer.Write( ( int )( currentRightIndent * Units.TwipsPerInch ) ); // convert from inches to twips
 					// One pixel times 15 gives twips, because 1440 / 96 = 15. For example, a 10 px
 					// top margin writes \sb150.
 					int topSpace = ( int )( thickness.Top * 15 );
@@ -346,8 +346,8 @@ namespace RENVATRA.Documents.Serialization
 					return true;
 				case "TextIndent":
 					// A cast to double. A TextIndent value that is not a double throws here.
-					currentFirstLineIndent += ( double )value / 96; // convert from device-independent pixel to inches
-					writer.Write( "\\fi" ); writer.Write( ( int )( currentFirstLineIndent * 1440 ) ); // convert from inches to twips
+					currentFirstLineIndent += ( double )value / Units.WpfPointsPerInch; // convert from device-independent pixel to inches
+					writer.Write( "\\fi" ); writer.Write( ( int )( currentFirstLineIndent * Units.TwipsPerInch ) ); // convert from inches to twips
 					return true;
 			}
 			return false;
@@ -388,18 +388,18 @@ namespace RENVATRA.Documents.Serialization
 						Thickness thickness = ( Thickness )value;
 						// Takes away exactly what ApplyObjectProperty added, so the running
 						// indents go back to their values from before this object.
-						currentLeftIndent -= thickness.Left / 96; // convert from device-independent pixel to inches
-						currentRightIndent -= thickness.Right / 96; // convert from device-independent pixel to inches
-						writer.Write( "\\li" ); writer.Write( ( int )( currentLeftIndent * 1440 ) ); // convert from inches to twips
-						writer.Write( "\\ri" ); writer.Write( ( int )( currentRightIndent * 1440 ) ); // convert from inches to twips
+						currentLeftIndent -= thickness.Left / Units.WpfPointsPerInch; // convert from device-independent pixel to inches
+						currentRightIndent -= thickness.Right / Units.WpfPointsPerInch; // convert from device-independent pixel to inches
+						writer.Write( "\\li" ); writer.Write( ( int )( currentLeftIndent * Units.TwipsPerInch ) ); // convert from inches to twips
+						writer.Write( "\\ri" ); writer.Write( ( int )( currentRightIndent * Units.TwipsPerInch ) ); // convert from inches to twips
 						return true;
 					}
 					return null;
 				case "TextIndent":
 					if ( DataUtilities.AreValuesEqual( value, inheritedValue, EqualityFlags.Default ) )
 						return null;
-					currentFirstLineIndent -= ( double )value / 96; // convert from device-independent pixel to inches
-					writer.Write( "\\fi" ); writer.Write( ( int )( currentFirstLineIndent * 1440 ) ); // convert from inches to twips
+					currentFirstLineIndent -= ( double )value / Units.WpfPointsPerInch; // convert from device-independent pixel to inches
+					writer.Write( "\\fi" ); writer.Write( ( int )( currentFirstLineIndent * Units.TwipsPerInch ) ); // convert from inches to twips
 					return true;
 			}
 			// Any other property is reverted by applying its inherited value again.
@@ -529,20 +529,20 @@ namespace RENVATRA.Documents.Serialization
 		#region WritePaperWidthAndMargins
 		void WritePaperWidthAndMargins( PaperSettings paperSettings )
 		{
-			int paperWidth = ( int )( paperSettings.Size.Width * 1440 );
+			int paperWidth = ( int )( paperSettings.Size.Width * Units.TwipsPerInch );
 			// A folded sheet is printed as two pages side by side, so each page is half the paper
 			// width. For example, 11 inches becomes 7920 twips.
 			if ( paperSettings.IsFolded ) paperWidth /= 2;
 
-			int leftMargin = ( int )( paperSettings.Margins.Left * 1440 );
-			int rightMargin = ( int )( paperSettings.Margins.Right * 1440 );
+			int leftMargin = ( int )( paperSettings.Margins.Left * Units.TwipsPerInch );
+			int rightMargin = ( int )( paperSettings.Margins.Right * Units.TwipsPerInch );
 
 			writer.Write( "\\paperw" ); writer.Write( paperWidth );
-			writer.Write( "\\paperh" ); writer.Write( ( int )( paperSettings.Size.Height * 1440 ) );
+			writer.Write( "\\paperh" ); writer.Write( ( int )( paperSettings.Size.Height * Units.TwipsPerInch ) );
 			writer.Write( "\\margl" ); writer.Write( leftMargin );
 			writer.Write( "\\margr" ); writer.Write( rightMargin );
-			writer.Write( "\\margt" ); writer.Write( ( int )( paperSettings.Margins.Top * 1440 ) );
-			writer.Write( "\\margb" ); writer.Write( ( int )( paperSettings.Margins.Bottom * 1440 ) );
+			writer.Write( "\\margt" ); writer.Write( ( int )( paperSettings.Margins.Top * Units.TwipsPerInch ) );
+			writer.Write( "\\margb" ); writer.Write( ( int )( paperSettings.Margins.Bottom * Units.TwipsPerInch ) );
 
 			if ( paperSettings.IsFolded )
 			{
@@ -614,25 +614,25 @@ namespace RENVATRA.Documents.Serialization
 				if ( style.FirstLineIndent != 0 )
 				{
 					writer.Write( "\\fi" );
-					writer.Write( ( int )( style.FirstLineIndent * 1440 ) ); // convert from inches to twips
+					writer.Write( ( int )( style.FirstLineIndent * Units.TwipsPerInch ) ); // convert from inches to twips
 				}
 				if ( style.LeftIndent != 0 )
 				{
 					// For right-aligned styles, LeftIndent is written as a right indent.
 					if ( style.TextAlignment == TextAlignment.Right ) writer.Write( "\\ri" );
 					else writer.Write( "\\li" );
-					writer.Write( ( int )( style.LeftIndent * 1440 ) ); // convert from inches to twips
+					writer.Write( ( int )( style.LeftIndent * Units.TwipsPerInch ) ); // convert from inches to twips
 				}
 				if ( style.SpaceBeforeParagraph != 0 )
 				{
 					writer.Write( "\\sb" );
 					// Points times 20 gives twips. For example, 6 pt gives \sa120.
-					writer.Write( style.SpaceBeforeParagraph * 20 ); // convert from points to twips
+					writer.Write( style.SpaceBeforeParagraph * Units.TwipsPerPoint ); // convert from points to twips
 				}
 				if ( style.SpaceAfterParagraph != 0 )
 				{
 					writer.Write( "\\sa" );
-					writer.Write( style.SpaceAfterParagraph * 20 ); // convert from points to twips
+					writer.Write( style.SpaceAfterParagraph * Units.TwipsPerPoint ); // convert from points to twips
 				}
 				if ( style.LineSpacing != 1 )
 				{
@@ -851,7 +851,7 @@ namespace RENVATRA.Documents.Serialization
 		void WriteTable( Thickness borderThickness )
 		{
 			int marginLeft = 0;
-			if ( selectedStyle != null ) marginLeft += ( int )( selectedStyle.LeftIndent * 1440 );
+			if ( selectedStyle != null ) marginLeft += ( int )( selectedStyle.LeftIndent * Units.TwipsPerInch );
 			// The table is always two columns: a fixed 300-twip first column, and a second column
 			// running to the content width.
 			int firstColumnWidth = 300;
