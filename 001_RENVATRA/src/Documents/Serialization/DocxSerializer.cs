@@ -435,9 +435,9 @@ namespace RENVATRA.Documents.Serialization {
 
       var element = new StringBuilder();
       element.Append("<w:pgSz w:w=\"");
-      element.Append((int)(size.Width * 1440));
+      element.Append((int)(size.Width * Units.TwipsPerInch));
       element.Append("\" w:h=\"");
-      element.Append((int)(size.Height * 1440));
+      element.Append((int)(size.Height * Units.TwipsPerInch));
 
       if (orient == Orientation.Horizontal) {
         element.Append("\" w:orient=\"landscape");
@@ -456,13 +456,13 @@ namespace RENVATRA.Documents.Serialization {
       var element = new StringBuilder();
 
       element.Append("<w:pgMar w:left=\"");
-      element.Append((int)(m.Left * 1440));
+      element.Append((int)(m.Left * Units.TwipsPerInch));
       element.Append("\" w:top=\"");
-      element.Append((int)(m.Top * 1440));
+      element.Append((int)(m.Top * Units.TwipsPerInch));
       element.Append("\" w:right=\"");
-      element.Append((int)(m.Right * 1440));
+      element.Append((int)(m.Right * Units.TwipsPerInch));
       element.Append("\" w:bottom=\"");
-      element.Append((int)(m.Bottom * 1440));
+      element.Append((int)(m.Bottom * Units.TwipsPerInch));
       element.Append("\"/>");
 
       return element.ToString();
@@ -481,13 +481,13 @@ namespace RENVATRA.Documents.Serialization {
 
       if (!left.Equals(double.NaN)) {
         element.Append(" w:left=\"");
-        element.Append((int)(left * 1440));
+        element.Append((int)(left * Units.TwipsPerInch));
         element.Append("\"");
       }
 
       if (!right.Equals(double.NaN)) {
         element.Append(" w:right=\"");
-        element.Append((int)(right * 1440));
+        element.Append((int)(right * Units.TwipsPerInch));
         element.Append("\"");
       }
 
@@ -495,12 +495,12 @@ namespace RENVATRA.Documents.Serialization {
         // A negative first-line indent becomes a positive w:hanging value; -0.25 in gives 360.
         if (firstLine >= 0) {
           element.Append(" w:firstLine=\"");
-          element.Append((int)(firstLine * 1440));
+          element.Append((int)(firstLine * Units.TwipsPerInch));
           element.Append("\"");
         }
         else if (firstLine < 0) {
           element.Append(" w:hanging=\"");
-          element.Append((int)(firstLine * 1440 * -1));
+          element.Append((int)(firstLine * Units.TwipsPerInch * -1));
           element.Append("\"");
         }
       }
@@ -522,13 +522,13 @@ namespace RENVATRA.Documents.Serialization {
 
       if (!after.Equals(double.NaN)) {
         element.Append(" w:after=\"");
-        element.Append((int)(after * 20));
+        element.Append((int)(after * Units.TwipsPerPoint));
         element.Append("\"");
       }
 
       if (!before.Equals(double.NaN)) {
         element.Append(" w:before=\"");
-        element.Append((int)(before * 20));
+        element.Append((int)(before * Units.TwipsPerPoint));
         element.Append("\"");
       }
 
@@ -673,13 +673,13 @@ namespace RENVATRA.Documents.Serialization {
         switch (property.Property.Name) {
           case "Margin":
             var margin = (Thickness)property.Value;
-            left += margin.Left / 96;
-            right += margin.Right / 96;
+            left += margin.Left / Units.WpfPointsPerInch;
+            right += margin.Right / Units.WpfPointsPerInch;
             before += margin.Top / 1.3333;
             after += margin.Bottom / 1.3333;
             break;
           case "TextIndent":
-            first += (double)property.Value / 96;
+            first += (double)property.Value / Units.WpfPointsPerInch;
             break;
           case "LineHeight":
           case "FontSize":
@@ -700,7 +700,7 @@ namespace RENVATRA.Documents.Serialization {
       if (currentParagraphStyle.Equals("Caption")) {
         writer.Write("<w:tabs>");
         writer.Write("<w:tab w:val=\"right\" w:pos=\"");
-        writer.Write((int)(PaperSettings.ContentWidth * 1440));
+        writer.Write((int)(PaperSettings.ContentWidth * Units.TwipsPerInch));
         writer.Write("\" />");
         writer.Write("</w:tabs>");
       }
@@ -731,7 +731,7 @@ namespace RENVATRA.Documents.Serialization {
       // The table is indented like the current paragraph style; the cells' zero left and right
       // margins keep cell text aligned with that indent.
       var left = Stylesheet[currentParagraphStyle].LeftIndent;
-      var indent = (int)(left * 1440);
+      var indent = (int)(left * Units.TwipsPerInch);
       writer.Write(@"<w:tblPr>
 <w:tblW w:w=""0"" w:type=""auto"" />
 <w:tblInd w:w=""" + indent + @""" w:type=""dxa"" /> 
@@ -771,7 +771,7 @@ namespace RENVATRA.Documents.Serialization {
       writer.Write("<w:tblGrid>");
       foreach (TableColumn column in table.Columns) {
         writer.Write("<w:gridCol w:w=\"");
-        writer.Write((int)((column.Width.Value / 96) * 1440));
+        writer.Write((int)((column.Width.Value / Units.WpfPointsPerInch) * Units.TwipsPerInch));
         writer.Write("\"/>");
       }
       writer.Write("</w:tblGrid>");
@@ -820,7 +820,7 @@ namespace RENVATRA.Documents.Serialization {
         // Extents are in EMUs at 9525 per 96-dpi pixel; a 100 px wide image gives 952500.
         string drawingXml = @"<w:drawing>
    <wp:inline distT=""0"" distB=""0"" distL=""0"" distR=""0"">
-    <wp:extent cx=""" + (long)(image.Width * 9525) + @""" cy=""" + (long)(image.Height * 9525) + @""" /> 
+    <wp:extent cx=""" + (long)(image.Width * Units.EmusPerPixel) + @""" cy=""" + (long)(image.Height * Units.EmusPerPixel) + @""" /> 
     <wp:effectExtent l=""0"" t=""0"" r=""0"" b=""0"" /> 
     <wp:docPr id=""" + imageNumber.ToString() + @""" name=""tetes05.gif"" /> 
     <wp:cNvGraphicFramePr>
@@ -842,7 +842,7 @@ namespace RENVATRA.Documents.Serialization {
       <p:spPr>
        <a:xfrm>
         <a:off x=""0"" y=""0"" /> 
-        <a:ext cx=""" + (long)(image.Width * 9525) + @""" cy=""" + (long)(image.Height * 9525) + @""" /> 
+        <a:ext cx=""" + (long)(image.Width * Units.EmusPerPixel) + @""" cy=""" + (long)(image.Height * Units.EmusPerPixel) + @""" /> 
        </a:xfrm>
        <a:prstGeom prst=""rect"" />
       </p:spPr>
