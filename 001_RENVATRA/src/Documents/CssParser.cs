@@ -105,29 +105,29 @@ namespace RENVATRA.Documents
 			{
 				case "cm":
 					inchValue = value / 2.54;
-					result = (int)Math.Round(inchValue * 1440);
+					result = (int)Math.Round(inchValue * Units.TwipsPerInch);
 					break;
 				case "mm":
 					inchValue = value / 25.4;
-					result = (int)Math.Round(inchValue * 1440);
+					result = (int)Math.Round(inchValue * Units.TwipsPerInch);
 					break;
 				case "in":
-					result = (int)Math.Round(value * 1440);
+					result = (int)Math.Round(value * Units.TwipsPerInch);
 					break;
 				case "pt":
 					// pt truncates instead of rounding: "0.99pt" → 19.
-					result = (int)(value * 20);
+					result = (int)(value * Units.TwipsPerPoint);
 					break;
 				case "pc":
 					inchValue = value / 6;
-					result = (int)Math.Round(inchValue * 1440);
+					result = (int)Math.Round(inchValue * Units.TwipsPerInch);
 					break;
 				case "%":
 					result = (int)Math.Round(pageWidth * (value / 100.0));
 					break;
 				case "px":
 					inchValue = value / 96.0;
-					result = (int)Math.Round(inchValue * 1440);
+					result = (int)Math.Round(inchValue * Units.TwipsPerInch);
 					break;
 				case "em":
 					result = 0;
