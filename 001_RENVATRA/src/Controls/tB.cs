@@ -5,14 +5,6 @@ using System.Drawing;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using RENVATRA.Documents;
-using Binding = System.Windows.Data.Binding;
-using Padding = System.Windows.Thickness;
-using Size = System.Windows.Size;
-using Graphics = System.Drawing.Graphics;
-using SystemBrushes = System.Drawing.SystemBrushes;
-using MessageBoxIcon = System.Windows.MessageBoxImage;
-using Brush = System.Windows.Media.Brush;
-using Pen = System.Windows.Media.Pen;
 
 namespace RENVATRA.Controls
 {
