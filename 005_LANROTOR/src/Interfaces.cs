@@ -20,5 +20,5 @@ namespace LANROTOR
 	/// </summary>
 	public delegate void ExportDelegate(IContent content);
 
-	// IActionViewer is declared once, in lanrotor.system (riiNHIPx.ActionViewer.cs).
+	// IActionViewer is declared once, in lanrotor.system (IActionViewer.cs).
 }
