@@ -2,7 +2,7 @@ using System;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // lanrotor (005), the Tools menu: the music licences the Preferences' licence sheet saves come
+    // lanrotor, the Tools menu: the music licences the Preferences' licence sheet saves come
     // back as saved.
     public class LanrotorMenusTests {
         [Fact]

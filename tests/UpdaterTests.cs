@@ -11,7 +11,7 @@ using RENVATRA.UpdateWebServices;
 using Xunit;
 
 namespace LANROTOR.Tests {
-    // The updater (004): the installed version it reads for an application its ini file names,
+    // The updater (RENVATRA.Update): the installed version it reads for an application its ini file names,
     // and its check and download against the update server stand-in (stubs/update-server).
     public class UpdaterTests {
         [Fact]

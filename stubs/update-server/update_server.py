@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the update web service (UpdateServices2) that the updater (004) asks for updates.
+"""Stand-in for the update web service (UpdateServices2) that the updater (RENVATRA.Update) asks for updates.
 
 It is not the real update server, which these machines lack. It answers the SOAP call
 TryRequestingUpdates2 from the list in updates.json and serves the listed files from files/.
@@ -9,7 +9,7 @@ the request's path (0 internal, 1 beta, 2 release); a data migration when its st
 database's state.
 
 Run:   python3 update_server.py [port]          (default 8731, this machine only)
-Point the updater at it in cphupdate.exe.config (004_RENVATRAUpdate/App.config):
+Point the updater at it in cphupdate.exe.config (RENVATRA.Update/App.config):
     http://localhost:8731/services/2.0/update.asmx   (the update service)
     http://localhost:8731/                           (the internet connection test)
 """
