@@ -31,6 +31,11 @@ namespace LANROTOR.Tests {
 
             Assert.Equal(12, read.PageNumber);
             Assert.Equal(new[] { "Advent" }, read.RelatedTopics);
+
+            // A stanza left out of the default selection stays out when it is read back.
+            var stanza = LANROTOR.Data.Stanza.CreateNew();
+            stanza.IsSelectedDefault = false;
+            Assert.False(RENVATRA.Data.XmlObjectSerializer.ParseObject<LANROTOR.Data.Stanza>(RENVATRA.Data.XmlObjectSerializer.WriteObject(stanza)).IsSelectedDefault);
         }
 
         [Fact]
