@@ -702,7 +702,7 @@ namespace RENVATRA
             if (src.Length == 0 || !File.Exists(src)) return "";
 
             BitmapSource bitmap = ImageSerializationUtilities.LoadBitmap(src);
-            bitmap = ImageTransformationUtilities.MakeTransparentBitmap2(bitmap);
+            bitmap = ImageTransformationUtilities.MakeTransparentBitmap(bitmap);
 
             // determine image dimensions
             string textWidth, textHeight;

@@ -95,7 +95,7 @@ namespace RENVATRA.Imaging
 		/// <param name="foregroundColor">The foreground color.</param>
 		/// <param name="backgroundColor">The background color.</param>
 		/// <returns>A BitmapSource with the image data and the current image properties.</returns>
-		public static BitmapSource MakeOpaqueBitmap2(BitmapSource sourceBitmap, Color foregroundColor, Color backgroundColor)
+		public static BitmapSource MakeOpaqueBitmap(BitmapSource sourceBitmap, Color foregroundColor, Color backgroundColor)
 		{
 			// Convert to supported pixel format if necessary
 			if (sourceBitmap.Format != PixelFormats.Bgra32)
@@ -165,7 +165,7 @@ namespace RENVATRA.Imaging
 		/// <summary>Makes the bitmap transparent by setting image pixels to black.</summary>
 		/// <param name="sourceImage">The source bitmap.</param>
 		/// <returns>A BitmapSource with the image data and the current image properties.</returns>
-		public static BitmapSource MakeTransparentBitmap2(BitmapSource sourceImage)
+		public static BitmapSource MakeTransparentBitmap(BitmapSource sourceImage)
 		{
 			// Index 0 maps to black and index 1 to transparent, so the background of a monochrome
 			// image becomes see-through.

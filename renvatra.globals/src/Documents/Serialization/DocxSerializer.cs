@@ -809,7 +809,7 @@ namespace RENVATRA.Documents.Serialization {
       try {
         part = docPart.AddImagePart(ImagePartType.Png);
         ms = new MemoryStream();
-        bitmap = ImageTransformationUtilities.MakeOpaqueBitmap2(bitmap, Stylesheet[PrintStyleNames.Body].Color, Colors.White);
+        bitmap = ImageTransformationUtilities.MakeOpaqueBitmap(bitmap, Stylesheet[PrintStyleNames.Body].Color, Colors.White);
         ImageSerializationUtilities.SavePng(bitmap, ms);
 
         stream = part.GetStream(FileMode.Create);

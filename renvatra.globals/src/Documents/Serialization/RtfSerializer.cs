@@ -695,7 +695,7 @@ namespace RENVATRA.Documents.Serialization
 			BitmapSource source = ( BitmapSource )image.Source;
 			// The image is flattened onto an opaque bitmap using the Body style colour and white.
 			// A missing Body style throws before the try block below.
-			source = ImageTransformationUtilities.MakeOpaqueBitmap2( source,
+			source = ImageTransformationUtilities.MakeOpaqueBitmap( source,
 				this.Stylesheet[ PrintStyleNames.Body ].Color,
 				Colors.White );
 
