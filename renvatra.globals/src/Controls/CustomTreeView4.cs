@@ -117,7 +117,7 @@ namespace RENVATRA.Controls {
       timerClick.Elapsed += timerClick_Elapsed;
       timerGrab = new System.Timers.Timer(100);
       timerGrab.Elapsed += timerGrab_Elapsed;
-      GiveFeedback += CustomTreeView3_GiveFeedback;
+      GiveFeedback += CustomTreeView4_GiveFeedback;
 
       textLabel = new TextBox();
       textLabel.LostFocus += textLabel_LostFocus;
@@ -1129,7 +1129,7 @@ namespace RENVATRA.Controls {
       DragHelper.FinishDrag();
     }
 
-    void CustomTreeView3_GiveFeedback(object sender, GiveFeedbackEventArgs e) {
+    void CustomTreeView4_GiveFeedback(object sender, GiveFeedbackEventArgs e) {
       DragHelper.OffsetDrag();
     }
 
