@@ -146,7 +146,7 @@ namespace RENVATRA.Controls
             // are placed directly.
             if (lastGoodIndex == SlideIndex.Empty)
             {
-                SlapUpNewIndex(value);
+                PlaceNewIndex(value);
                 return;
             }
 
@@ -457,7 +457,7 @@ namespace RENVATRA.Controls
             OnCurrentIndexChanged(EventArgs.Empty);
         }
 
-        private void SlapUpNewIndex(SlideIndex newIndex)
+        private void PlaceNewIndex(SlideIndex newIndex)
         {
             List<SlideIndex> indices;
             indices = GetIndicesInTranslation(newIndex, newIndex);
