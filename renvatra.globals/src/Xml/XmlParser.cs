@@ -478,7 +478,7 @@ namespace RENVATRA.Xml
             int tagLength;
             string tagString;
             XmlTag tag;
-            bool premIsWritten = false;
+            bool textNeedsNewLine = false;
 
             // loop through each character in the xml, NOT copying
             // any whitespace or cr/lf; just xml tags
@@ -526,7 +526,7 @@ namespace RENVATRA.Xml
                                 xmlBuilder.Append("\r\n");
                             }
                             xmlBuilder.Append(' ', indentLevel);
-                            premIsWritten = true;
+                            textNeedsNewLine = true;
                         }
 
                         // add the xml tag
@@ -552,11 +552,11 @@ namespace RENVATRA.Xml
                         {
                             gotFirstChar = false;
                             // Text following a tag in add mode starts on a new indented line.
-                            if (premIsWritten)
+                            if (textNeedsNewLine)
                             {
                                 xmlBuilder.Append("\r\n");
                                 xmlBuilder.Append(' ', indentLevel);
-                                premIsWritten = false;
+                                textNeedsNewLine = false;
                             }
                             break;
                         }
