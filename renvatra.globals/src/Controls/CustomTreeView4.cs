@@ -75,7 +75,7 @@ namespace RENVATRA.Controls {
     private System.Timers.Timer timerClick;
     private System.Timers.Timer timerBlink;
     private bool allowReorder;
-    private bool allowLabelEdit2;
+    private bool editLabelOnNextClick;
     private bool enableDelete = true;
     private bool allowDrag = true;
     private bool entireNodeToggles = true;
@@ -995,7 +995,7 @@ namespace RENVATRA.Controls {
 
     /// <summary>
     /// On release: toggle expansion, then toggle check state, then select. Rename starts only on a
-    /// second release on a node that is already selected, while allowLabelEdit2 is still set.
+    /// second release on a node that is already selected, while editLabelOnNextClick is still set.
     /// timerClick clears that flag after 900 ms, so a slow second click does not begin editing.
     /// </summary>
     protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e) {
@@ -1017,18 +1017,18 @@ namespace RENVATRA.Controls {
           node.IsChecked = true;
         }
       }
-      // Selecting a different node resets allowLabelEdit2, so only the click after this one, on
+      // Selecting a different node resets editLabelOnNextClick, so only the click after this one, on
       // the same node, can begin a rename.
       if (CanSelectNode(node) && !ReferenceEquals(SelectedNode, node)) {
         SelectedNode = node;
-        allowLabelEdit2 = false;
+        editLabelOnNextClick = false;
       }
-      if (allowLabelEdit2) {
+      if (editLabelOnNextClick) {
         BeginEdit(node);
       }
       else {
         if (AllowLabelEdit) {
-          allowLabelEdit2 = true;
+          editLabelOnNextClick = true;
           timerClick.Start();
         }
       }
@@ -1052,7 +1052,7 @@ namespace RENVATRA.Controls {
     }
 
     private void timerClick_Elapsed(object sender, ElapsedEventArgs e) {
-      allowLabelEdit2 = false;
+      editLabelOnNextClick = false;
       timerClick.Stop();
     }
 
