@@ -20,14 +20,14 @@ namespace RENVATRA.Data
         /// Copies every connection property, including the password, onto the target, overwriting
         /// its values.
         /// </summary>
-        public static void CopyTo(this IDataConnectionProperties my, IDataConnectionProperties your)
+        public static void CopyTo(this IDataConnectionProperties source, IDataConnectionProperties target)
             {
-            your.Authentication = my.Authentication;
-            your.InitialDatabase = my.InitialDatabase;
-            your.Password = my.Password;
-            your.ServerName = my.ServerName;
-            your.Timeout = my.Timeout;
-            your.Username = my.Username;
+            target.Authentication = source.Authentication;
+            target.InitialDatabase = source.InitialDatabase;
+            target.Password = source.Password;
+            target.ServerName = source.ServerName;
+            target.Timeout = source.Timeout;
+            target.Username = source.Username;
             }
         }
     }
