@@ -156,9 +156,9 @@ namespace RENVATRA.Xml
 			// such as "&#x41;" fail TryParse and reach the default branch.
 			if( code.Length > 3 && code[ 1 ] == '#' )
 			{
-				string trueCode = code.Substring( 2, code.Length - 3 );
+				string numericCode = code.Substring( 2, code.Length - 3 );
 				int cCode;
-				if( int.TryParse( trueCode, out cCode ) )
+				if( int.TryParse( numericCode, out cCode ) )
 					return (char)cCode;
 			}
 
