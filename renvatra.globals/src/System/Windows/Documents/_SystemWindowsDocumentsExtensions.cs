@@ -655,16 +655,16 @@ namespace System.Windows.Documents
 					return false;
 
 				var pageCaps = dialog.PrintQueue.GetPrintCapabilities();
-				var pageimArea = pageCaps.PageImageableArea;
+				var imageableArea = pageCaps.PageImageableArea;
 				var pageSize = dialog.PrintTicket.PageMediaSize;
 				var pagePadding = flowDocument.PagePadding;
 				// Left and top padding are raised to at least the printer's unprintable origin, in
 				// 1/96 inch. Example: an origin of 24 with padding 20 gives 24, while padding 96
 				// stays 96.
-				pagePadding.Left = Math.Max(pagePadding.Left, pageimArea.OriginWidth);
-				pagePadding.Top = Math.Max(pagePadding.Top, pageimArea.OriginHeight);
-				pagePadding.Right = Math.Max(pagePadding.Right, pageSize.Width.Value - (pageimArea.OriginWidth+pageimArea.ExtentWidth));
-				pagePadding.Bottom = Math.Max(pagePadding.Bottom, pageSize.Height.Value - (pageimArea.OriginHeight+pageimArea.ExtentHeight));
+				pagePadding.Left = Math.Max(pagePadding.Left, imageableArea.OriginWidth);
+				pagePadding.Top = Math.Max(pagePadding.Top, imageableArea.OriginHeight);
+				pagePadding.Right = Math.Max(pagePadding.Right, pageSize.Width.Value - (imageableArea.OriginWidth+imageableArea.ExtentWidth));
+				pagePadding.Bottom = Math.Max(pagePadding.Bottom, pageSize.Height.Value - (imageableArea.OriginHeight+imageableArea.ExtentHeight));
 				flowDocument.PagePadding = pagePadding;
 
 				// Speed bug fix ?
