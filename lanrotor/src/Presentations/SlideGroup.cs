@@ -288,7 +288,7 @@ namespace LANROTOR.Presentations
 
 					// apply stylesheet
 					normalStyle.ApplyStyle(item);
-					item.UpdateTextHack();
+					item.Rerender();
 
 					WalkBlocksRecursive(item.VisualBlocks);
 				}

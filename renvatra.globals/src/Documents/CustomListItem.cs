@@ -75,7 +75,7 @@ namespace RENVATRA.Documents
 		/// Lays the item out again once its font or colour were changed from outside, so the
 		/// marker and content take the new values.
 		/// </summary>
-		public void UpdateTextHack()
+		public void Rerender()
 		{
 			if (isLoaded)
 				Render();
