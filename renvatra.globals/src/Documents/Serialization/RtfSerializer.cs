@@ -858,7 +858,7 @@ namespace RENVATRA.Documents.Serialization
 			int rightColumns = 1;
 			// For example, a 9360 content width with a 0.5 inch (720 twip) indent gives 9360 −
 			// 1020 = 8340.
-			int tailerColumnWidth = pageWidth / rightColumns - ( marginLeft + firstColumnWidth );
+			int secondColumnWidth = pageWidth / rightColumns - ( marginLeft + firstColumnWidth );
 
 			// begin table bounderies
 			writer.Write( "\\trowd" );
@@ -892,7 +892,7 @@ namespace RENVATRA.Documents.Serialization
 			writer.Write( "\\cellx" ); writer.Write( ( int )marginLeft + firstColumnWidth ); // column widths are cumulative
 			writer.Write( "\r\n" );
 
-			writer.Write( "\\clftsWidth3\\clwWidth" ); writer.Write( tailerColumnWidth );
+			writer.Write( "\\clftsWidth3\\clwWidth" ); writer.Write( secondColumnWidth );
 			writer.Write( "\\clshdrawnil " );
 			writer.Write( "\\cellx" ); writer.Write( pageWidth ); // column widths are cumulative
 			writer.Write( "\r\n" );
