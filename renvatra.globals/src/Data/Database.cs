@@ -337,7 +337,7 @@ namespace RENVATRA.Data
         {
             CloseTables();
             connection.UseDatabase("master");
-            connection.KillConnnectionsToDatabase(databaseName);
+            connection.KillConnectionsToDatabase(databaseName);
             connection.DeleteDatabase(databaseName);
         }
 
@@ -492,7 +492,7 @@ namespace RENVATRA.Data
         {
             try
             {
-                Connection.KillConnnectionsToDatabase(DatabaseName);
+                Connection.KillConnectionsToDatabase(DatabaseName);
             }
             catch (Exception ex)
             {

@@ -103,7 +103,7 @@ namespace RENVATRA.Data
 			return GetDatabases(connection, "renvatra_");
 		}
 
-		public static void KillConnnectionsToDatabase(this IDataConnection connection, string database)
+		public static void KillConnectionsToDatabase(this IDataConnection connection, string database)
 		{
 			// This builds one batch of KILL statements for every session using the database except
 			// this one, so the current connection survives. If no session matches, an empty string

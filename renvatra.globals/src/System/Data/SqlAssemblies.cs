@@ -211,7 +211,7 @@ namespace System.Data
             return connection.GetDatabases("renvatra_");
         }
 
-        public static void KillConnnectionsToDatabase(this IDbConnection connection, string database)
+        public static void KillConnectionsToDatabase(this IDbConnection connection, string database)
         {
             // Every session connected to the database except this one is killed, by building one
             // Kill statement per SPID and running them as a batch. If no sessions match, @SQL
@@ -1014,7 +1014,7 @@ namespace RENVATRA.Data
         {
             // Failing to kill sessions is only logged. The detach is still attempted and throws if
             // sessions remain.
-            if (!_SystemExtensions.Try<IDataConnection, string>(_SystemDataExtensions.KillConnnectionsToDatabase, this, database))
+            if (!_SystemExtensions.Try<IDataConnection, string>(_SystemDataExtensions.KillConnectionsToDatabase, this, database))
             {
                 AppLog.WriteLine("SqlConnectionEx.DetachDatabase: failed to kill connections to database.");
             }
