@@ -54,7 +54,7 @@ namespace RENVATRA.Data
         public abstract void Revert();
         public abstract void Save(IProgress e);
 
-        protected abstract void Delete(IExportable existantEntry);
+        protected abstract void Delete(IExportable existentEntry);
 
         protected abstract IExportable Find(PackagePart part);
 
@@ -362,15 +362,15 @@ namespace RENVATRA.Data
             {
                 return false;
             }
-            IExportable existantEntry = Find(part);
+            IExportable existentEntry = Find(part);
             // An existing entry that compares equal to the import is not deleted, and Store still
             // runs.
-            if (existantEntry != null && !existantEntry.Compare(import))
+            if (existentEntry != null && !existentEntry.Compare(import))
             {
                 ImportConflict ic = new ImportConflict
                 {
                     ImportedEntry = import,
-                    ExistentEntry = existantEntry
+                    ExistentEntry = existentEntry
                 };
                 // The callback decides each conflict; on true the existing entry is deleted before
                 // the new one is stored, and on false nothing changes and the method returns
@@ -378,7 +378,7 @@ namespace RENVATRA.Data
                 bool overwrite = overwriteConflict(ic);
                 if (overwrite)
                 {
-                    Delete(existantEntry);
+                    Delete(existentEntry);
                 }
                 else
                 {
