@@ -168,18 +168,18 @@ namespace RENVATRA.Dialogs
 					{
 						FilterEntry fe = filter[ofn.nFilterIndex - 1];
 
-						string fileExtention;
-						for (int i = 0; i < fe.Extentions.Length; ++i)
+						string fileExtension;
+						for (int i = 0; i < fe.Extensions.Length; ++i)
 						{
-							fileExtention = fe.Extentions[i];
-							if (fileExtention.Equals("*")) return true;
-							if (this.fileName.EndsWith(fileExtention))
+							fileExtension = fe.Extensions[i];
+							if (fileExtension.Equals("*")) return true;
+							if (this.fileName.EndsWith(fileExtension))
 							{
 								return true;
 							}
 
 						}
-						this.fileName += "." + fe.Extentions[0];	// try to take the first extension of the list
+						this.fileName += "." + fe.Extensions[0];	// try to take the first extension of the list
 					}
 
 
@@ -281,18 +281,18 @@ namespace RENVATRA.Dialogs
 				if (NativeMethods.GetSaveFileName(ref ofn))
 				{
 					fileName = ofn.lpstrFile;
-					string extention = System.IO.Path.GetExtension(fileName);
+					string extension = System.IO.Path.GetExtension(fileName);
 					AppUtilities.AppIni.SetString("Program", "LastSaveDirectory", System.IO.Path.GetDirectoryName(this.fileName));
 					// Requires a non-empty Filter, because the selected entry is looked up by the
 					// dialog's one-based index.
 					FilterEntry fe = filter[ofn.nFilterIndex - 1];
 					{
-						string fileExtention;
+						string fileExtension;
 						bool extensionValid = false;
-						for (int i = 0; i < fe.Extentions.Length; ++i)
+						for (int i = 0; i < fe.Extensions.Length; ++i)
 						{
-							fileExtention = fe.Extentions[i];
-							if (extention.Equals("." + fileExtention, StringComparison.OrdinalIgnoreCase))
+							fileExtension = fe.Extensions[i];
+							if (extension.Equals("." + fileExtension, StringComparison.OrdinalIgnoreCase))
 							{
 								extensionValid = true;
 								break;
@@ -304,7 +304,7 @@ namespace RENVATRA.Dialogs
 						if (extensionValid) break;
 					}
 
-					fileName = fileName + "." + fe.Extentions[0]; // try to take the first extension of the list
+					fileName = fileName + "." + fe.Extensions[0]; // try to take the first extension of the list
 				}
 				else
 					return false;

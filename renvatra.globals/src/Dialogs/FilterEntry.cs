@@ -9,7 +9,7 @@ namespace RENVATRA.Dialogs
     public class FilterEntry
         {
         private string display;
-        private string[] extentions;
+        private string[] extensions;
 
         /// <summary>
         /// Builds a new entry on every access; the "*" extension becomes the "*.*" pattern.
@@ -26,9 +26,9 @@ namespace RENVATRA.Dialogs
             get { return display; }
             }
 
-        public string[] Extentions
+        public string[] Extensions
             {
-            get { return extentions; }
+            get { return extensions; }
             }
 
         private bool showExtensionsInDisplay = true;
@@ -36,7 +36,7 @@ namespace RENVATRA.Dialogs
         public FilterEntry(string display, string[] extensions, bool showExtensionsInDisplay)
             {
             this.display = display;
-            this.extentions = extensions;
+            this.extensions = extensions;
             this.showExtensionsInDisplay = showExtensionsInDisplay;
             }
 
@@ -50,11 +50,11 @@ namespace RENVATRA.Dialogs
             if (showExtensionsInDisplay)
                 {
                 s.Append(" (");
-                for (int i = 0; i < extentions.Length; i++)
+                for (int i = 0; i < extensions.Length; i++)
                     {
                     if (i > 0) s.Append("; ");
                     s.Append("*.");
-                    s.Append(extentions[i]);
+                    s.Append(extensions[i]);
                     }
                 s.Append(")");
                 }
@@ -62,11 +62,11 @@ namespace RENVATRA.Dialogs
             // The null characters delimit label and pattern, so the pattern part uses ";" without
             // spaces, e.g. "*.png;*.jpg".
             s.Append("\0");
-            for (int i = 0; i < extentions.Length; i++)
+            for (int i = 0; i < extensions.Length; i++)
                 {
                 if (i > 0) s.Append(";");
                 s.Append("*.");
-                s.Append(extentions[i]);
+                s.Append(extensions[i]);
                 }
 
             s.Append("\0");
