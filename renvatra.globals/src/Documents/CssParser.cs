@@ -104,11 +104,11 @@ namespace RENVATRA.Documents
 			switch(units)
 			{
 				case "cm":
-					inchValue = value / 2.54;
+					inchValue = value / Units.CentimetersPerInch;
 					result = (int)Math.Round(inchValue * Units.TwipsPerInch);
 					break;
 				case "mm":
-					inchValue = value / 25.4;
+					inchValue = value / Units.MillimetersPerInch;
 					result = (int)Math.Round(inchValue * Units.TwipsPerInch);
 					break;
 				case "in":
@@ -126,7 +126,7 @@ namespace RENVATRA.Documents
 					result = (int)Math.Round(pageWidth * (value / 100.0));
 					break;
 				case "px":
-					inchValue = value / 96.0;
+					inchValue = value / Units.WpfPointsPerInch;
 					result = (int)Math.Round(inchValue * Units.TwipsPerInch);
 					break;
 				case "em":
@@ -175,21 +175,20 @@ namespace RENVATRA.Documents
 
 			double value = double.Parse(valueString.ToString());
 			double inchValue;
-			double pixelValue;
 
 			switch(units)
 			{
 				case "cm":
-					inchValue = value / 2.54;
+					inchValue = value / Units.CentimetersPerInch;
 					break;
 				case "mm":
-					inchValue = value / 25.4;
+					inchValue = value / Units.MillimetersPerInch;
 					break;
 				case "in":
 					inchValue = value;
 					break;
 				case "pt":
-					inchValue = value / 72;
+					inchValue = value / Units.PointsPerInch;
 					break;
 				case "pc":
 					throw new NotImplementedException();
@@ -203,8 +202,7 @@ namespace RENVATRA.Documents
 					return value;
 			}
 
-			pixelValue = inchValue * 96;
-			return pixelValue;
+			return inchValue * Units.WpfPointsPerInch;
 		}
 	}
 	/// <summary>
