@@ -339,8 +339,8 @@ namespace RENVATRA.Documents.Serialization
 					writer.Write( "\\ri" ); writer.Write( ( int )( currentRightIndent * Units.TwipsPerInch ) ); // convert from inches to twips
 					// One pixel times 15 gives twips, because 1440 / 96 = 15. For example, a 10 px
 					// top margin writes \sb150.
-					int topSpace = ( int )( thickness.Top * 15 );
-					int bottomSpace = ( int )( thickness.Bottom * 15 );
+					int topSpace = ( int )( thickness.Top * Units.TwipsPerWpfPoint );
+					int bottomSpace = ( int )( thickness.Bottom * Units.TwipsPerWpfPoint );
 					writer.Write( "\\sb" ); writer.Write( topSpace );
 					writer.Write( "\\sa" ); writer.Write( bottomSpace );
 					return true;
