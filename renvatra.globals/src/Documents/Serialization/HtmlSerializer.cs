@@ -263,11 +263,11 @@ namespace RENVATRA.Documents.Serialization
                     // Values in device-independent pixels are scaled by 0.75; for example 16
                     // becomes 12 in the output.
                     properties.AppendFormat(CultureInfo.InvariantCulture, "margin: {0}pt {1}pt {2}pt {3}pt; ",
-                        th.Top * 0.75, th.Right * 0.75, th.Bottom * 0.75, th.Left * 0.75);
+                        th.Top * Units.PointsPerWpfPoint, th.Right * Units.PointsPerWpfPoint, th.Bottom * Units.PointsPerWpfPoint, th.Left * Units.PointsPerWpfPoint);
                     return true;
 
                 case "TextIndent":
-                    properties.AppendFormat(CultureInfo.InvariantCulture, "text-indent: {0}pt; ", (double)value * 0.75);
+                    properties.AppendFormat(CultureInfo.InvariantCulture, "text-indent: {0}pt; ", (double)value * Units.PointsPerWpfPoint);
                     return true;
             }
             return false;
