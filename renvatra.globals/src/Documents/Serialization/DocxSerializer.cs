@@ -675,8 +675,8 @@ namespace RENVATRA.Documents.Serialization {
             var margin = (Thickness)property.Value;
             left += margin.Left / Units.WpfPointsPerInch;
             right += margin.Right / Units.WpfPointsPerInch;
-            before += margin.Top / 1.3333;
-            after += margin.Bottom / 1.3333;
+            before += margin.Top / Units.WpfPointsPerPoint;
+            after += margin.Bottom / Units.WpfPointsPerPoint;
             break;
           case "TextIndent":
             first += (double)property.Value / Units.WpfPointsPerInch;
