@@ -34,7 +34,7 @@ namespace RENVATRA.Controls
             dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, width, height));
             dc.DrawLine(TickPen, new Point(0, height - 0.5), new Point(width, height - 0.5));
 
-            double eighth = 96 * Zoom / 100 / 8;
+            double eighth = Units.WpfPointsPerInch * Zoom / 100 / 8;
             if (eighth <= 0)
                 return;
 
