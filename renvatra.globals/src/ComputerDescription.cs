@@ -96,7 +96,7 @@ namespace RENVATRA {
 						// FreePhysicalMemory is reported in kilobytes, unlike TotalPhysicalMemory,
 						// so it is converted to bytes before going through the same byte formatter.
 						if (o.Properties.TryGettingProperty("FreePhysicalMemory", out propertyValue) && propertyValue != null)
-							cd.FreeRAM = Convert.ToInt64(propertyValue) * 1024;
+							cd.FreeRAM = Convert.ToInt64(propertyValue) * Units.KilobyteSize;
 					}
 				}
 
