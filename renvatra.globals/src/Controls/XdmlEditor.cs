@@ -440,8 +440,7 @@ namespace RENVATRA.Controls
          TextRange textRange = new TextRange(rtb.Document.ContentStart, rtb.Document.ContentEnd);
          MemoryStream ms = new MemoryStream();
          textRange.Save(ms, DataFormats.XamlPackage);
-         XdmlPackage package = XdmlPackage.Open(ms, false);
-         return package;
+         return XdmlPackage.Open(ms, false);
       }
 
       /// <summary>

@@ -268,8 +268,7 @@ namespace RENVATRA.Data
 
         public IExportable GetExportableEntry(KeyT key)
         {
-            var e = new DictionaryEntry(this, key);
-            return e;
+            return new DictionaryEntry(this, key);
         }
 
         protected void AcceptChanges()

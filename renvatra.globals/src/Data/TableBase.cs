@@ -94,8 +94,7 @@ namespace RENVATRA.Data
             get
             {
                 // Runs a count query each time it is read.
-                int Result = Connection.GetTableCountSafe(TableName);
-                return Result;
+                return Connection.GetTableCountSafe(TableName);
             }
         }
 

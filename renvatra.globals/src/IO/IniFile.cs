@@ -437,8 +437,7 @@ namespace RENVATRA.IO
         {
             // Split is the inverse of CompressStrings only when no element contains "||";
             // {"a","b"} is stored as "a||b".
-            string[] values = value.Split(new string[] { "||" }, StringSplitOptions.None);
-            return values;
+            return value.Split(new string[] { "||" }, StringSplitOptions.None);
         }
         private static string CompressStrings(string[] value)
         {

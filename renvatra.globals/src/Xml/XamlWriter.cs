@@ -34,8 +34,7 @@ namespace RENVATRA.Xml
 
 		public override string EndWrite()
 		{
-			string s = base.EndWrite();
-			return s;
+			return base.EndWrite();
 		}
 		
 		public void CloseParagraph()

@@ -20,8 +20,7 @@ namespace System.Diagnostics
 			StackTrace trace = new StackTrace(skipFrames);
 			StackFrame[] frames = trace.GetFrames();
 
-			TracedMethod callingMethod = new TracedMethod(frames[0]);
-			return callingMethod;
+			return new TracedMethod(frames[0]);
 		}
 
 		public static TracedMethodCollection GetMethods(int skipFrames)
