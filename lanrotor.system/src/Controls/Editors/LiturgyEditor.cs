@@ -161,8 +161,7 @@ namespace LANROTOR.Controls.Editors {
 
 		// -------------------------------------------------------------------------------
 		protected override void DisplayValue() {
-			ILiturgyElementOwner epicRecord = Value as ILiturgyElementOwner;
-			this.liturgy = epicRecord;
+			this.liturgy = Value as ILiturgyElementOwner;
 			if (liturgy != null) {
 				Rite rite = liturgy as Rite;
 				if (rite != null) {
