@@ -919,7 +919,7 @@ namespace LANROTOR.Data
                 case ContentSource.LectionarySupplied:
                     string name = elementType.Name;
                     if (!string.IsNullOrEmpty(element.ProperName)) { name = element.ProperName; }
-                    string promonum = "a";
+                    string article = "a";
                     // The article is chosen from the first letter only. An empty name would throw
                     // here.
                     switch (name.ToLower()[0])
@@ -929,11 +929,11 @@ namespace LANROTOR.Data
                         case 'i':
                         case 'o':
                         case 'u':
-                            promonum = "an";
+                            article = "an";
                             break;
                     }
                     // Example: name "Introit" gives the caption "Select an Introit".
-                    return GenerateWarning("Select " + promonum + " " + name, "You have not chosen a " + name + " for \"" + element.Name + "\".");
+                    return GenerateWarning("Select " + article + " " + name, "You have not chosen a " + name + " for \"" + element.Name + "\".");
                 default:
                     return GenerateWarning("Select content", "There is currently not content for \"" + element.Name + "\".");
             }
