@@ -77,11 +77,11 @@ namespace LANROTOR.Tasks
                 }
 
                 {
-                    int intout;
+                    int hymnNumber;
 
                     // is free hymn, use it in report
                     // is not a free hymn?
-                    bool includeHymn = (int.TryParse(hymn.number, out intout) == false || (intout >= minHymnNumber && intout <= maxHymnNumber));
+                    bool includeHymn = (int.TryParse(hymn.number, out hymnNumber) == false || (hymnNumber >= minHymnNumber && hymnNumber <= maxHymnNumber));
 
                     if(includeHymn)
                     {
