@@ -348,15 +348,15 @@ namespace LANROTOR.Controls {
 			} else {
 				hIns = calendar.SelectedDay.HolidayInstances;
 			}
-			System.Text.StringBuilder sbuild = new System.Text.StringBuilder();
-			bool wc = false;
-			foreach (HolidayInstance hin in hIns) {
-				if (wc) { sbuild.Append(", "); }
-				sbuild.Append(hin.Holiday.Name);
-				wc = true;
+			System.Text.StringBuilder names = new System.Text.StringBuilder();
+			bool afterFirstHoliday = false;
+			foreach (HolidayInstance instance in hIns) {
+				if (afterFirstHoliday) { names.Append(", "); }
+				names.Append(instance.Holiday.Name);
+				afterFirstHoliday = true;
 			}
 			// Setting Text raises TextChanged, which rebuilds the preview.
-			textHoliday.Text = sbuild.ToString();
+			textHoliday.Text = names.ToString();
 		}
 
 		private void textHoliday_LostFocus(object sender, RoutedEventArgs e) {
