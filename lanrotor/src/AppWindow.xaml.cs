@@ -7,7 +7,6 @@ using LANROTOR.Controls;
 using LANROTOR.Data;
 using LANROTOR.UnlockWebServices;
 using WApplication = System.Windows.Application;
-using DataView = System.Windows.Controls.DataGrid;
 using Extensions = System.Windows._SystemWindowsExtensions;
 using WMessageBox = System.Windows.MessageBox;
 using System.IO;
