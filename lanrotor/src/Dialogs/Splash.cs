@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MediaColor = System.Windows.Media.Color;
 using System.Windows.Media;
-using FcWindows =
-	System.Windows.Forms.Control;
 using LANROTOR.HymnLicenseWebServices;
 using RENVATRA.Controls;
 

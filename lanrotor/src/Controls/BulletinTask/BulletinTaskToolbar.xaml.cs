@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using RENVATRA.Controls;
 using RENVATRA.Documents;
-using FcWindows =
-	System.Windows.Forms.Control;
 using LANROTOR.Data;
 using LANROTOR.Data.Packages;
 using LANROTOR.Dialogs;
