@@ -4,7 +4,6 @@ using RENVATRA.Controls;
 using System.Net.Mail;
 using RENVATRA;
 using LANROTOR.Data.Search;
-using Task2 = System.Threading.Tasks.Task;
 
 namespace LANROTOR.Tasks
 {

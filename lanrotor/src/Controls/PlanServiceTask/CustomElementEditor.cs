@@ -8,7 +8,6 @@ using RENVATRA.IO;
 using LANROTOR.Data;
 using LANROTOR.Tasks;
 
-using Task2 = System.Threading.Tasks.Task;
 
 namespace LANROTOR.Controls.PlanServiceTask
 {
