@@ -153,8 +153,8 @@ namespace LANROTOR.Tasks{
         /// </summary>
         private void ApplyPaperSettings() {
             this.styleProvider.MusicScale = this.GetMusicScale();
-            this.viewer.PageMargins = new Thickness(paperSettings.Margins.Left * 96, paperSettings.Margins.Top * 96, paperSettings.Margins.Right * 96, paperSettings.Margins.Bottom * 96);
-            var fullWidth = this.paperSettings.Size.Width * 96;
+            this.viewer.PageMargins = new Thickness(paperSettings.Margins.Left * RENVATRA.Units.WpfPointsPerInch, paperSettings.Margins.Top * RENVATRA.Units.WpfPointsPerInch, paperSettings.Margins.Right * RENVATRA.Units.WpfPointsPerInch, paperSettings.Margins.Bottom * RENVATRA.Units.WpfPointsPerInch);
+            var fullWidth = this.paperSettings.Size.Width * RENVATRA.Units.WpfPointsPerInch;
             if (this.paperSettings.IsFolded) {
                 fullWidth = fullWidth / 2;
             }
