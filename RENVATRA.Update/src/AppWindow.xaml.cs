@@ -330,8 +330,7 @@ namespace RENVATRA.Update
 
 		private UpdateServices2 ConnectToUpdateService()
 		{
-			UpdateServices2 up2 = new UpdateServices2();
-			return up2;
+			return new UpdateServices2();
 		}
 
 		private UpdateRequest2[] CreateUpdateRequests()
@@ -447,9 +446,7 @@ namespace RENVATRA.Update
 		private bool AssertInternetConnection()
 		{
 			bool timedOut = false;
-			bool success = Internet.AssertInternetConnection(this.ini, false, ref timedOut);
-			
-			return success;
+			return Internet.AssertInternetConnection(this.ini, false, ref timedOut);
 		}
 
 		private void treeUpdates_AfterSelect(object sender, ITreeNodeChangedEventArgs e)
@@ -1172,9 +1169,7 @@ namespace RENVATRA.Update
 
 			try
 			{
-				Database current = new Database(databaseName, updatableApp.GetServerPath());
-				
-				return current;
+				return new Database(databaseName, updatableApp.GetServerPath());
 			}
 			catch (Exception ex)
 			{
