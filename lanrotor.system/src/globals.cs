@@ -837,9 +837,7 @@ namespace LANROTOR
 				return new string[] { };
 			}
 
-			string[] retVal = value.Split(new char[] { '\n' });
-
-			return retVal;
+			return value.Split(new char[] { '\n' });
 		}
 
 

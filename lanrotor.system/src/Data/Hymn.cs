@@ -196,9 +196,7 @@ namespace LANROTOR.Data
         {
             get
             {
-                HymnPackage package = (this["package"] as HymnPackage);
-
-                return package;
+                return this["package"] as HymnPackage;
             }
             // The package cannot be set to null, so a hymn created through OnInstantiateNew always
             // has one.

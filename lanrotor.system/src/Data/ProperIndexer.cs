@@ -123,8 +123,7 @@ namespace LANROTOR.Data
 
         public static string PreSave(ICollection<ProperPackageCollection> value)
         {
-            string xml = XmlObjectSerializer.WriteObjects(value);
-            return xml;
+            return XmlObjectSerializer.WriteObjects(value);
         }
         #endregion
 

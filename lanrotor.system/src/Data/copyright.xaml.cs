@@ -173,8 +173,7 @@ namespace LANROTOR.Data
 
 		public Copyright Clone()
 		{
-			Copyright copyright = (Copyright)base.MemberwiseClone();
-			return copyright;
+			return (Copyright)base.MemberwiseClone();
 		}
 
 		public override string ToString()

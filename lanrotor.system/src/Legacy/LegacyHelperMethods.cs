@@ -114,8 +114,7 @@ namespace LANROTOR.Legacy
 			if( !File.Exists(path) )
 				throw new Exception( "Bitmap not found" );
 
-			Bitmap bitmap = new Bitmap( path );
-			return bitmap;
+			return new Bitmap( path );
 		}
 
 		public static string GetPathFromIMGtag( string tag, bool notPreview )

@@ -79,8 +79,7 @@ namespace LANROTOR.Data.Formats
 				IncludeWordsOfChristInRed = format.IncludeWordsOfChristInRed
 			};
 			string bml = Read(content);
-			string xaml = translator.Translate(bml);
-			return xaml;
+			return translator.Translate(bml);
 		}
 
 		/// <summary>

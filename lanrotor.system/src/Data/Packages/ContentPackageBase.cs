@@ -903,9 +903,7 @@ namespace LANROTOR.Data.Packages
 
 		protected override XmlAttributeCollection ToAttributes()
 		{
-			XmlAttributeCollection attributes = base.ToAttributes();
-
-			return attributes;
+			return base.ToAttributes();
 		}
 
 		protected override Boolean TryReadingAttribute(XmlAttribute attribute)

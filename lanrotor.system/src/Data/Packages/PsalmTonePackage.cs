@@ -49,8 +49,7 @@ namespace LANROTOR.Data.Packages
 		#region GetContent
 		public override Byte[] GetContent(ContentName name)
 		{
-			Byte[] array = new Byte[0];
-			return array;
+			return new Byte[0];
 		}
 		#endregion
 		#endregion

@@ -126,8 +126,7 @@ namespace LANROTOR.Data.Search
 			Bold titleBold = new Bold(titleRun);
 
 			// Create tooltip with header
-			TextBlock tooltip = new TextBlock(titleBold);
-			return tooltip;
+			return new TextBlock(titleBold);
 		}
 		public int GetScore()
 		{
