@@ -515,8 +515,7 @@ namespace LANROTOR.Presentations
 			if (styleName == SlideStyleNames.Rubric) // rubric style has no limit but the others do
 				lineLimit = int.MaxValue;
 
-			TextRange range = new TextRange(this, captionParagraph, width, lineLimit);
-            return range;
+			return new TextRange(this, captionParagraph, width, lineLimit);
 		}
 
 		private TextRange CreateCopyrightRange(double width)
@@ -530,8 +529,7 @@ namespace LANROTOR.Presentations
 			copyrightParagraph.LoadXdml(copyrightXaml);
 			copyrightParagraph.Style = textStyle.ApplyStyle(typeof(Paragraph));
 
-			TextRange range = new TextRange(this, copyrightParagraph, width);
-			return range;
+			return new TextRange(this, copyrightParagraph, width);
 		}
 
 		/// <summary>
@@ -708,8 +706,7 @@ namespace LANROTOR.Presentations
 				n += iterationHeight;
 			}
 
-			double weight = contentHeight / n;
-			return weight;
+			return contentHeight / n;
 		}
 
 		private Slide AppendInternal(TextRange captionRange, double optimalWeight, out Rect bounds, out double targetHeight)

@@ -507,9 +507,7 @@ namespace LANROTOR.Controls.PlanServiceTask {
             try {
                 SearchCommand cmd = new SearchCommand(searchBox.SearchText);
                 searchResults = cmd.Execute();
-                SearchResultCollection results = searchResults;
-                ITreeNodeCollection nodes = results.CreateNodes();
-                return nodes;
+                return searchResults.CreateNodes();
             } catch (Exception ex) {
                 AppLog.WriteLine("PackageSelector.DoSearch: " + ex.Message);
             }
