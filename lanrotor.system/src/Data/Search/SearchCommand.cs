@@ -59,7 +59,7 @@ namespace LANROTOR.Data.Search
 			{
 				// At i == text.Length the character 0 is used. It is not part of a word, so it
 				// flushes the last word.
-				c = i == text.Length ? (char)0 : text[i];
+				c = i == text.Length ? '\0' : text[i];
 				// If the current character is part of a word
 				// then append it to the current StringBuilder
 				// but also make it a wildcard.
