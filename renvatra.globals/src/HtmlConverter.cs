@@ -181,10 +181,8 @@ namespace RENVATRA
 
                         break;
                     case '&':
-                        i = iHtml + 1;
-                        while (i < html.Length && (char.IsLetterOrDigit(html[i]) || html[i] == '#'))
-                            i++;
-                        if (i >= html.Length || html[i] != ';' || i == iHtml + 1)
+                        i = HtmlParser.FindEntityEnd(html, iHtml);
+                        if (i < 0)
                         {
                             HtmlToXaml_ProcessCharacter(c);
                             break;

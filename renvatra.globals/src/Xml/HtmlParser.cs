@@ -148,6 +148,20 @@ namespace RENVATRA.Xml
 		}
 
 		/// <summary>
+		/// Finds the ';' that closes the entity starting with the ampersand at the given index: letters,
+		/// digits or '#', at least one. Returns -1 when that ampersand starts no entity.
+		/// </summary>
+		public static int FindEntityEnd( string text, int ampersandIndex )
+		{
+			int end = ampersandIndex + 1;
+			while( end < text.Length && (char.IsLetterOrDigit(text[end]) || text[end] == '#') )
+				end++;
+			if( end >= text.Length || text[end] != ';' || end == ampersandIndex + 1 )
+				return -1;
+			return end;
+		}
+
+		/// <summary>
 		/// Converts an HTML escape code to its unicoded character equivalent.
 		/// </summary>
 		public static char EscapeCodeToUnicode( string code )
@@ -252,10 +266,8 @@ namespace RENVATRA.Xml
 					case '&':
 						// An entity is letters, digits or '#' closed by ';'. Any other '&' is kept as a
 						// plain character.
-						end = pos + 1;
-						while( end < xml.Length && (char.IsLetterOrDigit(xml[end]) || xml[end] == '#') )
-							end++;
-						if( end >= xml.Length || xml[end] != ';' || end == pos + 1 )
+						end = FindEntityEnd( xml, pos );
+						if( end < 0 )
 						{
 							result.Append( ch );
 							continue;
