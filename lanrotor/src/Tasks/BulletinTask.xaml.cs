@@ -141,7 +141,7 @@ namespace LANROTOR.Tasks{
         /// </summary>
         public double GetMusicScale() {
             if (this.paperSettings.AutoScaleMusic) {
-                return ((this.paperSettings.IsFolded ? this.paperSettings.Size.Width / 2 : this.paperSettings.Size.Width) - (this.paperSettings.Margins.Left + this.paperSettings.Margins.Right)) / MAX_MUSIC_WIDTH;
+                return this.paperSettings.ContentWidth / MAX_MUSIC_WIDTH;
             }
             return this.paperSettings.MusicScale;
         }
