@@ -93,8 +93,7 @@ namespace LANROTOR.Legacy
 			{
 				// GDI+ needs the image's stream for the image's whole life, so the resource is copied
 				// into a memory stream that stays open with the image.
-				byte[] data = new BinaryReader( stream ).ReadBytes( (int) stream.Length );
-				image = Image.FromStream( new MemoryStream( data ) );
+				image = Image.FromStream( new MemoryStream( stream.ReadAllBytes() ) );
 				stream.Close();
 			}
 
