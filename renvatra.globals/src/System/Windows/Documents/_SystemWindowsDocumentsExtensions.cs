@@ -713,8 +713,6 @@ namespace System.Windows.Documents
 				throw new ArgumentNullException("fileName");
 
 			var extension = Path.GetExtension(fileName).ToLower();
-			if (!extension.Equals(".docx") && !extension.Equals(".rtf") && !extension.Equals(".doc") && !extension.Equals(".htm") && !extension.Equals(".html") && !extension.Equals(".txt"))
-				return false;
 
 			// The existing file is replaced only once the new content has been written in full.
 			string tempFileName = Path.GetTempFileName();
