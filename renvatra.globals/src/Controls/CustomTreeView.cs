@@ -278,18 +278,18 @@ namespace RENVATRA.Controls
                     // Ancestors are expanded first so the item has a size before it is brought
                     // into view.
                     ExpandIfBuried(value);
-                    CustomTreeViewItem item1 = GetItem(value);
-                    if ((item1 != null) && (item1.Header is UIElement))
-                        item1.BringIntoView(new Rect(new Point(0, 0), ((UIElement)item1.Header).RenderSize));
+                    CustomTreeViewItem item = GetItem(value);
+                    if ((item != null) && (item.Header is UIElement))
+                        item.BringIntoView(new Rect(new Point(0, 0), ((UIElement)item.Header).RenderSize));
                     // The old item is deselected before nSelected changes. At any moment at most
                     // one item is marked selected.
-                    CustomTreeViewItem item2 = GetItem(nSelected);
-                    if (item2 != null)
-                        item2.IsSelected = false;
+                    CustomTreeViewItem selectedItem = GetItem(nSelected);
+                    if (selectedItem != null)
+                        selectedItem.IsSelected = false;
                     nSelected = value;
-                    item2 = GetItem(nSelected);
-                    if (item2 != null)
-                        item2.IsSelected = true;
+                    selectedItem = GetItem(nSelected);
+                    if (selectedItem != null)
+                        selectedItem.IsSelected = true;
                     OnAfterSelect(EventArgs.Empty);
                 }
             }
@@ -339,12 +339,12 @@ namespace RENVATRA.Controls
             // trim text that is already present.
             textLabel.Text = (e.Label.Length > e.MaxLength) ? e.Label.Substring(0, e.MaxLength) : e.Label;
             textLabel.MaxLength = e.MaxLength;
-            CustomTreeViewItem item1 = GetItem(node);
+            CustomTreeViewItem item = GetItem(node);
             // The header is saved in the item's Tag and swapped for the shared TextBox; EndEdit
             // restores it from Tag. Only one node can be edited at a time because the TextBox is
             // shared.
-            item1.Tag = item1.Header;
-            item1.Header = textLabel;
+            item.Tag = item.Header;
+            item.Header = textLabel;
             // Focus and select-all have to wait until the TextBox is in the visual tree. The
             // handler removes itself after one run.
             textLabel.Loaded += new RoutedEventHandler(textLabel_Loaded);
@@ -354,24 +354,24 @@ namespace RENVATRA.Controls
         {
             if (node == null)
                 return;
-            FrameworkElement element1 = GetNodeContent(node);
+            FrameworkElement content = GetNodeContent(node);
             if (node == nSelected)
             {
                 // Selected items get a translucent tint, hovered items a different one; other
                 // items are transparent.
-                element1.SetValue(BackgroundProperty, new SolidColorBrush(Color.FromArgb(40, 40, 80, 180)));
+                content.SetValue(BackgroundProperty, new SolidColorBrush(Color.FromArgb(40, 40, 80, 180)));
             }
             else if (node == nHighlight)
             {
                 // The highlighted item uses the system highlight brush.
-                element1.SetValue(BackgroundProperty, SystemColors.HighlightBrush);
+                content.SetValue(BackgroundProperty, SystemColors.HighlightBrush);
             }
             else
             {
-                if (element1.IsMouseOver)
-                    element1.SetValue(BackgroundProperty, new SolidColorBrush(Color.FromArgb(40, 0, 180, 40)));
+                if (content.IsMouseOver)
+                    content.SetValue(BackgroundProperty, new SolidColorBrush(Color.FromArgb(40, 0, 180, 40)));
                 else
-                    element1.SetValue(BackgroundProperty, Brushes.Transparent);
+                    content.SetValue(BackgroundProperty, Brushes.Transparent);
             }
         }
 
@@ -392,15 +392,15 @@ namespace RENVATRA.Controls
                 return;
             if (!BelongsToThisTree(node))
                 return;
-            INode node1 = node;
+            INode ancestor = node;
             while (true)
             {
-                node1 = node1.Parent;
-                if (node1 == null)
+                ancestor = ancestor.Parent;
+                if (ancestor == null)
                     return;
                 // Assumes every ancestor of a node in this tree already has an item. GetItem would
                 // create one anyway, so this never gets null.
-                GetItem(node1).IsExpanded = true;
+                GetItem(ancestor).IsExpanded = true;
             }
         }
 
@@ -411,9 +411,9 @@ namespace RENVATRA.Controls
         {
             if (!BelongsToThisTree(node))
                 return;
-            CustomTreeViewItem item1 = GetItem(node);
-            if (item1 != null)
-                item1.BringIntoView();
+            CustomTreeViewItem item = GetItem(node);
+            if (item != null)
+                item.BringIntoView();
         }
 
         public override void OnApplyTemplate()
@@ -491,12 +491,12 @@ namespace RENVATRA.Controls
         {
             if (!BelongsToThisTree(node))
                 return false;
-            INode node1;
-            for(node1 = node.Parent;node1 != null;node1 = node1.Parent)
+            INode ancestor;
+            for(ancestor = node.Parent;ancestor != null;ancestor = ancestor.Parent)
             {
                 // A node is visible only if every ancestor is expanded. Root nodes are always
                 // visible.
-                if (!GetItem(node1).IsExpanded)
+                if (!GetItem(ancestor).IsExpanded)
                     return false;
             }
             return true;
@@ -544,10 +544,10 @@ namespace RENVATRA.Controls
             nodes = value;
             RebuildUI();
             // The flag is restored after selecting. It is never read by the code shown here.
-            bool flag1 = eventOnlyOnNewSelection;
+            bool oldEventOnlyOnNewSelection = eventOnlyOnNewSelection;
             eventOnlyOnNewSelection = false;
             SelectedNode = selected;
-            eventOnlyOnNewSelection = flag1;
+            eventOnlyOnNewSelection = oldEventOnlyOnNewSelection;
             EndUpdate();
             OnNodesSet(EventArgs.Empty);
         }
@@ -1131,10 +1131,10 @@ namespace RENVATRA.Controls
         {
             if (nodeInEdit == null)
                 return;
-            CustomTreeViewItem item1 = GetItem(nodeInEdit);
+            CustomTreeViewItem item = GetItem(nodeInEdit);
             // The header is restored before AfterLabelEdit is raised, so handlers see the normal
             // header again.
-            item1.Header = item1.Tag;
+            item.Header = item.Tag;
             AfterNodeLabelEditEventArgs e = new AfterNodeLabelEditEventArgs(nodeInEdit, textLabel.Text, cancel);
             OnAfterLabelEdit(e);
             // nodeInEdit is cleared before the text is written. A LostFocus caused by the header
@@ -1318,17 +1318,17 @@ namespace RENVATRA.Controls
             // the top.
             if (Nodes.Count == 0)
                 return DropAction.First;
-            FrameworkElement element1 = GetNodeContent(dropTarget);
-            Point point1 = MouseUtilities.GetMousePosition(element1);
-            double num1 = element1.ActualHeight;
+            FrameworkElement content = GetNodeContent(dropTarget);
+            Point position = MouseUtilities.GetMousePosition(content);
+            double height = content.ActualHeight;
             // A "drop under" is offered only for a node that can take children and is empty or
             // collapsed. Expanded parents get before or after only, and AfterDrop places those as
             // their first child (see InsertNode).
             if ((CanNodeHaveChildren(dropTarget)) && ((dropTarget.Nodes.Count == 0) || (!dropTarget.IsExpanded)))
-                if ((point1.Y > (num1 * 0.33)) && (point1.Y <= (num1 * 0.66)))
+                if ((position.Y > (height * 0.33)) && (position.Y <= (height * 0.66)))
                     return DropAction.Under;
             // Outside the middle band, the upper half means Before and the lower half means After.
-            if (point1.Y < (num1 / 2))
+            if (position.Y < (height / 2))
                 return DropAction.Before;
             return DropAction.After;
         }
@@ -1413,17 +1413,17 @@ namespace RENVATRA.Controls
         {
             if (this.ContextMenu != null) {
             	if (cmNode != null) {
-            		CustomTreeViewItem item1 = GetItem(cmNode);
-            		if (item1 != null)
-            			item1.IsContextMenuShowing = false;
+            		CustomTreeViewItem item = GetItem(cmNode);
+            		if (item != null)
+            			item.IsContextMenuShowing = false;
             	}
             	// The previous menu node's highlight is cleared before the node from the last
             	// right-click takes it. The highlight applies only when the control has a
             	// ContextMenu.
             	cmNode = contextNode;
-            	CustomTreeViewItem item2 = GetItem(cmNode);
-            	if (item2 != null)
-            		item2.IsContextMenuShowing = true;
+            	CustomTreeViewItem selectedItem = GetItem(cmNode);
+            	if (selectedItem != null)
+            		selectedItem.IsContextMenuShowing = true;
             }
             	
             base.OnContextMenuOpening(e);
@@ -1432,9 +1432,9 @@ namespace RENVATRA.Controls
         protected override void OnContextMenuClosing(ContextMenuEventArgs e)
         {
             base.OnContextMenuClosing(e);
-            CustomTreeViewItem item1 = GetItem(cmNode);
-            if (item1 != null)
-                item1.IsContextMenuShowing = false;
+            CustomTreeViewItem item = GetItem(cmNode);
+            if (item != null)
+                item.IsContextMenuShowing = false;
             cmNode = null;
         }
 
