@@ -242,12 +242,12 @@ namespace LANROTOR.Presentations
 				if (heightWithExtraLine <= maxHeight)
 				{
 					// see if it's closer to include that extra line.
-					double withDiff = System.Math.Abs(top - targetHeight);
+					double diffWithoutExtraLine = System.Math.Abs(top - targetHeight);
 					// Lines are kept up to 90 against a target of 100, and the next line is 15
 					// tall: 105 is 5 away, 90 is 10, so the extra line is taken.
-					double withoutDiff = System.Math.Abs(heightWithExtraLine - targetHeight);
+					double diffWithExtraLine = System.Math.Abs(heightWithExtraLine - targetHeight);
 
-					if (withoutDiff < withDiff)
+					if (diffWithExtraLine < diffWithoutExtraLine)
 					{
 						linesFitted++;
 						linesOver--;
