@@ -27,7 +27,7 @@ namespace LANROTOR.Data.Search
             return StringComparer(hymn1.Name, hymn2.Name);
         };
 
-        static Func<Collect, Collect, int?> customCollectDescending = (collect1, collect2) =>
+        static Func<Collect, Collect, int?> customCollectByNumber = (collect1, collect2) =>
         {
             if (collect1 == null || collect2 == null) return null;
 
@@ -40,7 +40,7 @@ namespace LANROTOR.Data.Search
             return index1 - index2;
         };
 
-        static Func<Hymn, Hymn, int?> customHymnDescending = (hymn1, hymn2) =>
+        static Func<Hymn, Hymn, int?> customHymnByNumber = (hymn1, hymn2) =>
         {
             if (hymn1 == null || hymn2 == null) return null;
             
@@ -97,7 +97,7 @@ namespace LANROTOR.Data.Search
 
         public static int NumericalResultSorter (ITreeNode node1, ITreeNode node2)
         {
-            return AlphabeticalCustomSorter(node1, node2, customCollectDescending, customHymnDescending);
+            return AlphabeticalCustomSorter(node1, node2, customCollectByNumber, customHymnByNumber);
         }
 		#region Private Methods
 
