@@ -224,8 +224,13 @@ namespace RENVATRA.Controls
          inlines = run.SiblingInlines;
          inlineBefore = run;
 
-         // add the remaining text to a new inline
-         inlines.InsertAfter(inlineBefore, new Run(remaining));
+         // add the remaining text to a new inline, with the run's own formatting
+         Run tail = new Run(remaining);
+         LocalValueEnumerator values = run.GetLocalValueEnumerator();
+         while (values.MoveNext())
+            if (!values.Current.Property.ReadOnly && values.Current.Property != Run.TextProperty)
+               tail.SetValue(values.Current.Property, values.Current.Value);
+         inlines.InsertAfter(inlineBefore, tail);
       }
 
       /// <summary>
