@@ -831,7 +831,10 @@ namespace RENVATRA.Data
                             if (!File.Exists(nowMdfPath) || !File.Exists(nowLdfPath))
                                 throw new FileNotFoundException("The state archive does not contain the expected database files.");
                             // The current files are deleted only after a detach succeeds, since
-                            // the server holds attached files open.
+                            // the server holds attached files open, and only when neither is held by another
+                            // program, so a failed delete cannot leave one of them behind.
+                            using (File.Open(wasMdfPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                            using (File.Open(wasLdfPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
                             File.Delete(wasMdfPath);
                             File.Delete(wasLdfPath);
                             e.Value++;
