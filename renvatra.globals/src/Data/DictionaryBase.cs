@@ -181,6 +181,8 @@ namespace RENVATRA.Data
         public ValueT GetValue(KeyT key)
         {
             if (!ValidateKey(ref key)) { return default(ValueT); }
+            // A value deleted but not yet saved is gone, although its row is still in the table.
+            if (waitsForSave && unsavedDeletes.Contains(key)) { return default(ValueT); }
             ValueT value;
             if (CachesValues && cache.ContainsKey(key))
             {
