@@ -93,8 +93,9 @@ namespace LANROTOR.Dialogs.PropertySheets {
 		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo) {
 			base.OnRenderSizeChanged(sizeInfo);
 			// Lines are stored in pixels, so a new rendered size needs them rescaled to the
-			// displayed image.
-			this.RefreshCropLines();
+			// displayed image. Before an image is set there are no lines to place.
+			if (this.originalBitmap != null)
+				this.RefreshCropLines();
 		}
 
 		/// <summary>
