@@ -64,13 +64,14 @@ namespace LANROTOR.Tasks
 		}
 
 		/// <summary>
-		/// The trays are let go and the open service is saved whenever the task is left.
+		/// The trays are let go and the open service, if any, is saved whenever the task is left.
 		/// </summary>
 		protected override void OnExitTask()
 		{
 			base.OnExitTask();
 			ClearTrays();
-			App.Instance.OpenService.Save();
+			if (App.Instance.OpenService != null)
+				App.Instance.OpenService.Save();
 		}
 
 		protected override void OnOpenServiceLiturgyChanged()
