@@ -326,12 +326,17 @@ namespace RENVATRA.Documents.Serialization
             BitmapSource src = (BitmapSource)image.Source;
             try 
             {
-                // A zero or invalid size is not scaled; the unscaled bitmap is written instead.
+                // A zero or invalid size is not scaled; the unscaled bitmap is written at its pixel size.
                 if (intWidth > 0 && intHeight > 0 && src.PixelWidth > 0 && src.PixelHeight > 0)
                 {
                     src = new TransformedBitmap(src, new ScaleTransform(
                         (double) intWidth / (double) src.PixelWidth, 
                         (double) intHeight / (double) src.PixelHeight));
+                }
+                else
+                {
+                    intWidth = src.PixelWidth;
+                    intHeight = src.PixelHeight;
                 }
             }
             catch (ArithmeticException ex)
