@@ -141,6 +141,7 @@ namespace RENVATRA.Xml
 				case TagGate.Close:
 					return "</" + Name + ">";
 				case TagGate.StandAlone:
+				case TagGate.Empty:
 					return OpeningText(true);
 				default:
 					return OpeningText(false);
