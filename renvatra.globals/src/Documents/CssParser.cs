@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Security;
 using System.Collections.Generic;
@@ -99,7 +100,7 @@ namespace RENVATRA.Documents
 			if(position < measurement.Length)
 				units = measurement.Substring( position );
 
-			double value = double.Parse(valueString.ToString());
+			double value = double.Parse(valueString.ToString(), CultureInfo.InvariantCulture);
 			double inchValue;
 			switch(units)
 			{
@@ -173,7 +174,7 @@ namespace RENVATRA.Documents
 			if(position < measurement.Length)
 				units = measurement.Substring( position );
 
-			double value = double.Parse(valueString.ToString());
+			double value = double.Parse(valueString.ToString(), CultureInfo.InvariantCulture);
 			double inchValue;
 
 			switch(units)
