@@ -707,12 +707,12 @@ namespace RENVATRA
             double width = double.NaN;
             double height = double.NaN;
             textWidth = tag.Attributes["WIDTH"];
-            if (!double.TryParse(textWidth, out width))
+            if (!double.TryParse(textWidth, NumberStyles.Float, CultureInfo.InvariantCulture, out width))
             {
                 width = double.NaN;
             }
             textHeight = tag.Attributes["HEIGHT"];
-            if (!double.TryParse(textHeight, out height))
+            if (!double.TryParse(textHeight, NumberStyles.Float, CultureInfo.InvariantCulture, out height))
             {
                 height = double.NaN;
             }
