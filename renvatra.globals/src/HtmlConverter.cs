@@ -93,10 +93,10 @@ namespace RENVATRA
 
             string xaml = ToXaml(html, false, true);
 
-            Stream stream2 = ppDocument.GetStream();
+            Stream partStream = ppDocument.GetStream();
             byte[] bytes = Encoding.UTF8.GetBytes(xaml);
-            stream2.Write(bytes, 0, bytes.Length);
-            stream2.Flush();
+            partStream.Write(bytes, 0, bytes.Length);
+            partStream.Flush();
             package.CreateRelationship(ppDocument.Uri, TargetMode.Internal, "http://schemas.microsoft.com/wpf/2005/10/xaml/entry");
 
             package.Flush();
@@ -516,8 +516,7 @@ namespace RENVATRA
                                             iHtml = html.Length;
                                             break;
                                         }
-                                        int l = i - iHtml;
-                                        iHtml += l;
+                                        iHtml = i;
                                         break;
                                     case 'C':
                                         resp.Attributes["Icon"] = c.ToString();
