@@ -318,9 +318,7 @@ namespace RENVATRA
 							switch( attribute.Value.ToLower() )
 							{
 								case "small-caps":
-									// Dictionary.Add throws if the same style declares small-caps
-									// twice.
-									style.Properties.Add( "Class", "small-caps" );
+									style.Properties[ "Class" ] = "small-caps";
 									continue;
 							}
 							break;
