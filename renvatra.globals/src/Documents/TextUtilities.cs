@@ -141,8 +141,8 @@ namespace RENVATRA.Documents
             MemoryStream dataStream = new MemoryStream();
             TextRange range = new TextRange(flowDocument.ContentStart, flowDocument.ContentEnd);
             range.Save(dataStream, DataFormats.XamlPackage);
+            dataStream.Position = 0;
             range = new TextRange(clone.ContentStart, clone.ContentEnd);
-            // The stream position is not rewound after Save before this Load reads from it.
             range.Load(dataStream, DataFormats.XamlPackage);
 
             return clone;
