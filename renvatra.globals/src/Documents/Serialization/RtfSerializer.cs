@@ -715,10 +715,10 @@ namespace RENVATRA.Documents.Serialization
 				// See Section 15.9.6.4 of ECMA-376 for more information on these values
 				int scaleX = ( int )( scale * 100 );
 				int scaleY = ( int )( scale * 100 );
-				// Despite the variable names, these are HiMetric units (hundredths of a
-				// millimetre): pixels × 2540 / DPI. For example, 96 px at 96 DPI gives 2540.
-				int twipsX = ( int )Math.Round( ( double )width * 2540 / dotsPerInchX ); // HiMetric
-				int twipsY = ( int )Math.Round( ( double )height * 2540 / dotsPerInchY ); // HiMetric
+				// HiMetric units (hundredths of a millimetre): pixels × 2540 / DPI. For example,
+				// 96 px at 96 DPI gives 2540.
+				int hiMetricX = ( int )Math.Round( ( double )width * 2540 / dotsPerInchX ); // HiMetric
+				int hiMetricY = ( int )Math.Round( ( double )height * 2540 / dotsPerInchY ); // HiMetric
 
 				// Append RTF formatted image information to the result string
 				rtfFormattedImage.Append( "{\\*\\shppict\r\n" ); // Escape code for picture
@@ -726,8 +726,8 @@ namespace RENVATRA.Documents.Serialization
 				
 				rtfFormattedImage.Append( @"\picscalex" ); rtfFormattedImage.Append( scaleX ); // Scale Percentage for the X Scale Factor
 				rtfFormattedImage.Append( @"\picscaley" ); rtfFormattedImage.Append( scaleY ); // Scale Percentage for the Y Scale Factor
-				rtfFormattedImage.Append( @"\picw" ); rtfFormattedImage.Append( ( int )( ( float )twipsX * scale ) ); // Bitmap Width in Pixels
-				rtfFormattedImage.Append( @"\pich" ); rtfFormattedImage.Append( ( int )( ( float )twipsY * scale ) ); // Bitmap Height in Pixels
+				rtfFormattedImage.Append( @"\picw" ); rtfFormattedImage.Append( ( int )( ( float )hiMetricX * scale ) ); // Bitmap Width in Pixels
+				rtfFormattedImage.Append( @"\pich" ); rtfFormattedImage.Append( ( int )( ( float )hiMetricY * scale ) ); // Bitmap Height in Pixels
 				rtfFormattedImage.Append( @"\pngblip" ); // PNG format MIME encoding
 				// The random tag and the GUID give each picture a different identifier in this
 				// output.
