@@ -8,7 +8,6 @@ namespace RENVATRA.Documents
 {
 	public class DocumentPaginatorPlusHeader : DocumentPaginator
 	{
-		private Size pageSize;
 		private DocumentPaginator paginator;
 
 		private Typeface typeface;
@@ -17,7 +16,6 @@ namespace RENVATRA.Documents
 		public DocumentPaginatorPlusHeader(DocumentPaginator paginator, Size pageSize) : this(paginator, pageSize, "") { }
 		public DocumentPaginatorPlusHeader(DocumentPaginator paginator, Size pageSize, string header)
 		{
-			this.pageSize = pageSize;
 			this.paginator = paginator;
 			// The wrapped paginator takes the new size before any page is requested from it.
 			this.paginator.PageSize = pageSize;
