@@ -994,8 +994,9 @@ namespace RENVATRA.Controls {
     }
 
     /// <summary>
-    /// On release: toggle expansion, then toggle check state, then select. Rename starts only on a
-    /// second release on a node that is already selected, while editLabelOnNextClick is still set.
+    /// On release: toggle expansion (EntireNodeToggles), then toggle check state (EntireNodeChecks),
+    /// then select. Rename starts only on a second release on a node that is already selected,
+    /// while editLabelOnNextClick is still set.
     /// timerClick clears that flag after 900 ms, so a slow second click does not begin editing.
     /// </summary>
     protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e) {
@@ -1009,7 +1010,7 @@ namespace RENVATRA.Controls {
       if (entireNodeToggles) {
         node.IsExpanded = !node.IsExpanded;
       }
-      if (entireNodeToggles) {
+      if (entireNodeChecks) {
         if (node.ShowCheckBox) {
           node.IsChecked = !node.IsChecked;
         }
