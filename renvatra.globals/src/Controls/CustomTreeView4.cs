@@ -995,8 +995,8 @@ namespace RENVATRA.Controls {
 
     /// <summary>
     /// On release: toggle expansion (EntireNodeToggles), then toggle check state (EntireNodeChecks),
-    /// then select. Rename starts only on a second release on a node that is already selected,
-    /// while editLabelOnNextClick is still set.
+    /// then select. The release that selects a node does not arm a rename; a release on the node
+    /// already selected arms it, and the next release begins it while editLabelOnNextClick is set.
     /// timerClick clears that flag after 900 ms, so a slow second click does not begin editing.
     /// </summary>
     protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e) {
@@ -1018,13 +1018,13 @@ namespace RENVATRA.Controls {
           node.IsChecked = true;
         }
       }
-      // Selecting a different node resets editLabelOnNextClick, so only the click after this one, on
-      // the same node, can begin a rename.
+      // Selecting a different node resets editLabelOnNextClick and arms nothing, so a double-click
+      // on a node that was not selected does not begin a rename.
       if (CanSelectNode(node) && !ReferenceEquals(SelectedNode, node)) {
         SelectedNode = node;
         editLabelOnNextClick = false;
       }
-      if (editLabelOnNextClick) {
+      else if (editLabelOnNextClick) {
         BeginEdit(node);
       }
       else {
