@@ -539,16 +539,7 @@ namespace RENVATRA.Controls {
     /// </summary>
     /// <param name="node"></param>
     public void ScrollIfOffscreen(ITreeNode node) {
-      if (IsNodeVisible(node)) {
-        return;
-      }
-      if (itemsControl == null) {
-        return;
-      }
-      ListBoxItem item = GetItem(node);
-      if (item != null) {
-        itemsControl.ScrollIntoView(item);
-      }
+      ScrollToNode(node);
     }
 
     /// <summary>
