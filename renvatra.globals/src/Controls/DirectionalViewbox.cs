@@ -166,6 +166,16 @@ namespace RENVATRA.Controls
                 // The unconstrained size is passed in, so the scale reflects what the parent
                 // offered, not the infinite child constraint.
                 Size scale = ComputeScaleFactor(constraint, ref childSize, this.Stretch, this.StretchDirection, stretchDimensions);
+                // ComputeScaleFactor fills the free axis from the offered length; when that length is
+                // infinite the child's own length is kept, since a measure result must be finite.
+                if (double.IsPositiveInfinity(childSize.Width))
+                {
+                    childSize.Width = child.DesiredSize.Width;
+                }
+                if (double.IsPositiveInfinity(childSize.Height))
+                {
+                    childSize.Height = child.DesiredSize.Height;
+                }
                 resultSize.Width = scale.Width * childSize.Width;
                 resultSize.Height = scale.Height * childSize.Height;
 
