@@ -514,7 +514,7 @@ namespace RENVATRA.Controls
                 return;
             if (!BelongsToThisTree(node))
                 return;
-            IsNodeVisible(node);
+            ScrollIfOffscreen(node);
         }
 
         public void SetNodes(INodeCollection value, INode selected)
