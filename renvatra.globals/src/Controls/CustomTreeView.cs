@@ -64,7 +64,7 @@ namespace RENVATRA.Controls
             allowReorder = false,
             entireNodeToggles = true,
             allowLabelEdit = true,
-            allowLabelEdit2 = false;
+            editLabelOnNextClick = false;
         private Panel
             panel;
         private ScrollViewer
@@ -1070,15 +1070,15 @@ namespace RENVATRA.Controls
                 SelectedNode = node;
                 // Selecting a new node disarms the rename, so a single click never renames a node
                 // that was not already selected.
-                allowLabelEdit2 = false;
+                editLabelOnNextClick = false;
             }
-            else if (allowLabelEdit2)
+            else if (editLabelOnNextClick)
             {
                 BeginEdit(node);
             }
             else if (AllowLabelEdit)
             {
-                allowLabelEdit2 = true;
+                editLabelOnNextClick = true;
                 timerClick.Start();
             }
         }
@@ -1109,7 +1109,7 @@ namespace RENVATRA.Controls
         /// </summary>
         private void timerClick_Elapsed(object sender, ElapsedEventArgs e)
         {
-            allowLabelEdit2 = false;
+            editLabelOnNextClick = false;
             timerClick.Stop();
         }
         #endregion
