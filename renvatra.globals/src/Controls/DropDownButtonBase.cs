@@ -86,7 +86,7 @@ namespace RENVATRA.Controls
 			glyph.SetValue(Grid.ColumnProperty, 1);
 
 			Grid content = new Grid();
-			content.VerticalAlignment = VerticalAlignment.Stretch; ;
+			content.VerticalAlignment = VerticalAlignment.Stretch;
 			content.HorizontalAlignment = HorizontalAlignment.Stretch;
 			content.Margin = new Thickness(1, 0, 2, 0);
 			content.ColumnDefinitions.Add(new ColumnDefinition());
