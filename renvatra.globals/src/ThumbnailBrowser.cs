@@ -866,9 +866,7 @@ namespace RENVATRA.Controls
                     animatedTargets.Remove(name);
                     if (element != null && !animatedTargets.Contains(name))
                     {
-                        object obj = child.To;
-
-                        double value = (double)obj;
+                        double value = child.To.Value;
                         // Slides whose final position lies completely outside the canvas are
                         // released, keeping only visible thumbnails cached.
                         if (value + element.ActualWidth < 0 ||
