@@ -117,6 +117,9 @@ namespace LANROTOR.Tests {
             intended.Fields.Add(new RecordFieldSchema("id", typeof(Guid), true, false));
             intended.Fields.Add(new RecordFieldSchema("title", typeof(string), 100));
             intended.Fields.Add(new RecordFieldSchema("tune", typeof(Guid)));
+            // An unchanged index on an altered column must still be dropped first and re-added.
+            actual.Indices.Add(new TableIndex("IX_title", "title"));
+            intended.Indices.Add(new TableIndex("IX_title", "title"));
 
             string sql = string.Join("\n", actual.GetAlterSchemaCommands(intended));
 
@@ -125,6 +128,9 @@ namespace LANROTOR.Tests {
             Assert.DoesNotContain("ADD [id]", sql);
             Assert.Contains("ALTER COLUMN [title]", sql);
             Assert.Contains("ADD [tune]", sql);
+            int dropIndex = sql.IndexOf("DROP INDEX [Hymn].[IX_title]");
+            Assert.InRange(dropIndex, 0, sql.IndexOf("ALTER COLUMN [title]"));
+            Assert.True(sql.IndexOf("INDEX [IX_title] ON", dropIndex) > sql.IndexOf("ALTER COLUMN [title]"));
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace RENVATRA.Data
             }
 
             this.GetAlterFieldsCommands(this.Fields, targetSchema.Fields, ref createPrimaryKey, ref commands);
-            TableSchema.GetAlterIndicesCommands(this.Name, this.Indices, targetSchema.Indices, ref commands);
+            TableSchema.GetAlterIndicesCommands(this.Name, this.Indices, targetSchema.Indices, this.Fields, targetSchema.Fields, ref commands);
 
             // A target with no key columns leaves the table without a primary key.
             if(createPrimaryKey && targetSchema.PrimaryKey.Count > 0)
@@ -176,7 +176,7 @@ namespace RENVATRA.Data
                 }
             }
         }
-        private static void GetAlterIndicesCommands(string tableName, List<TableIndex> actualIndices, List<TableIndex> intendedIndices, ref List<string> commands)
+        private static void GetAlterIndicesCommands(string tableName, List<TableIndex> actualIndices, List<TableIndex> intendedIndices, List<RecordFieldSchema> actualFields, List<RecordFieldSchema> intendedFields, ref List<string> commands)
         {
             // Indexes are matched only by name. Ones missing from the target are dropped before
             // any are added.
@@ -197,9 +197,10 @@ namespace RENVATRA.Data
                     TableIndex actual = actualIndices[i];
                     if(actual.Name.Equals(intended.Name))
                     {
-                        // A changed index is dropped and foundMatch stays false, so the same index
-                        // is added again below.
-                        if(!actual.Equals(intended))
+                        // A changed index, or one covering a column that is altered or dropped,
+                        // is dropped and foundMatch stays false, so the same index is added again
+                        // below.
+                        if(!actual.Equals(intended) || Array.Exists(actual.FieldNames, (string field) => !intendedFields.Contains(actualFields.Find((RecordFieldSchema f) => string.Equals(f.name, field, StringComparison.OrdinalIgnoreCase)))))
                         {
                             commands.Insert(0, SqlHelper.GetDropIndexCommand(tableName, actual.Name));
                         }
