@@ -96,6 +96,18 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
+        public void SizeText_RoundTripsUnderACommaDecimalCulture() {
+            // Sizes are saved as "width,height", so a culture writing "8,5" would split wrong.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Assert.Equal(new System.Windows.Size(8.5, 11), DataUtilities.PreLoadSize(DataUtilities.PreSaveSize(new System.Windows.Size(8.5, 11))));
+            } finally {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void DatabaseState_ReadsBackAndRejectsOverflow() {
             var when = new DateTime(2024, 3, 31, 10, 30, 0, DateTimeKind.Utc);
             string state = DataUtilities.PreSaveState(when.Ticks / TimeSpan.TicksPerSecond);

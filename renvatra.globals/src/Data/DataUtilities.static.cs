@@ -350,15 +350,14 @@ namespace RENVATRA.Data
             double parsed;
             for (int i = 0; i < values.Length; i++)
             {
-                if (Double.TryParse(values[i], out parsed))
+                if (Double.TryParse(values[i], NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
                     doubles[i] = parsed;
                 else
                     doubles[i] = 0.0;
             }
 
             // One value sets all four sides; four set left,top,right,bottom; any other count
-            // yields zero. Parsing uses the current culture, so a culture whose decimal mark is
-            // ',' breaks the split.
+            // yields zero.
             if (doubles.Length == 1)
                 return new Thickness(doubles[0]);
             else if (doubles.Length == 4)
@@ -368,7 +367,7 @@ namespace RENVATRA.Data
 
         public static string PreSaveThickness(Thickness thickness)
         {
-            return string.Concat(thickness.Left, ",", thickness.Top, ",", thickness.Right, ",", thickness.Bottom);
+            return string.Concat(thickness.Left.ToString(CultureInfo.InvariantCulture), ",", thickness.Top.ToString(CultureInfo.InvariantCulture), ",", thickness.Right.ToString(CultureInfo.InvariantCulture), ",", thickness.Bottom.ToString(CultureInfo.InvariantCulture));
         }
 
         public static Size PreLoadSize(string value)
@@ -379,7 +378,7 @@ namespace RENVATRA.Data
             double parsed;
             for (int i = 0; i < values.Length; i++)
             {
-                if (Double.TryParse(values[i], out parsed))
+                if (Double.TryParse(values[i], NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
                     doubles[i] = parsed;
                 else
                     doubles[i] = 0.0;
@@ -393,7 +392,7 @@ namespace RENVATRA.Data
 
         public static string PreSaveSize(Size size)
         {
-            return string.Concat(size.Width, ",", size.Height);
+            return string.Concat(size.Width.ToString(CultureInfo.InvariantCulture), ",", size.Height.ToString(CultureInfo.InvariantCulture));
         }
 
         public static Point PreLoadPoint(string value)
@@ -404,7 +403,7 @@ namespace RENVATRA.Data
             double parsed;
             for (int i = 0; i < values.Length; i++)
             {
-                if (Double.TryParse(values[i], out parsed))
+                if (Double.TryParse(values[i], NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
                     doubles[i] = parsed;
                 else
                     doubles[i] = 0.0;
@@ -418,7 +417,7 @@ namespace RENVATRA.Data
 
         public static string PreSavePoint(Point point)
         {
-            return string.Concat(point.X, ",", point.Y);
+            return string.Concat(point.X.ToString(CultureInfo.InvariantCulture), ",", point.Y.ToString(CultureInfo.InvariantCulture));
         }
 
         public static string[] PreLoadStringsForAttribute(string value)
