@@ -525,14 +525,15 @@ namespace RENVATRA.Data
         {
             try
             {
-                // An InvalidOperationException is taken to mean the connection is not open. It is
-                // reopened and the action retried. If reopening throws, the error is logged and
-                // false is returned.
+                // An InvalidOperationException on a closed connection is taken to mean it must be
+                // reopened, and the action is retried. On a connection in any other state reopening
+                // would throw again, so false is returned. If reopening throws, the error is logged
+                // and false is returned.
                 if (ex is SqlException)
                 {
                     return this.HandleSqlNativeError((SqlException)ex, command);
                 }
-                else if (ex is InvalidOperationException)
+                else if (ex is InvalidOperationException && this.State == ConnectionState.Closed)
                 {
                     // attempt to reopen the connection
                     AppUtilities.AppLog.WriteLine("DataConnection.HandleException: InvalidOperationException; attempting to open connection.");
