@@ -569,9 +569,11 @@ namespace LANROTOR.Data
 		}
 
 		/// <summary>
-		/// Gives each element its own copies of the static packages. A selected static package that
-		/// is also among the suggestions is pointed at that suggestion's new copy, so the selection
-		/// and the suggestion stay the same object.
+		/// Gives each element its own copies of the static packages, keeping each element package's
+		/// name and selected stanzas. A selected static package that is also among the suggestions
+		/// is pointed at that suggestion's new copy, so the selection and the suggestion still share
+		/// one package; a selection that was the suggestion itself equals the new suggestion and
+		/// stays selected by its index.
 		/// </summary>
 		protected void CloneElementsRecursive(CollectionT elements)
 		{
@@ -600,12 +602,12 @@ namespace LANROTOR.Data
 					{
 						sp2 = (StaticPackage)el.SuggestedPackages[p].Package;
 
-						el.SuggestedPackages[p] = new LiturgyElementPackage(sp2.Clone());
+						el.SuggestedPackages[p] = el.SuggestedPackages[p].CloneWith(sp2.Clone());
 
 						if(sp2 == sp)
 						{
 							repackage = false;
-							el.SelectedPackage = el.SuggestedPackages[p];
+							el.SelectedPackage = package.CloneWith(el.SuggestedPackages[p].Package);
 						}
 					}
 				}
@@ -614,7 +616,7 @@ namespace LANROTOR.Data
 				// separate copy of its own.
 				if(repackage)
 				{
-					el.SelectedPackage = new LiturgyElementPackage(sp.Clone());
+					el.SelectedPackage = package.CloneWith(sp.Clone());
 				}
 
 

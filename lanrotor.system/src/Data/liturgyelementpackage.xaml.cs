@@ -256,6 +256,19 @@ namespace LANROTOR.Data
 			};
 		}
 
+		/// <summary>
+		/// A copy over another package that keeps this one's name and, by stanza ID, its selected
+		/// stanzas.
+		/// </summary>
+		internal LiturgyElementPackage CloneWith(IPackage package)
+		{
+			return new LiturgyElementPackage(package, null)
+			{
+				name = this.name,
+				_selectedStanzasTemp = (this.SelectedStanzas == null) ? null : SelectedStanzaCollection.PreSave(this.SelectedStanzas)
+			};
+		}
+
 		public void GetAssociatedRecords(AssociatedRecordCollection associatedRecords)
 		{
 			if (Package == null)
