@@ -63,10 +63,9 @@ namespace LANROTOR.Presentations.Serialization
         {
             if (fileName == null)
                 throw new ArgumentNullException("fileName");
-            // An existing file is deleted before the extension is checked, so it is gone even if
-            // the save later fails.
-            if (File.Exists(fileName))
-                File.Delete(fileName);
+            // The target is replaced only once the new content has been written in full, so a
+            // failed save leaves an existing file untouched.
+            string tempFileName = Path.GetTempFileName();
 
             // Matching is case-insensitive, so ".PPTX" and ".pptx" choose the same serializer.
             string ext = Path.GetExtension(fileName).ToLower();
@@ -75,9 +74,7 @@ namespace LANROTOR.Presentations.Serialization
             
             try
             {
-                // The file is created before the format is chosen, so a failed save can leave an
-                // empty or partial file behind.
-                stream = File.Create(fileName);
+                stream = File.Create(tempFileName);
                 // Only ".pptx" and ".ssc" have serializers, matching PlugInFileFilter.
                 if (ext.Equals(".pptx"))
                     serializer = new PPTXSerializer(stream);
@@ -86,6 +83,8 @@ namespace LANROTOR.Presentations.Serialization
                 // Any exception from choosing or writing is shown to the user with the full
                 // exception text and reported as false instead of thrown.
                 serializer.WritePresentation(trays, slideSettings, documentInfo);
+                stream.Close();
+                File.Copy(tempFileName, fileName, true);
             }
             catch (Exception e)
             {
@@ -95,9 +94,11 @@ namespace LANROTOR.Presentations.Serialization
             }
             finally
             {
-                // The stream is closed in finally whether the write succeeded or failed.
+                // The stream is closed and the temporary file removed whether the write succeeded
+                // or failed.
                 if (stream != null)
                     stream.Close();
+                File.Delete(tempFileName);
             }
 
             return true;
