@@ -304,8 +304,10 @@ namespace LANROTOR.Controls
             }
             else if (task == null)
             {
-                // There is no task to enter, so the change is cancelled.
+                // There is no task to enter, so the change is cancelled and the navigation buttons
+                // that ApplyStateCommand disabled are restored.
                 task_EntryDenied(task, panic);
+                RefreshNavigationButtons();
             }
             else
             {
@@ -583,8 +585,9 @@ namespace LANROTOR.Controls
             {
                 case "ChangeTask":
                     // Back and forward are disabled while the asynchronous change is pending.
-                    // OnTaskChanged restores them, but a denied change leaves them disabled until
-                    // the history next changes.
+                    // OnTaskChanged restores them, as task_ExitApproved does when there is no task
+                    // to go to, but a denied change leaves them disabled until the history next
+                    // changes.
                     CanGoBack = false;
                     CanGoForward = false;
 
