@@ -147,8 +147,8 @@ namespace LANROTOR.Data
                 }
                 string modified = "";
 
-                // Only digit characters are kept, so "12a" stores 12; input with no digits leaves
-                // the string empty and int.Parse throws.
+                // Only digit characters are kept, so "12a" stores 12; input with no digits, or too
+                // many to fit an int, does not parse and keeps the stored number.
                 for (int i = 0; i < value.Length; i++)
                 {
                     if (Char.IsNumber(value, i))
@@ -157,7 +157,9 @@ namespace LANROTOR.Data
                     }
                 }
 
-                this["number"] = int.Parse(modified);
+                int parsed;
+                if (int.TryParse(modified, out parsed))
+                    this["number"] = parsed;
             }
         }
 
