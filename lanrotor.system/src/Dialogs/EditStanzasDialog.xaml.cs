@@ -89,10 +89,9 @@ namespace LANROTOR.Dialogs
 			s.Number = number.ToString();
 			s.Name = "Stanza " + s.Number;
 			ITreeNode new_node = new TreeNode(s);
-			// The new stanza gets a PropertyChanged handler and a Tag here, like stanzas added
-			// in the constructor.
+			// The new stanza gets a PropertyChanged handler here, like stanzas added in the
+			// constructor.
 			s.PropertyChanged += new PropertyChangedEventHandler(this.stanza_PropertyChanged);
-			new_node.Tag = s;
 			this.treeStanzas.Nodes.Add(new_node);
 			this.treeStanzas.SelectedNode = new_node;
 			this.treeStanzas.BeginEdit();
