@@ -49,8 +49,7 @@ namespace LANROTOR.Dialogs.PropertySheets
 
 		public int Port
 		{
-			// Throws when the port text is empty or not a valid integer, and SaveProperties has no
-			// other validation.
+			// Throws when the port text is empty or not a valid integer.
 			get { return Int32.Parse(textPort.Text); }
 			set { textPort.Text = value.ToString(); }
 		}
