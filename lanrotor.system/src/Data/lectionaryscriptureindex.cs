@@ -63,7 +63,7 @@ namespace LANROTOR.Data
         {
             // In a one-year series no year letter is added to result paths.
             bool isOnlyYear = Lectionary.SeriesLength == 1;
-            string recordID;
+            string recordsetName;
             string modulePath = Lectionary.Name;
             if (verseNumbers.Count > 0)
             {
@@ -77,7 +77,7 @@ namespace LANROTOR.Data
                         // Column positions follow the grouped select: 0 recordset name (passed as
                         // the second constructor argument), 1 record ID, 2 package ID, 3 title, 4
                         // year, 5 comma-separated row ids from ConcatCSV.
-                        recordID = reader.GetString(0);
+                        recordsetName = reader.GetString(0);
                         pkgID = reader.GetGuid(2);
 
                         if (isOnlyYear || pkgID.Equals(Guid.Empty))
@@ -90,7 +90,7 @@ namespace LANROTOR.Data
                             path = modulePath + ", year " + (char)('A' + year - 1);
                         }
 
-                        ObjectSearchResult result = new ObjectSearchResult(Module, recordID, reader.GetGuid(1), pkgID, reader.GetValue(3) as string, path);
+                        ObjectSearchResult result = new ObjectSearchResult(Module, recordsetName, reader.GetGuid(1), pkgID, reader.GetValue(3) as string, path);
                         string hits = reader.GetString(5);
                         // An empty or non-numeric piece makes int.Parse throw.
                         foreach (string h in hits.Split(','))
