@@ -28,7 +28,7 @@ namespace LANROTOR.Data
         private Guid masterSlideTemplateID = SlideTemplate.Iron.id;
         private double printMusicScale = 1.0;
         private double presentationMusicScale = 1.0;
-        private bool oneSystemPerStanza = false;
+        private bool oneStanzaPerSystem = false;
         private Guid stylesheetID = Guid.Empty;
         private Guid bulletinFormatID = Guid.Empty;
         private Guid presentationFormatID = Guid.Empty;
@@ -138,10 +138,10 @@ namespace LANROTOR.Data
         }
         public bool OneStanzaPerSystem
         {
-            get { return oneSystemPerStanza; }
+            get { return oneStanzaPerSystem; }
             // Raises no change notification and is never written by ToAttributes, so the value is
             // lost on save.
-            set { oneSystemPerStanza = value; }
+            set { oneStanzaPerSystem = value; }
         }
         public SlideTemplate MasterSlideTemplate
         {
