@@ -314,7 +314,6 @@ namespace LANROTOR.Controls
                 return;
             }
 
-            DependencyObject parent = selectedBlocks[0].Parent;
             // The first paragraph's parent may be the FlowDocument, a Section, a ListItem or a
             // TableCell. Its sibling collection is used whichever it is.
             BlockCollection parentCollection = selectedBlocks[0].SiblingBlocks;
