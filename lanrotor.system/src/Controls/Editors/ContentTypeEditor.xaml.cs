@@ -97,17 +97,6 @@ namespace LANROTOR.Controls.Editors {
 					) {
 						break;
 					}
-				} catch (IOException exception) {
-					if (
-						MessageBox.Show(
-							exception.Message,
-							"Insert Image",
-							MessageBoxButton.OKCancel,
-							MessageBoxImage.Error
-						) == MessageBoxResult.Cancel
-					) {
-						break;
-					}
 				} catch (Exception exception) {
 					if (
 						MessageBox.Show(
