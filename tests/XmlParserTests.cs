@@ -36,6 +36,8 @@ namespace LANROTOR.Tests {
 
             // A tag closed by its parent's end is reopened after it.
             Assert.Equal("<DIV><I>a</I></DIV><I>b</I>", XmlParser.NormalizeXml("<DIV><I>a</DIV>b</I>"));
+            // A line break has no close tag, so it is neither closed nor opened again.
+            Assert.Equal("<P>a<BR>b</P>", XmlParser.NormalizeXml("<P>a<BR>b</P>"));
         }
 
         [Fact]

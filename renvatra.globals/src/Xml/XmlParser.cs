@@ -383,8 +383,9 @@ namespace RENVATRA.Xml
         private static StringBuilder processed;
         public static void NormalizeProcessTag(XmlTag xtag)
         {
-            // If this is an Open TagGate, it HAS to be processed.
-            if (xtag.Gate == TagGate.Open)
+            // If this is an Open TagGate, it HAS to be processed. HTML's BR and IMG have no close
+            // tag, so they are written but not kept open to be closed and reopened.
+            if (xtag.Gate == TagGate.Open && xtag.Name != "BR" && xtag.Name != "IMG")
             {
                 _openTagStack.Add(xtag);
             }
