@@ -330,11 +330,11 @@ namespace RENVATRA
 		/// </summary>
 		public static bool TryParsingVersion(int version, ref string versionString)
 		{
-			int v1 = version / 1000000;
-			int v3 = version % 1000000;
-			int v2 = v3 / 10000;
-			int v4 = v3 % 10000;
-			versionString = string.Format("{0}.{1}.{2}", v1, v2, v4);
+			int major = version / 1000000;
+			int minorAndBuild = version % 1000000;
+			int minor = minorAndBuild / 10000;
+			int build = minorAndBuild % 10000;
+			versionString = string.Format("{0}.{1}.{2}", major, minor, build);
 			return true;
 		}
 	}
