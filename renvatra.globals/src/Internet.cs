@@ -28,11 +28,11 @@ namespace RENVATRA
 				// Set the proxy before we test the connection, either
 				// using the provided settings, or the system's default
 				// settings.
-				Exception ex2;
-				ex2 = SetWebProxy(proxy);
-				if (ex2 != null) // setting proxy failed
+				Exception error;
+				error = SetWebProxy(proxy);
+				if (error != null) // setting proxy failed
 				{
-					AppLog.WriteLine("Internet.AssertInternetConnection: " + ex2.Message);
+					AppLog.WriteLine("Internet.AssertInternetConnection: " + error.Message);
 					AppLog.WriteLine("\tShowing ProxySettingsDialog");
 					if (!
 						Application.Current.Dispatcher.InvokeSafe<bool>(
@@ -40,7 +40,7 @@ namespace RENVATRA
 						{
 							ProxySettingsDialog dialog = new ProxySettingsDialog(proxy)
 							{
-								Flash = ex2.Message
+								Flash = error.Message
 							};
 							return (dialog.ShowDialog() ?? false);
 						}))
@@ -49,8 +49,8 @@ namespace RENVATRA
 				}
 
 				// test the connection
-				ex2 = TestConnection();
-				if (ex2 == null)
+				error = TestConnection();
+				if (error == null)
 					return true; // successful connection
 
 				// no connection
