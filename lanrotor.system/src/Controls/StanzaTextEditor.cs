@@ -33,12 +33,12 @@ namespace LANROTOR.Controls
 		/// OnApplyTemplate.
 		/// </summary>
 		private string loadOnApplyTemplate;
-		private event EventHandler ew;
+		private event EventHandler selected;
 
 		public event EventHandler Selected
 		{
-			add { ew += value; }
-			remove { ew -= value; }
+			add { selected += value; }
+			remove { selected -= value; }
 		}
 
 		public bool IsSelected
@@ -124,8 +124,8 @@ namespace LANROTOR.Controls
 
 		private void editor_GotFocus(object sender, RoutedEventArgs e)
 		{
-			if (this.ew != null)
-				this.ew(this, EventArgs.Empty);
+			if (this.selected != null)
+				this.selected(this, EventArgs.Empty);
 		}
 
 		void xamlEditor_NormalizePaste(object sender, RENVATRA.Controls.NormalizePasteEventArgs e)
