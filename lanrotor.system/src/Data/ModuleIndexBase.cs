@@ -405,8 +405,8 @@ namespace LANROTOR.Data {
 			// reader.
 			AddValues(newIndex);
 
-			foreach (int id2 in removes) {
-				Remove(id2);
+			foreach (int removedID in removes) {
+				Remove(removedID);
 			}
 
 			foreach (UpdateEntry entry in updates) {

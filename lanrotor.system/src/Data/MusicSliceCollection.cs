@@ -115,7 +115,7 @@ namespace LANROTOR.Data
         {
             MemoryStream ms = null;
             BinaryWriter writer = null;
-            MusicSlice ms1;
+            MusicSlice musicSlice;
 
             try
             {
@@ -130,13 +130,13 @@ namespace LANROTOR.Data
 
                 for (int i = 0; i < count; i++)
                 {
-                    ms1 = value[i];
+                    musicSlice = value[i];
 
 
-                    writer.Write(ms1.IsFixed);
-                    writer.Write(ms1.StanzaID.ToString("N"));
+                    writer.Write(musicSlice.IsFixed);
+                    writer.Write(musicSlice.StanzaID.ToString("N"));
 
-                    byte[] b = ImageSerializationUtilities.SavePng(ms1.Bitmap);
+                    byte[] b = ImageSerializationUtilities.SavePng(musicSlice.Bitmap);
 
                     writer.Write(b.Length);
                     writer.Write(b);
