@@ -88,12 +88,12 @@ namespace LANROTOR.Dialogs
 			number++;
 			s.Number = number.ToString();
 			s.Name = "Stanza " + s.Number;
-			ITreeNode new_node = new TreeNode(s);
+			ITreeNode newNode = new TreeNode(s);
 			// The new stanza gets a PropertyChanged handler here, like stanzas added in the
 			// constructor.
 			s.PropertyChanged += new PropertyChangedEventHandler(this.stanza_PropertyChanged);
-			this.treeStanzas.Nodes.Add(new_node);
-			this.treeStanzas.SelectedNode = new_node;
+			this.treeStanzas.Nodes.Add(newNode);
+			this.treeStanzas.SelectedNode = newNode;
 			this.treeStanzas.BeginEdit();
 		}
 
