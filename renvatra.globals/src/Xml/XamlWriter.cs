@@ -103,7 +103,6 @@ namespace RENVATRA.Xml
 			if (!IsTagOpen(SpanTag))
 			{
 				OpenParagraph();
-				XmlAttributeCollection attr = new XmlAttributeCollection();
 				// Calls the base directly, so this automatic span skips this class's override and
 				// is not pushed onto styleStack.
 				base.OnAppendTag(new XmlTag(SpanTag, TagGate.Open, GetAllAppliedAttributes()));

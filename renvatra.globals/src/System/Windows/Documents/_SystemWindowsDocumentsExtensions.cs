@@ -677,9 +677,8 @@ namespace System.Windows.Documents
 				PackageStore.AddPackage(TEMP_PACKAGE_URI, package);
 				xpsDocument = new XpsDocument(package, System.IO.Packaging.CompressionOption.Normal, TEMP_PACKAGE_PATH);
 				var writer = XpsDocument.CreateXpsDocumentWriter(xpsDocument);
-				FlowDocument sourceDocument = flowDocument;
 				// Content is first rendered to XPS, and the fixed pages are printed from that.
-				writer.Write(((IDocumentPaginatorSource)sourceDocument).DocumentPaginator);
+				writer.Write(((IDocumentPaginatorSource)flowDocument).DocumentPaginator);
 
 				DocumentPaginator paginator = xpsDocument.GetFixedDocumentSequence().DocumentPaginator;
 
