@@ -381,7 +381,7 @@ namespace LANROTOR
 			{
 				e.Label = "Closing databases...";
 				e.Value = 0;
-				e.Maximum = (double)openModules.Count;
+				e.Maximum = openModules.Count;
 			}
 
 			// Modules already closed are skipped but still advance the progress value, so it
@@ -1425,7 +1425,7 @@ namespace LANROTOR
 			}
 
 			e.Value = 0;
-			e.Maximum = (double)files.Length;
+			e.Maximum = files.Length;
 
 			int count = 0;
 

@@ -240,7 +240,7 @@ namespace LANROTOR.Data
             // initializer then overwrites them, writing most fields directly and skipping change
             // events; paper and slide settings go through their properties so handlers move. The
             // cached stylesheet, format and template objects are copied along with their IDs.
-            ServiceSettings copy = new ServiceSettings()
+            return new ServiceSettings()
             {
                 automaticallyScaleMusic = automaticallyScaleMusic,
                 masterSlideTemplateID = masterSlideTemplateID,
@@ -256,7 +256,6 @@ namespace LANROTOR.Data
                 presentationFormatID = presentationFormatID,
                 presentationFormat = presentationFormat
             };
-            return copy;
         }
         #endregion
 

@@ -126,7 +126,7 @@ namespace LANROTOR.Tasks{
                 service.Settings.Stylesheet = newStylesheet;
             }
             // A null stylesheet clears the provider's styles instead of failing on Values.
-            var values = (null == newStylesheet) ? null : (RENVATRA.Documents.PrintTextStylesheet)newStylesheet.Values;
+            var values = (null == newStylesheet) ? null : newStylesheet.Values;
             this.styleProvider.Stylesheet = values;
         }
         #endregion

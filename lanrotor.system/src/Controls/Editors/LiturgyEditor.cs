@@ -545,8 +545,7 @@ namespace LANROTOR.Controls.Editors {
 		/// on the owner; a null selection clears the preview style.
 		/// </summary>
 		private void comboStyle_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-			var obj = this.comboStyle.SelectedItem;
-			var style = obj as Stylesheet;
+			var style = this.comboStyle.SelectedItem as Stylesheet;
 			Globals.Preferences.Stylesheet = style;
 			this.styleProvider.Stylesheet = (style == null) ? null : style.Values;
 			if (this.liturgy != null) {

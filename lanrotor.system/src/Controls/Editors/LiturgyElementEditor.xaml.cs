@@ -913,7 +913,6 @@ namespace LANROTOR.Controls.Editors
 
 		private void editor_SelectedContentNameChanged(object sender, EventArgs e)
 		{
-			var name = this.editor.SelectedName;
 		}
 
 		/// <summary>

@@ -623,8 +623,8 @@ namespace LANROTOR.Dialogs.PropertySheets
 
         private Point GetPointInWpfSpace(Int32Point p)
         {
-            double factorW = (double)this.image.ActualWidth / this.bitmap.PixelWidth;
-            double factorH = (double)this.image.ActualHeight / this.bitmap.PixelHeight;
+            double factorW = this.image.ActualWidth / this.bitmap.PixelWidth;
+            double factorH = this.image.ActualHeight / this.bitmap.PixelHeight;
 
             return new Point
             {
