@@ -164,7 +164,7 @@ namespace LANROTOR.Data.Search
         #region AddSearchTerm
         private void AddSearchTerm(Stack<SearchCommandGroup> stack, ISearchCommandTerm term, ref SearchCommandOperator searchOperator, string fieldDelineator)
         {
-            SearchCommandGroup eachGroup;
+            SearchCommandGroup topGroup;
             switch (searchOperator)
             {
                 case SearchCommandOperator.And:
@@ -182,26 +182,26 @@ namespace LANROTOR.Data.Search
                     SearchCommandWord word = term as SearchCommandWord;
                     if (word != null)
                     {
-                        string s2 = word.Word;
-                        if (s2.IsNumber())
+                        string lastText = word.Word;
+                        if (lastText.IsNumber())
                         {
-                            eachGroup = stack.Peek();
-                            if (eachGroup.Count > 0)
+                            topGroup = stack.Peek();
+                            if (topGroup.Count > 0)
                             {
-                                int index = eachGroup.Count - 1;
-                                SearchCommandWord lastWord = eachGroup[index] as SearchCommandWord;
+                                int index = topGroup.Count - 1;
+                                SearchCommandWord lastWord = topGroup[index] as SearchCommandWord;
                                 if (lastWord != null)
                                 {
-                                    string s1 = lastWord.Word;
-                                    if (s1.IsNumber())
+                                    string firstText = lastWord.Word;
+                                    if (firstText.IsNumber())
                                     {
-                                        int n1 = int.Parse(s1);
-                                        int n2 = int.Parse(s2);
+                                        int firstNumber = int.Parse(firstText);
+                                        int lastNumber = int.Parse(lastText);
                                         List<string> stringList = new List<string>();
-                                        for (int i = n1; i <= n2; i++)
+                                        for (int i = firstNumber; i <= lastNumber; i++)
                                             stringList.Add(i.ToString());
-                                        eachGroup.RemoveAt(index);
-                                        eachGroup.Add(new SearchCommandWordRange(stringList, fieldDelineator));
+                                        topGroup.RemoveAt(index);
+                                        topGroup.Add(new SearchCommandWordRange(stringList, fieldDelineator));
                                         break;
                                     }
                                 }
@@ -227,15 +227,15 @@ namespace LANROTOR.Data.Search
                     if (stack.Peek().SearchOperator == SearchCommandOperator.And)
                     {
                         SearchCommandGroup group = new SearchCommandGroup(SearchCommandOperator.Or, fieldDelineator);
-                        eachGroup = stack.Peek();
-                        if (eachGroup.Count > 0)
+                        topGroup = stack.Peek();
+                        if (topGroup.Count > 0)
                         {
-                            int i = eachGroup.Count - 1;
-                            ISearchCommandTerm lastTerm = eachGroup[i];
-                            eachGroup.RemoveAt(i);
+                            int i = topGroup.Count - 1;
+                            ISearchCommandTerm lastTerm = topGroup[i];
+                            topGroup.RemoveAt(i);
                             group.Add(lastTerm);
                         }
-                        eachGroup.Add(group);
+                        topGroup.Add(group);
                         stack.Push(group);
                     }
                     stack.Peek().Add(term);
