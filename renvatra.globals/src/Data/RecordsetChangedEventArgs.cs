@@ -135,13 +135,8 @@ namespace RENVATRA.Data
                     return new NotifyCollectionChangedEventArgs(
                         action, (System.Collections.IList)OldRecords);
 
-                case NotifyCollectionChangedAction.Replace:
-                    return new NotifyCollectionChangedEventArgs(
-                        action,
-                        (System.Collections.IList)NewRecords,
-                        (System.Collections.IList)OldRecords);
-
-                // Move carries no indices here, so it is reported as a reset like any other action.
+                // RecordsetChangedAction has no Replace, and Move carries no indices here, so it is
+                // reported as a reset like any other action.
                 default:
                     return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
             }
