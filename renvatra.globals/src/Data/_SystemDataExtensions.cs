@@ -259,7 +259,8 @@ EXEC(@SQL)");
 				{
 					string columnName = reader.GetString(0);
 					// SQL types that GetType does not list come back as a null type.
-					Type columnType = GetType(reader.GetString(1));
+					string typeName = reader.GetString(1);
+					Type columnType = GetType(typeName);
 					int columnSize = reader.GetInt16(2);
 					bool allowNull = reader.GetBoolean(3);
 					bool autonumber = reader.GetBoolean(4);
@@ -273,7 +274,7 @@ EXEC(@SQL)");
 					// Halving applies only to two-byte character types, for example nvarchar(50) has
 					// max_length 100 and gives 50. Other types keep max_length as is.
 					// max_length -1 (MAX) stays at -1.
-					if (columnSize > 0 && (reader.GetString(1) == "nvarchar" || reader.GetString(1) == "nchar"))
+					if (columnSize > 0 && (typeName == "nvarchar" || typeName == "nchar"))
 						columnSize /= 2; // max_length returns number of bytes; we want number of characters
 
 					result.Add(new RecordFieldSchema(columnName, columnType, columnSize, isUnique, allowNull));
