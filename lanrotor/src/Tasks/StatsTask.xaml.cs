@@ -83,7 +83,10 @@ namespace LANROTOR.Tasks
                     // is not a free hymn?
                     bool includeHymn = (int.TryParse(hymn.number, out hymnNumber) == false || (hymnNumber >= minHymnNumber && hymnNumber <= maxHymnNumber));
 
-                    if(includeHymn)
+                    // Y is the hymn number itself. A number that is not numeric has no place on
+                    // the Y axis, so it gets no points.
+                    double y;
+                    if(includeHymn && double.TryParse(hymn.number, out y))
                     {
                         foreach (Service service in hymnServices)
                         {
@@ -94,11 +97,6 @@ namespace LANROTOR.Tasks
                             // X is the whole day count since 0001-01-01, so each point sits on a
                             // day axis; the labels below convert back through TicksPerDay.
                             point.X = service.Date.Ticks / TimeSpan.TicksPerDay;
-                            // Y is the hymn number itself. A number that is not numeric has no
-                            // place on the Y axis, so it gets no point.
-                            double y;
-                            if (double.TryParse(hymn.number, out y) == false)
-                                continue;
                             point.Y = y;
                             data.Points.Add(point);
                         }
