@@ -32,9 +32,9 @@ namespace LANROTOR.Dialogs
 		}
 		protected override void OnValidateDialog(ValidateDialogEventArgs e)
 		{
-			// Setting Cancel keeps the dialog open; the base handler still runs so it can add its
-			// own checks.
-			if (!this.editStylesheetsPropertySheet.ValidateControl())
+			// Only an accepting close is validated, so Cancel still closes. Setting Cancel keeps the
+			// dialog open; the base handler still runs so it can add its own checks.
+			if (e.DialogResult == true && !this.editStylesheetsPropertySheet.ValidateControl())
 			{
 				e.Cancel = true;
 			}
