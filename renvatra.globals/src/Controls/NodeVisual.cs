@@ -126,9 +126,9 @@ namespace RENVATRA.Controls {
 		/// </summary>
 		private void timer_Elapsed(object sender, ElapsedEventArgs e) {
 			DisposeTimer();
-			if(!IsMouseOver) return;
 
 			Dispatcher.BeginInvokeSafe(new Action(() => {
+				if(!IsMouseOver) return;
 				object o = CreateTooltip();
 				if(o != null) {
 					tt = new ToolTip();

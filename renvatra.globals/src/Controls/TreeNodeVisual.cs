@@ -188,14 +188,14 @@ namespace RENVATRA.Controls
         {
             DisposeTimer();
 
-            if (!IsMouseOver)
-            {
-                return;
-            }
-
             this.Dispatcher.BeginInvokeSafe(
                 new Action(delegate
                     {
+                        if (!IsMouseOver)
+                        {
+                            return;
+                        }
+
                         object content = null;
 
                         // A failing CreateTooltip is logged and no tooltip is set, so the next
