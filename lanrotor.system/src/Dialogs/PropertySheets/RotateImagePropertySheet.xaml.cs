@@ -6,10 +6,11 @@ using RENVATRA.Controls;
 namespace LANROTOR.Dialogs.PropertySheets {
 	public partial class RotateImagePropertySheet : RENVATRA.Controls.FlashControlBase, IImagePropertySheet, RENVATRA.Controls.IPropertySheet {
 		/// <summary>
-		/// The bitmap shares the single transform below, so changing its Angle later re-renders the
-		/// rotation without rebuilding the bitmap.
+		/// A TransformedBitmap reads its transform only when built, so the bitmap is rebuilt from the
+		/// kept source each time the angle changes.
 		/// </summary>
 		private TransformedBitmap bitmap;
+		private BitmapSource source;
 		private RotateTransform transform = new RotateTransform();
 		public RotateImagePropertySheet() {
 			InitializeComponent();
@@ -22,9 +23,9 @@ namespace LANROTOR.Dialogs.PropertySheets {
 		public BitmapSource Image {
 			get { return bitmap; }
 			set {
-				// Wraps the incoming source with the shared transform; the getter returns this
-				// wrapper, so callers receive the rotated image rather than the original.
-				bitmap = new TransformedBitmap(value, transform);
+				// Keeps the incoming source; RefreshImage wraps it with the shared transform and the
+				// getter returns that wrapper, so callers receive the rotated image rather than the original.
+				source = value;
 				RefreshImage();
 			}
 		}
@@ -56,11 +57,13 @@ namespace LANROTOR.Dialogs.PropertySheets {
 		}
 
 		/// <summary>
-		/// Copies the slider value into the shared transform before assigning the source, so the
-		/// image shown always reflects the current slider angle.
+		/// Copies the slider value into the shared transform and rebuilds the bitmap from it, so the
+		/// image shown always reflects the current slider angle. The slider snaps to right angles, the
+		/// only rotations a TransformedBitmap takes.
 		/// </summary>
 		private void RefreshImage() {
 			transform.Angle = sliderAngle.Value;
+			bitmap = source == null ? null : new TransformedBitmap(source, transform);
 			image.Source = bitmap;
 		}
 
