@@ -31,9 +31,9 @@ namespace LANROTOR.Dialogs
 		}
 
 		protected override void OnValidateDialog( ValidateDialogEventArgs e ) {
-			// A failed sheet validation cancels the dialog, and the base handler still runs with
-			// the flag set.
-			if( !this.editSlideTemplatesPropertySheet.ValidateControl() ) {
+			// A failed sheet validation on an accepting close cancels it, so Cancel still closes; the
+			// base handler still runs with the flag set.
+			if( e.DialogResult == true && !this.editSlideTemplatesPropertySheet.ValidateControl() ) {
 				e.Cancel = true;
 			}
 			base.OnValidateDialog( e );
