@@ -44,10 +44,13 @@ namespace LANROTOR.Dialogs
 		}
 
 		/// <summary>
-		/// An empty name is refused; a name already used asks whether to overwrite.
+		/// On OK, an empty name is refused; a name already used asks whether to overwrite. Cancel
+		/// closes without either.
 		/// </summary>
 		protected override void OnValidateDialog(ValidateDialogEventArgs e)
 		{
+			if (e.DialogResult != true)
+				return;
 			if (textName.Text.Length == 0)
 			{
 				Flash = "Please enter a name for your new order of service.";
