@@ -357,9 +357,9 @@ namespace RENVATRA.Documents
       if (package.PartExists(DocumentUri))
       {
         PackagePart ppDocument = package.GetPart(DocumentUri);
-        using (Stream stream = ppDocument.GetStream(FileMode.OpenOrCreate, FileAccess.ReadWrite))
+        using (Stream stream = ppDocument.GetStream(FileMode.Create, FileAccess.ReadWrite))
         {
-          // The write goes to a stream opened with OpenOrCreate, which does not truncate the part.
+          // FileMode.Create empties the part first, so even an empty xaml replaces the old content.
           stream.WriteAllText(xaml);
         }
       }
