@@ -717,8 +717,10 @@ namespace RENVATRA.Documents
 
       private TranslateTagAction TranslateImage(XmlTag tag)
       {
-        // Stack.Peek throws on an empty stack. Image tags can therefore only be translated while
-        // AppendXdmlPackage has a source package pushed.
+        // With no source package pushed (AppendXaml), the image already refers to a part of the
+        // owning package, so the tag is written unchanged.
+        if (sourcePackages.Count == 0)
+          return base.TranslateTag(tag);
         XdmlPackage sourcePackage = sourcePackages.Peek();
         XmlTagCollection source = new XmlTagCollection() { new XmlTag[] { tag } };
         XmlTag imageTag = null;
