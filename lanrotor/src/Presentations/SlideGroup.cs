@@ -315,12 +315,12 @@ namespace LANROTOR.Presentations
 					{
 						// apply left-margin from stylesheet
 						Thickness thickness = paragraph.Margin;
-						// Left and Top add the style margin, but Right and Bottom subtract it. A
-						// changed sign would move the text.
+						// All four sides add the style margin: its indents and paragraph spacing
+						// inset the text.
 						thickness.Left += normalStyle.Margin.Left;
 						thickness.Top += normalStyle.Margin.Top;
-						thickness.Right -= normalStyle.Margin.Right;
-						thickness.Bottom -= normalStyle.Margin.Bottom;
+						thickness.Right += normalStyle.Margin.Right;
+						thickness.Bottom += normalStyle.Margin.Bottom;
 						paragraph.Margin = thickness;
 
 						// inset the text indent
