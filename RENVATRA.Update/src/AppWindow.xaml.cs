@@ -894,7 +894,7 @@ namespace RENVATRA.Update
 			Process process = Process.Start(psi);
 			process.WaitForExit();
 
-			return true;
+			return process.ExitCode == 0 || process.ExitCode == 3010;
 		}
 		
 		private bool RunPatch(string updatePath)
@@ -908,7 +908,7 @@ namespace RENVATRA.Update
 			Process process = Process.Start(psi);
 			process.WaitForExit();
 
-			return true;
+			return process.ExitCode == 0 || process.ExitCode == 3010;
 		}
 
 		private bool RunInstaller(string updatePath)
@@ -921,7 +921,7 @@ namespace RENVATRA.Update
 			Process process = Process.Start(psi);
 			process.WaitForExit();
 
-			return true;
+			return process.ExitCode == 0 || process.ExitCode == 3010;
 		}
 
 		private bool RunMigration(string application, string path)
