@@ -82,5 +82,11 @@ namespace LANROTOR.Tests {
             Assert.False(Globals.IsKeyValid("9ax25bjp"));
             Assert.False(Globals.IsKeyValid("9AX25BJ"));
         }
+
+        [Fact]
+        public void OleDbDataUtilities_DateTimeMapsToATypeThatKeepsTheTimeOfDay() {
+            // DbType.Date is a date alone; the time of day would be lost.
+            Assert.Equal(System.Data.DbType.DateTime, LANROTOR.Legacy.OleDbDataUtilities.GetDbType(typeof(DateTime)));
+        }
     }
 }

@@ -117,7 +117,7 @@ namespace LANROTOR.Legacy
 					return DbType.UInt16;
 
 				case "DateTime":
-					return DbType.Date;
+					return DbType.DateTime;
 
 				case "Decimal":
 					return DbType.Decimal;
