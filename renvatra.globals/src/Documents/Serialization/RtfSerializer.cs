@@ -726,8 +726,9 @@ namespace RENVATRA.Documents.Serialization
 				
 				rtfFormattedImage.Append( @"\picscalex" ); rtfFormattedImage.Append( scaleX ); // Scale Percentage for the X Scale Factor
 				rtfFormattedImage.Append( @"\picscaley" ); rtfFormattedImage.Append( scaleY ); // Scale Percentage for the Y Scale Factor
-				rtfFormattedImage.Append( @"\picw" ); rtfFormattedImage.Append( ( int )( ( float )hiMetricX * scale ) ); // Bitmap Width in Pixels
-				rtfFormattedImage.Append( @"\pich" ); rtfFormattedImage.Append( ( int )( ( float )hiMetricY * scale ) ); // Bitmap Height in Pixels
+				// Width and Height already carry the scale, so \picw and \pich take the unscaled size.
+				rtfFormattedImage.Append( @"\picw" ); rtfFormattedImage.Append( ( int )( ( float )hiMetricX / scale ) ); // Bitmap Width in Pixels
+				rtfFormattedImage.Append( @"\pich" ); rtfFormattedImage.Append( ( int )( ( float )hiMetricY / scale ) ); // Bitmap Height in Pixels
 				rtfFormattedImage.Append( @"\pngblip" ); // PNG format MIME encoding
 				// The random tag and the GUID give each picture a different identifier in this
 				// output.
