@@ -39,6 +39,19 @@ namespace LANROTOR.Tests {
         }
 
         [Fact]
+        public void StaticPackage_ContentSetBeforeTheRecordIsAttachedReadsBack() {
+            var package = new LANROTOR.Data.Packages.StaticPackage();
+            var text = new ContentName(ContentType.Empty, null, "Text");
+            var melody = new ContentName(ContentType.Empty, null, "Melody");
+            package.SetContent(text, new byte[] { 1, 2, 3 });
+            package.SetContent(melody, new byte[] { 4 });
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, package.GetContent(text));
+            Assert.Equal(new byte[] { 4 }, package.GetContent(melody));
+            Assert.Equal(3, package.GetContentSize(text));
+        }
+
+        [Fact]
         public void HolidayInstance_DatesAndNamesTheHolidayInTheCalendarsYear() {
             // The calendar task's church year makes one HolidayInstance per holiday of the lectionary.
             Holiday holiday = Holiday.CreateDefault();

@@ -253,9 +253,10 @@ namespace LANROTOR.Data.Packages
 			if (this.IndexOfName(name) < 0)
 				return new Byte[] { };
 
-			// The cache is emptied on every call, so the lookup below never hits and the value is
-			// always read from the attached module; a value set while detached is lost here.
-			this.values.Clear();
+			// While attached, the cache is emptied on every call, so the value is always read from
+			// the module; while detached, the cache holds what SetContent stored until it is pushed.
+			if (this.AttachedModule != null)
+				this.values.Clear();
 
 			if (this.values.ContainsKey(name))
 			{
