@@ -2392,9 +2392,9 @@ namespace LANROTOR.Data
 			attributes.AddAttributeIf("IsOptionSelected", this.isOptionSelected.ToString(), this.IsOption && this.isOptionSelected);
 			if (this.hideCaption != null) attributes.AddAttribute("HideCaption", hideCaption.Value);
 			attributes.AddAttributeIf("SharedRoleID", this.sharedRoleID, (!this.sharedRoleID.Equals(Guid.Empty)));
-			// The common-element ID is saved only while it resolves to a valid common element. An
-			// ID that no longer resolves is dropped when the element is saved.
-			attributes.AddAttributeIf("CommonElementID", commonElementID, this.RefersToValidCommonElement);
+			// The common-element ID is saved whenever it is set, also when its module is not
+			// loaded now, so the link is kept for when it is.
+			attributes.AddAttributeIf("CommonElementID", commonElementID, !this.commonElementID.Equals(Guid.Empty));
 			attributes.AddAttributeIf("ProperName", properName, this.UseProperName);
 			if (this.SelectedContentName != null && this.SelectedContentName != ContentName.Default)
 			{
