@@ -87,8 +87,8 @@ namespace LANROTOR.Data
 							year = title + ", year " + (char)('A' + yearPart - 1);
 						}
 						// A row with an empty package ID is a holiday record and gives one result
-						// per series year, starting at CurrentYear; e.g. a three-year series makes
-						// three results from one row.
+						// per series year, starting at this calendar year; e.g. a three-year series
+						// makes three results from one row.
 						if (packageID.Equals(Guid.Empty))
 						{
 							var reference = new ObjectReference(recordsetName, reader.GetGuid(1), packageID);
@@ -96,7 +96,7 @@ namespace LANROTOR.Data
 							HolidayInstanceSearchResult result;
 							for (int i = 0; i < this.Lectionary.SeriesLength; i++)
 							{
-								result = new HolidayInstanceSearchResult(record.GetInstance(new RENVATRA.Year(this.Lectionary.CurrentYear + i)));
+								result = new HolidayInstanceSearchResult(record.GetInstance(new RENVATRA.Year(DateTime.Today.Year + i)));
 								// Column 5 holds a comma-separated list of index ids; each one
 								// must parse as an int or the search throws.
 								foreach (string wixEntry in reader.GetString(5).Split(','))
