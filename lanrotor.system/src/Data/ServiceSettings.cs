@@ -139,9 +139,7 @@ namespace LANROTOR.Data
         public bool OneStanzaPerSystem
         {
             get { return oneStanzaPerSystem; }
-            // Raises no change notification and is never written by ToAttributes, so the value is
-            // lost on save.
-            set { oneStanzaPerSystem = value; }
+            set { if (oneStanzaPerSystem != value) { oneStanzaPerSystem = value; OnPropertyChanged("OneStanzaPerSystem"); } }
         }
         public SlideTemplate MasterSlideTemplate
         {
@@ -248,6 +246,7 @@ namespace LANROTOR.Data
                 printMusicScale = printMusicScale,
                 PaperSettings = paperSettings.Clone(),
                 presentationMusicScale = presentationMusicScale,
+                oneStanzaPerSystem = oneStanzaPerSystem,
                 SlideSettings = slideSettings.Clone(),
                 stylesheetID = stylesheetID,
                 stylesheet = stylesheet,
@@ -279,13 +278,14 @@ namespace LANROTOR.Data
         {
             var attributes = base.ToAttributes();
 
-            // Values equal to their defaults (true, 1.0) are left out. A missing attribute keeps
-            // the field's initial value on reading. GUIDs are always written, even when they are
-            // Guid.Empty.
+            // Values equal to their defaults (true, 1.0, false) are left out. A missing attribute
+            // keeps the field's initial value on reading. GUIDs are always written, even when they
+            // are Guid.Empty.
             attributes.AddAttributeIf("AutomaticallyScaleMusic", automaticallyScaleMusic.ToString(), !automaticallyScaleMusic);
             attributes.AddAttribute("MasterSlideTemplateID", masterSlideTemplateID);
             attributes.AddAttributeIf("PrintMusicScale", printMusicScale, printMusicScale != 1.0);
             attributes.AddAttributeIf("PresentationMusicScale", presentationMusicScale, presentationMusicScale != 1.0);
+            attributes.AddAttributeIf("OneStanzaPerSystem", oneStanzaPerSystem.ToString(), oneStanzaPerSystem);
             attributes.AddAttribute("StylesheetID", stylesheetID);
             attributes.AddAttribute("BulletinFormatID", bulletinFormatID);
             attributes.AddAttribute("PresentationFormatID", presentationFormatID);
@@ -303,6 +303,7 @@ namespace LANROTOR.Data
                 case "MasterSlideTemplateID": if (attribute.TryParseGuid(ref masterSlideTemplateID)) { masterSlideTemplate = null; return true; } break;
                 case "PrintMusicScale": return attribute.TryParseDouble(ref printMusicScale);
                 case "PresentationMusicScale": return attribute.TryParseDouble(ref presentationMusicScale);
+                case "OneStanzaPerSystem": return attribute.TryParseBoolean(ref oneStanzaPerSystem);
                 case "StylesheetID": if (attribute.TryParseGuid(ref stylesheetID)) { stylesheet = null; return true; } break;
                 case "BulletinFormatID": if (attribute.TryParseGuid(ref bulletinFormatID)) { bulletinFormat = null; return true; } break;
                 case "PresentationFormatID": if (attribute.TryParseGuid(ref presentationFormatID)) { presentationFormat = null; return true; } break;
