@@ -41,6 +41,8 @@ namespace LANROTOR.Tests {
             Assert.Equal("", SqlHelper.GetAddPrimaryKeyCommand("t", new string[0], false));
             Assert.Contains("(TABLE_NAME='O''Neil')", SqlHelper.GetSafeTableCount("O'Neil"));
             Assert.Contains("select count(*) from [O'Neil];", SqlHelper.GetSafeTableCount("O'Neil"));
+            Assert.StartsWith("CREATE DATABASE [Choir [2024]]] ON ( NAME='",
+                DataUtilities.GetCreateDatabaseCommand("Choir [2024]", "Choir.mdf", "Choir_log.LDF"));
         }
 
         [Fact]

@@ -631,11 +631,10 @@ namespace RENVATRA.Data
 
             StringBuilder cmd = new StringBuilder();
 
-            cmd.Append("CREATE DATABASE ");
-            // The database name is not bracketed or escaped, unlike the file names that follow.
-            cmd.Append(databaseName);
+            cmd.Append("CREATE DATABASE [");
+            cmd.Append(EscapeIdentifier(databaseName));
 
-            cmd.Append(" ON ( NAME='");
+            cmd.Append("] ON ( NAME='");
             cmd.Append(EscapeLiteral(Path.GetFileNameWithoutExtension(mdfPath)));
             cmd.Append("', FILENAME='");
             cmd.Append(EscapeLiteral(mdfPath));
