@@ -24,6 +24,10 @@ namespace LANROTOR.Tests {
         public abstract class Notes : RecordsetBase<Note, Notes> {
             protected Notes() : base((IDataConnection)null, new string[0]) { }
         }
+        public sealed class Verse : RENVATRA.IComparable2 {
+            public string Text;
+            public bool IsEqualTo(object obj) { Verse that = obj as Verse; return that != null && that.Text == Text; }
+        }
 
         [Fact]
         public void ConnectionString_WindowsLoginLeavesCredentialsOut() {
@@ -43,6 +47,14 @@ namespace LANROTOR.Tests {
             Assert.Contains("select count(*) from [O'Neil];", SqlHelper.GetSafeTableCount("O'Neil"));
             Assert.StartsWith("CREATE DATABASE [Choir [2024]]] ON ( NAME='",
                 DataUtilities.GetCreateDatabaseCommand("Choir [2024]", "Choir.mdf", "Choir_log.LDF"));
+        }
+
+        [Fact]
+        public void ValuesEqual_ComparesIComparable2ArraysByValue() {
+            var kyrie = new RENVATRA.IComparable2[] { new Verse { Text = "Kyrie" }, null };
+            Assert.True(DataUtilities.AreValuesEqual(kyrie, new RENVATRA.IComparable2[] { new Verse { Text = "Kyrie" }, null }, EqualityFlags.UseIComparable2));
+            Assert.False(DataUtilities.AreValuesEqual(kyrie, new RENVATRA.IComparable2[] { new Verse { Text = "Gloria" }, null }, EqualityFlags.UseIComparable2));
+            Assert.False(DataUtilities.AreValuesEqual(kyrie, new RENVATRA.IComparable2[] { null, new Verse { Text = "Kyrie" } }, EqualityFlags.UseIComparable2));
         }
 
         [Fact]

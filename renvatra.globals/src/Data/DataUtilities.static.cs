@@ -99,14 +99,13 @@ namespace RENVATRA.Data
                 a = value1[i];
                 b = value2[i];
 
-                // Elements must be the same reference; IsEqualTo is consulted only after that, so
-                // two distinct but equal objects count as unequal.
-                if ((object)a != (object)b)
-                    return false;
+                // The same reference (or both null) is equal; otherwise IsEqualTo decides, and a
+                // null on one side only is unequal.
+                if ((object)a == (object)b)
+                    continue;
 
-                if (a != null)
-                    if (!a.IsEqualTo(b))
-                        return false;
+                if (a == null || !a.IsEqualTo(b))
+                    return false;
             }
 
             return true;
