@@ -24,6 +24,12 @@ namespace LANROTOR.Tests {
         public abstract class Notes : RecordsetBase<Note, Notes> {
             protected Notes() : base((IDataConnection)null, new string[0]) { }
         }
+        // Not open and not loaded on open, over a table of three rows, with one default.
+        public sealed class UncachedNotes : Notes {
+            public UncachedNotes() { LoadRecordsOnOpen = false; CacheRecordsInMemory = false; }
+            public override int Count { get { return 3; } }
+            protected override Note[] GetDefaults() { return new[] { Note.Create() }; }
+        }
         public sealed class Verse : RENVATRA.IComparable2 {
             public string Text;
             public bool IsEqualTo(object obj) { Verse that = obj as Verse; return that != null && that.Text == Text; }
@@ -55,6 +61,17 @@ namespace LANROTOR.Tests {
             Assert.True(DataUtilities.AreValuesEqual(kyrie, new RENVATRA.IComparable2[] { new Verse { Text = "Kyrie" }, null }, EqualityFlags.UseIComparable2));
             Assert.False(DataUtilities.AreValuesEqual(kyrie, new RENVATRA.IComparable2[] { new Verse { Text = "Gloria" }, null }, EqualityFlags.UseIComparable2));
             Assert.False(DataUtilities.AreValuesEqual(kyrie, new RENVATRA.IComparable2[] { null, new Verse { Text = "Kyrie" } }, EqualityFlags.UseIComparable2));
+        }
+
+        [Fact]
+        public void Recordset_UncachedKeepsWhatItHoldsAndWhatFailedToSave() {
+            var notes = new UncachedNotes();
+            Note added = Note.Create();
+            notes.Add(added);
+            // ToArray holds the default and the one record held, however many rows the table has.
+            Note[] all = notes.ToArray();
+            Assert.Equal(2, all.Length);
+            Assert.Same(added, all[1]);
         }
 
         [Fact]

@@ -459,9 +459,7 @@ namespace RENVATRA.Data
 				}
 				if (defaultValues != null && defaultValues.Length > 0)
 				{
-					// The array is sized by Count, which equals List.Count only when records were
-					// loaded on open.
-					RecordT[] array = new RecordT[Count + defaultValues.Length];
+					RecordT[] array = new RecordT[List.Count + defaultValues.Length];
 					defaultValues.CopyTo(array, 0);
 					List.CopyTo(array, defaultValues.Length);
 					return array;
