@@ -24,11 +24,13 @@ namespace LANROTOR.Tests {
         public abstract class Notes : RecordsetBase<Note, Notes> {
             protected Notes() : base((IDataConnection)null, new string[0]) { }
         }
-        // Not open and not loaded on open, over a table of three rows, with one default.
+        // Not open and not loaded on open, over a table of three rows, with one default; a save of
+        // a record always fails, as when the user declines to resolve a conflict.
         public sealed class UncachedNotes : Notes {
             public UncachedNotes() { LoadRecordsOnOpen = false; CacheRecordsInMemory = false; }
             public override int Count { get { return 3; } }
             protected override Note[] GetDefaults() { return new[] { Note.Create() }; }
+            protected override bool? Save(Note record, long timestamp) { return null; }
         }
         public sealed class Verse : RENVATRA.IComparable2 {
             public string Text;
@@ -72,6 +74,13 @@ namespace LANROTOR.Tests {
             Note[] all = notes.ToArray();
             Assert.Equal(2, all.Length);
             Assert.Same(added, all[1]);
+
+            Note stored = Note.Create();
+            stored.AcceptChanges();
+            notes.Remove(stored);
+            notes.Save(null);
+            Assert.True(notes.HasChanges);
+            Assert.Equal(2, notes.Changes);
         }
 
         [Fact]

@@ -536,12 +536,11 @@ namespace RENVATRA.Data
 				}
 			}
 
-			// When caching is off, records are dropped after saving, which also discards any that
-			// failed to save.
+			// When caching is off, saved records are dropped after saving; any that failed to save
+			// stay, as do failed deletions in DeletedList, for a later save.
 			if (!cacheRecordsInMemory)
 			{
-				List.Clear();
-				DeletedList.Clear();
+				List.RemoveAll(record => !record.HasChanges && !record.IsAdded);
 			}
 		}
 
