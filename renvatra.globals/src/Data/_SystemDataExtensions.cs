@@ -45,9 +45,7 @@ namespace RENVATRA.Data
 			try
 			{
 				AppLog.WriteLine("\tCreating database \"" + databaseName + "\".");
-				// The database name is inserted without brackets or escaping, so it must already
-				// be a valid bare identifier.
-				connection.ExecuteNonQuery(@"CREATE DATABASE " + databaseName);
+				connection.ExecuteNonQuery(@"CREATE DATABASE [" + databaseName.Replace("]", "]]") + "]");
 			}
 			catch (SqlException ex)
 			{
@@ -64,7 +62,7 @@ namespace RENVATRA.Data
 		{
 			// Switching to master first lets the drop go through even when this connection is
 			// currently using the database being dropped.
-			connection.ExecuteNonQuery("USE master; DROP DATABASE [" + databaseName + "];");
+			connection.ExecuteNonQuery("USE master; DROP DATABASE [" + databaseName.Replace("]", "]]") + "];");
 		}
 
 		public static List<string> GetDatabases(this IDataConnection connection)
@@ -121,9 +119,8 @@ EXEC(@SQL)");
 			if (String.IsNullOrEmpty(databaseName))
 				return;
 
-			// The name is not bracketed, so it must be a plain identifier. A null or empty name
-			// leaves the current database unchanged.
-			connection.ExecuteNonQuery("USE " + databaseName);
+			// A null or empty name leaves the current database unchanged.
+			connection.ExecuteNonQuery("USE [" + databaseName.Replace("]", "]]") + "]");
 		}
 
 		public static void CreateTable(this IDataConnection connection, string tableName, DataTable schema)

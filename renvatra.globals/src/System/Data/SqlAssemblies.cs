@@ -132,7 +132,7 @@ namespace System.Data
             try
             {
                 AppLog.WriteLine("\tCreating database \"" + databaseName + "\".");
-                connection.ExecuteNonQuery("CREATE DATABASE " + databaseName);
+                connection.ExecuteNonQuery("CREATE DATABASE [" + databaseName.Replace("]", "]]") + "]");
             }
             catch (SqlException sqlError)
             {
@@ -149,7 +149,7 @@ namespace System.Data
         {
             // The statement switches to master first, because a database cannot be dropped while
             // the connection is using it.
-            connection.ExecuteNonQuery("USE master; DROP DATABASE [" + databaseName + "];");
+            connection.ExecuteNonQuery("USE master; DROP DATABASE [" + databaseName.Replace("]", "]]") + "];");
         }
 
         public static List<string> GetDatabases(this IDbConnection connection)
@@ -236,7 +236,7 @@ EXEC(@SQL)"
             if (string.IsNullOrEmpty(databaseName))
                 return;
 
-            connection.ExecuteNonQuery("USE " + databaseName);
+            connection.ExecuteNonQuery("USE [" + databaseName.Replace("]", "]]") + "]");
         }
 
         public static void CreateTable(this IDbConnection connection, string tableName, DataTable schema)
