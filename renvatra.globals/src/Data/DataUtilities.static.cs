@@ -593,7 +593,7 @@ namespace RENVATRA.Data
             return value == null ? null : value.Replace("'", "''");
         }
 
-        static string EscapeIdentifier(string name)
+        internal static string EscapeIdentifier(string name)
         {
             return name == null ? null : name.Replace("]", "]]");
         }

@@ -45,7 +45,7 @@ namespace RENVATRA.Data
 			try
 			{
 				AppLog.WriteLine("\tCreating database \"" + databaseName + "\".");
-				connection.ExecuteNonQuery(@"CREATE DATABASE [" + databaseName.Replace("]", "]]") + "]");
+				connection.ExecuteNonQuery(@"CREATE DATABASE [" + DataUtilities.EscapeIdentifier(databaseName) + "]");
 			}
 			catch (SqlException ex)
 			{
@@ -62,7 +62,7 @@ namespace RENVATRA.Data
 		{
 			// Switching to master first lets the drop go through even when this connection is
 			// currently using the database being dropped.
-			connection.ExecuteNonQuery("USE master; DROP DATABASE [" + databaseName.Replace("]", "]]") + "];");
+			connection.ExecuteNonQuery("USE master; DROP DATABASE [" + DataUtilities.EscapeIdentifier(databaseName) + "];");
 		}
 
 		public static List<string> GetDatabases(this IDataConnection connection)
@@ -120,7 +120,7 @@ EXEC(@SQL)");
 				return;
 
 			// A null or empty name leaves the current database unchanged.
-			connection.ExecuteNonQuery("USE [" + databaseName.Replace("]", "]]") + "]");
+			connection.ExecuteNonQuery("USE [" + DataUtilities.EscapeIdentifier(databaseName) + "]");
 		}
 
 		public static void CreateTable(this IDataConnection connection, string tableName, DataTable schema)

@@ -132,7 +132,7 @@ namespace System.Data
             try
             {
                 AppLog.WriteLine("\tCreating database \"" + databaseName + "\".");
-                connection.ExecuteNonQuery("CREATE DATABASE [" + databaseName.Replace("]", "]]") + "]");
+                connection.ExecuteNonQuery("CREATE DATABASE [" + DataUtilities.EscapeIdentifier(databaseName) + "]");
             }
             catch (SqlException sqlError)
             {
@@ -149,7 +149,7 @@ namespace System.Data
         {
             // The statement switches to master first, because a database cannot be dropped while
             // the connection is using it.
-            connection.ExecuteNonQuery("USE master; DROP DATABASE [" + databaseName.Replace("]", "]]") + "];");
+            connection.ExecuteNonQuery("USE master; DROP DATABASE [" + DataUtilities.EscapeIdentifier(databaseName) + "];");
         }
 
         public static List<string> GetDatabases(this IDbConnection connection)
@@ -236,7 +236,7 @@ EXEC(@SQL)"
             if (string.IsNullOrEmpty(databaseName))
                 return;
 
-            connection.ExecuteNonQuery("USE [" + databaseName.Replace("]", "]]") + "]");
+            connection.ExecuteNonQuery("USE [" + DataUtilities.EscapeIdentifier(databaseName) + "]");
         }
 
         public static void CreateTable(this IDbConnection connection, string tableName, DataTable schema)
