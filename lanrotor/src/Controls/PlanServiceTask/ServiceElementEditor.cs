@@ -53,7 +53,7 @@ namespace LANROTOR.Controls.PlanServiceTask
 
 				if (value == ServiceElementEditorType.None)
 				{
-					// NoSelection collapses the whole editor, and the other panels keep their last
+					// None collapses the whole editor, and the other panels keep their last
 					// state.
 					Visibility = System.Windows.Visibility.Collapsed;
 				}
